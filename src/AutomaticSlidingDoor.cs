@@ -1,0 +1,43 @@
+using System.Linq;
+using UnityEngine;
+
+public class AutomaticSlidingDoor : MonoBehaviour
+{
+    [SerializeField]
+    private Rigidbody doorRB;
+
+    [SerializeField]
+    private float openSpeed = 1f;
+
+    [SerializeField]
+    private Transform openPosition; 
+
+    [SerializeField]
+    private Transform closedPosition; 
+
+    [SerializeField]
+    private AttachmentPoint[] attachments;
+
+	[SerializeField]
+	private PlayerAudioSource audioDOOR;
+
+
+    /// <summary>
+    /// Moves toward the open point while any attachment is attached, otherwise toward the closed
+    /// one, at openSpeed units per second.
+    /// </summary>
+    private void FixedUpdate()
+    {
+        Vector3 targetPos = attachments.Any(a => a.IsCurrentlyAttached) ? openPosition.position : closedPosition.position;
+
+        Vector3 newPos = Vector3.MoveTowards(doorRB.position, targetPos, Time.fixedDeltaTime * openSpeed);
+
+        this.doorRB.MovePosition(newPos);
+
+		// Schedules a sound one second later on every physics step, whether or not the door moves.
+		DelayedExecution.AddDelayedCallback (1, () => 
+		{
+			AudioManager.CheckAndPlay(audioDOOR);
+		});
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class DestroyOnStartup : MonoBehaviour
+{
+    void Start()
+    {
+        // Removes this object on its first frame.
+        Destroy( gameObject );
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Persistent singleton with no members of its own.
+/// </summary>
+public class GamerInfoManager : PersistentSingleton<GamerInfoManager> {
+}

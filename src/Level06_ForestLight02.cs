@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// Contains only empty Start and Update methods, so it has no effect at runtime.
+/// </summary>
+public class Level06_ForestLight02 : MonoBehaviour {
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}
