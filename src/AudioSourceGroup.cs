@@ -223,11 +223,11 @@ public class AudioSourceGroup
 		});
 		// Relies on the stored original list being found. A -1 index here would fail on the
 		// lookup.
-		var originalTypeId = AudioManager.AudioClipManager.groupMasterLists[originalListId].Content().FindIndex(delegate(string t)
+		var originalTypeId = Array.FindIndex(AudioManager.AudioClipManager.groupMasterLists[originalListId].Content(), delegate(string t)
 		{
 			return string.Equals(t, editor.originalType, StringComparison.OrdinalIgnoreCase);
 		});
-		var originalGroupId = AudioManager.AudioClipManager.groupMasterLists[originalListId].Id(originalTypeId).Content().FindIndex(delegate(string g)
+		var originalGroupId = Array.FindIndex(AudioManager.AudioClipManager.groupMasterLists[originalListId].Id(originalTypeId).Content(), delegate(string g)
 		{
 			return string.Equals(g, editor.originalGroup, StringComparison.OrdinalIgnoreCase);
 		});

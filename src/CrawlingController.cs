@@ -97,7 +97,7 @@ public class CrawlingController
 
 	    if (IsInTransition || !AllowEnteringCrawlMode || !IsAllowedToChangeCrawlMode) return false;
 
-	    if (AnimationStateMachine.TryEnterMovementState(kidController.isMoving ? AnimationStateMachine.MovementState.MovingCrawling : AnimationStateMachine.MovementState.IdleCrawling))
+	    if (AnimationStateMachine.TryEnterMovementState(kidController.isMoving ? AnimationStateMachine.MovementState.Crawl : AnimationStateMachine.MovementState.CrawlIdle))
 	    {
 			IsInTransition = true;
 
@@ -137,7 +137,7 @@ public class CrawlingController
     {
 	    if (IsInTransition) return false;
 
-	    if (AnimationStateMachine.TryEnterMovementState(kidController.isMoving ? AnimationStateMachine.MovementState.MovingCrawling : AnimationStateMachine.MovementState.IdleCrawling))
+	    if (AnimationStateMachine.TryEnterMovementState(kidController.isMoving ? AnimationStateMachine.MovementState.Crawl : AnimationStateMachine.MovementState.CrawlIdle))
 	    {
 			IsInTransition = true;
 
@@ -194,7 +194,7 @@ public class CrawlingController
 			return false;
         }
 
-        var newMovementState = kidController.isMoving ? AnimationStateMachine.MovementState.MovingWalking : AnimationStateMachine.MovementState.IdleWalking;
+        var newMovementState = kidController.isMoving ? AnimationStateMachine.MovementState.Walk : AnimationStateMachine.MovementState.Idle;
 
         if (!AnimationStateMachine.CanEnterMovementState(newMovementState))
 	        return false;

@@ -220,7 +220,8 @@ public class DoorBehaviour : MonoBehaviour {
     public enum DoorType
     {
         Default,
-        Lid
+        Lid,
+        NonHingeJoint
     }
 
 	public void OnDoorUnlocked()

@@ -475,7 +475,7 @@ public class GameManager : Singleton<GameManager>
 
         // The hands animation plays only when the player is free, standing, not sliding and not in
         // the intro; otherwise the menu opens without fades.
-        if (AnimationStateMachine.CurrentActionState == AnimationState.Free)
+        if (AnimationStateMachine.CurrentActionState == AnimationStateMachine.ActionState.None)
         {
             if (AnimationStateMachine.IsStanding)
             {
@@ -485,7 +485,7 @@ public class GameManager : Singleton<GameManager>
                     if (lookAtTarget)
                     {
                         lookAtTarget.position = inFrontOfPlayer;
-                        cameraBehaviour.LookAtTarget(lookAtTarget);
+                        cameraBehaviour.LookAtTarget2 = lookAtTarget;
                     }
                     characterAnimations.PutHandsInFrontOfFace();
 

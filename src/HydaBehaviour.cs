@@ -72,7 +72,7 @@ public class HydaBehaviour : MonoBehaviour {
     {
         Debug.Log("lost vision");
         agent. StopFollowPlayer();
-        agent.SetPath(paths);
+        agent.StartCoroutine(agent.SetPath(paths));
 
         lostVisionTimer = 0f;
     }

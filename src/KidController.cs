@@ -110,7 +110,7 @@ public class KidController : MonoBehaviour {
 
     public bool OnCrawlKeyPressed() {
         idleTimer = 0;
-        if (GameManager.State == GameManager.GameState.Game) {
+        if (GameManager.State == GameManager.SystemState.Playing) {
             // Toggles crawling; returns true only if the toggle actually happened.
             if ((CrawlingController.IsCrawling && crawling.TryStopCrawling()) || 
                 (!CrawlingController.IsCrawling && crawling.TryStartCrawling())) {

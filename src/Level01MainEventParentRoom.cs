@@ -206,7 +206,8 @@ public class Level01MainEventParentRoom : EventBase {
 
             audioRain01.FadeDownAll(3f, 0f, stop: true);
             audioMomsbreath.FadeDownAll(1f, 0f, stop: true);
-            audioHeartBeat.FadeUpAll(2f, 0f, play: false, loop: true);
+            audioHeartBeat.LoopAll(true);
+            audioHeartBeat.FadeUpAll(2f, 0f, play: false);
             audioniceMusic.FadeDownAll(2f, 0f, stop: true);
 
             StartCoroutine(CoroutineBuildUp());
@@ -270,7 +271,7 @@ public class Level01MainEventParentRoom : EventBase {
         AudioManager.CheckAndPlay(bassWhenMomsNotFound);
         StartCoroutine(CoroutineCloseDoors());
         StartCoroutine(ShakeDoorHandle());
-        DelayedExecution.AddDelayedCallback(3f, () => audioClock.FadeUpAll(16f, 0f, play: false, loop: true));
+        DelayedExecution.AddDelayedCallback(3f, () => { audioClock.LoopAll(true); audioClock.FadeUpAll(16f, 0f, play: false); });
         DelayedExecution.AddDelayedCallback(8f, () => AudioManager.CheckAndPlay(audioMotherGone));
         yield return null;
     }
@@ -302,6 +303,14 @@ public class Level01MainEventParentRoom : EventBase {
     }
 
     /// <summary>
+    /// Called by name when the closet door has closed.
+    /// </summary>
+    void CameraShake()
+    {
+        AssetManager.CameraBehaviour.CameraShakeAngular(new global::CameraShake.CameraShakeData(1, 1, 0));
+    }
+
+    /// <summary>
     /// Swaps the scene into its post-scare layout; also used by AutoComplete to skip the sequence.
     /// </summary>
     void SpawnBlockers()
@@ -323,7 +332,7 @@ public class Level01MainEventParentRoom : EventBase {
     /// </summary>
     IEnumerator ShakeDoorHandle()
     {
-        CameraShake.CameraShakeData camerashakeData = new CameraShake.CameraShakeData(0, 0, 0);
+        global::CameraShake.CameraShakeData camerashakeData = new global::CameraShake.CameraShakeData(0, 0, 0);
         camerashakeData.amount = 1;
         camerashakeData.delay = 0;
         camerashakeData.duration = 1;

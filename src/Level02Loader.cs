@@ -89,7 +89,7 @@ public class Level02Loader : LevelLoader
 				startSlideAudio.SetActive( false );
 				seesawOwls = GameStateSerializer.CurrentlyLoadingSerializer.dataToSerialize.level2Owls;
 
-				if (seesawOwls.shedOwl.state != Level02Event_Seesaw.Owl.State.NotFetched)
+				if (seesawOwls.shedOwl.state != Level02Event_Seesaw.OwlState.NotPickedUp)
 				{ // Hide day time when the shed has been unlocked. All playtesters have reacted to the sudden turn of day time
 					// they even mentioned it when they first came to that area. 
 					lightingDay.SetActive( false );
@@ -130,18 +130,18 @@ public class Level02Loader : LevelLoader
 
 	private void ApplyProgress(GameProgress progress)
 	{
-		if (seesawOwls.shedOwl.state != Level02Event_Seesaw.Owl.State.NotFetched)
+		if (seesawOwls.shedOwl.state != Level02Event_Seesaw.OwlState.NotPickedUp)
 		{
 			shedEvent.CompleteEventImmediately();
 			openPlaygroundEvent.CompleteEventImmediately();
 		}
 
-		if (seesawOwls.mazeOwl.state != Level02Event_Seesaw.Owl.State.NotFetched)
+		if (seesawOwls.mazeOwl.state != Level02Event_Seesaw.OwlState.NotPickedUp)
 		{
 			mazeEntrance.CompleteEventImmediately();
 		}
 
-		if (seesawOwls.treeChestOwl.state != Level02Event_Seesaw.Owl.State.NotFetched)
+		if (seesawOwls.treeChestOwl.state != Level02Event_Seesaw.OwlState.NotPickedUp)
 		{
 			foreach (var chestColl in chestEventBranchColliders)
 			{
@@ -175,15 +175,15 @@ public class Level02Loader : LevelLoader
 		
 		Vector3 lookAtPos;
 		
-		if (seesawOwls.playgroundCarouselOwl.state == Level02Event_Seesaw.Owl.State.NotFetched)
+		if (seesawOwls.playgroundCarouselOwl.state == Level02Event_Seesaw.OwlState.NotPickedUp)
 		{
 			lookAtPos = seesawOwls.playgroundCarouselOwl.clickableItem.transform.position;
 		}
-		else if (seesawOwls.treeChestOwl.state == Level02Event_Seesaw.Owl.State.NotFetched)
+		else if (seesawOwls.treeChestOwl.state == Level02Event_Seesaw.OwlState.NotPickedUp)
 		{
 			lookAtPos = seesawOwls.treeChestOwl.clickableItem.transform.position;
 		}
-		else if (seesawOwls.mazeOwl.state == Level02Event_Seesaw.Owl.State.NotFetched)
+		else if (seesawOwls.mazeOwl.state == Level02Event_Seesaw.OwlState.NotPickedUp)
 		{
 			lookAtPos = seesawOwls.mazeOwl.clickableItem.transform.position;
 		}

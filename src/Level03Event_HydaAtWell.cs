@@ -99,7 +99,7 @@ public class Level03Event_HydaAtWell : EventBase
         cameraFunctions.ignoreLineOfSight = true;
         hydaRain.PauseAI(true);
         hydaRain.Spawn(positioningObject, true);
-        hydaRain.SetPatrolRoute(waypoint);
+        hydaRain.SetPatrolRoute(waypoint, true);
         // Keeps the creature present while the player watches; the failsafe is re-enabled on
         // despawn.
         hydaRain.IgnoreDespawnFailsafe = true;
@@ -115,7 +115,7 @@ public class Level03Event_HydaAtWell : EventBase
 
         hydaRain.PauseAI(false);
         // Resuming AI and switching to patrol is what moves the creature away from the well.
-        hydaRain.ActivatePatrol();
+        hydaRain.ActivatePatrol(true);
         hydaRain.IgnoreDespawnFailsafe = false;
         ResetCameraFunctions();
     }

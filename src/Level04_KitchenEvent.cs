@@ -67,7 +67,7 @@ public class Level04_KitchenEvent : EventBase
 
         audioPreAttack.PlayAll();
 
-        cam.ScaryFx(delayBeforeExplosion, ScaryFXDistortAndOverlay.DistortionType.Stress, isCOC: false);
+        cam.ScaryFx(delayBeforeExplosion, ScaryFXDistortAndOverlay.DistortionType.Stress);
 
         StartCoroutine(LightShake(explosionLight, cameraShake));
         // The lights reach zero after a quarter of the lead-up. With the default 2 s delay, that

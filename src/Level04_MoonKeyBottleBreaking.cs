@@ -84,7 +84,7 @@ public class Level04_MoonKeyBottleBreaking : EventBase
         heap.Spawn(heapSpawnPoint.transform, false);
         if (waypointRig != null)
         {
-            heap.SetPatrolRoute(waypointRig);
+            heap.SetPatrolRoute(waypointRig, true);
         }
     }
 

@@ -434,7 +434,7 @@ public class Level06_Hellge : MonoBehaviour
 
 	public void FadeToBlack()
 	{
-		AssetManager.CameraBehaviour.FadeCameraTo(Color.black);
+		AssetManager.CameraBehaviour.FadeCameraTo(Color.black, 1f, 0f);
 	}
 
 	public System.Action SequenceCompleted;

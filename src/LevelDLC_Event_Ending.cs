@@ -281,7 +281,7 @@ public class LevelDLC_Event_Ending : EventBase {
         // The sequence lasts the mom's "Ending" clip, then a colour fade of waitBeforeLoadingLevel
         // seconds before the load.
         yield return new WaitForSeconds(momEndingAnimation["Ending"].length);
-        AssetManager.CameraBehaviour.FadeCameraTo(cameraFadeOutColor, waitBeforeLoadingLevel);
+        AssetManager.CameraBehaviour.FadeCameraTo(cameraFadeOutColor, waitBeforeLoadingLevel, 0f);
 
         yield return new WaitForSeconds(waitBeforeLoadingLevel);
         // Controls, camera limits and depth of field are restored before loading, so the next

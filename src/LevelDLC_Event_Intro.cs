@@ -207,8 +207,8 @@ public class LevelDLC_Event_Intro : EventBase
         // Waits the remainder so ice lands at timing.ice after the sequence began (with defaults,
         // 6 - 1 = 5 more seconds).
         yield return new WaitForSeconds(timing.ice - timing.heatGone);
-        musicAmb.FadeDownAll(3, 0, stopAtEnd: false);
-        musicMelody.FadeDownAll(5, 0, stopAtEnd: false);
+        musicAmb.FadeDownAll(3, 0, stop: false);
+        musicMelody.FadeDownAll(5, 0, stop: false);
         audioIce.PlayAll();
         foreach (Animator doll in dolls)
         { doll.SetTrigger("Freeze"); }
@@ -352,7 +352,7 @@ public class LevelDLC_Event_Intro : EventBase
 
         audioSteps.SetActive(false);
 
-        audioAmb.FadeDownAll(5, 0, stopAtEnd: false);
+        audioAmb.FadeDownAll(5, 0, stop: false);
 
         Destroy(coldBreath);
 

@@ -113,8 +113,8 @@ public class LevelDLC_Event_LivingroomHyda : EventBase
         yield return new WaitForSeconds(1.5f);
 
         AssetManager.CameraBehaviour.DisableScaryFx(3.0f);
-        audioHydaDespawn.FadeDownAll(5, 0, stopAtEnd: false);
-        audioHydaPremonition.FadeDownAll(5, 0, stopAtEnd: false);
+        audioHydaDespawn.FadeDownAll(5, 0, stop: false);
+        audioHydaPremonition.FadeDownAll(5, 0, stop: false);
     }
 
     public override void Revert()

@@ -275,8 +275,8 @@ public class LevelHub_Part01 : EventBase
         ScreenTextManager.PostToScreen ("VA_Hub1_Teddy_11", false, 0f, PostToScreenType.Subtitle);
 
         yield return StartCoroutine (agentMecanim.RotateTowardPos (teddypath.depositLookat.transform.position));
-        audio.audioTeddyClimb.PlayAll(fade: false);
-        audio.audioTeddyStrain.NewRandomizedClipAndPlay(fade: false);
+        audio.audioTeddyClimb.PlayAll();
+        audio.audioTeddyStrain.NewRandomizedClipAndPlay();
         agentMecanim.animator.Play("Teddy_LookInPipe");
         // Fixed wait covering the pipe-look animation; it is not tied to the clip length.
         yield return new WaitForSeconds(14f);
@@ -308,9 +308,9 @@ public class LevelHub_Part01 : EventBase
     /// </summary>
     void StartPuttingItemIntoMachine()
     {
-        audio.audioKidSpeak.NewRandomizedClipAndPlay(fade: false);
+        audio.audioKidSpeak.NewRandomizedClipAndPlay();
         DelayedExecution.AddDelayedCallback (1.9f, delegate {
-            audio.audioInsertKey.PlayAll(fade: false);
+            audio.audioInsertKey.PlayAll();
         });
     }
     void ItemPutIntoMachine()
@@ -319,7 +319,7 @@ public class LevelHub_Part01 : EventBase
     }
     void MachineDoorClosed()
     {
-        audio.audioDoorClosed.PlayAll(fade:false);
+        audio.audioDoorClosed.PlayAll();
     }
     void ExitActivation()
     {
@@ -474,7 +474,7 @@ public class LevelHub_Part01 : EventBase
         // 1.33 s lines the button press up with the hold-press clip.
         DelayedExecution.AddDelayedCallback(1.33f, delegate {
             buttons.PressTeddyButton(true);
-            audio.audioTeddyButton.PlayAll(fade: false);
+            audio.audioTeddyButton.PlayAll();
         });
 
         while ( ! buttons.playerButton.Pressed )
@@ -497,8 +497,8 @@ public class LevelHub_Part01 : EventBase
         }
 
 		//vfx support
-		audio.audioDoorUnstuck.PlayAll (fade: false);
-		audio.audioLevelChange.PlayAll (fade: false);
+		audio.audioDoorUnstuck.PlayAll ();
+		audio.audioLevelChange.PlayAll ();
 		doorTeddyEffects.SetActive (true);
 
         inputMachine.ActivateExitVoid();

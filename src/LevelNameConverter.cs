@@ -77,7 +77,7 @@ public static class LevelNameConverter
 
 	public static int GameLevelToLevelIndex(GameLevel level)
 	{
-		return levelSelectionNames.IndexOf(level);
+		return System.Array.IndexOf(levelSelectionNames, level);
 	}
 
 	public static string GameLevelToLevelName(GameLevel level) 

@@ -975,7 +975,7 @@ public class MainMenu : VRGUI
 			displayOptionsFocus = focusedControl;
 			
 			settingsMenu.selectSound.PlayAll(false);
-			settingsMenu.currentOptionsMenuSelection = (int)SettingsMenu.OptionsMenu.Pajama;
+			settingsMenu.currentOptionsMenuSelection = 3;
 			
 			GUIUtility.ExitGUI();
 		}
@@ -1395,7 +1395,7 @@ public class MainMenu : VRGUI
 			//if the language match, check which control scheme is used and grab the proper loadingscreen
 			if(screen.language.CompareTo(language) == 0)
 			{
-				if(Settings.UseJoystick == false || Settings.ConnectedController == Settings.ControllerType.XBOX_360)
+				if(Settings.UseJoystick == false || Settings.ConnectedController == Settings.ControllerType.XBOX)
 				{
 					selectedLoadingScreen = screen.loadingScreenKeyboard;
 					finishedLoadingText = screen.finishedLoadingText;

@@ -245,6 +245,14 @@ public partial class Morpheus : MonoBehaviour
     //------------------------------------------------------------------------------------------
     // Private implementation
 
+    // Without a headset there is no tracker: the pose is the identity.
+    private bool _UpdateTracker(out Vector3 translation, out Quaternion rotation)
+    {
+        translation = Vector3.zero;
+        rotation = Quaternion.identity;
+        return false;
+    }
+
     private bool _initializeMorpheus()
     {
         if (_initializationState != eInitializationState.INITIALIZATION_DONE)

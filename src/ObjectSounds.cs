@@ -650,11 +650,11 @@ public class ObjectSounds : MonoBehaviour
         
         AudioGroupMaster master = AudioManager.AudioClipManager.GetGroupMaster(listType);
 
-        int index = master.Content().FindIndex(n => string.Equals(n, objectType, StringComparison.OrdinalIgnoreCase));
+        int index = Array.FindIndex(master.Content(), n => string.Equals(n, objectType, StringComparison.OrdinalIgnoreCase));
 
         if (index == -1)
         {
-            index = master.Content().FindIndex(n => string.Equals(n, "Default", StringComparison.OrdinalIgnoreCase));
+            index = Array.FindIndex(master.Content(), n => string.Equals(n, "Default", StringComparison.OrdinalIgnoreCase));
 
             objectType = "Default";
             Debug.LogWarning("Could not find the desired audiotype for " + gameObject.name + " type will be set to default.", gameObject);

@@ -426,4 +426,12 @@ public partial class PlayerRaycaster : MonoBehaviour
 		}
 		return false;
 	}
+
+	// The VR rigs aim from the main camera; no rig tracks a second pointer, so the secondary ray
+	// is left empty.
+	void GetVRCameraRays(out Ray primary, out Ray secondary)
+	{
+		primary = new Ray(this.cameraTransform.position, this.cameraTransform.forward);
+		secondary = new Ray();
+	}
 }

@@ -168,7 +168,7 @@ public class RotatableCrank : MonoBehaviour
 			// with a 180 loop gives 0.5.
 			float value = (extendedLimits.CurrentAngle % vibrationRotationLoopAtDegrees) * (1f / vibrationRotationLoopAtDegrees);
 			float l = vibrationSettings.leftMotor * vibrationSettings.strengthCurve.Evaluate(value);
-			GamepadVibration.SetVibration(l, vibrationSettings.duration);
+			GamepadVibration.SetVibration(l, l, vibrationSettings.duration);
 		}
 		else if (GamepadVibration.IsVibrating)
 		{

@@ -1798,7 +1798,7 @@ public class SettingsMenu
 		bool result = false;
 		// In icon mode the button is drawn as a texture only, so a mouse click can't trigger it.
 		// Only the gamepad select below returns true.
-		if (useIcon && Settings.ConnectedController != Settings.ControllerType.Unknown) {
+		if (useIcon && Settings.ConnectedController != Settings.ControllerType.NONE) {
             // This cell is used when the label has no entry in iconCoordinates.
             Rect uvRect = new Rect(0.5f, iconStepY * 3, 0.125f, 0.25f);
 

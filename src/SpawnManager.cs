@@ -438,7 +438,8 @@ public class SpawnManager : MonoBehaviour
         GameObject player = AssetManager.Player;
         CustomAnimation.DisablePlayerMovement();
 
-        deathAmb.PlayAll(looping: false);
+        deathAmb.LoopAll(false);
+        deathAmb.PlayAll();
 
         player.GetComponent<Rigidbody>().velocity = Vector3.zero;
         player.transform.rotation = deathCubePrefab.transform.rotation;
@@ -595,7 +596,7 @@ public class SpawnManager : MonoBehaviour
             return;
         }
         cam.DisableScaryFx( 0.0f );
-        deathAmb.FadeDownAll( 1.0f, 0.0f, muteAllAgents: true, asFraction: false );
+        deathAmb.FadeDownAll( 1.0f, 0.0f );
 
         GameObject player = AssetManager.Player;
 
@@ -640,7 +641,7 @@ public class SpawnManager : MonoBehaviour
             TriggerSetActiveAreas trigger = FindObjectsOfType<TriggerSetActiveAreas>().First(t => t.name == areaTrigger);
             if (trigger != null)
             {
-                trigger.InvokeArea(activate: true);
+                trigger.InvokeArea();
             }
 
             // Deactivates the area whose trigger was activated last, if that object still exists

@@ -28,10 +28,10 @@ public class TriggerDeath : EventBase
     [SerializeField]
     private GamepadVibration.VibrationSettings vibrationSettings = new GamepadVibration.VibrationSettings
     (
-      isActive: true,
-      intensity: 0.5f,
-      length: 0.5f,
-      fadeDuration: 1
+      vibrationEnabled: true,
+      leftMotor: 0.5f,
+      rightMotor: 0.5f,
+      duration: 0.5f
     );
 
     protected override void PlayerEnteredTrigger()

@@ -163,7 +163,7 @@ public class TriggerSetActiveAreas : EventBase
             belongsToArea = blongs;
         }
     }
-    public void InvokeArea(bool runInstantly = false)
+    public void InvokeArea(bool runInstantly = false, bool activate = true)
     {
 		List<GameObject> toActivate = new List<GameObject>();
         foreach (var Area in AreaObjectsManager.Instance.areaObjects)
@@ -173,7 +173,15 @@ public class TriggerSetActiveAreas : EventBase
                 toActivate.Add(Area);
             }
         }
-        AreaObjectsManager.Instance.LastActivatedAreaTriggerName = this.name;
+        if (!activate)
+        {
+            // Deactivating leaves none of the areas active.
+            toActivate.Clear();
+        }
+        else
+        {
+            AreaObjectsManager.Instance.LastActivatedAreaTriggerName = this.name;
+        }
         AreaObjectsManager.Instance.SetActiveAreas(toActivate.ToArray(), (runInstantly) ? 10000 : speed, runInstantly);
     }
 

@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Arabic display names of keys. Callers pass every key name through Get whatever the language,
+/// so the name comes back unchanged unless Arabic is active, and also when the table lacks it.
+/// </summary>
+public static class LocalizedArabicKeyCodes
+{
+	private static readonly Dictionary<string, string> arabicNames = new Dictionary<string, string>
+	{
+		{ "Mouse", "الفأرة" },
+		{ "Mouse0", "زر الفأرة الأيسر" },
+		{ "Mouse1", "زر الفأرة الأيمن" },
+		{ "Mouse2", "زر الفأرة الأوسط" },
+		{ "Space", "مسافة" },
+		{ "Return", "إدخال" },
+		{ "KeypadEnter", "إدخال" },
+		{ "Escape", "خروج" },
+		{ "Tab", "جدولة" },
+		{ "Backspace", "مسح للخلف" },
+		{ "LeftShift", "Shift الأيسر" },
+		{ "RightShift", "Shift الأيمن" },
+		{ "LeftControl", "Ctrl الأيسر" },
+		{ "RightControl", "Ctrl الأيمن" },
+		{ "UpArrow", "السهم العلوي" },
+		{ "DownArrow", "السهم السفلي" },
+		{ "LeftArrow", "السهم الأيسر" },
+		{ "RightArrow", "السهم الأيمن" },
+	};
+
+	public static string Get(string keyName)
+	{
+		string arabicName;
+		if (keyName != null && LocalizationManager.IsArabic && arabicNames.TryGetValue(keyName, out arabicName))
+		{
+			return arabicName;
+		}
+		return keyName;
+	}
+}

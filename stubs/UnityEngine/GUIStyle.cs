@@ -1,0 +1,147 @@
+// Stand-in for UnityEngine's GUIStyle, GUIStyleState, GUIContent and the text enums (FontStyle, TextAnchor,
+// TextAlignment, ScaleMode). Styles only hold their settings; CalcSize estimates a text's size.
+using System;
+
+namespace UnityEngine
+{
+    public enum FontStyle
+    {
+        Normal = 0,
+        Bold = 1,
+        Italic = 2,
+        BoldAndItalic = 3,
+    }
+
+    public enum TextAnchor
+    {
+        UpperLeft = 0,
+        UpperCenter = 1,
+        UpperRight = 2,
+        MiddleLeft = 3,
+        MiddleCenter = 4,
+        MiddleRight = 5,
+        LowerLeft = 6,
+        LowerCenter = 7,
+        LowerRight = 8,
+    }
+
+    public enum TextAlignment
+    {
+        Left = 0,
+        Center = 1,
+        Right = 2,
+    }
+
+    public enum ScaleMode
+    {
+        StretchToFill = 0,
+        ScaleAndCrop = 1,
+        ScaleToFit = 2,
+    }
+
+    [Serializable]
+    public class GUIContent
+    {
+        public string text;
+
+        public GUIContent()
+        {
+            text = string.Empty;
+        }
+
+        public GUIContent(string text)
+        {
+            this.text = text;
+        }
+    }
+
+    [Serializable]
+    public class GUIStyleState
+    {
+        public Color textColor = Color.black;
+        public Texture2D background;
+
+        internal GUIStyleState Copy()
+        {
+            return new GUIStyleState { textColor = textColor, background = background };
+        }
+    }
+
+    [Serializable]
+    public class GUIStyle
+    {
+        // The size CalcSize assumes when fontSize is 0 (the font's own size).
+        const int DefaultFontSize = 14;
+
+        static GUIStyle noneStyle;
+
+        internal string name = string.Empty;
+
+        public GUIStyleState normal = new GUIStyleState();
+        public Font font;
+        public int fontSize;
+        public FontStyle fontStyle;
+        public TextAnchor alignment;
+        public float fixedWidth;
+        public bool wordWrap;
+
+        public GUIStyle()
+        {
+        }
+
+        public GUIStyle(GUIStyle other)
+        {
+            if (other == null)
+            {
+                return;
+            }
+            name = other.name;
+            normal = other.normal == null ? new GUIStyleState() : other.normal.Copy();
+            font = other.font;
+            fontSize = other.fontSize;
+            fontStyle = other.fontStyle;
+            alignment = other.alignment;
+            fixedWidth = other.fixedWidth;
+            wordWrap = other.wordWrap;
+        }
+
+        public static GUIStyle none
+        {
+            get
+            {
+                if (noneStyle == null)
+                {
+                    noneStyle = new GUIStyle { name = "none" };
+                }
+                return noneStyle;
+            }
+        }
+
+        public static implicit operator GUIStyle(string str)
+        {
+            return GUI.skin.GetStyle(str);
+        }
+
+        // About half the font size per character and one font size per line; a fixed width is kept, and with
+        // word wrap long lines break at it.
+        public Vector2 CalcSize(GUIContent content)
+        {
+            string text = content == null ? null : content.text;
+            float size = fontSize > 0 ? fontSize : DefaultFontSize;
+            float charWidth = size * 0.5f;
+            float width = 0f;
+            float lines = 0f;
+            foreach (string line in (text ?? string.Empty).Split('\n'))
+            {
+                float lineWidth = line.Length * charWidth;
+                width = Math.Max(width, lineWidth);
+                lines += wordWrap && fixedWidth > 0f && lineWidth > fixedWidth ? (float)Math.Ceiling(lineWidth / fixedWidth) : 1f;
+            }
+            if (fixedWidth > 0f)
+            {
+                width = fixedWidth;
+            }
+            return new Vector2(width, lines * size);
+        }
+    }
+}
