@@ -27,8 +27,7 @@ public class AgentBehaviourShadow : AgentCoreBehaviour
     {
         base.Update();
 
-        // The target is compared with the player GameObject itself.
-        if (SpawnManager.IsDead || harmless || target == null || target != AssetManager.Player)
+        if (SpawnManager.IsDead || harmless || target == null || target != AssetManager.Player.GetComponent<Rigidbody>())
             return;
 
         // Squared distance, so every threshold here is in squared units: 50 means about 7.07

@@ -42,24 +42,28 @@ public class AudioManager : MonoBehaviour {
         public float newbModifier { get; private set; }
 
         public void SetVolume(float desiredVolume) {
-            if (!volume.ApproximatelyEqual(desiredVolume) && VolumeChanged != null) {
+            // Listeners read the new value, so it is stored before they are told.
+            var changed = !volume.ApproximatelyEqual(desiredVolume);
+            volume = desiredVolume;
+            if (changed && VolumeChanged != null) {
                 VolumeChanged();
             }
-            volume = desiredVolume;
         }
 
         public void SetModifier(float desiredModifier) {
-            if (!modifier.ApproximatelyEqual(desiredModifier) && VolumeChanged != null) {
+            var changed = !modifier.ApproximatelyEqual(desiredModifier);
+            modifier = desiredModifier;
+            if (changed && VolumeChanged != null) {
                 VolumeChanged();
             }
-            modifier = desiredModifier;
         }
 
         public void SetNewbModifier(float desiredNewbModifier) {
-            if (!newbModifier.ApproximatelyEqual(desiredNewbModifier) && VolumeChanged != null) {
+            var changed = !newbModifier.ApproximatelyEqual(desiredNewbModifier);
+            newbModifier = desiredNewbModifier;
+            if (changed && VolumeChanged != null) {
                 VolumeChanged();
             }
-            newbModifier = desiredNewbModifier;
         }
 
         public void MasterVolumeChanged() {

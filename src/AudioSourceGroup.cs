@@ -617,12 +617,12 @@ public class AudioSourceGroup
 
 			// If new desiredvolume is not valid (the user has changed his/her mix and this time is out of bounds)
 			// We return 0, so that the AudioSourceGroup knows that it should stop fading immediately
-			if (fadeDirection == AudioCoroutine.FadeIn ? newDesiredVolume <= activeVolume : newDesiredVolume >= activeVolume)
+			if (fadeDirection == AudioCoroutine.FadeUp ? newDesiredVolume <= activeVolume : newDesiredVolume >= activeVolume)
 			{
 				return 0f;
 			}
 			// Negative while fading out.
-			return sec * Time.deltaTime * (fadeDirection == AudioCoroutine.FadeIn ? 1 : -1);
+			return sec * Time.deltaTime * (fadeDirection == AudioCoroutine.FadeUp ? 1 : -1);
 		}
 
 		public void ActivateDesiredVolume(AudioSourceGroup source, bool useCoreVolume)

@@ -61,6 +61,9 @@ public class HeapStateDefault : HeapState
 	{
 		heap.SetPosition(startTransform.position);
 		heap.SetRotation(startTransform.rotation);
+		// A new spawn may kill again, and walks at the normal speed the event set.
+		heap.shouldKillCharacter = true;
+		heap.SetMovementSpeed(heap.normalSpeed);
 		if (heap.agent != null && moveToPosition != null && moveToPosition.Length > 0)
 		{
 			heap.agent.SetPath(moveToPosition);

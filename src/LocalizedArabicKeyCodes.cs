@@ -1,8 +1,11 @@
 using System.Collections.Generic;
+using ArabicSupport;
 
 /// <summary>
 /// Arabic display names of keys. Callers pass every key name through Get whatever the language,
 /// so the name comes back unchanged unless Arabic is active, and also when the table lacks it.
+/// Callers show the result as it is (FixArabic leaves bracketed key names alone), so an Arabic name
+/// comes back shaped, in display order.
 /// </summary>
 public static class LocalizedArabicKeyCodes
 {
@@ -31,9 +34,10 @@ public static class LocalizedArabicKeyCodes
 	public static string Get(string keyName)
 	{
 		string arabicName;
-		if (keyName != null && LocalizationManager.IsArabic && arabicNames.TryGetValue(keyName, out arabicName))
+		// Before a language is loaded, none is active, so Arabic is not either.
+		if (keyName != null && LocalizationManager.ActiveLanguage != null && LocalizationManager.IsArabic && arabicNames.TryGetValue(keyName, out arabicName))
 		{
-			return arabicName;
+			return ArabicFixer.Fix(arabicName);
 		}
 		return keyName;
 	}

@@ -103,7 +103,7 @@ public static class ReferenceVerifier
 			return true;
 		}
 
-		if (field.IsDefined(typeof(HideInInspector), true) || field.IsNotSerialized)
+		if (field.IsDefined(typeof(HideInInspector), true) || field.IsDefined(typeof(NonSerializedAttribute), false))
 		{
 			return false;
 		}

@@ -1,5 +1,7 @@
 using UnityEngine;
 
+// The lower-case name is the one the callers and scenes use.
+#pragma warning disable CS8981
 /// <summary>
 /// Keeps its object turned toward the camera while enabled, so a text on it reads the right way
 /// round.
@@ -22,3 +24,4 @@ public class lookatcamera : MonoBehaviour
 		}
 	}
 }
+#pragma warning restore CS8981

@@ -42,8 +42,8 @@ public class DepthOfFieldScatter : MonoBehaviour
         }
         elapsed += deltaTime;
         float t = elapsed >= duration ? 1f : elapsed / duration;
-        startDistance = fromStart + (toStart - fromStart) * t;
-        endDistance = fromEnd + (toEnd - fromEnd) * t;
+        startDistance = t < 1f ? fromStart + (toStart - fromStart) * t : toStart;
+        endDistance = t < 1f ? fromEnd + (toEnd - fromEnd) * t : toEnd;
         transitioning = t < 1f;
     }
 

@@ -35,7 +35,7 @@ public class NoiseEffect : MonoBehaviour
         }
         elapsed += deltaTime;
         float t = elapsed >= duration ? 1f : elapsed / duration;
-        grainIntensity = from + (to - from) * t;
+        grainIntensity = t < 1f ? from + (to - from) * t : to;
         transitioning = t < 1f;
     }
 

@@ -15,8 +15,14 @@ namespace UnityEngine
                     return;
                 }
                 m_Enabled = value;
+                EngineEnabledChanged();
                 Engine.EnabledChanged(this);
             }
+        }
+
+        // The component's own reaction to enabled being switched (NavMeshAgent).
+        internal virtual void EngineEnabledChanged()
+        {
         }
 
         public bool isActiveAndEnabled

@@ -50,6 +50,7 @@ namespace UnityEngine
         internal bool m_Additive;
         internal float m_Progress;
         internal bool m_IsDone;
+        internal System.DateTime m_Requested = System.DateTime.Now;
         bool m_AllowSceneActivation = true;
 
         internal AsyncOperation()

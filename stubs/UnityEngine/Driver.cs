@@ -309,6 +309,12 @@ namespace StandIn
             get { return GUIFrame.LastFrameText; }
         }
 
+        // The GUI texts of the buttons the last frame drew a highlight over (a texture at the button's place).
+        public static IReadOnlyList<string> GuiHighlighted
+        {
+            get { return GUIFrame.LastFrameHighlighted; }
+        }
+
         // The GUI button with this caption returns true in the next frame's OnGUI.
         public static void PressGuiButton(string caption)
         {

@@ -83,22 +83,22 @@ namespace UnityEngine
 
         public static bool Button(Rect position, string text)
         {
-            return DoButton(text);
+            return DoButton(position, text);
         }
 
         public static bool Button(Rect position, GUIContent content)
         {
-            return DoButton(content == null ? null : content.text);
+            return DoButton(position, content == null ? null : content.text);
         }
 
         public static bool Button(Rect position, string text, GUIStyle style)
         {
-            return DoButton(text);
+            return DoButton(position, text);
         }
 
         public static bool Button(Rect position, GUIContent content, GUIStyle style)
         {
-            return DoButton(content == null ? null : content.text);
+            return DoButton(position, content == null ? null : content.text);
         }
 
         internal static bool DoButton(string caption)
@@ -107,16 +107,25 @@ namespace UnityEngine
             return GUIFrame.TakePress(caption);
         }
 
+        static bool DoButton(Rect position, string caption)
+        {
+            GUIFrame.RecordButtonPlace(position, caption);
+            return DoButton(caption);
+        }
+
         public static void DrawTexture(Rect position, Texture image)
         {
+            GUIFrame.RecordTexture(position);
         }
 
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode)
         {
+            GUIFrame.RecordTexture(position);
         }
 
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend)
         {
+            GUIFrame.RecordTexture(position);
         }
 
         public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords)

@@ -15,6 +15,12 @@ namespace UnityEngine
         // The texts drawn in the last frame's Repaint pass, in order, then those of enabled GUIText, TextMesh and UI Text.
         internal static List<string> LastFrameText = new List<string>();
 
+        // The captions of the buttons over which the last frame drew a texture at the same place afterwards (how the
+        // menus highlight their focused entry).
+        internal static List<string> LastFrameHighlighted = new List<string>();
+
+        static readonly List<KeyValuePair<Rect, string>> buttonPlaces = new List<KeyValuePair<Rect, string>>();
+
         // The caption of the button that is pressed in the next frame (then cleared).
         internal static string PendingButtonPress;
 
@@ -28,11 +34,6 @@ namespace UnityEngine
         static bool recording;
         static bool pressPass;
         static readonly HashSet<KeyCode> heldKeys = new HashSet<KeyCode>();
-
-        internal static bool Recording
-        {
-            get { return recording; }
-        }
 
         // One frame of OnGUI: the key, typed-character and mouse events, the pending button press (a MouseUp),
         // then one Layout and one Repaint event.
@@ -87,6 +88,8 @@ namespace UnityEngine
             }
             Dispatch(new Event { type = EventType.Layout, mousePosition = mousePosition }, invokeOnGUI);
             LastFrameText.Clear();
+            LastFrameHighlighted.Clear();
+            buttonPlaces.Clear();
             recording = true;
             Dispatch(new Event { type = EventType.Repaint, mousePosition = mousePosition }, invokeOnGUI);
             recording = false;
@@ -120,6 +123,8 @@ namespace UnityEngine
         internal static void ResetStatics()
         {
             LastFrameText.Clear();
+            LastFrameHighlighted.Clear();
+            buttonPlaces.Clear();
             PendingButtonPress = null;
             FocusedControlName = null;
             NextControlName = null;
@@ -154,6 +159,26 @@ namespace UnityEngine
             if (recording && !string.IsNullOrEmpty(text))
             {
                 LastFrameText.Add(text);
+            }
+        }
+
+        internal static void RecordButtonPlace(Rect position, string caption)
+        {
+            if (recording && !string.IsNullOrEmpty(caption))
+            {
+                buttonPlaces.Add(new KeyValuePair<Rect, string>(position, caption));
+            }
+        }
+
+        internal static void RecordTexture(Rect position)
+        {
+            for (int i = recording ? buttonPlaces.Count - 1 : -1; i >= 0; i--)
+            {
+                if (buttonPlaces[i].Key == position)
+                {
+                    LastFrameHighlighted.Add(buttonPlaces[i].Value);
+                    return;
+                }
             }
         }
 

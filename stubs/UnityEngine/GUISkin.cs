@@ -10,7 +10,21 @@ namespace UnityEngine
         {
         }
 
-        public Material material { get; set; }
+        Material fontMaterial;
+
+        // A font asset always carries the material its glyphs are drawn with.
+        public Material material
+        {
+            get
+            {
+                if (fontMaterial == null)
+                {
+                    fontMaterial = new Material((Shader)null) { name = name };
+                }
+                return fontMaterial;
+            }
+            set { fontMaterial = value; }
+        }
     }
 
     public class GUISkin : ScriptableObject

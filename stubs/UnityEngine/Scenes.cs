@@ -10,6 +10,10 @@ namespace UnityEngine
         // Build indices: names get the next index the first time they are seen.
         static readonly List<string> s_Known = new List<string>();
         static readonly List<AsyncOperation> s_Pending = new List<AsyncOperation>();
+        // A load held back by allowSceneActivation reaches 0.9 at the end of its first frame, which waits until this
+        // much real time has passed since the request: a real scene's load takes time, and the main menu reads a
+        // load that is ready at once as a missing scene.
+        internal static readonly System.TimeSpan s_HeldLoadTime = System.TimeSpan.FromSeconds(0.2);
 
         internal static void ResetStatics(string activeName)
         {
@@ -73,7 +77,15 @@ namespace UnityEngine
             {
                 if (!op.allowSceneActivation)
                 {
-                    op.m_Progress = 0.9f;
+                    if (op.m_Progress < 0.9f)
+                    {
+                        System.TimeSpan left = s_HeldLoadTime - (System.DateTime.Now - op.m_Requested);
+                        if (left > System.TimeSpan.Zero)
+                        {
+                            System.Threading.Thread.Sleep(left);
+                        }
+                        op.m_Progress = 0.9f;
+                    }
                     continue;
                 }
                 s_Pending.Remove(op);

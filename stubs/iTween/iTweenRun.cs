@@ -109,6 +109,12 @@ public partial class iTween
         Step(dt);
     }
 
+    // A copied tween keeps running on the copy with the original's arguments (not a field-by-field copy of them).
+    internal override void EngineCloned(Component original)
+    {
+        args = ((iTween)original).args;
+    }
+
     private void Kill()
     {
         stopped = true;

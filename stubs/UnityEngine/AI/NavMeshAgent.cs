@@ -145,6 +145,15 @@ namespace UnityEngine.AI
         {
         }
 
+        // As in Unity, an agent switched off and on again starts unstopped (AgentLocomotion.SetPath relies on it).
+        internal override void EngineEnabledChanged()
+        {
+            if (m_Enabled)
+            {
+                m_Stopped = false;
+            }
+        }
+
         private Vector3 AgentPosition
         {
             get { return m_UpdatePosition ? transform.position : m_SimulatedPosition; }

@@ -1,0 +1,63 @@
+using UnityEngine;
+using UnityEngine.AI;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Monsters and companions as a level holds them: a NavMeshAgent body with AgentLocomotion and a
+    /// behaviour, an "Eye" child to look from, and waypoint objects for its route.
+    /// </summary>
+    public static class MonsterScene
+    {
+        public static GameObject Point(string name, float x, float z)
+        {
+            var go = new GameObject(name);
+            go.transform.position = new Vector3(x, 0f, z);
+            return go;
+        }
+
+        /// <summary>An agent of behaviour T at (x, z), facing +z, on the given route; Awake runs after the fields are set.</summary>
+        public static T Agent<T>(string name, float x, float z, GameObject[] path, System.Action<T> setup = null, params System.Type[] components) where T : AgentCoreBehaviour
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.position = new Vector3(x, 0f, z);
+            go.AddComponent<NavMeshAgent>();
+            foreach (var type in components)
+            {
+                go.AddComponent(type);
+            }
+            var locomotion = go.AddComponent<AgentLocomotion>();
+            if (path != null)
+            {
+                locomotion.path.AddRange(path);
+            }
+            var eye = Scene.Object("Eye", go.transform);
+            eye.transform.localPosition = new Vector3(0f, 1f, 0f);
+            var behaviour = go.AddComponent<T>();
+            behaviour.raycastFromPosition = eye;
+            setup?.Invoke(behaviour);
+            go.SetActive(true);
+            return behaviour;
+        }
+
+        /// <summary>The hub teddy: a walking body (rigidbody, collider, NavMeshAgent, Animator, AgentLocomotion, AgentMecanimTeddy).</summary>
+        public static AgentMecanimTeddy Teddy(float x, float z, bool active = true)
+        {
+            var go = new GameObject("Teddy");
+            go.SetActive(false);
+            go.transform.position = new Vector3(x, 0f, z);
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            var capsule = go.AddComponent<CapsuleCollider>();
+            capsule.height = 0.5f;
+            capsule.radius = 0.15f;
+            capsule.center = new Vector3(0f, 0.25f, 0f);
+            go.AddComponent<NavMeshAgent>();
+            go.AddComponent<Animator>();
+            go.AddComponent<AgentLocomotion>().stoppingDistance = 0.3f;
+            var teddy = go.AddComponent<AgentMecanimTeddy>();
+            go.SetActive(active);
+            return teddy;
+        }
+    }
+}
