@@ -13,7 +13,7 @@ public static class FirstScenes
     public const string IntroPC = "_ObvariaIntroPC";
 
     // How long the intro video lasts (the video itself is not here).
-    public static double IntroSeconds = 2.0;
+    public const double IntroSeconds = 2.0;
 
     // Starts the game at its first scene; every later scene is built on its load.
     public static void Start()

@@ -23,6 +23,12 @@ public static class Program
     const float LineGap = 0.5f;
     const float FirstLineTimeout = 10f;
 
+    // Unscaled game time.
+    static float Clock
+    {
+        get { return Time.realtimeSinceStartup; }
+    }
+
     public static int Main(string[] args)
     {
         string root = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_DATA_DIR");
@@ -42,7 +48,7 @@ public static class Program
         var screen = new Terminal();
         float nextLine = 0f;
         float endAt = -1f;
-        while (!Driver.QuitRequested && (endAt < 0f || Time.realtimeSinceStartup < endAt))
+        while (!Driver.QuitRequested && (endAt < 0f || Clock < endAt))
         {
             if (terminal)
             {
@@ -51,13 +57,13 @@ public static class Program
                     TypeKey(Console.ReadKey(true));
                 }
             }
-            else if (endAt < 0f && Time.realtimeSinceStartup >= nextLine && (screen.ShownText || Time.realtimeSinceStartup > FirstLineTimeout))
+            else if (endAt < 0f && Clock >= nextLine && (screen.ShownText || Clock > FirstLineTimeout))
             {
                 string line = Console.ReadLine();
-                nextLine = Time.realtimeSinceStartup + LineGap;
+                nextLine = Clock + LineGap;
                 if (line == null)
                 {
-                    endAt = Time.realtimeSinceStartup + 1f;
+                    endAt = Clock + 1f;
                 }
                 else
                 {

@@ -123,9 +123,9 @@ public class DelayedExecution : Singleton<DelayedExecution>
                     {
                         callback.callbackFunction();
                     }
-                    catch(Exception)
+                    catch(Exception e)
                     {
-                        Debug.LogWarning("DelayedExecution: Missing Callback Function");
+                        Debug.LogWarning("DelayedExecution: Missing Callback Function" + e);
                     }
 
                     return true;

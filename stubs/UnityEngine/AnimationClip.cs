@@ -1,4 +1,6 @@
-// Stand-in for UnityEngine's AnimationClip, AnimationEvent and WrapMode: a clip is a length, a wrap mode and events.
+// Stand-in for UnityEngine's AnimationClip, AnimationEvent and WrapMode: a clip is a length, a wrap mode and events,
+// and (for the clip data a scene's assets would hold) localPosition curves that SampleAnimation applies.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -31,9 +33,31 @@ namespace UnityEngine
             }
         }
 
+        // Only Transform "localPosition.x/y/z" curves are kept; they are the clip data SampleAnimation poses.
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+        {
+            int axis = "xyz".IndexOf(propertyName[propertyName.Length - 1]);
+            if (type == typeof(Transform) && propertyName.StartsWith("localPosition.") && axis >= 0)
+            {
+                m_Curves.Add(new KeyValuePair<string, KeyValuePair<int, AnimationCurve>>(relativePath, new KeyValuePair<int, AnimationCurve>(axis, curve)));
+            }
+        }
+
         public void SampleAnimation(GameObject go, float time)
         {
+            foreach (var binding in m_Curves)
+            {
+                Transform t = string.IsNullOrEmpty(binding.Key) ? go.transform : go.transform.Find(binding.Key);
+                if (t != null)
+                {
+                    Vector3 p = t.localPosition;
+                    p[binding.Value.Key] = binding.Value.Value.Evaluate(time);
+                    t.localPosition = p;
+                }
+            }
         }
+
+        readonly List<KeyValuePair<string, KeyValuePair<int, AnimationCurve>>> m_Curves = new List<KeyValuePair<string, KeyValuePair<int, AnimationCurve>>>();
     }
 
     public class AnimationEvent

@@ -128,12 +128,14 @@ namespace UnityEngine
             }
         }
 
-        internal override void EngineUpdate(float deltaTime)
+        // Audio runs on real time, as in Unity: Time.timeScale does not slow it; AudioListener.pause holds it.
+        internal override void EngineUpdate(float scaledDeltaTime)
         {
             if (AudioListener.pause)
             {
                 return;
             }
+            float deltaTime = Time.unscaledDeltaTime;
             if (m_OneShotLeft > 0f)
             {
                 m_OneShotLeft = Mathf.Max(0f, m_OneShotLeft - deltaTime);

@@ -7,6 +7,7 @@ namespace Game.Tests
     /// <summary>
     /// Builds the audio part of a level as its scene holds it: the AudioManager with the clip catalogue the
     /// editor imported ("list/type/group=clip,clip"), and PlayerAudioSources whose groups were set up in the editor.
+    /// Manager() starts from new Settings: build it first (before PlayerRig) and change the settings after.
     /// </summary>
     public static class AudioScene
     {

@@ -34,6 +34,36 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The full player rig (PlayerRig) with its camera at the head: the twist bone sits at its parent's
+        /// origin as in the prefab.
+        /// </summary>
+        public static PlayerRig Player()
+        {
+            var rig = PlayerRig.Build();
+            rig.CameraBehaviour.transform.localPosition = Vector3.zero;
+            // The prefab's interaction sounds.
+            AudioScene.Manager("Effects/Doors/Locked=locked1", "Effects/Player/Inventory=inventory1");
+            rig.Player.GetComponent<DoorOpener>().Set("audioLocked", AudioScene.Source("DoorLocked", AudioType.Effect, "Effects/Doors/Locked", rig.Player.transform));
+            var wheel = rig.Player.GetComponent<InventoryVisualization>() ?? rig.Player.AddComponent<InventoryVisualization>();
+            foreach (var sound in new[] { "tryOpenEmptyInventorySound", "inventoryOpened", "inventoryClosed", "inventoryItemScroll", "inventoryItemSelected" })
+            {
+                wheel.Set(sound, AudioScene.Source(sound, AudioType.Effect, "Effects/Player/Inventory", rig.Player.transform));
+            }
+            // What the inventory wheel finds: its cameras on the rig, the highlight particles and the item light.
+            if (rig.Rig.InventoryCameraRight == null)
+            {
+                rig.Rig.InventoryCameraRight = Scene.Add<Camera>("InventoryCameraRight", rig.Rig.transform).gameObject;
+                rig.Rig.InventoryCameraLeft = Scene.Add<Camera>("InventoryCameraLeft", rig.Rig.transform).gameObject;
+            }
+            if (GameObject.Find("Inventory Highlighter") == null)
+            {
+                Scene.Add<ParticleSystem>("Sparkles", Scene.Object("Inventory Highlighter", rig.Rig.transform).transform);
+                Scene.Add<Light>("Inventory Item Light", rig.Rig.transform);
+            }
+            return rig;
+        }
+
+        /// <summary>
         /// The level's Inventory with its content asset: one data entry (with a model prefab) per item kind.
         /// </summary>
         public static Inventory Inventory(params InventoryItem[] kinds)
@@ -52,6 +82,26 @@ namespace Game.Tests
             inventory.Set("everyInventoryItem", content);
             go.SetActive(true);
             return inventory;
+        }
+
+        /// <summary>
+        /// A movable prop: a box collider with a rigidbody that floats (no floor holds it in the stand-in),
+        /// with its gameplay tags when it has any.
+        /// </summary>
+        public static Rigidbody Prop(string name, Vector3 position, Vector3 size, Tag tags = 0)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.position = position;
+            go.AddComponent<BoxCollider>().size = size;
+            var body = go.AddComponent<Rigidbody>();
+            body.useGravity = false;
+            if (tags != 0)
+            {
+                go.AddComponent<MultiTag>().tags = tags;
+            }
+            go.SetActive(true);
+            return body;
         }
 
         /// <summary>A trigger box holding T, centred at center.</summary>

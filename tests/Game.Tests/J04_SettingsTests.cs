@@ -47,6 +47,7 @@ namespace Game.Tests
             Press("Back");
             Assert.Contains("Resume", Driver.GuiText);
             Assert.DoesNotContain("Fullscreen", Driver.GuiText);
+            Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception"));
 
             MenuScene.Restart(DataRoot);
             Assert.Equal(800, Settings.Resolution.width);
@@ -61,6 +62,7 @@ namespace Game.Tests
             MenuScene.OpenPauseMenu();
             Press("Options");
             Press(FullHd);
+            Assert.Contains("Apply", Driver.GuiText);
             Press("Back");
             Assert.Equal(1920, Screen.width);
 

@@ -1,55 +1,109 @@
-using System.Linq;
 using StandIn;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
+using Action = KeybindingsMapper.Action;
+using Control = InControl.InputControlType;
 
 namespace Game.Tests
 {
     public class J05_InputTests : EngineTest
     {
-        readonly ITestOutputHelper o;
-        public J05_InputTests(ITestOutputHelper o) { this.o = o; }
-        void Show(string what) { o.WriteLine(what + ": " + string.Join(" | ", Driver.GuiText)); }
+        static void Press(string caption)
+        {
+            Driver.PressGuiButton(caption);
+            Driver.Step(2);
+        }
+
+        // The controls tab of the options in the pause menu, waiting for a new key for the action bound to this key.
+        static void RebindInOptions(string boundKey)
+        {
+            Driver.Run(1f);
+            MenuScene.OpenPauseMenu();
+            Press("Options");
+            Press("Controls");
+            Press(boundKey);
+            Assert.Contains("Press the new key to replace " + boundKey, Driver.GuiText);
+        }
+
+        static float Forward(PlayerRig rig, System.Action hold, System.Action release)
+        {
+            float z = rig.Player.transform.position.z;
+            hold();
+            Driver.Run(0.5f);
+            release();
+            Driver.Run(1f);
+            return rig.Player.transform.position.z - z;
+        }
 
         [Fact]
-        public void Explore()
+        public void AMouseButtonBoundInOptionsMovesThePlayerAndComesBackWithTheProfile()
         {
             var rig = MenuScene.Level();
-            Driver.Run(1f);
-            Driver.PressKey(KeyCode.Escape);
-            Driver.Run(2f);
-            Driver.PressGuiButton("Options"); Driver.Step(2);
-            Driver.PressGuiButton("Controls"); Driver.Step(2);
-            Show("controls");
-            Driver.PressGuiButton("W"); Driver.Step(2);
-            Show("waiting");
-            Driver.ClearLog();
-            Driver.SetMouseButton(1, true); Driver.Step(1);
-            o.WriteLine("down " + Input.GetKeyDown(KeyCode.Mouse1) + Input.GetMouseButtonDown(1) + " " + KeybindingsMapper.GetKeyCodeFromAction(KeybindingsMapper.Action.MoveForward));
-            foreach (var l in Driver.Log) o.WriteLine(l);
-            Driver.SetMouseButton(1, false); Driver.Step(1);
-            Show("bound");
-            o.WriteLine(KeybindingsMapper.GetKeyCodeFromAction(KeybindingsMapper.Action.MoveForward) + " throw " + KeybindingsMapper.GetKeyCodeFromAction(KeybindingsMapper.Action.Throw));
+            RebindInOptions("W");
+            Driver.SetMouseButton(1, true);
+            Driver.Step();
+            Driver.SetMouseButton(1, false);
             Driver.Run(0.5f);
-            Driver.PressGuiButton("Back"); Driver.Step(2);
+            Assert.Equal(KeyCode.Mouse1, KeybindingsMapper.GetKeyCodeFromAction(Action.MoveForward));
+            Press("Back");
             Driver.PressKey(KeyCode.Escape);
             Driver.Run(2f);
-            o.WriteLine("state " + GameManager.State + " pos " + rig.Player.transform.position);
-            Driver.SetMouseButton(1, true); Driver.Run(1f); Driver.SetMouseButton(1, false);
-            o.WriteLine("pos " + rig.Player.transform.position);
-            Driver.SetKey(KeyCode.W, true); Driver.Run(1f); Driver.SetKey(KeyCode.W, false);
-            o.WriteLine("pos " + rig.Player.transform.position);
+            Assert.Equal(GameManager.SystemState.Playing, GameManager.State);
+
+            Assert.True(Forward(rig, () => Driver.SetMouseButton(1, true), () => Driver.SetMouseButton(1, false)) > 0.5f);
+            Assert.True(Forward(rig, () => Driver.SetKey(KeyCode.W, true), () => Driver.SetKey(KeyCode.W, false)) < 0.1f);
+
+            MenuScene.Restart(DataRoot);
+            Assert.Equal(KeyCode.Mouse1, KeybindingsMapper.GetKeyCodeFromAction(Action.MoveForward));
+        }
+
+        [Fact]
+        public void WithAGamepadTheSticksAndButtonsFireTheActions()
+        {
+            var rig = MenuScene.Level();
             Settings.UseJoystick = true;
             Gamepad.Attach();
-            Gamepad.SetAxis(InControl.InputControlType.LeftStickY, 1f);
             Driver.Run(1f);
-            Gamepad.SetAxis(InControl.InputControlType.LeftStickY, 0f);
-            o.WriteLine("pos " + rig.Player.transform.position);
-            Gamepad.Set(InControl.InputControlType.Action2, true); Driver.Step(1); Gamepad.Set(InControl.InputControlType.Action2, false);
+            Assert.True(Forward(rig, () => Gamepad.SetAxis(Control.LeftStickY, 1f), () => Gamepad.SetAxis(Control.LeftStickY, 0f)) > 0.5f);
+
+            // Crawl is on the pad's Action2; the keyboard's crawl key does nothing while the pad is used.
+            Driver.PressKey(KeyCode.LeftControl);
             Driver.Run(1f);
-            o.WriteLine("crawl " + CrawlingController.IsCrawling);
-            foreach (var l in Driver.Log) o.WriteLine(l);
+            Assert.False(CrawlingController.IsCrawling);
+            Gamepad.Set(Control.Action2, true);
+            Driver.Step();
+            Gamepad.Set(Control.Action2, false);
+            Driver.Run(1f);
+            Assert.True(CrawlingController.IsCrawling);
+        }
+
+        [Fact]
+        public void AKeyAlreadyBoundMovesToTheNewActionAndLeavesTheOldOneUnbound()
+        {
+            MenuScene.Level();
+            RebindInOptions("W");
+            Driver.PressKey(KeyCode.S);
+            Driver.Step(2);
+            Assert.Equal(KeyCode.S, KeybindingsMapper.GetKeyCodeFromAction(Action.MoveForward));
+            Assert.Equal(KeyCode.None, KeybindingsMapper.GetKeyCodeFromAction(Action.MoveBackward));
+            Assert.Equal(Action.MoveForward, KeybindingsMapper.GetActionFromKeyCode(KeyCode.S));
+
+            MenuScene.Restart(DataRoot);
+            Assert.Equal(KeyCode.S, KeybindingsMapper.GetKeyCodeFromAction(Action.MoveForward));
+            Assert.Equal(KeyCode.None, KeybindingsMapper.GetKeyCodeFromAction(Action.MoveBackward));
+        }
+
+        [Fact]
+        public void EscapeWhileWaitingForAKeyKeepsTheBindingAndTheMenuOpen()
+        {
+            MenuScene.Level();
+            RebindInOptions("W");
+            Driver.PressKey(KeyCode.Escape);
+            Driver.Run(0.5f);
+            Assert.Equal(KeyCode.W, KeybindingsMapper.GetKeyCodeFromAction(Action.MoveForward));
+            Assert.DoesNotContain("Press the new key to replace W", Driver.GuiText);
+            Assert.Contains("Move Forward", Driver.GuiText);
+            Assert.Equal(GameManager.SystemState.IngameMenu, GameManager.State);
         }
     }
 }

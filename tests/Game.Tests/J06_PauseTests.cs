@@ -1,27 +1,96 @@
-using System.Linq;
 using StandIn;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Game.Tests
 {
     public class J06_PauseTests : EngineTest
     {
-        readonly ITestOutputHelper o;
-        public J06_PauseTests(ITestOutputHelper o) { this.o = o; }
+        // CharacterAnimations (the menu hands) is internal to the game's assembly.
+        static bool HandsUp(PlayerRig rig)
+        {
+            var hands = rig.Player.GetComponent("CharacterAnimations");
+            return (bool)hands.GetType().GetProperty("AreHandsInFrontOfFace").GetValue(hands);
+        }
 
         [Fact]
-        public void Explore()
+        public void EscapeRaisesTheHandsIntoTheMenuAndEscapeResumesPlay()
         {
             var rig = MenuScene.Level();
+            var mesh = rig.Player.transform.Find("Kid").GetComponent<SkinnedMeshRenderer>();
             Driver.Run(1f);
-            o.WriteLine("state " + GameManager.State);
+            Assert.Equal(GameManager.SystemState.Playing, GameManager.State);
+
+            MenuScene.OpenPauseMenu();
+            Assert.Equal(GameManager.SystemState.IngameMenu, GameManager.State);
+            Assert.True(HandsUp(rig));
+            Assert.False(mesh.enabled);
+            Assert.True(Time.timeScale < 0.001f);
+            Assert.Equal(0f, AudioListener.volume);
+            Assert.True(AudioListener.pause);
+            Assert.True(rig.Body.isKinematic);
+            Assert.False(InputHandler.acceptMovementInput);
+            Assert.Equal(new[] { "Resume", "Options", "Load Last Checkpoint", "Main Menu" }, Driver.GuiText);
+
             Driver.PressKey(KeyCode.Escape);
-            for (int i = 0; i < 8; i++) { Driver.Run(0.5f); o.WriteLine(Time.time + " state " + GameManager.State + " ts " + Time.timeScale + " vol " + AudioListener.volume + " " + string.Join(" | ", Driver.GuiText)); }
+            Driver.Run(2f);
+            Assert.Equal(GameManager.SystemState.Playing, GameManager.State);
+            Assert.False(HandsUp(rig));
+            Assert.True(mesh.enabled);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal(1f, AudioListener.volume);
+            Assert.False(AudioListener.pause);
+            Assert.False(rig.Body.isKinematic);
+            Assert.True(InputHandler.acceptMovementInput);
+            Assert.Empty(Driver.GuiText);
+            Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception"));
+        }
+
+        [Fact]
+        public void EscapeDuringTheFadeInResumesAndTimeKeepsRunning()
+        {
+            MenuScene.Level();
+            Driver.Run(1f);
             Driver.PressKey(KeyCode.Escape);
-            for (int i = 0; i < 8; i++) { Driver.Run(0.5f); o.WriteLine(Time.time + " state " + GameManager.State + " ts " + Time.timeScale + " vol " + AudioListener.volume + " " + string.Join(" | ", Driver.GuiText)); }
-            foreach (var l in Driver.Log.Distinct()) o.WriteLine(l);
+            // The state turns to IngameMenu as the hands reach the face; the pause waits for the fade back.
+            while (GameManager.State != GameManager.SystemState.IngameMenu)
+            {
+                Driver.Step();
+            }
+            Driver.PressKey(KeyCode.Escape);
+            Driver.Run(2f);
+            Assert.Equal(GameManager.SystemState.Playing, GameManager.State);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal(1f, AudioListener.volume);
+        }
+
+        [Fact]
+        public void MainMenuEntryLoadsTheMainMenuAndResumeSavesTheSettings()
+        {
+            MenuScene.Level();
+            Driver.Run(1f);
+            MenuScene.OpenPauseMenu();
+            Settings.FieldOfView = 70f;
+            Driver.PressGuiButton("Resume");
+            Driver.Run(2f);
+            Assert.Equal(GameManager.SystemState.Playing, GameManager.State);
+            MenuScene.OpenPauseMenu();
+            Driver.PressGuiButton("Main Menu");
+            Driver.Step(2);
+            Assert.Equal("_MainMenu", Driver.LoadedLevel);
+
+            MenuScene.Restart(DataRoot);
+            Assert.Equal(70f, Settings.FieldOfView);
+        }
+
+        [Fact]
+        public void EscapeInTheMainMenuSceneOpensNoInGameMenu()
+        {
+            MenuScene.Level("_MainMenu");
+            Driver.Run(1f);
+            MenuScene.OpenPauseMenu();
+            Assert.Equal(GameManager.SystemState.Playing, GameManager.State);
+            Assert.Equal(1f, Time.timeScale);
         }
     }
 }

@@ -45,10 +45,12 @@ namespace Game.Tests
             Driver.Run(1f);
             Assert.Empty(TrophiesPS4.achievementData);
 
-            foreach (var pin in pins)
-            {
-                pin.rotation = Quaternion.identity;
-            }
+            // One pin down is no strike.
+            pins[0].rotation = Quaternion.identity;
+            Driver.Run(1f);
+            Assert.Empty(TrophiesPS4.achievementData);
+
+            pins[1].rotation = Quaternion.Euler(0f, 0f, 80f);
             Driver.Run(1f);
 
             Assert.Contains("Strike", TrophiesPS4.achievementData);
@@ -56,7 +58,22 @@ namespace Game.Tests
             var profile = File.ReadAllText(Path.Combine(Application.persistentDataPath, steamId, "profile.json"));
             Assert.Contains("\"Strike\"", profile);
             Assert.Equal(new[] { "Level00BowlingStrike" }, Client.TriggeredAchievements);
-            foreach (var l in Driver.Log) System.Console.WriteLine("LOG " + l);
+        }
+
+        [Fact]
+        public void TheMuseumShowsTheDrawingsCollectedInAnyLevel()
+        {
+            TrophiesPS4.achievementData = new List<string> { "Level03_Drawing7", "Level03Drawing8", "Level00_Drawing9" };
+            var drawings = new List<GameObject> { Scene.Object("Drawing7"), Scene.Object("Drawing8"), Scene.Object("Drawing9") };
+            var wall = Scene.Object("Museum wall");
+            wall.SetActive(false);
+            wall.AddComponent<SetActiveAchievementDrawings>().Set("drawings", drawings);
+
+            wall.SetActive(true);
+
+            Assert.True(drawings[0].activeSelf);
+            Assert.False(drawings[1].activeSelf);
+            Assert.False(drawings[2].activeSelf);
         }
     }
 }

@@ -117,6 +117,7 @@ namespace Game.Tests
             Assert.Equal(0.2f, radio.Audio().volume, 3);
             Assert.Equal(0.8f, breath.Audio().volume, 3);
         }
+
         // A footstep plays the group named after the ground's GroundType; without a GroundType, or without a
         // group of that name, it plays the Default ground's group.
         [Fact]

@@ -103,6 +103,8 @@ namespace Game.Tests
             Driver.Run(4.5f);
             Assert.True(r.Kid.IsSprinting);
             Assert.False(CrawlingController.IsCrawling);
+            Assert.InRange(r.Camera.fieldOfView, Settings.FieldOfView - 10f, Settings.FieldOfView - 8f);
+            Assert.InRange(r.Camera.GetComponent<MotionBlur>().blurAmount, 0.3f, 0.5f);
 
             Driver.Run(1f);
             Assert.True(CrawlingController.IsCrawling);
@@ -111,7 +113,7 @@ namespace Game.Tests
         }
     
         // LocomotionV2 with every clip of its set, as the player prefab holds it.
-        static void AddLocomotion(PlayerRig r)
+        internal static void AddLocomotion(PlayerRig r)
         {
             var loco = r.Player.AddComponent<LocomotionV2>();
             var clipsField = typeof(LocomotionV2).GetField("animationClips", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
@@ -211,6 +213,57 @@ namespace Game.Tests
             Driver.SetKey(KeyCode.A, true);
             Driver.Run(0.5f);
             Assert.InRange(mover.transform.position.x, 0.8f, 1.2f);
+        }
+    
+        [Fact]
+        public void KeyOneBlendsTheArmsTowardTheRagdollTargets()
+        {
+            var rig = Scene.Object("Rig");
+            rig.SetActive(false);
+            var ragdoll = rig.AddComponent<OverrideRagdoll>();
+            ragdoll.blend = 1f;
+            foreach (var bone in new[] { "rArm", "rForearm", "rPalm", "lArm", "lForearm", "lPalm" })
+            {
+                typeof(OverrideRagdoll).GetField(bone).SetValue(ragdoll, Scene.Object(bone, rig.transform));
+                var target = Scene.Object(bone + "Target", rig.transform);
+                target.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+                typeof(OverrideRagdoll).GetField(bone + "Target").SetValue(ragdoll, target);
+            }
+            rig.SetActive(true);
+            Driver.Step(2);
+            Assert.Equal(0f, ragdoll.rArm.transform.eulerAngles.y);
+
+            Driver.PressKey(KeyCode.Alpha1);
+            Driver.Step(2);
+            Assert.True(ragdoll.bBlend);
+            Assert.Equal(90f, ragdoll.rArm.transform.eulerAngles.y, 2);
+            Assert.Equal(90f, ragdoll.lPalm.transform.eulerAngles.y, 2);
+        }
+    
+        [Fact]
+        public void TurningOnTheSpotBlendsInTheSideStepAndWalkingFadesItOut()
+        {
+            var r = PlayerRig.Build(rig =>
+            {
+                var steps = rig.Player.AddComponent<StepWhileRotating>();
+                var p = rig.Player.transform;
+                steps.Set("stepLeftClip", PlayerRig.Clip("Kid_StepLeft", 1f)).Set("stepRightClip", PlayerRig.Clip("Kid_StepRight", 1f))
+                    .Set("stepLeftCrawlingClip", PlayerRig.Clip("Kid_Crawl_StepLeft", 1f)).Set("stepRightCrawlingClip", PlayerRig.Clip("Kid_Crawl_StepRight", 1f))
+                    .Set("leftUpLeg", Scene.Object("LeftUpLeg", p.Find("Reference/Hip")).transform)
+                    .Set("rightUpLeg", Scene.Object("RightUpLeg", p.Find("Reference/Hip")).transform)
+                    .Set("ribcage", p.Find("Reference/Hip/Spine1/Spine2/Spine3/Spine4/Ribcage"));
+            });
+            var stepRight = r.Player.GetComponent<Animation>()["Kid_StepRight"];
+            Driver.Run(0.5f);
+            Driver.SetAxis("mouse x", 5f);
+            Driver.Step(10);
+            Assert.True(stepRight.enabled);
+            Assert.True(stepRight.weight > 0.05f);
+
+            Driver.SetAxis("mouse x", 0f);
+            Driver.SetKey(KeyCode.W, true);
+            Driver.Run(1f);
+            Assert.Equal(0f, stepRight.weight);
         }
     }
 }

@@ -23,14 +23,14 @@ namespace Game.Tests
             go.SetActive(false);
             go.transform.position = new Vector3(x, 0f, z);
             go.AddComponent<NavMeshAgent>();
-            foreach (var type in components)
-            {
-                go.AddComponent(type);
-            }
             var locomotion = go.AddComponent<AgentLocomotion>();
             if (path != null)
             {
                 locomotion.path.AddRange(path);
+            }
+            foreach (var type in components)
+            {
+                go.AddComponent(type);
             }
             var eye = Scene.Object("Eye", go.transform);
             eye.transform.localPosition = new Vector3(0f, 1f, 0f);
@@ -39,6 +39,12 @@ namespace Game.Tests
             setup?.Invoke(behaviour);
             go.SetActive(true);
             return behaviour;
+        }
+
+        /// <summary>The player's health (CharacterCameraFX, which the level's player carries).</summary>
+        public static CharacterCameraFX Health(PlayerRig rig)
+        {
+            return rig.Player.GetComponent<CharacterCameraFX>() ?? rig.Player.AddComponent<CharacterCameraFX>();
         }
 
         /// <summary>The hub teddy: a walking body (rigidbody, collider, NavMeshAgent, Animator, AgentLocomotion, AgentMecanimTeddy).</summary>

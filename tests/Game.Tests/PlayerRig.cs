@@ -85,6 +85,8 @@ namespace Game.Tests
             r.Player = p;
             p.tag = "Player";
             r.Body = p.AddComponent<Rigidbody>();
+            // CharacterMotor applies the player's gravity itself.
+            r.Body.useGravity = false;
             var capsule = p.AddComponent<CapsuleCollider>();
             capsule.height = 1.2f;
             capsule.radius = 0.25f;
@@ -221,15 +223,26 @@ namespace Game.Tests
 
     /// <summary>
     /// Test stand-in for the collision response the engine stand-in lacks: after each physics step the body
-    /// does not sink below the top of this object's collider while it is over it.
+    /// (while it collides) is put back on the top of this object's collider, with no downward speed, when it
+    /// sank up to 0.5 below it while over it.
     /// </summary>
     public sealed class SolidGround : MonoBehaviour
     {
         public Rigidbody body;
 
-        void FixedUpdate()
+        System.Collections.IEnumerator Start()
         {
-            if (body == null || body.isKinematic)
+            var afterPhysics = new WaitForFixedUpdate();
+            while (true)
+            {
+                yield return afterPhysics;
+                Hold();
+            }
+        }
+
+        void Hold()
+        {
+            if (body == null || body.isKinematic || !body.detectCollisions)
             {
                 return;
             }

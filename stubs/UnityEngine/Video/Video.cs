@@ -57,15 +57,15 @@ namespace UnityEngine.Video
             }
         }
 
-        // At the clip's end (a clip of no length ends at the first step) loopPointReached is raised; a looping
-        // player starts over, another one stops.
+        // On real time: at the clip's end (a clip of no length ends at the first step) loopPointReached is raised;
+        // a looping player starts over, another one stops.
         internal override void EngineUpdate(float deltaTime)
         {
             if (!m_Playing)
             {
                 return;
             }
-            m_Time += deltaTime;
+            m_Time += Time.unscaledDeltaTime;
             double length = (object)clip != null ? clip.length : 0.0;
             if (m_Time < length)
             {
