@@ -123,9 +123,9 @@ public class DelayedExecution : Singleton<DelayedExecution>
                     {
                         callback.callbackFunction();
                     }
-                    catch(Exception e)
+                    catch(Exception)
                     {
-                        Debug.LogWarning("DelayedExecution: Missing Callback Function" + e);
+                        Debug.LogWarning("DelayedExecution: Missing Callback Function");
                     }
 
                     return true;

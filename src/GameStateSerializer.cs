@@ -45,7 +45,7 @@ public class GameStateSerializer
 
 		settings.ContractResolver = resolver;
 		settings.TypeNameHandling = TypeNameHandling.Auto;
-		settings.DefaultValueHandling = DefaultValueHandling.Ignore;
+		settings.DefaultValueHandling = DefaultValueHandling.Include;
 		settings.Converters.Add(new StringEnumConverter());
 	}
 	

@@ -18,8 +18,9 @@ public class HideCheckTrigger : EventBase {
     /// Subscribes every heap spawn that shares this ID; the two lists are scanned again on disable
     /// so the handlers match.
     /// </summary>
-    void OnEnable()
+    protected override void OnEnable()
     {
+        base.OnEnable();
         Level04_HeapSpawn[] heaps = FindObjectsOfType<Level04_HeapSpawn>();
         foreach (var heap in heaps)
         {
@@ -32,8 +33,9 @@ public class HideCheckTrigger : EventBase {
                 
     }
 
-    void OnDisable()
+    protected override void OnDisable()
     {
+        base.OnDisable();
         Level04_HeapSpawn[] heaps = FindObjectsOfType<Level04_HeapSpawn>();
         foreach (var heap in heaps)
         {

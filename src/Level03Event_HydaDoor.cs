@@ -38,7 +38,7 @@ public class Level03Event_HydaDoor : MonoBehaviour
 
     private void UnlockDoor()
     {
-        door.IsLockedWithKey = true;
+        door.IsLockedWithKey = false;
         padlock.gameObject.SetActive(false);
     }
 }

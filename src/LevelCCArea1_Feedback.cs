@@ -10,17 +10,21 @@ public class LevelCCArea1_Feedback: MonoBehaviour {
 
     private bool active = true;
 
-    string pathName = @"\\203.0.113.11\Projects\Among The Sleep\Feedback\";
+    // The folder the feedback files go to, set by the scene; empty means the persistent data path.
+    [SerializeField]
+    private string pathName = string.Empty;
     public string fileName = string.Empty;
     public string purpose = string.Empty;
 
     string version = string.Empty;
 
     void Start( ) {
-        // Only the macOS player uses a mounted-volume path. All other platforms keep the network
-        // path.
+        // Only the macOS player uses a mounted-volume path. All other platforms keep the folder
+        // setting.
         if (Application.platform == RuntimePlatform.OSXPlayer) {
             pathName = @"/Volumes/Projects/Among The Sleep/Feedback/";
+        } else if (pathName == string.Empty) {
+            pathName = Application.persistentDataPath + "/";
         }
 
         //### get version

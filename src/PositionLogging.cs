@@ -46,6 +46,7 @@ public class PositionLogging : MonoBehaviour
     }
 
     private void OnDestroy() {
+        Save();
     }
 
     private void Save() {
@@ -146,7 +147,7 @@ public class PositionLogging : MonoBehaviour
 
         byte[] data = layoutMap.EncodeToPNG();
 
-        File.WriteAllBytes("c:/Unity Projects" + "/Test"  + ".png", data);
+        File.WriteAllBytes(Path.GetDirectoryName(savePath) + "/Test"  + ".png", data);
 
 
 

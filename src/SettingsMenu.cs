@@ -843,8 +843,8 @@ public class SettingsMenu
 			mainMenuReference.SetOptionsFocus();
 		}
 
-		// Assumes AssetManager.Player is set. The renderer component itself may be absent.
-		var settingsRenderer = AssetManager.Player.GetComponentInChildren<SettingsMenuRenderer>();
+		// The main menu has no player; in a level the renderer component itself may be absent.
+		var settingsRenderer = AssetManager.Player != null ? AssetManager.Player.GetComponentInChildren<SettingsMenuRenderer>() : null;
 		if (settingsRenderer != null) {
 			settingsRenderer.HideOptions();
 		}

@@ -22,6 +22,7 @@ namespace UnityEngine
             internal float Repeat;
         }
 
+        // Locked where it is used: a worker thread may stop a coroutine (StopCoroutine) while the frame runs.
         static readonly List<Coroutine> s_Running = new List<Coroutine>();
         static readonly List<Invocation> s_Invokes = new List<Invocation>();
         static int s_FixedStepCount;
@@ -29,35 +30,41 @@ namespace UnityEngine
 
         internal static void ResetStatics()
         {
-            foreach (Coroutine c in s_Running)
+            lock (s_Running)
             {
-                c.m_Done = true;
+                foreach (Coroutine c in s_Running)
+                {
+                    c.m_Done = true;
+                }
+                s_Running.Clear();
+                s_Invokes.Clear();
+                s_FixedStepCount = 0;
+                s_InEndOfFrame = false;
             }
-            s_Running.Clear();
-            s_Invokes.Clear();
-            s_FixedStepCount = 0;
-            s_InEndOfFrame = false;
         }
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
-            if (routine == null)
+            lock (s_Running)
             {
-                return null;
+                if (routine == null)
+                {
+                    return null;
+                }
+                if (!Object.IsAlive(owner) || !owner.m_GameObject.activeInHierarchy)
+                {
+                    Debug.LogError("Coroutine couldn't be started because the the game object '" + (Object.IsAlive(owner) ? owner.name : "") + "' is inactive!");
+                    return null;
+                }
+                Coroutine co = new Coroutine();
+                co.m_Owner = owner;
+                co.m_Routine = routine;
+                co.m_MethodName = methodName;
+                co.m_Stack.Push(routine);
+                s_Running.Add(co);
+                Advance(co);
+                return co;
             }
-            if (!Object.IsAlive(owner) || !owner.m_GameObject.activeInHierarchy)
-            {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + (Object.IsAlive(owner) ? owner.name : "") + "' is inactive!");
-                return null;
-            }
-            Coroutine co = new Coroutine();
-            co.m_Owner = owner;
-            co.m_Routine = routine;
-            co.m_MethodName = methodName;
-            co.m_Stack.Push(routine);
-            s_Running.Add(co);
-            Advance(co);
-            return co;
         }
 
         // Runs the coroutine until its next yield and records what it waits for.
@@ -171,24 +178,27 @@ namespace UnityEngine
 
         static void Resume(Phase phase)
         {
-            if (s_Running.Count == 0)
+            lock (s_Running)
             {
-                return;
-            }
-            foreach (Coroutine co in s_Running.ToArray())
-            {
-                if (co.m_Done)
+                if (s_Running.Count == 0)
                 {
-                    continue;
+                    return;
                 }
-                if (!Object.IsAlive(co.m_Owner) || !co.m_Owner.m_GameObject.activeInHierarchy)
+                foreach (Coroutine co in s_Running.ToArray())
                 {
-                    Finish(co);
-                    continue;
-                }
-                if (PhaseOf(co.m_Wait) == phase && Ready(co))
-                {
-                    Advance(co);
+                    if (co.m_Done)
+                    {
+                        continue;
+                    }
+                    if (!Object.IsAlive(co.m_Owner) || !co.m_Owner.m_GameObject.activeInHierarchy)
+                    {
+                        Finish(co);
+                        continue;
+                    }
+                    if (PhaseOf(co.m_Wait) == phase && Ready(co))
+                    {
+                        Advance(co);
+                    }
                 }
             }
         }
@@ -223,22 +233,28 @@ namespace UnityEngine
 
         internal static void StopByName(MonoBehaviour owner, string methodName)
         {
-            foreach (Coroutine co in s_Running.ToArray())
+            lock (s_Running)
             {
-                if (ReferenceEquals(co.m_Owner, owner) && co.m_MethodName == methodName)
+                foreach (Coroutine co in s_Running.ToArray())
                 {
-                    Finish(co);
+                    if (ReferenceEquals(co.m_Owner, owner) && co.m_MethodName == methodName)
+                    {
+                        Finish(co);
+                    }
                 }
             }
         }
 
         internal static void StopAll(MonoBehaviour owner)
         {
-            foreach (Coroutine co in s_Running.ToArray())
+            lock (s_Running)
             {
-                if (ReferenceEquals(co.m_Owner, owner))
+                foreach (Coroutine co in s_Running.ToArray())
                 {
-                    Finish(co);
+                    if (ReferenceEquals(co.m_Owner, owner))
+                    {
+                        Finish(co);
+                    }
                 }
             }
         }

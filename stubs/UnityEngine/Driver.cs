@@ -38,20 +38,20 @@ namespace StandIn
         }
 
         // The lines logged with Debug.Log*; warnings, errors and exceptions start with "Warning: ", "Error: ",
-        // "Exception: ".
+        // "Exception: ". A copy, since a worker thread may log meanwhile (Unity's logging is thread-safe).
         public static IReadOnlyList<string> Log
         {
-            get { return s_Log; }
+            get { lock (s_Log) { return s_Log.ToArray(); } }
         }
 
         public static void ClearLog()
         {
-            s_Log.Clear();
+            lock (s_Log) { s_Log.Clear(); }
         }
 
         internal static void AddLog(string line)
         {
-            s_Log.Add(line);
+            lock (s_Log) { s_Log.Add(line); }
         }
 
         public static bool QuitRequested
@@ -83,7 +83,7 @@ namespace StandIn
             UnityEngine.Resources.ResetStatics();
             Scenes.ResetStatics("");
             UnityEngine.Debug.isDebugBuild = false;
-            s_Log.Clear();
+            ClearLog();
             s_QuitSent = false;
             SetDataRoot(dataRoot);
 

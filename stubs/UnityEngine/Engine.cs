@@ -56,6 +56,7 @@ namespace UnityEngine
                 AddRequired(go, req.m_Type1);
             }
             Component c = (Component)Activator.CreateInstance(type, true);
+            ObjectCloner.FillSerializedDefaults(c, 0);
             c.m_GameObject = go;
             go.m_Components.Add(c);
             RegisterComponent(c);

@@ -235,6 +235,46 @@ namespace UnityEngine
             return t.IsDefined(typeof(SerializableAttribute), false);
         }
 
+        // As a scene's data holds a script: no serialized field of a game script is null. Strings are "", arrays and
+        // Lists empty, [Serializable] classes blank instances (filled the same way, to the serializer's depth).
+        internal static void FillSerializedDefaults(object target, int depth)
+        {
+            if (depth > 7 || IsEngineType(target.GetType()))
+            {
+                return;
+            }
+            foreach (FieldInfo f in FieldsOf(target.GetType()))
+            {
+                if (f.GetValue(target) != null)
+                {
+                    continue;
+                }
+                Type t = f.FieldType;
+                object blank = null;
+                if (t == typeof(string))
+                {
+                    blank = "";
+                }
+                else if (t.IsArray)
+                {
+                    blank = Array.CreateInstance(t.GetElementType(), 0);
+                }
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    blank = Activator.CreateInstance(t);
+                }
+                else if (t.IsClass && !typeof(Object).IsAssignableFrom(t) && !IsEngineType(t) && t.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    blank = Activator.CreateInstance(t);
+                    FillSerializedDefaults(blank, depth + 1);
+                }
+                if (blank != null)
+                {
+                    f.SetValue(target, blank);
+                }
+            }
+        }
+
         static void CopyFields(object src, object dst, Dictionary<object, object> map)
         {
             foreach (FieldInfo f in FieldsOf(src.GetType()))

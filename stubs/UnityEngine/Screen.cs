@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Screen, Resolution, Cursor, CursorLockMode and QualitySettings (a 1920x1080 screen;
-// settings are stored and read back).
+// settings are stored and read back; the screen mode set is kept for the next start).
 namespace UnityEngine
 {
     public struct Resolution
@@ -44,18 +44,29 @@ namespace UnityEngine
             get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
         }
 
+        // As in a standalone player, the mode set here is also the screen of the next start (kept in PlayerPrefs).
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
         {
             Screen.width = width;
             Screen.height = height;
             fullScreen = fullscreen;
+            PlayerPrefs.SetString(WidthKey, width.ToString());
+            PlayerPrefs.SetString(HeightKey, height.ToString());
+            PlayerPrefs.SetString(FullscreenKey, fullscreen ? "1" : "0");
+            PlayerPrefs.Save();
         }
 
+        const string WidthKey = "Screenmanager Resolution Width";
+        const string HeightKey = "Screenmanager Resolution Height";
+        const string FullscreenKey = "Screenmanager Is Fullscreen mode";
+
+        // After PlayerPrefs are loaded: the mode last set, else 1920x1080 full screen.
         internal static void ResetStatics()
         {
-            width = 1920;
-            height = 1080;
-            fullScreen = true;
+            int kept;
+            width = int.TryParse(PlayerPrefs.GetString(WidthKey), out kept) ? kept : 1920;
+            height = int.TryParse(PlayerPrefs.GetString(HeightKey), out kept) ? kept : 1080;
+            fullScreen = PlayerPrefs.GetString(FullscreenKey) != "0";
         }
     }
 

@@ -1,10 +1,11 @@
-// Stand-in for UnityEngine's SystemInfo: fixed, plausible desktop values (read for a diagnostics report).
+// Stand-in for UnityEngine's SystemInfo: fixed, plausible desktop values (read for a diagnostics report); a console
+// device on the console platforms.
 namespace UnityEngine
 {
     public static class SystemInfo
     {
         public static string deviceModel { get { return "Stand-in PC"; } }
-        public static DeviceType deviceType { get { return DeviceType.Desktop; } }
+        public static DeviceType deviceType { get { return Application.platform == RuntimePlatform.PS4 || Application.platform == RuntimePlatform.XboxOne ? DeviceType.Console : DeviceType.Desktop; } }
         public static int graphicsDeviceID { get { return 0; } }
         public static string graphicsDeviceName { get { return "Stand-in graphics"; } }
         public static UnityEngine.Rendering.GraphicsDeviceType graphicsDeviceType { get { return default(UnityEngine.Rendering.GraphicsDeviceType); } }

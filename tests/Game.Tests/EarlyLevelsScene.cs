@@ -24,6 +24,20 @@ namespace Game.Tests
             return go;
         }
 
+        /// <summary>Fills a serialized class field with a new object, as the scene's serializer does; returns it.</summary>
+        public static object New(object target, string field)
+        {
+            var type = target.GetType();
+            System.Reflection.FieldInfo info = null;
+            for (; info == null && type != null; type = type.BaseType)
+            {
+                info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            }
+            var value = System.Activator.CreateInstance(info.FieldType, true);
+            info.SetValue(target, value);
+            return value;
+        }
+
         public static PlayerAudioSource Sound(string name)
         {
             return PlayerRig.Sound(name, null);
@@ -33,6 +47,18 @@ namespace Game.Tests
         {
             var ambience = Scene.Add<AmbiencePlayer>(name);
             return ambience.Set("isActive", active).Set("sources", new List<PlayerAudioSource> { PlayerRig.Sound(name + " loop", ambience.transform) });
+        }
+
+        /// <summary>An Animation holding the clips (1 s each), the first its default clip.</summary>
+        public static Animation Clips(string name, params string[] clips)
+        {
+            var animation = Scene.Add<Animation>(name);
+            foreach (var clip in clips)
+            {
+                animation.AddClip(PlayerRig.Clip(clip, 1f), clip);
+            }
+            animation.clip = animation.GetClip(clips[0]);
+            return animation;
         }
 
         /// <summary>A hinged door body at the position, its y turned by openAngle; its serialized tweens as the scene has them.</summary>

@@ -34,20 +34,30 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The full player rig (PlayerRig) with its camera at the head: the twist bone sits at its parent's
-        /// origin as in the prefab.
+        /// The full player rig (PlayerRig) with its camera at the head (the twist bone sits at its parent's
+        /// origin as in the prefab), the prefab's interaction sounds, and the level's Inventory with the data of
+        /// the given item kinds.
         /// </summary>
-        public static PlayerRig Player()
+        public static PlayerRig Player(params InventoryItem[] kinds)
         {
             var rig = PlayerRig.Build();
             rig.CameraBehaviour.transform.localPosition = Vector3.zero;
             // The prefab's interaction sounds.
-            AudioScene.Manager("Effects/Doors/Locked=locked1", "Effects/Player/Inventory=inventory1");
+            AudioScene.Manager("Effects/Doors/Locked=locked1", "Effects/Player/Inventory=inventory1", "Ambience/Death/Loop=death1");
             rig.Player.GetComponent<DoorOpener>().Set("audioLocked", AudioScene.Source("DoorLocked", AudioType.Effect, "Effects/Doors/Locked", rig.Player.transform));
             var wheel = rig.Player.GetComponent<InventoryVisualization>() ?? rig.Player.AddComponent<InventoryVisualization>();
             foreach (var sound in new[] { "tryOpenEmptyInventorySound", "inventoryOpened", "inventoryClosed", "inventoryItemScroll", "inventoryItemSelected" })
             {
                 wheel.Set(sound, AudioScene.Source(sound, AudioType.Effect, "Effects/Player/Inventory", rig.Player.transform));
+            }
+            // The crosshair's icons.
+            var crosshair = rig.CameraBehaviour.GetComponent<ColoredCrosshair>();
+            foreach (var icon in new[] { "handInteractable", "handInteracting", "handDoorHandle", "handLocked", "middleOfScreenDot", "pictureViewer" })
+            {
+                if (crosshair.Get(icon) == null)
+                {
+                    crosshair.Set(icon, new Texture2D(1, 1) { name = icon });
+                }
             }
             // What the inventory wheel finds: its cameras on the rig, the highlight particles and the item light.
             if (rig.Rig.InventoryCameraRight == null)
@@ -60,7 +70,44 @@ namespace Game.Tests
                 Scene.Add<ParticleSystem>("Sparkles", Scene.Object("Inventory Highlighter", rig.Rig.transform).transform);
                 Scene.Add<Light>("Inventory Item Light", rig.Rig.transform);
             }
+            Inventory(kinds);
             return rig;
+        }
+
+        /// <summary>
+        /// What death and respawn need beside the player: the health on the player (CharacterCameraFX), its
+        /// wake-up clip, the menu texts, and the SpawnManager with its death-cube prefab: the waiting room with
+        /// the clickable "Continue" text 0.4 m ahead of the eyes and the death ambience.
+        /// </summary>
+        public static SpawnManager Spawner(PlayerRig rig)
+        {
+            if (rig.Player.GetComponent<CharacterCameraFX>() == null)
+            {
+                rig.Player.AddComponent<CharacterCameraFX>();
+            }
+            var wakeUp = PlayerRig.Clip("Kid_WakeUp", 2f);
+            rig.Player.GetComponent<Animation>().AddClip(wakeUp, wakeUp.name);
+            TextScene.AddTo(rig);
+
+            var cube = new GameObject("DeathCube");
+            cube.transform.position = new Vector3(0f, -500f, 0f);
+            var cont = Scene.Object("Continue", cube.transform);
+            cont.transform.localPosition = new Vector3(0f, 1.1f, 0.4f);
+            cont.AddComponent<lookatcamera>().enabled = false;
+            var text = Scene.Object("Continue Text", cont.transform);
+            text.transform.localPosition = Vector3.zero;
+            text.AddComponent<TextMesh>();
+            text.AddComponent<MeshRenderer>();
+            text.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.1f, 0.05f);
+            text.AddComponent<Rigidbody>().useGravity = false;
+            AudioScene.Source("amb_Death", AudioType.Ambient, "Ambience/Death/Loop", cube.transform, true);
+
+            var go = new GameObject("SpawnManager");
+            go.SetActive(false);
+            var spawner = go.AddComponent<SpawnManager>();
+            spawner.deathCubePrefab = cube;
+            go.SetActive(true);
+            return spawner;
         }
 
         /// <summary>

@@ -18,6 +18,7 @@ namespace Game.Tests
             Assert.Contains("CREATING NEW PROFILE: profile", Driver.Log);
 
             Settings.MasterVolume = 0.25f;
+            Settings.ShowSubtitles = false;
             KeybindingsMapper.SetKeybinding(KeyCode.J, KeybindingsMapper.Action.Jump);
             TrophiesPS4.SetString("Drawings01");
             BootScene.SaveProgressAtLevel02();
@@ -27,6 +28,7 @@ namespace Game.Tests
             Assert.Equal(GameLevel.Level02, GameProgress.currentProgress.currentLevel);
             Assert.Equal(new[] { GameLevel.Level00, GameLevel.Level01 }, GameProgress.currentProgress.completedMainLevels);
             Assert.Equal(0.25f, Settings.MasterVolume);
+            Assert.False(Settings.ShowSubtitles);
             Assert.Equal(KeyCode.J, KeybindingsMapper.GetKeyCodeFromAction(KeybindingsMapper.Action.Jump));
             Assert.True(TrophiesPS4.HasKey("Drawings01"));
         }

@@ -21,11 +21,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OptionsShowTheirTabsApplyAResolutionAndTheProfileKeepsIt()
+        public void MainMenuOptionsShowTheirTabsApplyAResolutionAndANewStartHasIt()
         {
-            MenuScene.Level();
-            Driver.Run(1f);
-            MenuScene.OpenPauseMenu();
+            BootScene.Menu();
+            BootScene.Press(KeyCode.Return);
             Press("Options");
             Assert.Contains("Fullscreen", Driver.GuiText);
             Press("Audio");
@@ -45,13 +44,33 @@ namespace Game.Tests
             Assert.DoesNotContain("Apply", Driver.GuiText);
 
             Press("Back");
-            Assert.Contains("Resume", Driver.GuiText);
+            Assert.Contains("New Story", Driver.GuiText);
             Assert.DoesNotContain("Fullscreen", Driver.GuiText);
             Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception"));
 
-            MenuScene.Restart(DataRoot);
+            BootScene.Restart(DataRoot);
             Assert.Equal(800, Settings.Resolution.width);
             Assert.Equal(600, Settings.Resolution.height);
+            Press("Options");
+            Assert.Contains("800:600@60Hz (4:3)", Driver.GuiText);
+        }
+
+        [Fact]
+        public void EscapeLeavesTheMainMenuOptionsWithoutSavingThem()
+        {
+            BootScene.Menu();
+            BootScene.Press(KeyCode.Return);
+            Press("Options");
+            // Enter leaves the tabs for the tab's first row, Down moves to the quality row, Enter steps it.
+            Key(KeyCode.Return);
+            Key(KeyCode.DownArrow);
+            Key(KeyCode.Return);
+            Assert.Contains("Ultra", Driver.GuiText);
+            BootScene.Press(KeyCode.Escape);
+            Assert.Contains("New Story", Driver.GuiText);
+
+            BootScene.Restart(DataRoot);
+            Assert.Equal(4, Settings.GraphicsQualityLevel);
         }
 
         [Fact]
@@ -81,7 +100,6 @@ namespace Game.Tests
             Press("Options");
             Assert.Contains("Ultra", Driver.GuiText);
 
-            // Enter leaves the tabs for the tab's first row, Down moves to the quality row, Enter steps it.
             Key(KeyCode.Return);
             Key(KeyCode.DownArrow);
             Key(KeyCode.Return);

@@ -75,5 +75,57 @@ namespace Game.Tests
             Assert.False(drawings[1].activeSelf);
             Assert.False(drawings[2].activeSelf);
         }
+
+        static Drawing Drawing(string name, float x, PlayerAudioSource pickupSound)
+        {
+            var zone = InteractionScene.Zone<Drawing>(name, new Vector3(x, 1f, 0.5f), new Vector3(2f, 2f, 2f));
+            var paper = InteractionScene.Prop(name + " paper", new Vector3(x, 1.1f, 0.4f), new Vector3(0.3f, 0.3f, 0.02f));
+            paper.gameObject.AddComponent<MeshRenderer>();
+            paper.transform.parent = zone.transform;
+            zone.drawing = paper;
+            zone.audioPickup = pickupSound;
+            zone.gameObject.SetActive(true);
+            return zone;
+        }
+
+        [Fact]
+        public void TheLastDrawingOfTheLastLevelUnlocksTheLevelAndTheOverallTrophy()
+        {
+            Client.ServiceAvailable = true;
+            Driver.LoadedLevel = "Level04";
+            TrophiesPS4.achievementData = new List<string>
+            {
+                "Level01_achievement_drawings_completed", "Level03_achievement_drawings_completed",
+                "Level02_achievement_drawings_completed", "LevelDLC_achievement_drawings_completed", "Level04_Drawing A",
+            };
+            var rig = InteractionScene.Player();
+            var sound = AudioScene.Source("Pickup_major", AudioType.Effect, "Effects/Player/Inventory");
+            var seen = Drawing("Drawing A", 5f, sound);
+            var last = Drawing("Drawing B", 0f, sound);
+            Scene.Add<AchievementDrawings>("AchievementDrawings");
+            // The level's saver, which the profile save reads; its key doors are not part of this.
+            var keyDoors = Scene.Object("Key doors");
+            keyDoors.SetActive(false);
+            var saver = Scene.Object("Level04Saver");
+            saver.SetActive(false);
+            saver.AddComponent<Level04Saver>().Set("moonDoor", keyDoors.AddComponent<ClickableLockedDoor>()).Set("starDoor", keyDoors.AddComponent<ClickableLockedDoor>());
+            saver.SetActive(true);
+            Driver.Run(0.2f);
+            // Collected in an earlier session: hidden at once.
+            Assert.True(seen.collected);
+            Assert.False(seen.gameObject.activeSelf);
+            Assert.Empty(Client.TriggeredAchievements);
+
+            Driver.SetMouseButton(0, true);
+            Driver.Step(2);
+            Driver.SetMouseButton(0, false);
+            Driver.Run(1f);
+
+            Assert.False(last.gameObject.activeSelf);
+            Assert.Contains("Level04_Drawing B", TrophiesPS4.achievementData);
+            Assert.Equal(new[] { "Drawings04", "DrawingsAll" }, Client.TriggeredAchievements);
+            var steamId = SteamIntegration.steamClient.SteamId.ToString();
+            Assert.Contains("\"DrawingsAll\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, steamId, "profile.json")));
+        }
     }
 }

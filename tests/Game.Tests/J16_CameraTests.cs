@@ -183,5 +183,41 @@ namespace Game.Tests
             Driver.Run(1f);
             Assert.Equal(-look.maximumY, Obvaria.MathUtils.ClampDegrees180(bone.transform.localEulerAngles.x), 2);
         }
+    
+        [Fact]
+        public void DamageShowsOnTheCameraEffectAndHealthRegrowsAfterAPause()
+        {
+            var r = PlayerRig.Build(rig => rig.Player.AddComponent<CharacterCameraFX>());
+            // The level's SpawnManager and its death room, which the player's health asks whether it is dead.
+            var deathCube = Scene.Object("DeathCube");
+            deathCube.transform.position = Vector3.down * 100f;
+            var continueText = Scene.Object("Continue", deathCube.transform);
+            continueText.AddComponent<TextMesh>();
+            continueText.AddComponent<Rigidbody>().isKinematic = true;
+            PlayerRig.Sound("amb_Death", deathCube.transform);
+            var spawning = Scene.Object("SpawnManager");
+            spawning.SetActive(false);
+            spawning.AddComponent<SpawnManager>().deathCubePrefab = deathCube;
+            spawning.SetActive(true);
+            var health = r.Player.GetComponent<CharacterCameraFX>();
+            var fx = r.Camera.GetComponent<CameraFX>();
+            Driver.Run(0.5f);
+
+            health.AfflictDmg(30);
+            Assert.Equal(fx.maxHealth - 30, fx.health);
+            Assert.True(fx.isHit);
+            health.AfflictDmg();
+            Assert.Equal(fx.maxHealth - 30 - health.attackDmgAmount, fx.health);
+            Assert.False(fx.isHit);
+            Driver.Run(4.5f);
+            Assert.Equal(fx.maxHealth - 40, fx.health);
+            Driver.Run(3f);
+            Assert.InRange(fx.health, fx.maxHealth - 38, fx.maxHealth - 36);
+
+            health.aggroedEnemies.Add(Scene.Object("Monster"));
+            Driver.Step();
+            Assert.True(fx.haveAggro);
+            Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception"));
+        }
     }
 }

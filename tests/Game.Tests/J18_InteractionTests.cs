@@ -157,5 +157,100 @@ namespace Game.Tests
             Click(false);
             Assert.False(handle.isCrankBeingRotated);
         }
+
+        [Fact]
+        public void APlugCarriedIntoItsSocketStaysThereAndOpensTheSlidingDoor()
+        {
+            var plug = InteractionScene.Prop("Plug", new Vector3(0f, 1.1f, 0.5f), Vector3.one * 0.2f, Tag.GravityGunPickup);
+            plug.gameObject.AddComponent<AttachableRigidBody>();
+            Start();
+            var socket = InteractionScene.Zone<AttachmentPoint>("Socket", new Vector3(0f, 1.1f, 1.6f), Vector3.one * 0.4f);
+            socket.Set("attachmentPoint", socket.transform);
+            socket.gameObject.SetActive(true);
+            var door = InteractionScene.Prop("Sliding door", new Vector3(0f, 1f, 3f), new Vector3(1f, 2f, 0.1f));
+            door.isKinematic = true;
+            var closed = Scene.Object("Closed");
+            closed.transform.position = door.position;
+            var open = Scene.Object("Open");
+            open.transform.position = door.position + Vector3.right;
+            var slider = door.gameObject.AddComponent<AutomaticSlidingDoor>();
+            slider.Set("doorRB", door).Set("openPosition", open.transform).Set("closedPosition", closed.transform)
+                .Set("attachments", new[] { socket }).Set("audioDOOR", rig.Player.GetComponent<DoorOpener>().Get("audioLocked"));
+            var gun = Object.FindObjectOfType<GravityGunSingular>();
+            Driver.Run(0.5f);
+            Assert.Equal(0f, door.position.x, 3);
+
+            Click(true);
+            Walk(new Vector3(0f, 0f, 1.1f), 60);
+            Driver.Run(0.2f);
+
+            Assert.True(socket.IsCurrentlyAttached);
+            Assert.Null(gun.CurrentObject);
+            Driver.Run(1.5f);
+            Assert.Equal(1f, door.position.x, 3);
+        }
+
+        static string Crosshair()
+        {
+            Driver.Step(2);
+            return CrosshairRenderer.Instance.CrosshairTexture.name;
+        }
+
+        [Fact]
+        public void TheCrosshairShowsWhatTheAimedObjectOffers()
+        {
+            InteractionScene.Prop("Toy", new Vector3(0f, 1.1f, 0.5f), Vector3.one * 0.2f, Tag.GravityGunPickup);
+            InteractionScene.Prop("Far toy", new Vector3(2f, 1.1f, 0.9f), Vector3.one * 0.2f, Tag.GravityGunPickup);
+            Door(new Vector3(4f, 1f, 0.5f), false).IsLockedWithKey = true;
+            Start();
+
+            Assert.Equal("handInteractable", Crosshair());
+            Assert.Equal(1f, CrosshairRenderer.Instance.CrosshairAlpha);
+            Click(true);
+            Assert.Equal("handInteracting", Crosshair());
+            Click(false);
+
+            rig.Player.transform.position = new Vector3(2f, 0f, 0f);
+            Assert.Equal("handInteractable", Crosshair());
+            Assert.Equal(0.2f, CrosshairRenderer.Instance.CrosshairAlpha);
+
+            rig.Player.transform.position = new Vector3(4f, 0f, 0f);
+            Assert.Equal("handLocked", Crosshair());
+
+            rig.Player.transform.position = new Vector3(6f, 0f, 0f);
+            Assert.Equal("middleOfScreenDot", Crosshair());
+        }
+
+        [Fact]
+        public void TheEndlessDrawerReachesFurtherOnceItsBlockerIsCarriedAway()
+        {
+            var block = InteractionScene.Prop("Blocking box", new Vector3(0f, 1.1f, 0.5f), Vector3.one * 0.3f, Tag.GravityGunPickup);
+            Start();
+            var blocker = InteractionScene.Zone<UnlockWhenRemoved>("First blocker", block.position, Vector3.one * 0.6f);
+            blocker.Set("blockingRigidbody", block);
+            blocker.gameObject.SetActive(true);
+            var drawer = Scene.Object("Endless drawer");
+            drawer.SetActive(false);
+            drawer.transform.position = new Vector3(5f, 0.5f, 5f);
+            drawer.AddComponent<Rigidbody>().useGravity = false;
+            var joint = drawer.AddComponent<ConfigurableJoint>();
+            var endless = drawer.AddComponent<EndlessDrawer>();
+            endless.firstBlockerDistance = 1f;
+            endless.secondBlockerDistance = 4f;
+            endless.Set("firstBlocker", blocker)
+                .Set("afterEndTrigger", Scene.Add<PhysicsEventForwarder>("After end"))
+                .Set("secondBlocker", Scene.Add<BetterTrigger>("Second blocker"))
+                .Set("secondBlockerPlayerTrigger", Scene.Add<BetterTrigger>("Second blocker player trigger"))
+                .Set("secondBlockerDoor", Scene.Add<Rigidbody>("Second blocker door"));
+            drawer.SetActive(true);
+            Driver.Run(0.5f);
+            Assert.Equal(1f, joint.linearLimit.limit);
+
+            Click(true);
+            Walk(new Vector3(-1f, 0f, 0f), 60);
+            Click(false);
+
+            Assert.Equal(4f, joint.linearLimit.limit);
+        }
     }
 }

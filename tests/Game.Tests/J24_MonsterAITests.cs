@@ -1,4 +1,4 @@
-using System.Linq;
+using System.Collections.Generic;
 using RAIN.Core;
 using RAIN.Entities;
 using RAIN.Navigation;
@@ -12,14 +12,67 @@ namespace Game.Tests
 {
     public class J24_MonsterAITests : EngineTest
     {
-        static AgentBehaviourHeap Heap(string name, float x, float z, params GameObject[] path)
+        /// <summary>A heap whose first target slot the game fills with the player; a looping route when given one.</summary>
+        static AgentBehaviourHeap Heap(string name, float x, float z, System.Action<AgentBehaviourHeap> setup, params GameObject[] path)
         {
-            return MonsterScene.Agent<AgentBehaviourHeap>(name, x, z, path, h => h.targets.Add(null), typeof(Animator), typeof(AgentMecanimHeap));
+            return MonsterScene.Agent<AgentBehaviourHeap>(name, x, z, path, h =>
+            {
+                h.targets.Add(null);
+                h.GetComponent<AgentLocomotion>().shouldLoop = path.Length > 0;
+                setup?.Invoke(h);
+            }, typeof(Animator), typeof(AgentMecanimHeap));
         }
 
         static float Distance(Component a, GameObject b)
         {
             return Vector3.Distance(a.transform.position, b.transform.position);
+        }
+
+        [Fact]
+        public void AHeapPatrolsSeesThePlayerChasesAndKillsAndThePlayerRespawnsAtTheCheckpoint()
+        {
+            Checkpoint.activeCheckpoint = null;
+            var r = InteractionScene.Player();
+            InteractionScene.Spawner(r);
+            var checkpoint = InteractionScene.Zone<Checkpoint>("Checkpoint", new Vector3(0f, 1f, -6f), new Vector3(2f, 2f, 2f));
+            checkpoint.gameObject.SetActive(true);
+            r.Player.transform.position = new Vector3(0f, 0f, -6f);
+            var a = MonsterScene.Point("A", 0f, 0f);
+            var b = MonsterScene.Point("B", 6f, 0f);
+            var heap = Heap("Heap", 0f, 0f, h =>
+            {
+                h.aggroDistanceFront = 25f;
+                h.GetComponent<UnityEngine.AI.NavMeshAgent>().speed = 1f;
+            }, a, b);
+            Driver.Run(1.5f);
+            Assert.Same(checkpoint, Checkpoint.activeCheckpoint);
+            Assert.Null(heap.target);
+            Assert.InRange(heap.transform.position.x, 1f, 2f);
+
+            // The player steps out ahead of the heap on its route, and is seen from 5 m.
+            r.Player.transform.position = new Vector3(8f, 0f, 0f);
+            Driver.Run(1f);
+            Assert.Null(heap.target);
+            Driver.Run(1f);
+            Assert.Same(r.Body, heap.target);
+            Assert.Equal(heap.aggroSpeed, heap.agent.GetMovementSpeed());
+            for (var end = Time.time + 4f; !SpawnManager.IsDead && Time.time < end;)
+            {
+                Driver.Step();
+            }
+            Assert.Equal(0, r.Player.GetComponent<CharacterCameraFX>().GetHealth());
+            Assert.True(SpawnManager.IsDead);
+            Assert.Equal(AgentMecanimHeap.CustomState.Kill, heap.GetComponent<AgentMecanimHeap>().customState);
+
+            // The waiting room's "Continue" brings the player back at the checkpoint.
+            Driver.Run(10f);
+            Driver.SetMouseButton(0, true);
+            Driver.Step(2);
+            Driver.SetMouseButton(0, false);
+            Driver.Run(3f);
+            Assert.False(SpawnManager.IsDead);
+            Assert.Equal(100, r.Player.GetComponent<CharacterCameraFX>().GetHealth());
+            Assert.Equal(-6f, r.Player.transform.position.z, 1);
         }
 
         [Fact]
@@ -29,20 +82,17 @@ namespace Game.Tests
             r.Player.transform.position = new Vector3(0f, 0f, 3.5f);
             var homeA = MonsterScene.Point("HomeA", -0.5f, 0f);
             var homeB = MonsterScene.Point("HomeB", 0.5f, 0f);
-            var tracker = MonsterScene.Agent<AgentBehaviourHeap>("Tracker", -0.5f, 0f, new[] { homeA }, h =>
+            // Both see 4 m around; only the tracker keeps a ghost (for 6 s).
+            var tracker = Heap("Tracker", -0.5f, 0f, h =>
             {
-                h.targets.Add(null);
                 h.aggroDistanceFront = h.aggroDistanceRear = 16f;
                 h.ghostObjectSettings.timeBeforeIgnoreGhost = 6f;
-                h.GetComponent<AgentLocomotion>().shouldLoop = true;
-            }, typeof(Animator), typeof(AgentMecanimHeap));
-            var forgetful = MonsterScene.Agent<AgentBehaviourHeap>("Forgetful", 0.5f, 0f, new[] { homeB }, h =>
+            }, homeA);
+            var forgetful = Heap("Forgetful", 0.5f, 0f, h =>
             {
-                h.targets.Add(null);
                 h.aggroDistanceFront = h.aggroDistanceRear = 16f;
                 h.ghostObjectSettings.timeBeforeIgnoreGhost = 0f;
-                h.GetComponent<AgentLocomotion>().shouldLoop = true;
-            }, typeof(Animator), typeof(AgentMecanimHeap));
+            }, homeB);
             Driver.Run(0.3f);
             Assert.Same(r.Body, tracker.target);
             Assert.Same(r.Body, forgetful.target);
@@ -102,7 +152,7 @@ namespace Game.Tests
             var b = MonsterScene.Point("B", 4f, 4f);
             var zone = InteractionScene.Zone<AIPath>("Route trigger", new Vector3(10f, 1f, 0f), new Vector3(2f, 2f, 2f));
             zone.startPosition = start;
-            zone.path = new System.Collections.Generic.List<GameObject> { a, b };
+            zone.path = new List<GameObject> { a, b };
             zone.gameObject.AddComponent<TriggerAIPath>().Set("entity", looper).Set("shouldLoopPath", true);
             zone.gameObject.AddComponent<TriggerAIPath>().Set("entity", stopper).Set("shouldLoopPath", false);
             zone.gameObject.SetActive(true);
@@ -126,7 +176,7 @@ namespace Game.Tests
         {
             var r = PlayerRig.Build();
             r.Player.transform.position = new Vector3(15f, 0f, 15f);
-            var heap = Heap("Heap", 0f, 0f);
+            var heap = Heap("Heap", 0f, 0f, null);
             var closet = MonsterScene.Point("Closet", 0f, 0f);
             var p1 = MonsterScene.Point("P1", 0f, 5f);
             var p2 = MonsterScene.Point("P2", 5f, 5f);
@@ -168,9 +218,10 @@ namespace Game.Tests
         [Fact]
         public void AShadowHurtsThePlayerWhileCloseAndKillsAtItsFatalDistance()
         {
-            var r = PlayerRig.Build();
+            var r = InteractionScene.Player();
             r.Player.transform.position = new Vector3(0f, 0f, 2.8f);
-            var fx = MonsterScene.Health(r);
+            InteractionScene.Spawner(r);
+            var fx = r.Player.GetComponent<CharacterCameraFX>();
             var shadow = MonsterScene.Agent<AgentBehaviourShadow>("Shadow", 0f, 0f, new[] { MonsterScene.Point("Lair", 0f, 0f) }, s =>
             {
                 s.targets.Add(r.Body);
@@ -237,11 +288,11 @@ namespace Game.Tests
         {
             var r = PlayerRig.Build();
             var ambience = Scene.Add<AmbiencePlayer>("Monster ambience");
-            ambience.Set("isActive", false).Set("sources", new System.Collections.Generic.List<PlayerAudioSource> { Scene.Add<PlayerAudioSource>("Drone", ambience.transform) });
+            ambience.Set("isActive", false).Set("sources", new List<PlayerAudioSource> { Scene.Add<PlayerAudioSource>("Drone", ambience.transform) });
             var monster = Scene.Object("Shadow being");
             monster.SetActive(false);
             monster.transform.position = new Vector3(0f, 0.5f, 6f);
-            monster.AddComponent<MonsterDetectionAction>().Set("ambiencePlayers", new System.Collections.Generic.List<AmbiencePlayer> { ambience });
+            monster.AddComponent<MonsterDetectionAction>().Set("ambiencePlayers", new List<AmbiencePlayer> { ambience });
             monster.SetActive(true);
             var wall = InteractionScene.Prop("Wall", new Vector3(0f, 1f, 3f), new Vector3(4f, 2f, 0.2f));
             wall.isKinematic = true;

@@ -54,7 +54,7 @@ namespace Game.Tests
             return renderer;
         }
 
-        /// <summary>A kinematic box body, on the layer puzzle targets use.</summary>
+        /// <summary>A kinematic 0.2 m box body on the given layer.</summary>
         public static Rigidbody Target(string name, Vector3 at, int layer = 0)
         {
             var go = Scene.Object(name);
@@ -65,22 +65,19 @@ namespace Game.Tests
             return go.GetComponent<Rigidbody>();
         }
 
-        public static Animation Animation(string name, params string[] clips)
+        public static Animation Animation(string name, string clip)
         {
             var animation = Scene.Add<Animation>(name);
-            foreach (var clip in clips)
-            {
-                animation.AddClip(PlayerRig.Clip(clip, 1f), clip);
-                animation.clip = animation.clip ?? animation.GetClip(clip);
-            }
+            animation.clip = PlayerRig.Clip(clip, 1f);
+            animation.AddClip(animation.clip, clip);
             return animation;
         }
 
-        public static SavableCheckpoint Checkpoint(CheckpointIdentifier id, Vector3 at, bool active = true)
+        public static SavableCheckpoint Checkpoint(CheckpointIdentifier id, Vector3 at)
         {
             var checkpoint = EarlyLevelsScene.Zone<SavableCheckpoint>("Checkpoint_Saved " + id, at);
             checkpoint.checkpointIdentifier = id;
-            checkpoint.gameObject.SetActive(active);
+            checkpoint.gameObject.SetActive(true);
             return checkpoint;
         }
 
@@ -103,7 +100,6 @@ namespace Game.Tests
             public Level03Loader Loader;
             public Level03Event_Puzzle Puzzle;
             public Level03Event_Puzzle.Item Left, Right;
-            public ClickableInventoryItem LeftPickup;
             public MeshRenderer LeftRoots, RightRoots, LeftPainting, RightPainting;
             public Level03Event_PaintingFade LeftFader;
             public GameObject StartSlide;
@@ -111,7 +107,8 @@ namespace Game.Tests
 
             /// <summary>
             /// The player at the origin looking along z: the left-wing piece lies before it at z 0.3 with its slot behind
-            /// it at z 0.55, both in reach; the right-wing slot is at x 3. The left painting's fader is a zone at z -4.
+            /// it at z 0.55, both in reach; the right-wing piece and slot likewise at x 3. The left painting's fader is a
+            /// zone at z -4.
             /// </summary>
             public static Mansion Build()
             {
@@ -123,8 +120,6 @@ namespace Game.Tests
                 m.Puzzle = go.AddComponent<Level03Event_Puzzle>();
                 m.Left = m.Piece(InventoryItem.Level3LeftWingPickup, new Vector3(0f, 1.1f, 0.55f));
                 m.Right = m.Piece(InventoryItem.Level3RightWingPickup, new Vector3(3f, 1.1f, 0.55f));
-                m.LeftPickup = m.Left.itemInWorld;
-                m.LeftPickup.transform.position = new Vector3(0f, 1.1f, 0.3f);
                 m.LeftRoots = Renderer("Roots left", new Vector3(0f, 0f, 5f));
                 m.RightRoots = Renderer("Roots right", new Vector3(3f, 0f, 5f));
                 m.Puzzle.Set("puzzlePieces", new List<Level03Event_Puzzle.Item> { m.Left, m.Right });
@@ -165,7 +160,7 @@ namespace Game.Tests
             /// <summary>A puzzle piece: its slot body (kinematic, layer 13), the missing piece shown when placed, its pickup.</summary>
             Level03Event_Puzzle.Item Piece(InventoryItem kind, Vector3 slot)
             {
-                var pickup = Target(kind + " pickup", slot + new Vector3(0f, 0f, 20f)).gameObject.AddComponent<ClickableInventoryItem>();
+                var pickup = Target(kind + " pickup", slot - new Vector3(0f, 0f, 0.25f)).gameObject.AddComponent<ClickableInventoryItem>();
                 pickup.itemIdentifier = kind;
                 pickup.Set("cameraShake", new CameraShake.CameraShakeData(0f, 0f, 0f));
                 var portal = Scene.Add<OcclusionPortal>(kind + " portal");
@@ -187,6 +182,105 @@ namespace Game.Tests
                 fader.Set("paintingMeshRenderer", painting);
                 fader.gameObject.SetActive(true);
                 return fader;
+            }
+        }
+
+        /// <summary>
+        /// Level 04: its loader and saver, the moon- and star-key doors, the moon key in its bottle, the endless drawer
+        /// (its first blocker at (-12, 12), the trigger the player leaves it by at (-8, -8)), the objects the loader
+        /// hides, and the moon-key room's checkpoint at z -4.
+        /// </summary>
+        public sealed class HeapLevel
+        {
+            public PlayerRig Rig;
+            public Level04Loader Loader;
+            public Level04Saver Saver;
+            public DoorBehaviour MoonDoor, StarDoor;
+            public EndlessDrawerAnimated Drawer;
+            public GameObject MoonKeyBottle, MoonDoorKeyPart, FirstBlocker, DrawerBottle, PoltergeistEvent;
+
+            /// <summary>The player at the origin looking along z: the moon key at z 0.3, the moon door behind it at z 0.55.</summary>
+            public static HeapLevel Build()
+            {
+                var l = new HeapLevel();
+                l.Rig = Level("Level04", InventoryItem.Level4MoonShapedKey);
+                l.Rig.Player.GetComponent<Animation>().AddClip(PlayerRig.Clip("Kid_Slide", 1f), "Kid_Slide");
+                Scene.Add<AreaObjectsManager>("Areas");
+                l.MoonDoor = l.KeyDoor("04_Door_Moon", new Vector3(0f, 1f, 0.55f), InventoryItem.Level4MoonShapedKey);
+                l.StarDoor = l.KeyDoor("04_Door_Star", new Vector3(6f, 1f, 0.55f), InventoryItem.Level4YellowStarShapedKey);
+                l.MoonKeyBottle = Scene.Object("04_Bottle_Moon");
+                var key = Target("04_Key_Moon", new Vector3(0f, 1.1f, 0.3f)).gameObject.AddComponent<ClickableInventoryItem>();
+                key.transform.parent = l.MoonKeyBottle.transform;
+                key.itemIdentifier = InventoryItem.Level4MoonShapedKey;
+                key.Set("cameraShake", new CameraShake.CameraShakeData(0f, 0f, 0f));
+                l.MoonDoorKeyPart = EarlyLevelsScene.Inactive("MoonDoor_06");
+                l.DrawerBottle = Scene.Object("04_Bottle_02_HeapSpawn NO HEAP SPAWN");
+                l.PoltergeistEvent = Scene.Object("Event PostIntro Room 1");
+
+                var go = EarlyLevelsScene.Inactive("Saver");
+                l.Saver = go.AddComponent<Level04Saver>();
+                l.Saver.Set("moonDoor", l.MoonDoor.GetComponent<ClickableLockedDoor>()).Set("starDoor", l.StarDoor.GetComponent<ClickableLockedDoor>());
+                l.Saver.Set("autoSaveWhenOpeningDoors", true);
+                go.SetActive(true);
+
+                var hallway = EarlyLevelsScene.Zone<Level04_KitchenEvent_MoveHallway>("Move hallway", new Vector3(15f, 1f, -15f), 1f);
+                hallway.Set("prePerspectiveRoomHallway", Scene.Object("Hallway PRE Star Key Pickup").transform);
+                hallway.Set("postPerspectiveRoomHallway", Scene.Object("Hallway POST Star Key Pickup").transform);
+                hallway.Set("occlusionPortals", new OcclusionPortal[0]);
+                hallway.gameObject.SetActive(true);
+                var slide = EarlyLevelsScene.Zone<Level02Event_Slide>("Start slide", new Vector3(-15f, 1f, -15f), 1f);
+                slide.gameObject.SetActive(true);
+                Checkpoint(CheckpointIdentifier.Level04MoonKeyRoom, new Vector3(0f, 1f, -4f));
+
+                go = EarlyLevelsScene.Inactive("Level04 Loader");
+                l.Loader = go.AddComponent<Level04Loader>();
+                l.Drawer = l.EndlessDrawer();
+                l.Loader.Set("startSlide", slide).Set("endlessDrawer", l.Drawer).Set("moveHallwayEvent", hallway);
+                l.Loader.Set("postIntroRoom1PoltergeistEvent", l.PoltergeistEvent).Set("endlessDrawerBottle", l.DrawerBottle);
+                l.Loader.Set("starKeyBottle", Scene.Object("04_Bottle_Star")).Set("moonKeyBottle", l.MoonKeyBottle);
+                l.Loader.Set("moonDoor", l.MoonDoor).Set("moonDoorKeyPart", l.MoonDoorKeyPart);
+                SpawnPoints(l.Loader, "afterFirstEndlessDrawerSpawnPoint", "introRoom1SpawnPoint", "moonKeyRoomSpawnPoint",
+                    "afterEndlessDrawerSpawnPoint", "afterKitchenSpawnPoint");
+                go.SetActive(true);
+                return l;
+            }
+
+            DoorBehaviour KeyDoor(string name, Vector3 at, InventoryItem key)
+            {
+                var door = EarlyLevelsScene.Door(name, at, lockedWithKey: true);
+                door.gameObject.AddComponent<ClickableLockedDoor>().Set("itemToUnlockDoor", key)
+                    .Set("gameObjectsToEnableOnUnlock", new GameObject[0]).Set("gameObjectsToDisableOnUnlock", new GameObject[0]);
+                return door;
+            }
+
+            /// <summary>The animated endless drawer far off, with its clips, blockers and triggers, in its setup's hierarchy.</summary>
+            EndlessDrawerAnimated EndlessDrawer()
+            {
+                var setup = Scene.Object("Endless drawer setup", Scene.Object("Endless drawer area").transform);
+                var drawer = EarlyLevelsScene.Zone<EndlessDrawerAnimated>("Endless drawer", new Vector3(-15f, 1f, 15f), 1f);
+                drawer.transform.parent = setup.transform;
+                var animation = drawer.gameObject.AddComponent<Animation>();
+                foreach (var clip in new[] { "Smash_1", "Smash_2", "Smash_3", "Retract_1", "Retract_2", "Retract_3", "Retract_Final", "Extend_1", "Extend_2" })
+                {
+                    animation.AddClip(PlayerRig.Clip("Endless_Drawer_" + clip, 0.5f), "Endless_Drawer_" + clip);
+                }
+                var blocker = Target("First blocker", new Vector3(-12f, 1f, 12f));
+                FirstBlocker = blocker.gameObject;
+                var firstBlocker = EarlyLevelsScene.Zone<UnlockWhenRemoved>("First blocker trigger", blocker.position, 1f).Set("blockingRigidbody", blocker);
+                firstBlocker.gameObject.SetActive(true);
+                var retract = EarlyLevelsScene.Zone<PhysicsEventForwarder>("Retract trigger", new Vector3(-8f, 1f, -8f));
+                retract.gameObject.SetActive(true);
+                drawer.Set("retractDrawerTrigger", retract).Set("firstBlocker", firstBlocker);
+                drawer.Set("secondBlocker", Scene.Add<BetterTrigger>("Second blocker")).Set("secondBlockerPlayerTrigger", Scene.Add<BetterTrigger>("Second blocker player trigger"));
+                drawer.Set("secondBlockerDoor", Target("Second blocker door", new Vector3(-15f, 1f, 18f))).Set("firstBlockerGO", FirstBlocker);
+                drawer.Set("firstBlockerParticleSystems", new ParticleSystem[0]).Set("secondBlockerParticleSystems", new ParticleSystem[0]);
+                drawer.Set("smashCameraShake", new CameraShake.CameraShakeData(0f, 0f, 0f));
+                foreach (var sound in new[] { "audioSmash", "audioPiano", "audioExtendMusicalMadness" })
+                {
+                    drawer.Set(sound, EarlyLevelsScene.Sound(sound));
+                }
+                drawer.gameObject.SetActive(true);
+                return drawer;
             }
         }
     }

@@ -46,9 +46,9 @@ namespace Game.Tests
         }
 
         /// <summary>The developer console as the level holds it, with its key bound as a profile can bind it.</summary>
-        public static ConsoleCommands Console(KeyCode key = KeyCode.BackQuote)
+        public static ConsoleCommands Console()
         {
-            KeybindingsMapper.SetKeybinding(key, KeybindingsMapper.Action.Console);
+            KeybindingsMapper.SetKeybinding(KeyCode.BackQuote, KeybindingsMapper.Action.Console);
             return Scene.Add<ConsoleCommands>("Console").Set("skin", ScriptableObject.CreateInstance<GUISkin>());
         }
 

@@ -41,12 +41,6 @@ namespace Game.Tests
             return behaviour;
         }
 
-        /// <summary>The player's health (CharacterCameraFX, which the level's player carries).</summary>
-        public static CharacterCameraFX Health(PlayerRig rig)
-        {
-            return rig.Player.GetComponent<CharacterCameraFX>() ?? rig.Player.AddComponent<CharacterCameraFX>();
-        }
-
         /// <summary>The hub teddy: a walking body (rigidbody, collider, NavMeshAgent, Animator, AgentLocomotion, AgentMecanimTeddy).</summary>
         public static AgentMecanimTeddy Teddy(float x, float z, bool active = true)
         {

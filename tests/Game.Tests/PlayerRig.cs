@@ -91,7 +91,9 @@ namespace Game.Tests
             capsule.height = 1.2f;
             capsule.radius = 0.25f;
             capsule.center = new Vector3(0f, 0.6f, 0f);
+            // The feet sphere's bottom is at the feet (CrawlingController: radius 0.15 standing, 0.2 at +0.05 crawling).
             var feet = Scene.Object("FeetCollider", p.transform);
+            feet.transform.localPosition = new Vector3(0f, 0.15f, 0f);
             feet.AddComponent<SphereCollider>().radius = 0.15f;
             var kidMesh = Scene.Object("Kid", p.transform);
             kidMesh.AddComponent<SkinnedMeshRenderer>();
