@@ -386,6 +386,11 @@ public class AreaObjectsManager : Singleton<AreaObjectsManager>
                         task.processedObjects[i].gameObject.SetActive(true);
                     }
                 }
+                else
+                {
+                    // An enable that took over a pending disable finds its area already hidden.
+                    task.area.SetActive(true);
+                }
                 taskQueue.RemoveAt(0);
             }
 
@@ -486,6 +491,10 @@ public class AreaObjectsManager : Singleton<AreaObjectsManager>
                 {
                     task.processedObjects[i].gameObject.SetActive(true);
                 }
+            }
+            else
+            {
+                task.area.SetActive(true);
             }
 
             taskQueue.RemoveAt(0);

@@ -84,10 +84,11 @@ public class Level02MovementAndSound : MonoBehaviour {
         if (stopPositions.Length > arrayPoint + 1) {
             arrayPoint++;
 
-            // Continuous mode chains a new coroutine per leg and keeps isMoving true and the loop
-            // sound playing until the last stop.
+            // Continuous mode chains a new coroutine per leg and keeps the loop sound playing until
+            // the last stop; the new one sets isMoving again as it starts.
             if (continuousMove) {
                 yield return new WaitForSeconds(waitTimeBetweenpoints);
+                isMoving = false;
                 StartCoroutine("Move");
                 yield break; // break the loop as this coroutine is a new instance
             }

@@ -33,6 +33,7 @@ namespace UnityEngine
         private Vector3 m_AngularVelocity;
         private bool m_IsKinematic;
         private bool m_Sleeping;
+        private float m_RestTime;
         // Changes waiting for the next physics step: velocity changes (impulses) and accelerations (forces).
         private Vector3 m_PendingVelocity;
         private Vector3 m_PendingAcceleration;
@@ -303,6 +304,7 @@ namespace UnityEngine
         public void Sleep()
         {
             m_Sleeping = true;
+            m_RestTime = 0f;
             m_Velocity = Vector3.zero;
             m_AngularVelocity = Vector3.zero;
             ClearPending();
@@ -385,9 +387,19 @@ namespace UnityEngine
                 transform.rotation = Quaternion.AngleAxis(speed * dt * Mathf.Rad2Deg, w / speed) * transform.rotation;
             }
 
+            // As in the engine, a body falls asleep once it has rested for a while (0.4 s), not at once.
             if (!pushed && 0.5f * (v.sqrMagnitude + w.sqrMagnitude) < Physics.sleepThreshold)
             {
-                m_Sleeping = true;
+                m_RestTime += dt;
+                if (m_RestTime >= 0.4f)
+                {
+                    m_Sleeping = true;
+                    m_RestTime = 0f;
+                }
+            }
+            else
+            {
+                m_RestTime = 0f;
             }
         }
     }

@@ -10,8 +10,8 @@ namespace Game.Tests
     public static class InteractionScene
     {
         /// <summary>
-        /// "PlayerPrefab" as only a kinematic body with a box collider (feet at its position) and the camera, found by the
-        /// scene's AssetManager; a DelayedExecution beside it as on the level's managers.
+        /// "PlayerPrefab" as only a kinematic body with a box collider (feet at its position) and the camera,
+        /// found by the scene's AssetManager; a DelayedExecution beside it as on the level's managers.
         /// </summary>
         public static Rigidbody PlainPlayer(Vector3 position)
         {
@@ -172,15 +172,10 @@ namespace Game.Tests
         }
     }
 
-    /// <summary>A scene object that records the messages sent to it by name.</summary>
+    /// <summary>A scene object that records the event message sent to it with the zone's name.</summary>
     public sealed class MessageTarget : MonoBehaviour
     {
         public readonly System.Collections.Generic.List<string> Received = new System.Collections.Generic.List<string>();
-
-        void ContinueEvent01()
-        {
-            Received.Add("ContinueEvent01");
-        }
 
         void ContinueEvent01(string argument)
         {

@@ -8,7 +8,7 @@ namespace Game.Tests
     {
         PlayerRig rig;
 
-        void Start()
+        void Build()
         {
             rig = InteractionScene.Player();
             Driver.Step(2);
@@ -34,7 +34,7 @@ namespace Game.Tests
         public void ThePlayerPicksUpAnObjectCarriesItAndDropsIt()
         {
             var toy = InteractionScene.Prop("Toy", new Vector3(0f, 1f, 0.6f), Vector3.one * 0.3f, Tag.GravityGunPickup);
-            Start();
+            Build();
             var gun = Object.FindObjectOfType<GravityGunSingular>();
 
             Click(true);
@@ -62,7 +62,7 @@ namespace Game.Tests
         {
             var door = Door(new Vector3(0f, 1f, 0.5f), false);
             var lockedDoor = Door(new Vector3(3f, 1f, 0.5f), true);
-            Start();
+            Build();
             var opener = rig.Player.GetComponent<DoorOpener>();
 
             Click(true);
@@ -88,7 +88,7 @@ namespace Game.Tests
         [Fact]
         public void ADrawerSlidesOutAsThePlayerStepsBack()
         {
-            Start();
+            Build();
             var cabinet = Scene.Object("Cabinet drawer");
             cabinet.SetActive(false);
             cabinet.transform.position = new Vector3(0f, 1.1f, 0.5f);
@@ -114,8 +114,7 @@ namespace Game.Tests
         public void APushedWardrobeFollowsThePlayer()
         {
             var wardrobe = InteractionScene.Prop("Wardrobe", new Vector3(0f, 0.7f, 0.8f), new Vector3(0.8f, 1.4f, 0.6f), Tag.Pushable);
-            Start();
-            var pushing = rig.Player.GetComponent<Pushing>();
+            Build();
 
             Click(true);
             Driver.Run(0.5f);
@@ -131,7 +130,7 @@ namespace Game.Tests
         [Fact]
         public void ACrankTurnsWhenTheMouseCircles()
         {
-            Start();
+            Build();
             Settings.MouseSmoothing = 0f;
             // A tall wheel, so that its centre is within reach of the player's feet.
             var crank = InteractionScene.Prop("Crank", new Vector3(0f, 0.7f, 0.4f), new Vector3(0.3f, 0.9f, 0.1f));
@@ -163,7 +162,7 @@ namespace Game.Tests
         {
             var plug = InteractionScene.Prop("Plug", new Vector3(0f, 1.1f, 0.5f), Vector3.one * 0.2f, Tag.GravityGunPickup);
             plug.gameObject.AddComponent<AttachableRigidBody>();
-            Start();
+            Build();
             var socket = InteractionScene.Zone<AttachmentPoint>("Socket", new Vector3(0f, 1.1f, 1.6f), Vector3.one * 0.4f);
             socket.Set("attachmentPoint", socket.transform);
             socket.gameObject.SetActive(true);
@@ -202,7 +201,7 @@ namespace Game.Tests
             InteractionScene.Prop("Toy", new Vector3(0f, 1.1f, 0.5f), Vector3.one * 0.2f, Tag.GravityGunPickup);
             InteractionScene.Prop("Far toy", new Vector3(2f, 1.1f, 0.9f), Vector3.one * 0.2f, Tag.GravityGunPickup);
             Door(new Vector3(4f, 1f, 0.5f), false).IsLockedWithKey = true;
-            Start();
+            Build();
 
             Assert.Equal("handInteractable", Crosshair());
             Assert.Equal(1f, CrosshairRenderer.Instance.CrosshairAlpha);
@@ -225,7 +224,7 @@ namespace Game.Tests
         public void TheEndlessDrawerReachesFurtherOnceItsBlockerIsCarriedAway()
         {
             var block = InteractionScene.Prop("Blocking box", new Vector3(0f, 1.1f, 0.5f), Vector3.one * 0.3f, Tag.GravityGunPickup);
-            Start();
+            Build();
             var blocker = InteractionScene.Zone<UnlockWhenRemoved>("First blocker", block.position, Vector3.one * 0.6f);
             blocker.Set("blockingRigidbody", block);
             blocker.gameObject.SetActive(true);

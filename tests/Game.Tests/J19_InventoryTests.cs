@@ -9,7 +9,7 @@ namespace Game.Tests
     {
         PlayerRig rig;
 
-        void Start(params InventoryItem[] kinds)
+        void Build(params InventoryItem[] kinds)
         {
             Driver.LoadedLevel = "Level00";
             rig = InteractionScene.Player(kinds);
@@ -41,7 +41,7 @@ namespace Game.Tests
         [Fact]
         public void APickedUpKeyIsShownInTheInventoryAndKeptInTheProfile()
         {
-            Start(InventoryItem.Level4MoonShapedKey);
+            Build(InventoryItem.Level4MoonShapedKey);
             var key = Key(new Vector3(0f, 1.1f, 0.4f), InventoryItem.Level4MoonShapedKey);
             Driver.Step(2);
 
@@ -60,7 +60,7 @@ namespace Game.Tests
 
             // A new session: the level starts with an empty inventory and the profile fills it.
             Driver.Reset(DataRoot);
-            Start(InventoryItem.Level4MoonShapedKey);
+            Build(InventoryItem.Level4MoonShapedKey);
             Driver.Step(2);
             Assert.Empty(Inventory.Items);
             GameFileSerializer.LoadGameFromDisk("profile", profile => profile.LoadGame(false));
@@ -71,7 +71,7 @@ namespace Game.Tests
         [Fact]
         public void AKeyDoorOpensOnlyWithItsKeyHeldAndUsesItUp()
         {
-            Start(InventoryItem.Level4MoonShapedKey, InventoryItem.Level4ToyElephant);
+            Build(InventoryItem.Level4MoonShapedKey, InventoryItem.Level4ToyElephant);
             var body = InteractionScene.Prop("Moon door", new Vector3(0f, 1f, 0.5f), new Vector3(0.8f, 2f, 0.05f));
             body.gameObject.SetActive(false);
             body.gameObject.AddComponent<HingeJoint>().axis = Vector3.up;

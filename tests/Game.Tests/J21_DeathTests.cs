@@ -14,7 +14,7 @@ namespace Game.Tests
         {
             Checkpoint.activeCheckpoint = null;
             var rig = InteractionScene.Player();
-            var spawner = InteractionScene.Spawner(rig);
+            InteractionScene.Spawner(rig);
 
             var vase = InteractionScene.Prop("Vase", new Vector3(2f, 0.2f, 3f), Vector3.one * 0.2f);
             var lamp = Scene.Object("Lamp");

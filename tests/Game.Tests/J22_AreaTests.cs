@@ -112,5 +112,21 @@ namespace Game.Tests
             Assert.True(hall.transform.Find("Table").gameObject.activeSelf);
             Assert.False(cellar.activeSelf);
         }
+
+        [Fact]
+        public void AnAreaAskedBackBeforeItHasStreamedOutEndsSwitchedOn()
+        {
+            var hall = Area("Area Hall", true, "Table", "Chair");
+            var cellar = Area("Area Cellar", false, "Shelf");
+            Scene.Add<AreaObjectsManager>("AreaObjectsManager");
+            Driver.Step(2);
+
+            AreaObjectsManager.Instance.SetActiveAreas(new[] { cellar });
+            AreaObjectsManager.Instance.SetActiveAreas(new[] { hall });
+            Driver.Step(10);
+
+            Assert.True(hall.activeSelf);
+            Assert.False(cellar.activeSelf);
+        }
     }
 }

@@ -290,5 +290,22 @@ namespace Game.Tests
             Assert.Equal(90f, door.transform.localEulerAngles.y, 1);
             Assert.True(((AmbiencePlayer)shed.Get("shiftAmbienceFadeIn2")).IsActive);
         }
+
+        [Fact]
+        public void AContinuousWalkerGoesOnFromStopToStopAndIsDoneAtTheLast()
+        {
+            var kid = Scene.Add<Level02MovementAndSound>("Kid");
+            var stops = new[] { Scene.Object("Stop 1"), Scene.Object("Stop 2") };
+            stops[0].transform.position = new Vector3(5f, 0f, 0f);
+            stops[1].transform.position = new Vector3(5f, 0f, 10f);
+            kid.Set("stopPositions", stops).moveDuration = 1f;
+            kid.continuousMove = true;
+            kid.Activate();
+            Driver.Run(1.5f);
+            Assert.True(kid.isMoving);
+            Driver.Run(1f);
+            Assert.False(kid.isMoving);
+            Assert.True(Vector3.Distance(stops[1].transform.position, kid.transform.position) < 0.2f);
+        }
     }
 }

@@ -34,6 +34,7 @@ namespace Game.Tests
             Driver.Run(0.7f);
             Assert.Contains("1", Driver.Log);
 
+            Application.platform = RuntimePlatform.WindowsPlayer;
             BootScene.Menu();
             BootScene.Press(KeyCode.Return);
             BootScene.Click("ATS 3.0.1");
