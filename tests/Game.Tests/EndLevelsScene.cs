@@ -135,6 +135,39 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// Level 06 as its loader holds it (with the inventory of its two items): the forest intro, the hub's teleport
+        /// destination, the kid-room spawn point and the hub checkpoint at z 5.
+        /// </summary>
+        public static PlayerRig Level06()
+        {
+            var rig = Levels34Scene.Level("Level06", InventoryItem.Level4ToyElephant, InventoryItem.Level4TeddyArm);
+            var intro = Scene.Object("Event Forest Intro");
+            var hub = Scene.Object("Teleport Destination Hub");
+            hub.transform.position = new Vector3(8f, 0f, -8f);
+            hub.transform.eulerAngles = new Vector3(0f, 90f, 0f);
+            Levels34Scene.Checkpoint(CheckpointIdentifier.Level06Hub, new Vector3(0f, 1f, 5f));
+            var go = EarlyLevelsScene.Inactive("Level06 Loader");
+            var kidRoom = Scene.Object("Spawn Kid Room", go.transform);
+            kidRoom.transform.position = new Vector3(13.1f, 3.08f, 7.33f);
+            go.AddComponent<Level06Loader>().Set("eventForestIntro", intro).Set("hubSpawnPoint", hub.transform)
+                .Set("kidRoomSpawnPoint", kidRoom.transform);
+            go.SetActive(true);
+            return rig;
+        }
+
+        /// <summary>The end trigger at the position: it fades to white over a second before the credits load.</summary>
+        public static Level06Event_End Ending(Vector3 at)
+        {
+            var end = EarlyLevelsScene.Zone<Level06Event_End>("Ending", at);
+            var settings = (Level06Event_End.FadeSettings)EarlyLevelsScene.New(end, "fadeSettings");
+            settings.fadeTime = 1f;
+            settings.fadeoutPlane = Bulb("Ending Whiteout Plane");
+            end.Set("fadeBeforeLoad", true);
+            end.gameObject.SetActive(true);
+            return end;
+        }
+
         /// <summary>Puts the player at (x, 0, 0), facing the part there, and clicks it.</summary>
         public static void ClickAt(PlayerRig rig, float x)
         {
