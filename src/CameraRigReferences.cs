@@ -69,21 +69,4 @@ public class CameraRigReferences : Singleton<CameraRigReferences>
 	{
 		get { return state; }
 	}
-
-	/// <summary>
-	/// Switches the active rig and tells the subscribers.
-	/// </summary>
-	public void SetState(RigState newState)
-	{
-		if (newState == state)
-		{
-			return;
-		}
-
-		state = newState;
-		if (OnRigChanged != null)
-		{
-			OnRigChanged(state);
-		}
-	}
 }

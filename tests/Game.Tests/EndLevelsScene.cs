@@ -139,10 +139,10 @@ namespace Game.Tests
         /// Level 06 as its loader holds it (with the inventory of its two items): the forest intro, the hub's teleport
         /// destination, the kid-room spawn point and the hub checkpoint at z 5.
         /// </summary>
-        public static PlayerRig Level06()
+        public static PlayerRig Level06(out GameObject forestIntro)
         {
-            var rig = Levels34Scene.Level("Level06", InventoryItem.Level4ToyElephant, InventoryItem.Level4TeddyArm);
-            var intro = Scene.Object("Event Forest Intro");
+            var rig = Levels34Scene.Level(LevelNameConverter.Level06Name, InventoryItem.Level4ToyElephant, InventoryItem.Level4TeddyArm);
+            var intro = forestIntro = Scene.Object("Event Forest Intro");
             var hub = Scene.Object("Teleport Destination Hub");
             hub.transform.position = new Vector3(8f, 0f, -8f);
             hub.transform.eulerAngles = new Vector3(0f, 90f, 0f);
@@ -156,9 +156,10 @@ namespace Game.Tests
             return rig;
         }
 
-        /// <summary>The end trigger at the position: it fades to white over a second before the credits load.</summary>
+        /// <summary>The level's subtitles and the end trigger at the position: it fades to white over a second before the credits load.</summary>
         public static Level06Event_End Ending(Vector3 at)
         {
+            Scene.Add<LocalizationLevelSetter>("Localization").Set("level", LocalizationLevelSetter.Levels.Level06);
             var end = EarlyLevelsScene.Zone<Level06Event_End>("Ending", at);
             var settings = (Level06Event_End.FadeSettings)EarlyLevelsScene.New(end, "fadeSettings");
             settings.fadeTime = 1f;
@@ -166,6 +167,18 @@ namespace Game.Tests
             end.Set("fadeBeforeLoad", true);
             end.gameObject.SetActive(true);
             return end;
+        }
+
+        /// <summary>
+        /// A lamp of level 06b's forest: a light (off) with its audio source and a 2 m trigger around it, holding T
+        /// (a light of the chain or another light script); inactive, so its fields can be set first.
+        /// </summary>
+        public static T ForestLight<T>(string name, Vector3 at) where T : Component
+        {
+            var lamp = EarlyLevelsScene.Zone<T>(name, at);
+            lamp.gameObject.AddComponent<Light>().enabled = false;
+            lamp.gameObject.AddComponent<AudioSource>().clip = new AudioClip { name = name + " hum", length = 1f };
+            return lamp;
         }
 
         /// <summary>Puts the player at (x, 0, 0), facing the part there, and clicks it.</summary>
