@@ -100,8 +100,10 @@ public class LevelDLCSerialization : LevelLoader
         if (GameStateSerializer.IsCurrentlyLoading)
         {
             // Replaces the list of default rooms built in Awake with the saved one, so restored
-            // moods win over the Scary defaults.
-            levelState = GameStateSerializer.CurrentlyLoadingSerializer.dataToSerialize.levelDlcState;
+            // moods win over the Scary defaults; a room the save does not hold keeps its default.
+            LevelState savedState = GameStateSerializer.CurrentlyLoadingSerializer.dataToSerialize.levelDlcState;
+            savedState.roomStates.AddRange(levelState.roomStates.Where(room => !savedState.roomStates.Exists(saved => saved.type == room.type)));
+            levelState = savedState;
             // Deferred by one callback so that objects whose Start runs after this one are
             // initialised before events are replayed.
             DelayedExecution.AddDelayedCallback(0f, LoadLevel, false, DelayedExecution.Mode.Normal);

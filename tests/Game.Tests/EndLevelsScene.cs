@@ -136,6 +136,82 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Level 06's condenser: its lever and handle (hinged, limits -30..30) with their lights, the control-panel
+        /// button at x = 2, a piston, the conveyor belt (along z, a box lying on it), the canisters, the crane, the
+        /// elevator (Factory's) and the warning lights of batches 1 and 2.
+        /// </summary>
+        public sealed class Condenser
+        {
+            public Level06Event_Condenser Event;
+            public HingeJoint Lever, Handle;
+            public GameObject LeverLight;
+            public Light[] WarningLights = new Light[2];
+            public Animation Piston;
+            public ConveyorBeltController Belt;
+            public Rigidbody Box;
+            public Factory Factory;
+
+            public static Condenser Build()
+            {
+                var c = new Condenser();
+                c.Factory = Factory.Build();
+                for (int batch = 1; batch <= 2; batch++)
+                {
+                    var warning = EarlyLevelsScene.Inactive("Warning Light " + batch);
+                    c.WarningLights[batch - 1] = Scene.Add<Light>("Light", warning.transform);
+                    c.WarningLights[batch - 1].enabled = false;
+                    warning.AddComponent<Level06Event01_WarningLight>().Set("batch", batch).Set("lights", new[] { c.WarningLights[batch - 1] });
+                    warning.SetActive(true);
+                }
+                var pistonGo = EarlyLevelsScene.Inactive("Piston");
+                c.Piston = pistonGo.AddComponent<Animation>();
+                c.Piston.clip = PlayerRig.Clip("Piston_Stomp", 2f);
+                c.Piston.clip.wrapMode = WrapMode.Loop;
+                c.Piston.AddClip(c.Piston.clip, c.Piston.clip.name);
+                var piston = pistonGo.AddComponent<Level06_Piston>();
+                pistonGo.SetActive(true);
+                var beltGo = EarlyLevelsScene.Inactive("Conveyor Belt");
+                beltGo.transform.position = new Vector3(10f, 0.5f, -10f);
+                beltGo.AddComponent<BoxCollider>().size = new Vector3(1f, 0.2f, 6f);
+                c.Belt = beltGo.AddComponent<ConveyorBeltController>();
+                beltGo.SetActive(true);
+                c.Box = InteractionScene.Prop("Box on belt", new Vector3(10f, 0.65f, -10f), Vector3.one * 0.2f);
+
+                var go = EarlyLevelsScene.Inactive("Condenser");
+                c.Event = go.AddComponent<Level06Event_Condenser>();
+                var panel = EarlyLevelsScene.New(c.Event, "controlPanel");
+                c.Lever = Hinged("Condenser Lever", new Vector3(-20f, 1f, -20f));
+                c.Handle = Hinged("Condenser Handle", new Vector3(-20f, 1f, -22f));
+                c.LeverLight = Scene.Object("Lever Light");
+                panel.Set("button", Button("Condenser Button", 2f)).Set("lever", c.Lever.GetComponent<RotationalLever>())
+                    .Set("handle", c.Handle.GetComponent<RotationalLever>()).Set("leverLight", c.LeverLight)
+                    .Set("handleLights", new List<GameObject> { Scene.Object("Handle Light 1"), Scene.Object("Handle Light 2") });
+                var canisters = Animation("Canisters", "Canisters_Move");
+                c.Event.Set("crane", Animation("Crane", "Crane_Move")).Set("canisters", canisters).Set("preSolvedLights", Scene.Object("Pre-solved Lights"))
+                    .Set("elevator", c.Factory.Elevator).Set("pistons", new List<Level06_Piston> { piston })
+                    .Set("conveyorBelts", new List<ConveyorBeltController> { c.Belt }).Set("gameObjectsToEnableOnComplete", new GameObject[0])
+                    .Set("audioBelt", EarlyLevelsScene.Ambience("Belt", false));
+                foreach (var field in new[] { "audioStart", "audioMachine", "audioStop", "audioBeltStop", "audioBeltStart", "audioCanisterClunk1", "audioCanisterClunk2" })
+                {
+                    c.Event.Set(field, EarlyLevelsScene.Sound(field));
+                }
+                go.SetActive(true);
+                return c;
+            }
+
+            static HingeJoint Hinged(string name, Vector3 at)
+            {
+                var body = InteractionScene.Prop(name, at, Vector3.one * 0.2f);
+                body.gameObject.SetActive(false);
+                var hinge = body.gameObject.AddComponent<HingeJoint>();
+                hinge.limits = new JointLimits { min = -30f, max = 30f };
+                body.gameObject.AddComponent<RotationalLever>();
+                body.gameObject.SetActive(true);
+                return hinge;
+            }
+        }
+
+        /// <summary>
         /// Level 06 as its loader holds it (with the inventory of its two items): the forest intro, the hub's teleport
         /// destination, the kid-room spawn point and the hub checkpoint at z 5.
         /// </summary>
@@ -179,6 +255,262 @@ namespace Game.Tests
             lamp.gameObject.AddComponent<Light>().enabled = false;
             lamp.gameObject.AddComponent<AudioSource>().clip = new AudioClip { name = name + " hum", length = 1f };
             return lamp;
+        }
+
+        /// <summary>
+        /// The hub as LevelHub_Load holds it, for a player who last completed the given level: each of its four
+        /// entries with a post-level object, the key item brought from its level (fragments 1 to 3, the toy
+        /// elephant), a pipe object (hidden) and, from the second on, a locked main door; the input machine at
+        /// x = 0 (the deposit body, its pipe door and crank, the exit door) and the two door buttons (the player's
+        /// at x = 2, teddy's at x = 4).
+        /// </summary>
+        public sealed class Hub
+        {
+            public static readonly InventoryItem[] Items = { InventoryItem.Level1Fragment, InventoryItem.Level2Fragment, InventoryItem.Level3Fragment, InventoryItem.Level4ToyElephant };
+            public PlayerRig Rig;
+            public LevelHub_Load Load;
+            public GameObject[] PostLevelObjects = new GameObject[4], Pipes = new GameObject[4];
+            public DoorBehaviour[] Doors = new DoorBehaviour[4];
+            public LevelHub_InputMachine Machine;
+            public HingeJoint PipeDoor, Crank;
+            public GameObject Blocker;
+            public LevelHub_DoorButtons Buttons;
+
+            public static Hub Build(GameLevel completed)
+            {
+                var h = new Hub();
+                h.Rig = Levels34Scene.Level("LevelHub", Items);
+                h.Rig.Player.GetComponent<Animation>().AddClip(PlayerRig.Clip("Kid_PutInPipe", 2f), "Kid_PutInPipe");
+                var progress = GameProgress.currentProgress;
+                progress.currentLevel = completed;
+                progress.CompleteCurrentLevel();
+
+                var loaderGo = EarlyLevelsScene.Inactive("Hub Loader");
+                h.Load = loaderGo.AddComponent<LevelHub_Load>();
+                string[] entries = { "firstEntrySetup", "secondEntrySetup", "thirdEntrySetup", "fourthEntrySetup" };
+                for (int i = 0; i < 4; i++)
+                {
+                    var entry = EarlyLevelsScene.New(h.Load, entries[i]);
+                    h.PostLevelObjects[i] = Scene.Object("After level " + (i + 1));
+                    h.Pipes[i] = EarlyLevelsScene.Inactive("Pipe " + (i + 1));
+                    entry.Set("postLevelObjects", new[] { h.PostLevelObjects[i] }).Set("inventoryItemFromPreviousLevel", Items[i]).Set("pipeObject", h.Pipes[i]);
+                    if (i > 0)
+                    {
+                        h.Doors[i] = EarlyLevelsScene.Door("Main door " + (i + 1), new Vector3(-10f * i, 1f, 20f), 0f, true);
+                        entry.Set("mainDoor", h.Doors[i]);
+                    }
+                }
+
+                // The input machine: what the player drops the item in, its pipe door and crank, the exit.
+                Scene.Object("InputMachine").AddComponent<MeshCollider>();
+                Scene.Object("Anti Player Collider").AddComponent<CapsuleCollider>();
+                var machineGo = EarlyLevelsScene.Inactive("Input Machine");
+                var deposit = Button("Deposit", 0f);
+                var hand = Scene.Object("Kid Hand", h.Rig.Player.transform);
+                var inputObjects = System.Array.CreateInstance(typeof(LevelHub_InputMachine).GetNestedType("MachineInputObject", System.Reflection.BindingFlags.NonPublic), 4);
+                for (int i = 0; i < 4; i++)
+                {
+                    var item = System.Activator.CreateInstance(inputObjects.GetType().GetElementType());
+                    item.Set("obj", Scene.Object("Machine " + Items[i]));
+                    inputObjects.SetValue(item, i);
+                }
+                var pipeDoor = EarlyLevelsScene.Door("Pipe door", new Vector3(0f, 2f, 3f));
+                pipeDoor.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+                h.PipeDoor = pipeDoor.GetComponent<HingeJoint>();
+                var crankBody = InteractionScene.Prop("Crank", new Vector3(3f, 2f, 3f), Vector3.one * 0.3f);
+                crankBody.gameObject.SetActive(false);
+                h.Crank = crankBody.gameObject.AddComponent<HingeJoint>();
+                crankBody.gameObject.AddComponent<MeshRenderer>();
+                var limits = crankBody.gameObject.AddComponent<HingeJointExtendedLimits>().Set("maxAngle", 720f);
+                var crank = crankBody.gameObject.AddComponent<RotatableCrank>();
+                crank.crank = crankBody;
+                crank.Set("crankForward", crankBody.transform).Set("lookAtPoint", crankBody.transform);
+                crankBody.gameObject.SetActive(true);
+                h.Blocker = Scene.Object("Exit Blocker");
+                h.Blocker.AddComponent<BoxCollider>();
+                var exitLight = Scene.Add<Light>("Exit Light");
+                exitLight.gameObject.AddComponent<LightShafts>();
+                var exit = EarlyLevelsScene.New(machineGo.AddComponent<LevelHub_InputMachine>(), "exitObjects");
+                exit.Set("doorAnimation", Animation("Exit Door", "Exit_Open")).Set("blocker", h.Blocker).Set("exitLight", exitLight)
+                    .Set("exitParticles", Scene.Add<ParticleSystem>("Exit Particles"));
+                h.Machine = machineGo.GetComponent<LevelHub_InputMachine>();
+                h.Machine.Set("hubLoad", h.Load).Set("inputObjects", inputObjects).Set("_itemStoredEffect", Scene.Object("Stored Effect"))
+                    .Set("_itemStoredEffectPosition", machineGo.transform).Set("objectInMachinePosition", machineGo.transform)
+                    .Set("kidHandPosition", hand).Set("pipeMachineDoor", pipeDoor).Set("pipeMachineDoorJoint", h.PipeDoor)
+                    .Set("pipeMachineCrank", crank).Set("pipeMachineCrankLimits", limits);
+                var steam = EarlyLevelsScene.New(h.Machine, "steamParticles");
+                foreach (var field in new[] { "steamParticleDoorClosed", "steamParticlePipe1", "steamParticlePipe2", "steamParticlePipe3", "steamParticlePipe4" })
+                {
+                    steam.Set(field, EarlyLevelsScene.Inactive(field));
+                }
+                var deposited = (LevelHub_Load.ImaginationEvent)h.Machine.Get("imaginationObject");
+                deposited.kidClip = h.Rig.Player.GetComponent<Animation>().GetClip("Kid_PutInPipe");
+                deposited.depositItemCollider = deposit;
+
+                // The door buttons, under their covers.
+                var buttonsGo = EarlyLevelsScene.Inactive("Door Buttons");
+                h.Buttons = buttonsGo.AddComponent<LevelHub_DoorButtons>();
+                h.Buttons.playerButton = HubButton("Player Button", 2f);
+                h.Buttons.teddyButton = HubButton("Teddy Button", 4f);
+                EarlyLevelsScene.New(h.Buttons, "audio");
+                h.Machine.Set("_doorButtons", h.Buttons);
+
+                foreach (var go in new[] { loaderGo, machineGo, buttonsGo })
+                {
+                    go.SetActive(true);
+                }
+                return h;
+            }
+
+            static HubButton HubButton(string name, float x)
+            {
+                var body = Button(name, x);
+                body.gameObject.SetActive(false);
+                var button = body.gameObject.AddComponent<HubButton>().Set("_hubButtonCover", Scene.Add<Animator>(name + " Cover"))
+                    .Set("_audioOnPress", new PlayerAudioSource[0]).Set("_audioOnUnpress", new PlayerAudioSource[0])
+                    .Set("_enabledOnActivated", new[] { Scene.Object(name + " Lamp") }).Set("_disabledOnActivated", new GameObject[0]);
+                body.gameObject.SetActive(true);
+                return button;
+            }
+        }
+
+        /// <summary>
+        /// The hub's imagination sphere at x = -6 through its manager: two imagination doors (hidden), the key
+        /// (a body with a renderer, copied when it appears), the deposit pipe (ItemPipe and its particle
+        /// attractor) and the teddy light's cone trigger, a 1 m box at the given position.
+        /// </summary>
+        public static ImaginationSphere Sphere(Vector3 coneAt)
+        {
+            var sphereBody = Button("Imagination Sphere", -6f);
+            sphereBody.gameObject.SetActive(false);
+            var sphere = sphereBody.gameObject.AddComponent<ImaginationSphere>();
+            sphere.onSummonKeyParticles = Scene.Add<ParticleSystem>("On Summon Key");
+            var doors = new List<GameObject>();
+            for (int i = 0; i < 2; i++)
+            {
+                var door = Bulb("Imagination Door " + i).gameObject;
+                door.SetActive(false);
+                doors.Add(door);
+            }
+            var key = Levels34Scene.Target("Imagination Key", new Vector3(0f, -50f, 0f));
+            Bulb("Key Mesh", key.transform);
+            var pipeGo = EarlyLevelsScene.Inactive("Deposit Pipe");
+            pipeGo.AddComponent<ParticleAttractor>().emitter = Scene.Add<ParticleSystem>("Pipe Particles");
+            pipeGo.AddComponent<ItemPipe>();
+            pipeGo.SetActive(true);
+            var cone = EarlyLevelsScene.Zone<ConeTrigger>("Teddy Light Cone", coneAt, 1f);
+            cone.gameObject.SetActive(true);
+            var managerGo = EarlyLevelsScene.Inactive("Imagination Sphere Manager");
+            var manager = managerGo.AddComponent<ImaginationSphereManager>();
+            manager.Set("sphere", sphere).Set("attractor", sphereBody.gameObject.AddComponent<ParticleAttractor>())
+                .Set("summonedKeyParticles", Scene.Add<ParticleSystem>("Summoned Key")).Set("teddyLightTrigger", cone)
+                .Set("events", new List<ImaginationSphereManager.ImaginationSphereEvent> { new ImaginationSphereManager.ImaginationSphereEvent
+                {
+                    imaginationKeyObject = key.gameObject, depositPipe = pipeGo, imaginationObjects = doors,
+                } });
+            managerGo.SetActive(true);
+            sphereBody.gameObject.SetActive(true);
+            return sphere;
+        }
+
+        /// <summary>
+        /// The bonus level as LevelDLCSerialization holds it: the basement doll event (its trigger around the
+        /// player's start, the doll at x = 0, a lamp it lights when solved), the other four doll events standing idle
+        /// (disabled), the basement's mood switcher (a scary and a cozy light), the area manager and the loader.
+        /// </summary>
+        public sealed class DollHouse
+        {
+            public PlayerRig Rig;
+            public LevelDLCSerialization Saver;
+            public LevelDLC_Event_Doll_Basement Basement;
+            public Rigidbody Doll;
+            public GameObject SolvedLamp;
+            public Light Scary, Cozy;
+
+            public static DollHouse Build()
+            {
+                var d = new DollHouse();
+                d.Rig = EarlyLevelsScene.Level(LevelNameConverter.LevelDlcName);
+                Scene.Add<AreaObjectsManager>("Areas");
+                IdleEvent<LevelDLC_Event_Doll_Attic>("Event Doll Attic", null);
+                IdleEvent<LevelDLC_Event_Doll_Kidroom>("Event Doll Kidroom", null);
+                IdleEvent<LevelDLC_Event_Doll_Kitchen>("Event Doll Kitchen", "Event Objects/Kitchen Icicles");
+                IdleEvent<LevelDLC_Event_Doll_Livingroom>("Event Doll Livingroom", "Event Objects/Icicles");
+
+                d.Doll = Button("Basement Doll", 0f);
+                d.SolvedLamp = EarlyLevelsScene.Inactive("Basement Lamp");
+                d.Basement = EarlyLevelsScene.Zone<LevelDLC_Event_Doll_Basement>("Event Doll Basement", new Vector3(0f, 1f, -0.5f), 1.5f)
+                    .Set("doll", d.Doll).Set("gameobjectsToEnableOnEventComplete", new[] { d.SolvedLamp });
+
+                var moodGo = EarlyLevelsScene.Inactive("Basement Mood");
+                var mood = moodGo.AddComponent<LevelDLC_Mood_Switcher>();
+                mood.thisRoomType = LevelDLCSerialization.RoomType.Basement;
+                d.Scary = Scene.Add<Light>("Scary Light", Scene.Object("Scary Lights").transform);
+                d.Cozy = Scene.Add<Light>("Cozy Light", Scene.Object("Cozy Lights").transform);
+                mood.scaryState = new LevelDLC_Mood_Switcher.State { lights = new List<Light> { d.Scary } };
+                mood.cozyState = new LevelDLC_Mood_Switcher.State { lights = new List<Light> { d.Cozy } };
+                mood.Set("audioHeatwave", EarlyLevelsScene.Sound("Heatwave")).Set("audioHeatamb", EarlyLevelsScene.Sound("Heat ambience"));
+
+                var saverGo = EarlyLevelsScene.Inactive("DLC Serialization");
+                d.Saver = saverGo.AddComponent<LevelDLCSerialization>();
+                foreach (var field in new[] { "objectsToEnableAfterAttic", "objectsToEnableAfterKidroom", "objectsToEnableAfterKitchen", "objectsToEnableAfterLivingroom", "objectsToEnableAfterBasement" })
+                {
+                    d.Saver.Set(field, new GameObject[0]);
+                }
+                foreach (var go in new[] { d.Basement.gameObject, moodGo, saverGo })
+                {
+                    go.SetActive(true);
+                }
+                return d;
+            }
+
+            /// <summary>
+            /// The bonus level's ending in the room at (0, 0, 5): the bunny doll to click at x = 0 (on its stand,
+            /// with its sobbing beside it), the mother who carries the kid away for her "Ending" clip of 4 s, the
+            /// snow and the fade, then the credits a second later.
+            /// </summary>
+            public static LevelDLC_Event_Ending Ending(PlayerRig rig)
+            {
+                rig.Player.GetComponent<Animation>().AddClip(PlayerRig.Clip("DLCending", 4f), "DLCending");
+                var stand = Scene.Object("Bunny Stand");
+                var bunny = Button("Bunny Doll", 0f);
+                bunny.transform.parent = stand.transform;
+                bunny.gameObject.AddComponent<Animator>();
+                var sob = EarlyLevelsScene.Zone<LevelDLC_Event_Ending_Bunny_Sob>("Bunny Sob", new Vector3(0f, 1f, 20f));
+                sob._bunnySob = EarlyLevelsScene.Sound("Sob");
+                sob._bunnyCold = EarlyLevelsScene.Sound("Cold");
+                sob.gameObject.SetActive(true);
+                var mom = Animation("Mom", "Ending");
+                mom.GetClip("Ending").length = 4f;
+                mom.gameObject.SetActive(false);
+                var ending = EarlyLevelsScene.Zone<LevelDLC_Event_Ending>("Ending", new Vector3(0f, 1f, 5f), 4f);
+                ending.Set("bunnyDoll", bunny).Set("momEndingAnimation", mom).Set("momEndingAnimationKidParent", Scene.Object("Kid Attach", mom.transform).transform)
+                    .Set("snowParticleSystemFollowingPlayer", Scene.Add<ParticleSystem>("Snow")).Set("snowParticleSystemAttachedToCamera", Scene.Add<ParticleSystem>("Camera Snow"))
+                    .Set("particleSystemsToStopWhenPlayerIsOutside", new ParticleSystem[0]).Set("objectsFollowingPlayerInSnowyIntro", Scene.Object("Snowy Intro").transform)
+                    .Set("endingDirectionalLight", Scene.Add<Light>("Ending Light")).Set("momEndOrientation", Scene.Object("Mom End").transform)
+                    .Set("momEndPositionY", Scene.Object("Mom End Y").transform).Set("blackPlaneForCameraFadeout", Bulb("Black Plane"))
+                    .Set("timeBeforeFadeout", 3f).Set("waitBeforeLoadingLevel", 1f).Set("_bunnySob", sob);
+                var audios = (LevelDLC_Event_Ending.AudioStuff)ending.Get("audios");
+                audios.ambOff01 = EarlyLevelsScene.Sound("Amb 1");
+                audios.ambOff02 = EarlyLevelsScene.Sound("Amb 2");
+                audios.musicChords = EarlyLevelsScene.Sound("Chords");
+                audios.musicMelody = EarlyLevelsScene.Sound("Melody");
+                audios.momEnding = EarlyLevelsScene.Sound("Mom");
+                audios.momEndingNorwegian = EarlyLevelsScene.Sound("Mom Norwegian");
+                ending.gameObject.SetActive(true);
+                return ending;
+            }
+
+            static void IdleEvent<T>(string name, string icicles) where T : Behaviour
+            {
+                var go = EarlyLevelsScene.Inactive(name);
+                if (icicles != null)
+                {
+                    Scene.Object(icicles.Split('/')[1], Scene.Object(icicles.Split('/')[0], go.transform).transform);
+                }
+                go.AddComponent<T>().enabled = false;
+                go.SetActive(true);
+            }
         }
 
         /// <summary>Puts the player at (x, 0, 0), facing the part there, and clicks it.</summary>

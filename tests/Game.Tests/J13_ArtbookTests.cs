@@ -47,7 +47,7 @@ namespace Game.Tests
             Assert.True(rig.Motor.canControl.NoneSet());
             Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception"));
         }
-    
+
         // The picture viewer opens on the picture clicked, pages through the whole wall from there, and Escape
         // closes it; the player's look then finds pictures again.
         [Fact]

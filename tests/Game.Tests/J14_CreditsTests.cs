@@ -52,7 +52,7 @@ namespace Game.Tests
             Driver.Run(1.5f);
             Assert.Equal("_MainMenu", Driver.LoadedLevel);
         }
-    
+
         // The intro credits show their names one after the other, each for its time and the gap after it.
         [Fact]
         public void IntroCreditsShowTheirNamesInTurn()

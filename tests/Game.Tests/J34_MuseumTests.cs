@@ -84,7 +84,7 @@ namespace Game.Tests
             Assert.Equal(1, Settings.PajamasType);
             Assert.Equal("MuseumSuit", PersistentSingleton<Pajamas>.Instance.KidSuit.mainTexture.name);
         }
-    
+
         // Without every level's drawings the chest stays locked, its pajama cannot be taken, and the options
         // offer only the base pajamas: the museum pajama cannot be worn.
         [Fact]
@@ -129,7 +129,7 @@ namespace Game.Tests
             ClickSelector("Default");
             Assert.Contains("Museum", Driver.GuiText);
         }
-    
+
         // Job: the commentary teddies show only while developer commentary is on; a clicked teddy says its lines
         // in order, each subtitle for its time and a pause after it.
         [Fact]
@@ -160,6 +160,35 @@ namespace Game.Tests
             Driver.Run(5f);
             Assert.Contains(TextScene.Shown(), t => t.StartsWith("Museum commentary, part 2."));
             Assert.DoesNotContain(TextScene.Shown(), t => t.StartsWith("Museum commentary, part 1."));
+        }
+
+        // The old ending's room loads its scene beside the museum; walking in fades out and starts that cutscene
+        // with the player at its start; when the cutscene reports its end the player is back in the museum.
+        [Fact]
+        public void TheOldEndingPlaysInItsSceneAndReturnsThePlayer()
+        {
+            var rig = Museum();
+            Level06_Hellge hellge = null;
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => hellge = MuseumScene.OldEndingScene();
+            var back = Scene.Object("Museum Return").transform;
+            back.position = new Vector3(-3f, 0f, 2f);
+            var room = EarlyLevelsScene.Zone<MuseumOldEndingSequence>("Old Ending Room", new Vector3(0f, 1f, 8f));
+            room.Set("_oldEndingScene", "Level06_OldEnding").Set("_playerReturnPosition", back);
+            room.gameObject.SetActive(true);
+            Driver.Run(0.5f);
+            Assert.NotNull(hellge);
+            Assert.Equal("LevelMuseum", Driver.LoadedLevel);
+
+            EarlyLevelsScene.WalkTo(rig, new Vector3(0f, 0f, 8f));
+            Driver.Run(2.5f);
+            Assert.Equal(new Vector3(15f, 0f, 15f), rig.Player.transform.position);
+            Driver.Run(1.5f);
+            Assert.True(hellge.hellge.activeSelf);
+
+            // The cutscene's last animation event.
+            hellge.TriggerEventOnComplete();
+            Assert.Equal(back.position, rig.Player.transform.position);
+            Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception"));
         }
     }
 }

@@ -151,6 +151,29 @@ namespace Game.Tests
             return unlocker;
         }
 
+        /// <summary>
+        /// The old ending's scene as it loads into the museum: the cutscene (Level06_Hellge, not starting on its own)
+        /// with the player's start in it and what its first seconds move (the creature, its mesh, the crib and the
+        /// crib's first path).
+        /// </summary>
+        public static Level06_Hellge OldEndingScene()
+        {
+            var go = Scene.Object("Old Ending");
+            go.SetActive(false);
+            var hellge = go.AddComponent<Level06_Hellge>();
+            hellge.startOnLoad = false;
+            hellge.playerStartPosition = Scene.Object("Old Ending Start").transform;
+            hellge.playerStartPosition.position = new Vector3(15f, 0f, 15f);
+            hellge.hellge = Scene.Object("Hellge");
+            hellge.hellge.AddComponent<Animation>().AddClip(PlayerRig.Clip("Hellge_TurningHandle", 35f), "Hellge_TurningHandle");
+            hellge.hellge.SetActive(false);
+            hellge.hellgeMesh = Scene.Add<SkinnedMeshRenderer>("Hellge Mesh").gameObject;
+            hellge.crib = Scene.Object("Crib");
+            hellge.cribPaths = new Level06_Hellge.CribPaths { path1 = Scene.Object("Crib Path 1") };
+            go.SetActive(true);
+            return hellge;
+        }
+
         public static string Counter(this ArtbookManager viewer)
         {
             return ((Text)viewer.Get("_currentPage")).text;

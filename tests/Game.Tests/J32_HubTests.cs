@@ -1,0 +1,152 @@
+using StandIn;
+using UnityEngine;
+using Xunit;
+using Hub = Game.Tests.EndLevelsScene.Hub;
+
+namespace Game.Tests
+{
+    public class J32_HubTests : EngineTest
+    {
+        // Job: back from level 02, the hub saves itself as the current level, opens the second entry (its objects
+        // shown, its door unlocked), shows the first level's pipe, and hands the player level 02's fragment.
+        [Fact]
+        public void TheHubOpensTheEntryOfTheLevelLastCompleted()
+        {
+            var h = Hub.Build(GameLevel.Level02);
+            Driver.Run(0.5f);
+            var saved = BootScene.Saved().gameProgress;
+            Assert.Equal(GameLevel.LevelHub, saved.currentLevel);
+            Assert.Equal(CheckpointIdentifier.None, saved.currentCheckpoint);
+            Assert.Equal(new[] { false, true, false, false }, System.Array.ConvertAll(h.PostLevelObjects, o => o.activeSelf));
+            Assert.Equal(new[] { true, false, false, false }, System.Array.ConvertAll(h.Pipes, o => o.activeSelf));
+            Assert.False(h.Doors[1].IsLocked);
+            Assert.True(h.Doors[2].IsLocked);
+            Assert.True(Inventory.HasItem(InventoryItem.Level2Fragment));
+            Assert.Equal(InventoryItem.Level2Fragment, h.Load.CurrentKeyObjectInventoryItem);
+        }
+
+        // Job: the input machine takes the fragment held in hand, shuts when its pipe door is closed, and once its
+        // crank has turned a full round sends the item down the pipes: the level's pipe appears and the door
+        // buttons open.
+        [Fact]
+        public void TheInputMachineTakesTheItemAndOpensTheButtonsAfterTheCrank()
+        {
+            var h = Hub.Build(GameLevel.Level02);
+            Driver.Run(0.5f);
+            h.Machine.EnableInputMachine();
+            Levels34Scene.TakeFromInventory();
+            EndLevelsScene.ClickAt(h.Rig, 0f);
+            Driver.Run(5f);
+            Assert.False(Inventory.HasItem(InventoryItem.Level2Fragment));
+            var door = h.PipeDoor.GetComponent<DoorBehaviour>();
+            Assert.False(door.IsLocked);
+
+            // The player swings the pipe door shut, then turns the crank round.
+            h.PipeDoor.angle = -118f;
+            Driver.Step(2);
+            Assert.True(door.IsLocked);
+            Assert.True(h.Crank.GetComponent<RotatableCrank>().IsUsable);
+            h.Crank.velocity = 100f;
+            var crankBody = h.Crank.GetComponent<Rigidbody>();
+            for (int i = 1; i <= 14; i++)
+            {
+                crankBody.angularVelocity = new Vector3(0f, 0f, 5f);
+                h.Crank.angle = Mathf.Repeat(30f * i + 180f, 360f) - 180f;
+                Driver.Run(0.03f);
+            }
+            Assert.False(h.Crank.GetComponent<RotatableCrank>().IsUsable);
+            Assert.True(h.Buttons.playerButton.IsCovered);
+            Driver.Run(5f);
+            Assert.True(h.Pipes[1].activeSelf);
+            Driver.Run(3.5f);
+            Assert.False(h.Buttons.playerButton.IsCovered);
+            Assert.False(h.Buttons.teddyButton.IsCovered);
+        }
+
+        // The deposit clicked with the fragment still in the inventory, not in hand, takes nothing.
+        [Fact]
+        public void TheMachineTakesNothingNotHeldInHand()
+        {
+            var h = Hub.Build(GameLevel.Level02);
+            Driver.Run(0.5f);
+            h.Machine.EnableInputMachine();
+            EndLevelsScene.ClickAt(h.Rig, 0f);
+            Driver.Run(5f);
+            Assert.True(Inventory.HasItem(InventoryItem.Level2Fragment));
+            Assert.False(h.Rig.Player.GetComponent<Animation>().IsPlaying("Kid_PutInPipe"));
+            Assert.True(h.Rig.Motor.canControl.NoneSet());
+        }
+
+        // The player's button pressed alone springs back up; with teddy's pressed first and the final activation
+        // allowed (as teddy's hub event does) it stays down, both count as pressed, and the exit opens.
+        [Fact]
+        public void BothDoorButtonsOpenTheExitButOneAloneSpringsBack()
+        {
+            var h = Hub.Build(GameLevel.Level02);
+            Driver.Run(1f);
+            h.Buttons.Ready();
+            Driver.Run(1f);
+            EndLevelsScene.ClickAt(h.Rig, 2f);
+            Driver.Run(0.3f);
+            EarlyLevelsScene.WalkTo(h.Rig, Vector3.zero);
+            Driver.Run(1.5f);
+            Assert.False(h.Buttons.playerButton.Pressed);
+
+            h.Buttons.AllowFinalActivation = true;
+            h.Buttons.playerButton.StayPressed = true;
+            h.Buttons.PressTeddyButton(true);
+            Driver.Run(1f);
+            EndLevelsScene.ClickAt(h.Rig, 2f);
+            Driver.Run(1f);
+            Assert.True(h.Buttons.BothButtonsActivated);
+
+            h.Machine.ActivateExitVoid();
+            Driver.Run(4f);
+            Assert.False(h.Blocker.GetComponent<Collider>().isTrigger);
+            Driver.Run(2f);
+            Assert.True(h.Blocker.GetComponent<Collider>().isTrigger);
+            Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception"));
+        }
+
+        // Job: the imagination sphere clicked shows its doors, fades them and itself away and makes the key; the key
+        // comes alive once teddy's light has been on it three seconds without a break, and once picked up the
+        // deposit pipe takes over.
+        [Fact]
+        public void TheSphereMakesTheKeyWhichTeddysLightWakesForThePipe()
+        {
+            var rig = EarlyLevelsScene.Level("LevelHub");
+            var sphere = EndLevelsScene.Sphere(new Vector3(0f, 20f, 0f));
+            var coneBox = Object.FindObjectOfType<ConeTrigger>().transform;
+            Driver.Run(0.5f);
+            EndLevelsScene.ClickAt(rig, -6f);
+            Driver.Run(0.5f);
+            Assert.True(sphere.imaginationObjects.TrueForAll(d => d.activeSelf));
+            Driver.Run(6f);
+            Assert.False(sphere.GetComponent<Renderer>().enabled);
+            Driver.Run(4f);
+            var key = sphere.GetComponentInChildren<ImaginationObject>();
+            Assert.NotNull(key);
+
+            // Teddy's light on the key for two seconds, away, then on it again: only an unbroken three seconds
+            // wake it.
+            coneBox.position = sphere.transform.position;
+            Driver.Run(2f);
+            coneBox.position = new Vector3(0f, 20f, 0f);
+            Driver.Run(0.5f);
+            coneBox.position = sphere.transform.position;
+            Driver.Run(2f);
+            var body = key.GetComponent<Rigidbody>();
+            Assert.False(body.useGravity);
+            for (int i = 0; i < 100 && !body.useGravity; i++)
+            {
+                Driver.Step();
+            }
+            Assert.True(body.useGravity);
+
+            EarlyLevelsScene.Click();
+            Driver.Run(0.2f);
+            Assert.False(key.gameObject.activeSelf);
+            Assert.True(Object.FindObjectOfType<ItemPipe>().enabled);
+        }
+    }
+}
