@@ -1,0 +1,256 @@
+using StandIn;
+using UnityEngine;
+using UnityEngine.AI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class J26_Level00Tests : EngineTest
+    {
+        PlayerRig rig;
+        Rigidbody gift;
+        GameObject toppledGift;
+        DoorBehaviour lid;
+        Level00_TeddyChest chest;
+        AgentMecanimTeddy teddy;
+        AmbiencePlayer teddyAmbience;
+        GameObject laughTrigger;
+
+        /// <summary>The kid room: the gift's two zones, the locked teddy chest and the teddy in it.</summary>
+        void KidRoom()
+        {
+            rig = EarlyLevelsScene.Level("Level00");
+            gift = InteractionScene.Prop("Gift", new Vector3(2f, 0.2f, 3f), Vector3.one * 0.3f);
+            var shake = EarlyLevelsScene.Zone<Level00_GiftShake>("Gift shake", new Vector3(0f, 1f, 3f));
+            shake.Set("teddyGift", gift).Set("audioCalmAmbient", EarlyLevelsScene.Sound("Calm")).Set("audioTeddyGift", EarlyLevelsScene.Sound("Gift"));
+            shake.gameObject.SetActive(true);
+
+            toppledGift = EarlyLevelsScene.Inactive("Gift toppled");
+            var topple = EarlyLevelsScene.Zone<Level00_GiftTopple>("Gift topple", new Vector3(0f, 1f, 6f));
+            topple.Set("gameobjectsToEnable", new[] { toppledGift }).Set("gameobjectsToDisable", new[] { gift.gameObject });
+            topple.Set("audioGiftTopple", EarlyLevelsScene.Sound("Topple"));
+            topple.gameObject.SetActive(true);
+
+            lid = EarlyLevelsScene.Door("Chest lid", new Vector3(-3f, 0.5f, 6f), lockedWithKey: true);
+            teddy = MonsterScene.Teddy(-3f, 6f);
+            teddy.gameObject.AddComponent<MotherHeadLook>();
+            var follow = Scene.Add<LevelHub_TeddyFollow>("Teddy follow");
+            follow.teddyRB = teddy.GetComponent<Rigidbody>();
+            follow.teddyLocomotion = teddy.GetComponent<AgentLocomotion>();
+            follow.teddyBackMesh = Scene.Object("Teddy back", rig.Player.transform).AddComponent<SkinnedMeshRenderer>();
+            var closet = EarlyLevelsScene.Zone<Level00_ScaryCloset>("Scary closet", new Vector3(10f, 1f, 0f));
+            closet.gameObject.SetActive(true);
+            laughTrigger = Scene.Object("Teddy laugh trigger");
+            teddyAmbience = EarlyLevelsScene.Ambience("Teddy ambience", false);
+
+            var go = EarlyLevelsScene.Inactive("Teddy chest event");
+            chest = go.AddComponent<Level00_TeddyChest>();
+            chest.Set("copyTransformTarget", toppledGift.transform).Set("chestLid", lid).Set("scaryClosetEvent", closet);
+            chest.Set("teddyRB", follow.teddyRB).Set("teddymecanim", teddy).Set("teddynav", teddy.GetComponent<NavMeshAgent>());
+            chest.Set("teddyLocomotion", follow.teddyLocomotion).Set("teddyfollow", follow).Set("teddyLaughFromChestTrigger", laughTrigger);
+            foreach (var sound in new[] { "chestUnlock", "audioHint", "audioMinor", "audioMajor" })
+            {
+                chest.Set(sound, EarlyLevelsScene.Sound(sound));
+            }
+            chest.Set("ambTeddy", teddyAmbience).Set("ambRoom", EarlyLevelsScene.Ambience("Room ambience", true));
+            go.SetActive(true);
+            Driver.Step(2);
+        }
+
+        void OpenLid()
+        {
+            lid.transform.rotation = Quaternion.Euler(-40f, 0f, 0f);
+            Driver.Step(2);
+        }
+
+        [Fact]
+        public void TheGiftShakesAndTopplesThenTheChestUnlocksAndOpeningItFindsTheTeddy()
+        {
+            KidRoom();
+            Assert.False(teddy.gameObject.activeSelf);
+            Assert.False(laughTrigger.activeSelf);
+
+            EarlyLevelsScene.WalkTo(rig, new Vector3(0f, 0f, 3f));
+            Driver.Run(3f);
+            Assert.Equal(0.2f, gift.position.y, 3);
+            Driver.Run(1f);
+            Assert.True(gift.position.y > 0.3f, "the gift hops");
+
+            EarlyLevelsScene.WalkTo(rig, new Vector3(0f, 0f, 6f));
+            Driver.Step(2);
+            Assert.True(toppledGift.activeSelf);
+            Assert.False(gift.gameObject.activeSelf);
+            Assert.False(lid.IsLockedWithKey);
+            Assert.False(lid.GetComponent<Rigidbody>().isKinematic);
+            Assert.True(teddy.gameObject.activeSelf);
+            Assert.True(laughTrigger.activeSelf);
+            Assert.False(chest.foundTeddy);
+
+            OpenLid();
+            Assert.True(chest.foundTeddy);
+            Assert.True(teddyAmbience.IsActive);
+            Assert.Equal(0.5f, teddy.GetComponent<CapsuleCollider>().height);
+        }
+
+        [Fact]
+        public void TheChestOpenedBeforeTheGiftFellFindsNoTeddy()
+        {
+            KidRoom();
+            OpenLid();
+            Driver.Run(1f);
+            Assert.False(chest.giftChecked);
+            Assert.False(chest.foundTeddy);
+            Assert.False(teddyAmbience.IsActive);
+            Assert.False(teddy.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ClosingTheClosetDoorsTakesThePlayerToTheHallwayClosetWhoseOpeningStartsTheEnding()
+        {
+            rig = EarlyLevelsScene.Level("Level00");
+            var kidDoors = new[] { EarlyLevelsScene.Door("Closet door L", new Vector3(9.5f, 1f, 1.2f), 45f), EarlyLevelsScene.Door("Closet door R", new Vector3(10.5f, 1f, 1.2f), -45f) };
+            var hallwayDoor = EarlyLevelsScene.Door("Hallway closet door", new Vector3(0f, 1f, -11.2f));
+            var kidCloset = Scene.Object("Kid room closet");
+            kidCloset.transform.position = new Vector3(10f, 0f, 0f);
+            var hallwayCloset = Scene.Object("Hallway closet");
+            hallwayCloset.transform.position = new Vector3(0f, 0f, -10f);
+            var closetBack = Scene.Object("Closet back");
+            var hallwayBack = EarlyLevelsScene.Inactive("Hallway closet back");
+            var nextLevel = EarlyLevelsScene.Inactive("Load Level01");
+            var cinematic = Scene.Add<Level00Cinematic_Intro>("Cinematic").Set("playIntro", false).Set("part3Duration", 2f);
+            cinematic.Set("activateAfterPart3", new[] { nextLevel });
+
+            var mom = EarlyLevelsScene.Zone<Level00_MomCloset>("Mom closet", new Vector3(0f, 1f, -10f));
+            mom.Set("doorsNeededToBeOpened", new[] { hallwayDoor }).Set("endingCinematic", cinematic).Set("closetBack", hallwayBack);
+            var scary = EarlyLevelsScene.Zone<Level00_ScaryCloset>("Scary closet", new Vector3(10f, 1f, 0f));
+            var voice = EarlyLevelsScene.New(scary, "voice");
+            foreach (var line in new[] { "teddyShutDoorsCompletely", "teddyGoodThisWillDo", "teddyHopeNoMonsters", "teddyIfYoureScaredHug" })
+            {
+                voice.Set(line, "VA_00_Teddy_14d");
+            }
+            scary.Set("doorsNeededToBeClosed", kidDoors).Set("kidRoomCloset", kidCloset.transform).Set("hallwayCloset", hallwayCloset.transform);
+            scary.Set("closetBack", closetBack.transform).Set("momClosetEvent", mom);
+            scary.gameObject.SetActive(true);
+            rig.Teddy.canBeUsed = false;
+            Driver.Step(2);
+
+            // The hallway closet opened first starts nothing.
+            hallwayDoor.transform.localEulerAngles = new Vector3(0f, 30f, 0f);
+            Driver.Run(1f);
+            Assert.True(hallwayDoor.IsOpen);
+            Assert.False(mom.EventCompleted);
+            hallwayDoor.transform.localEulerAngles = Vector3.zero;
+
+            EarlyLevelsScene.WalkTo(rig, new Vector3(10.2f, 0f, 0.3f));
+            Driver.Run(1f);
+            Assert.True(Vector3.Distance(new Vector3(10.2f, 0f, 0.3f), rig.Player.transform.position) < 0.05f, rig.Player.transform.position.ToString("F4"));
+
+            foreach (var door in kidDoors)
+            {
+                door.transform.localEulerAngles = Vector3.zero;
+            }
+            Driver.Step(3);
+            Assert.True(Vector3.Distance(new Vector3(-0.2f, 0f, -10.3f), rig.Player.transform.position) < 0.01f);
+            Assert.False(closetBack.activeSelf);
+            Assert.True(mom.gameObject.activeSelf);
+            Driver.Run(10f);
+            Assert.True(rig.Teddy.canBeUsed);
+
+            hallwayDoor.transform.localEulerAngles = new Vector3(0f, 30f, 0f);
+            Driver.Run(0.5f);
+            Assert.True(mom.EventCompleted);
+            Assert.True(hallwayBack.activeSelf);
+            Assert.False(nextLevel.activeSelf);
+            Driver.Run(2f);
+            Assert.True(nextLevel.activeSelf);
+        }
+
+        [Fact]
+        public void ClickingTheToyTrainRunsItForItsTimeThenItStops()
+        {
+            rig = EarlyLevelsScene.Level("Level00");
+            var train = InteractionScene.Prop("Train", new Vector3(3f, 0.2f, 3f), Vector3.one * 0.3f);
+            train.isKinematic = true;
+            var particles = EarlyLevelsScene.Inactive("Train particles");
+            var go = EarlyLevelsScene.Inactive("Train button");
+            go.transform.position = new Vector3(0f, 1.1f, 0.45f);
+            go.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            var button = Scene.Object("Button mesh", go.transform).AddComponent<MeshRenderer>();
+            var toy = go.AddComponent<Level00_ToyTrain>();
+            var ambience = EarlyLevelsScene.Ambience("Train ambience", true);
+            toy.Set("train", train).Set("trainParticles", particles).Set("buttonMesh", button).Set("buttonInteractableMaterial", new Material((Shader)null));
+            toy.Set("choChoo", EarlyLevelsScene.Sound("ChooChoo")).Set("trainAmb", ambience);
+            go.SetActive(true);
+            Driver.Step(2);
+            Assert.False(ambience.IsActive);
+
+            EarlyLevelsScene.Click();
+            Assert.True(toy.trainRunning);
+            Assert.True(particles.activeSelf);
+            Assert.True(ambience.IsActive);
+            Driver.Run(1f);
+            Assert.NotEqual(Quaternion.identity, train.rotation);
+
+            Driver.Run(2.5f);
+            Assert.False(toy.trainRunning);
+            Assert.False(particles.activeSelf);
+            Assert.False(ambience.IsActive);
+        }
+
+        [Fact]
+        public void TheMotherPicksUpTheKidInReachPutsItInTheCribAndLeavesForTheNextLevel()
+        {
+            rig = EarlyLevelsScene.Level("Level00");
+            rig.Player.GetComponent<Animation>().AddClip(PlayerRig.Clip("Kid_Hangloose", 1f), "Kid_Hangloose");
+            rig.Camera.gameObject.AddComponent<MouseLook>().enabled = false;
+            var door = Scene.Object("Door").AddComponent<Animation>();
+            door.AddClip(PlayerRig.Clip("door_tutorial_outro", 1f), "door_tutorial_outro");
+            var crib = Scene.Object("Crib");
+            crib.transform.position = new Vector3(2f, 0f, 3.5f);
+            var outside = Scene.Object("Outside");
+            outside.transform.position = new Vector3(0f, 0f, 9f);
+            var nextLevel = EarlyLevelsScene.Inactive("Load next level");
+
+            var go = EarlyLevelsScene.Inactive("Motha");
+            var animation = go.AddComponent<Animation>();
+            foreach (var clip in new[] { "Motha_OpenDoor", "Motha_Walk", "Motha_Huk", "Motha_Pickup", "Motha_WalkCarryKid", "Motha_PutDownKid", "Motha_180", "Motha_Expression_cutie" })
+            {
+                animation.AddClip(PlayerRig.Clip(clip, 1f), clip);
+            }
+            var arm = Scene.Object("Arm", Scene.Object("Spine", go.transform).transform).transform;
+            var hands = EarlyLevelsScene.Inactive("Hands", arm);
+            hands.transform.localPosition = new Vector3(0f, 0.8f, 0.5f);
+            var reach = hands.AddComponent<BoxCollider>();
+            reach.isTrigger = true;
+            reach.size = Vector3.one * 0.6f;
+            hands.AddComponent<MothaTutorialPickupTrigger>();
+            hands.SetActive(true);
+            go.transform.position = new Vector3(0f, 0f, 3.5f);
+            go.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+            var mother = go.AddComponent<MothaTutorialEvent>();
+            mother.door = door.gameObject;
+            mother.player = rig.Player;
+            mother.walkToCribPosition = crib.transform;
+            mother.outOfDoorPosition = outside.transform;
+            mother.neck = arm;
+            mother.loadNextLevel = nextLevel;
+            go.SetActive(true);
+
+            Driver.Run(7f);
+            Assert.Null(rig.Player.transform.parent);
+            Driver.Run(3.5f);
+            Assert.Equal(hands.transform, rig.Player.transform.parent);
+            Assert.False(rig.Kid.enabled);
+            Assert.False(rig.Motor.enabled);
+
+            Driver.Run(6.5f);
+            Assert.Null(rig.Player.transform.parent);
+            Assert.True(Vector3.Distance(crib.transform.position, go.transform.position) < 0.1f);
+            Assert.True(Vector3.Distance(crib.transform.position, rig.Player.transform.position) < 1f);
+            Driver.Run(2f);
+            Assert.True(nextLevel.activeSelf);
+            Assert.True(go.transform.position.z > 4f, "the mother walks out");
+        }
+    }
+}
