@@ -19,9 +19,9 @@ public class LevelCCArea1_Feedback: MonoBehaviour {
     string version = string.Empty;
 
     void Start( ) {
-        // Only the macOS player uses a mounted-volume path. All other platforms keep the folder
-        // setting.
-        if (Application.platform == RuntimePlatform.OSXPlayer) {
+        // Without a folder setting, the macOS player uses a mounted-volume path and the other
+        // platforms the persistent data path.
+        if (pathName == string.Empty && Application.platform == RuntimePlatform.OSXPlayer) {
             pathName = @"/Volumes/Projects/Among The Sleep/Feedback/";
         } else if (pathName == string.Empty) {
             pathName = Application.persistentDataPath + "/";

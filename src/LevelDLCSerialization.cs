@@ -61,8 +61,8 @@ public class LevelDLCSerialization : LevelLoader
     public event Action<RoomType, RoomState, float> RoomStateChanged;
 
     /// <summary>
-    /// Reads from the room list filled in Awake; Find returns null for a type not in the list, so
-    /// reading .state would then throw.
+    /// Reads from the room list filled in Awake; a load keeps the default entry of every room the
+    /// save lacks, so every RoomType is found.
     /// </summary>
     public static RoomState GetRoomState(RoomType roomType)
     {

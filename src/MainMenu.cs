@@ -1395,7 +1395,7 @@ public class MainMenu : VRGUI
 			//if the language match, check which control scheme is used and grab the proper loadingscreen
 			if(screen.language.CompareTo(language) == 0)
 			{
-				if(Settings.UseJoystick == false || Settings.ConnectedController == Settings.ControllerType.XBOX)
+				if(Settings.UseJoystick == false || Settings.ConnectedController == Settings.ControllerType.NONE)
 				{
 					selectedLoadingScreen = screen.loadingScreenKeyboard;
 					finishedLoadingText = screen.finishedLoadingText;
