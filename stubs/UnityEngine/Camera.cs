@@ -1,5 +1,11 @@
 // Stand-in for UnityEngine's Camera: main, field of view, aspect and the projection maths; it renders nothing.
+// Each frame, after LateUpdate and before OnGUI, the driver runs the cameras' part of rendering (RenderAll):
+// - visibility: a Renderer that has a receiver on its GameObject is seen while it is enabled on an active object and
+//   its bounds touch the frustum planes (GeometryUtility) of an enabled camera whose cullingMask holds its layer; when
+//   that changes, OnBecameVisible or OnBecameInvisible goes to its GameObject's scripts;
+// - then every enabled camera, by depth, sends OnPreRender, then OnPostRender, to the enabled scripts on its GameObject.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -133,6 +139,77 @@ namespace UnityEngine
             m[2, 3] = -2f * f * n / (f - n);
             m[3, 2] = -1f;
             return m;
+        }
+
+        // The driver's render step (the header says the rules).
+        internal static void RenderAll()
+        {
+            var cameras = new List<Camera>();
+            var renderers = new List<Renderer>();
+            foreach (Component c in Engine.s_Components.ToArray())
+            {
+                Camera camera = c as Camera;
+                if ((object)camera != null && !camera.m_Destroyed && camera.isActiveAndEnabled)
+                {
+                    cameras.Add(camera);
+                }
+                Renderer renderer = c as Renderer;
+                if ((object)renderer != null && !renderer.m_Destroyed && HasVisibilityReceiver(renderer.m_GameObject))
+                {
+                    renderers.Add(renderer);
+                }
+            }
+            // A stable sort, as cameras of the same depth keep their order.
+            cameras = new List<Camera>(System.Linq.Enumerable.OrderBy(cameras, c => c.depth));
+            var planes = new List<Plane[]>();
+            foreach (Camera camera in cameras)
+            {
+                planes.Add(GeometryUtility.CalculateFrustumPlanes(camera));
+            }
+            foreach (Renderer renderer in renderers)
+            {
+                GameObject go = renderer.m_GameObject;
+                bool seen = false;
+                for (int i = 0; i < cameras.Count && !seen && renderer.enabled && go.activeInHierarchy; i++)
+                {
+                    seen = (cameras[i].cullingMask & (1 << go.layer)) != 0 && GeometryUtility.TestPlanesAABB(planes[i], renderer.bounds);
+                }
+                if (seen != renderer.m_Visible)
+                {
+                    renderer.m_Visible = seen;
+                    Messages.Send(go, seen ? "OnBecameVisible" : "OnBecameInvisible", null, false, SendMessageOptions.DontRequireReceiver);
+                }
+            }
+            foreach (Camera camera in cameras)
+            {
+                SendToEnabledScripts(camera, t => t.OnPreRender);
+                SendToEnabledScripts(camera, t => t.OnPostRender);
+            }
+        }
+
+        static bool HasVisibilityReceiver(GameObject go)
+        {
+            foreach (Component c in go.m_Components)
+            {
+                MessageTable t = c is MonoBehaviour ? MessageTable.For(c.GetType()) : null;
+                if (t != null && (t.OnBecameVisible != null || t.OnBecameInvisible != null))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        static void SendToEnabledScripts(Camera camera, Func<MessageTable, System.Reflection.MethodInfo> select)
+        {
+            foreach (Component c in camera.m_GameObject.m_Components.ToArray())
+            {
+                MonoBehaviour mb = c as MonoBehaviour;
+                if ((object)mb != null && !mb.m_Destroyed && mb.isActiveAndEnabled)
+                {
+                    Messages.Call(mb, select(MessageTable.For(mb.GetType())), null);
+                }
+            }
         }
 
         // Called by the driver's Reset: the static state of the rendering and audio stand-ins.

@@ -163,6 +163,9 @@ namespace StandIn
             // 6. LateUpdate
             ForEachBehaviour(t => t.LateUpdate, true);
 
+            // 6b. rendering: the renderers' visibility, then each camera's OnPreRender and OnPostRender
+            Guard(Camera.RenderAll);
+
             // 7. OnGUI
             Guard(() => GUIFrame.Run(ev => ForEachBehaviour(t => t.OnGUI, false, true)));
 

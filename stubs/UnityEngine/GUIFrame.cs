@@ -1,4 +1,6 @@
 // Stand-in for UnityEngine's IMGUI event loop: builds the frame's events for OnGUI and records the frame's text.
+// As in Unity, a key that goes down gives its KeyDown event (with its keyCode) before the KeyDown event (keyCode None)
+// that carries the character it typed.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -48,11 +50,6 @@ namespace UnityEngine
                     events.Add(new Event { type = EventType.KeyUp, keyCode = key });
                 }
             }
-            TypedThisFrame = Input.inputString ?? string.Empty;
-            foreach (char c in TypedThisFrame)
-            {
-                events.Add(new Event { type = EventType.KeyDown, keyCode = KeyCode.None, character = c });
-            }
             foreach (KeyCode key in Input.KeysDownThisFrame)
             {
                 if ((int)key >= (int)KeyCode.Mouse0 || key == KeyCode.None)
@@ -61,6 +58,11 @@ namespace UnityEngine
                 }
                 heldKeys.Add(key);
                 events.Add(new Event { type = EventType.KeyDown, keyCode = key, character = CharacterOf(key) });
+            }
+            TypedThisFrame = Input.inputString ?? string.Empty;
+            foreach (char c in TypedThisFrame)
+            {
+                events.Add(new Event { type = EventType.KeyDown, keyCode = KeyCode.None, character = c });
             }
             Vector3 mouse = Input.mousePosition;
             var mousePosition = new Vector2(mouse.x, Screen.height - mouse.y);

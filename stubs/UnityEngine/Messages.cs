@@ -21,6 +21,10 @@ namespace UnityEngine
         internal MethodInfo OnDestroy;
         internal MethodInfo OnApplicationQuit;
         internal MethodInfo OnLevelWasLoaded;
+        internal MethodInfo OnPreRender;
+        internal MethodInfo OnPostRender;
+        internal MethodInfo OnBecameVisible;
+        internal MethodInfo OnBecameInvisible;
 
         internal static MessageTable For(Type type)
         {
@@ -39,6 +43,10 @@ namespace UnityEngine
                 t.OnDestroy = Messages.Find(type, "OnDestroy", null);
                 t.OnApplicationQuit = Messages.Find(type, "OnApplicationQuit", null);
                 t.OnLevelWasLoaded = Messages.Find(type, "OnLevelWasLoaded", typeof(int));
+                t.OnPreRender = Messages.Find(type, "OnPreRender", null);
+                t.OnPostRender = Messages.Find(type, "OnPostRender", null);
+                t.OnBecameVisible = Messages.Find(type, "OnBecameVisible", null);
+                t.OnBecameInvisible = Messages.Find(type, "OnBecameInvisible", null);
                 s_Tables[type] = t;
             }
             return t;

@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine's Renderer family (MeshRenderer, SkinnedMeshRenderer, LineRenderer) and MeshFilter: materials and bounds, no drawing.
+// A renderer's OnBecameVisible/OnBecameInvisible come from the cameras' frustums each frame (rule in Camera.cs).
 using System.Collections.Generic;
 using UnityEngine.Rendering;
 
@@ -10,6 +11,8 @@ namespace UnityEngine
         internal MaterialPropertyBlock m_Block;
         internal bool m_HasBounds;
         internal Bounds m_Bounds;
+        // Seen by a camera at the last render step (Camera.RenderAll).
+        internal bool m_Visible;
 
         public bool enabled = true;
         public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
@@ -119,6 +122,7 @@ namespace UnityEngine
         {
             m_Materials = (Material[])((Renderer)original).m_Materials.Clone();
             m_Block = null;
+            m_Visible = false;
         }
     }
 

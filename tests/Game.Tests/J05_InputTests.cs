@@ -82,7 +82,9 @@ namespace Game.Tests
         {
             MenuScene.Level();
             RebindInOptions("W");
+            // Typed as a letter: the key goes down and its character is typed in the same frame.
             Driver.PressKey(KeyCode.S);
+            Driver.TypeText("s");
             Driver.Step(2);
             Assert.Equal(KeyCode.S, KeybindingsMapper.GetKeyCodeFromAction(Action.MoveForward));
             Assert.Equal(KeyCode.None, KeybindingsMapper.GetKeyCodeFromAction(Action.MoveBackward));

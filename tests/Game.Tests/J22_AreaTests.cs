@@ -19,6 +19,17 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>Counts the times its object is switched on.</summary>
+        public sealed class CountsEnables : MonoBehaviour
+        {
+            public int enables;
+
+            void OnEnable()
+            {
+                enables++;
+            }
+        }
+
         static GameObject Area(string name, bool active, params string[] children)
         {
             var area = new GameObject(name);
@@ -111,6 +122,25 @@ namespace Game.Tests
             Assert.True(hall.activeSelf);
             Assert.True(hall.transform.Find("Table").gameObject.activeSelf);
             Assert.False(cellar.activeSelf);
+        }
+
+        // A camera's EnableOnlyWhenRendering switches its targets on for each of its renders and off after it.
+        [Fact]
+        public void ACameraSwitchesItsTargetsOnOnlyWhileItRenders()
+        {
+            var model = Scene.Object("Item Model");
+            model.SetActive(false);
+            var switches = model.AddComponent<CountsEnables>();
+            var light = Scene.Add<Light>("Item Light");
+            var camera = Scene.Add<EnableOnlyWhenRendering>("InventoryCamera");
+            camera.targetGameObjects.Add(model);
+            camera.targetComponents.Add(light);
+
+            Driver.Step(5);
+
+            Assert.Equal(5, switches.enables);
+            Assert.False(model.activeSelf);
+            Assert.False(light.enabled);
         }
 
         [Fact]

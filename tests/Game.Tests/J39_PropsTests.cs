@@ -179,6 +179,43 @@ namespace Game.Tests
             Assert.True(stays.GetComponent<Rigidbody>().isKinematic);
         }
 
+        // The manager gives each point and spot light an occluder at the start; a light is lit only while the
+        // player's camera has its occluder in view.
+        [Fact]
+        public void LightsAreLitOnlyWhileTheirOccludersAreInView()
+        {
+            var player = InteractionScene.PlainPlayer(Vector3.zero);
+            var lamp = Scene.Add<Light>("Lamp");
+            lamp.transform.position = new Vector3(0f, 1f, 10f);
+            lamp.range = 2f;
+            var spot = Scene.Add<Light>("Spot");
+            spot.type = LightType.Spot;
+            spot.transform.position = new Vector3(0f, 1f, -10f);
+            GameObject Occluder(string name)
+            {
+                var prefab = Scene.Object(name);
+                prefab.transform.position = new Vector3(0f, -500f, 0f);
+                prefab.AddComponent<MeshRenderer>();
+                prefab.AddComponent<LightOcclusion>();
+                return prefab;
+            }
+            var manager = Scene.Add<LightOcclusionManager>("LightOcclusionManager");
+            manager.LightOcclusionMeshPrefab = Occluder("Light occluder mesh prefab");
+            manager.LightOcclusionBoxPrefab = Occluder("Light occluder box prefab");
+            Driver.Step(2);
+            Assert.True(lamp.enabled);
+
+            player.transform.Rotate(Vector3.up, 180f);
+            Driver.Step();
+            Assert.False(lamp.enabled);
+            Assert.True(spot.enabled);
+
+            player.transform.Rotate(Vector3.up, 180f);
+            Driver.Step();
+            Assert.True(lamp.enabled);
+            Assert.False(spot.enabled);
+        }
+
         // A flower lights when the player comes near, and lets the flowers within its light's range light from
         // farther away.
         [Fact]
