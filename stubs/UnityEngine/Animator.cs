@@ -1,4 +1,7 @@
 // Stand-in for UnityEngine's Animator (Mecanim): parameters round-trip; the current state is the last one played.
+// A state entered by Play or CrossFade ends once its clip has played through: its clip lasts 1 s, normalizedTime grows
+// by deltaTime × speed, and on the animator update after it reaches 1 the layer is in no named state, as a one-shot
+// state's exit leaves it (so code polling the state sees it up to normalizedTime 1).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -258,10 +261,15 @@ namespace UnityEngine
             m_StateTime = 0f;
         }
 
-        // The state's clip lasts 1 s: normalizedTime grows by deltaTime × speed.
+        // The state's clip lasts 1 s: normalizedTime grows by deltaTime × speed; a state played through ends.
         internal override void EngineUpdate(float deltaTime)
         {
-            if (m_State != null)
+            if (m_State != null && m_StateTime >= 1f)
+            {
+                m_State = null;
+                m_StateTime = 0f;
+            }
+            else if (m_State != null)
             {
                 m_StateTime += deltaTime * speed;
             }

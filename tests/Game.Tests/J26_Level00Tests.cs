@@ -15,6 +15,8 @@ namespace Game.Tests
         AgentMecanimTeddy teddy;
         AmbiencePlayer teddyAmbience;
         GameObject laughTrigger;
+        GameObject drawerHint;
+        Transform hideStart;
 
         /// <summary>The kid room: the gift's two zones, the locked teddy chest and the teddy in it.</summary>
         void KidRoom()
@@ -53,6 +55,9 @@ namespace Game.Tests
                 chest.Set(sound, EarlyLevelsScene.Sound(sound));
             }
             chest.Set("ambTeddy", teddyAmbience).Set("ambRoom", EarlyLevelsScene.Ambience("Room ambience", true));
+            drawerHint = Scene.Object("Drawer hint");
+            hideStart = MonsterScene.Point("Hide start", 2f, 2f).transform;
+            chest.Set("drawerHintText", drawerHint).Set("hideStartPos", hideStart);
             go.SetActive(true);
             Driver.Step(2);
         }
@@ -64,7 +69,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheGiftShakesAndTopplesThenTheChestUnlocksAndOpeningItFindsTheTeddy()
+        public void TheGiftShakesAndTopplesThenTheChestUnlocksAndOpeningItFindsTheTeddyWhoClimbsOutFollowsAndStartsItsGame()
         {
             KidRoom();
             Assert.False(teddy.gameObject.activeSelf);
@@ -90,6 +95,17 @@ namespace Game.Tests
             Assert.True(chest.foundTeddy);
             Assert.True(teddyAmbience.IsActive);
             Assert.Equal(0.5f, teddy.GetComponent<CapsuleCollider>().height);
+
+            // Each animation the teddy plays ends after its clip: it stands up, climbs out, says its name and follows.
+            var nav = teddy.GetComponent<NavMeshAgent>();
+            Assert.False(nav.enabled);
+            Driver.Run(5f);
+            Assert.True(nav.enabled);
+            Assert.True(teddy.transform.position.x > -2.5f, "the teddy follows the player");
+            Assert.True(drawerHint.activeSelf);
+            Driver.Run(10f);
+            Assert.False(drawerHint.activeSelf);
+            Assert.True(Vector3.Distance(hideStart.position, teddy.transform.position) < 0.5f, "the teddy walks to where its game starts");
         }
 
         [Fact]
