@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's Physics: queries against collider bounds (ray and sphere vs box), honouring layer
-// masks; the fixed step that moves rigidbodies and sends trigger and collision messages for overlapping bounds.
+// masks; the fixed step that moves rigidbodies, lets the joints hold, break and measure (Joints.cs says how), and
+// sends trigger and collision messages for overlapping bounds.
 using System;
 using System.Collections.Generic;
 
@@ -15,6 +16,7 @@ namespace UnityEngine
         private static readonly bool[] s_IgnoredLayers = new bool[32 * 32];
         private static readonly List<Collider> s_Colliders = new List<Collider>();
         private static readonly List<Rigidbody> s_Bodies = new List<Rigidbody>();
+        private static readonly List<Joint> s_Joints = new List<Joint>();
         private static readonly HashSet<object> s_Known = new HashSet<object>(ReferenceEqualityComparer.Instance);
         private static List<Contact> s_Contacts = new List<Contact>();
 
@@ -143,6 +145,14 @@ namespace UnityEngine
             }
         }
 
+        internal static void Register(Joint joint)
+        {
+            if (s_Known.Add(joint))
+            {
+                s_Joints.Add(joint);
+            }
+        }
+
         internal static void ResetStatics()
         {
             s_Gravity = DefaultGravity;
@@ -151,11 +161,13 @@ namespace UnityEngine
             Array.Clear(s_IgnoredLayers, 0, s_IgnoredLayers.Length);
             s_Colliders.Clear();
             s_Bodies.Clear();
+            s_Joints.Clear();
             s_Known.Clear();
             s_Contacts.Clear();
         }
 
-        // One fixed step: move the bodies, then send the trigger and collision messages of the overlaps.
+        // One fixed step: move the bodies, let the joints hold them, then send the trigger and collision messages of
+        // the overlaps.
         internal static void Step(float dt)
         {
             Prune();
@@ -164,6 +176,13 @@ namespace UnityEngine
                 if (body != null && body.gameObject.activeInHierarchy)
                 {
                     body.Integrate(dt, s_Gravity);
+                }
+            }
+            foreach (Joint joint in s_Joints.ToArray())
+            {
+                if (joint != null && joint.gameObject.activeInHierarchy)
+                {
+                    joint.Step(dt);
                 }
             }
             UpdateContacts();
@@ -376,6 +395,7 @@ namespace UnityEngine
         {
             s_Colliders.RemoveAll(c => { if (c == null) { s_Known.Remove(c); return true; } return false; });
             s_Bodies.RemoveAll(b => { if (b == null) { s_Known.Remove(b); return true; } return false; });
+            s_Joints.RemoveAll(j => { if (j == null) { s_Known.Remove(j); return true; } return false; });
         }
 
         // A touching pair of colliders as of the last step.

@@ -49,8 +49,9 @@ namespace Game.Tests
 
         /// <summary>
         /// Level 06's factory: two ovens (each hot after one burnt item), the oven master's control-panel button
-        /// (x = 0), the piston machine with its pistons, socket and lever, and the elevator (out of order until
-        /// the panel enables it) with its lever (x = 5) that takes it down one floor.
+        /// (x = 0), the piston machine with its pistons, lever, new socket and plug (x = -8, held in its first
+        /// socket by a joint that breaks past 20 N), and the elevator (out of order until the panel enables it) with
+        /// its lever (x = 5) that takes it down one floor.
         /// </summary>
         public sealed class Factory
         {
@@ -120,7 +121,8 @@ namespace Game.Tests
                     }
                     f.PistonAnimations.Add(piston);
                 }
-                var plug = InteractionScene.Prop("Plug", new Vector3(-10f, 1f, -5f), Vector3.one * 0.2f);
+                var plug = InteractionScene.Prop("Plug", new Vector3(-8f, 1.1f, 0.45f), Vector3.one * 0.2f, Tag.GravityGunPickup);
+                plug.gameObject.AddComponent<FixedJoint>().breakForce = 20f;
                 var socket = EarlyLevelsScene.Zone<Level06_Socket>("Socket", new Vector3(-5f, 1f, -5f), 0.5f).Set("target", plug);
                 socket.gameObject.SetActive(true);
                 f.Pistons = machineGo.AddComponent<Level06Event07_PistonMachine>();
@@ -320,6 +322,7 @@ namespace Game.Tests
                 var crankBody = InteractionScene.Prop("Crank", new Vector3(3f, 2f, 3f), Vector3.one * 0.3f);
                 crankBody.gameObject.SetActive(false);
                 h.Crank = crankBody.gameObject.AddComponent<HingeJoint>();
+                h.Crank.axis = Vector3.forward;
                 crankBody.gameObject.AddComponent<MeshRenderer>();
                 var limits = crankBody.gameObject.AddComponent<HingeJointExtendedLimits>().Set("maxAngle", 720f);
                 var crank = crankBody.gameObject.AddComponent<RotatableCrank>();

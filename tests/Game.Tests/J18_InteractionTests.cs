@@ -137,6 +137,8 @@ namespace Game.Tests
             var axle = Scene.Object("Crank forward");
             axle.transform.position = crank.position;
             crank.gameObject.SetActive(false);
+            crank.gameObject.AddComponent<HingeJoint>().axis = Vector3.forward;
+            var limits = crank.gameObject.AddComponent<HingeJointExtendedLimits>().Set("maxAngle", 720f);
             var handle = crank.gameObject.AddComponent<RotatableCrank>();
             handle.crank = crank;
             handle.Set("crankForward", axle.transform).Set("lookAtPoint", crank.transform);
@@ -153,6 +155,8 @@ namespace Game.Tests
                 Driver.Step();
             }
             Assert.True(Mathf.Abs(crank.angularVelocity.z) > 0.1f);
+            // Its extended limits count the few degrees the wheel has turned, the way it spins.
+            Assert.InRange(limits.CurrentAngle, -6f, -3f);
             Click(false);
             Assert.False(handle.isCrankBeingRotated);
         }

@@ -177,6 +177,45 @@ namespace Game.Tests
             Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception"));
         }
 
+        // Job: in the laundry room the player takes hold of the washing machine's plug and pulls it out of its
+        // socket: the machine stops and its door unlocks.
+        [Fact]
+        public void ThePlugPulledOutOfItsSocketStopsTheWashingMachineAndUnlocksItsDoor()
+        {
+            var rig = EarlyLevelsScene.Level("Level01");
+            var pickUp = PlayerRig.Clip("Kid_PickUpTeddyWash", 4f);
+            rig.Player.GetComponent<Animation>().AddClip(pickUp, pickUp.name);
+            var plug = InteractionScene.Prop("Plug", new Vector3(0f, 1.1f, 0.45f), Vector3.one * 0.2f, Tag.GravityGunPickup);
+            plug.gameObject.AddComponent<FixedJoint>();
+            var door = EarlyLevelsScene.Door("Washing machine door", new Vector3(5f, 0.5f, 5f), lockedWithKey: true);
+            var teddy = MonsterScene.Teddy(5f, 6f);
+            Scene.Add<SkinnedMeshRenderer>("Teddy mesh", teddy.transform);
+            var drum = EarlyLevelsScene.Sound("Washing machine");
+            var go = EarlyLevelsScene.Inactive("Washing machine event");
+            var washing = go.AddComponent<Level01Event04_Washing>();
+            washing.Set("plugJoint", plug.gameObject.AddComponent<JointBreakReporter>()).Set("wireEnd", Levels34Scene.Target("Wire end", new Vector3(0f, 0.5f, 2f)))
+                .Set("teddyMecanim", teddy).Set("teddyMeshOnKid", Scene.Add<SkinnedMeshRenderer>("Teddy on kid")).Set("pickUpTeddyAnimation", pickUp)
+                .Set("waterPuddle", Scene.Object("Puddle").transform).Set("teddyHangOutOfWashingMachineCollider", Scene.Add<CapsuleCollider>("Teddy hanging out"))
+                .Set("washingMachineDoor", door.GetComponent<Rigidbody>()).Set("laundryMachineDoorAnimation", EarlyLevelsScene.Clips("Door rattle", "Rattle"))
+                .Set("washerLoop", EarlyLevelsScene.Ambience("Washer loop", true)).Set("washingMachineSound", drum);
+            foreach (var sound in new[] { "washingMachineOff", "audioPlugOut", "audioTeddy" })
+            {
+                washing.Set(sound, EarlyLevelsScene.Sound(sound));
+            }
+            go.SetActive(true);
+            Driver.Run(0.5f);
+            Assert.True(door.IsLocked);
+
+            Driver.SetMouseButton(0, true);
+            Driver.Step(2);
+            EarlyLevelsScene.WalkTo(rig, new Vector3(0f, 0f, -0.3f));
+            Driver.SetMouseButton(0, false);
+            Driver.Step(2);
+            Assert.False(drum.gameObject.activeSelf);
+            Assert.False(door.IsLocked);
+            Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception"));
+        }
+
         [Fact]
         public void ALoadBeforeAnyCheckpointStartsTheHouseAfresh()
         {

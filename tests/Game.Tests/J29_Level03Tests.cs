@@ -105,6 +105,38 @@ namespace Game.Tests
             return source;
         }
 
+        // Job: the knife the player pulls out of the tree trunk (with the carry, stepping back) shuffles the painting
+        // room's four paintings, and three seconds later the water splashes and the woman mumbles.
+        [Fact]
+        public void TheKnifePulledOutOfTheTrunkShufflesThePaintingsThenTheWaterSplashes()
+        {
+            var rig = EarlyLevelsScene.Level("Level03");
+            var knife = InteractionScene.Prop("Knife", new Vector3(0f, 1.1f, 0.45f), Vector3.one * 0.2f, Tag.GravityGunPickup);
+            knife.gameObject.AddComponent<FixedJoint>().breakForce = 20f;
+            var paintings = new Transform[4];
+            for (int i = 0; i < 4; i++)
+            {
+                paintings[i] = Scene.Object("Painting " + i).transform;
+                paintings[i].position = new Vector3(i, 2f, 10f);
+            }
+            var splash = Sound("Splashing water");
+            var room = EarlyLevelsScene.Zone<Level03Event03_PaintingRoomWaterSplash>("Painting room", new Vector3(0f, 1f, 10f));
+            room.Set("knifeInTreeTrunk", knife.gameObject.AddComponent<JointBreakReporter>()).Set("splashingWater", splash)
+                .Set("mumblingWomanVoice", Sound("Mumbling")).Set("paintings", paintings);
+            room.gameObject.SetActive(true);
+            Driver.Run(0.5f);
+
+            Driver.SetMouseButton(0, true);
+            Driver.Step(2);
+            EarlyLevelsScene.WalkTo(rig, new Vector3(0f, 0f, -0.5f));
+            Driver.SetMouseButton(0, false);
+            Assert.Equal(new[] { 2f, 0f, 3f, 1f }, System.Array.ConvertAll(paintings, p => p.position.x));
+            Driver.Run(2.5f);
+            Assert.False(splash.isPlaying);
+            Driver.Run(0.6f);
+            Assert.True(splash.isPlaying);
+        }
+
         [Fact]
         public void TheHydaWalksThroughTheKitchenFromItsTriggerWithItsSoundsAndIsGoneAtTheEnd()
         {

@@ -90,9 +90,13 @@ namespace Game.Tests
             EndLevelsScene.ClickAt(rig, 0f);
             Driver.Run(1.5f);
 
-            // The plug's joint breaks as the player pulls it.
+            // The player takes hold of the plug and steps back: its joint breaks.
             var plug = (JointBreakReporter)f.Pistons.Get("plug");
-            plug.SendMessage("OnJointBreak", 500f);
+            EarlyLevelsScene.WalkTo(rig, new Vector3(-8f, 0f, 0f));
+            Driver.SetMouseButton(0, true);
+            Driver.Step(2);
+            EarlyLevelsScene.WalkTo(rig, new Vector3(-8f, 0f, -0.5f));
+            Driver.SetMouseButton(0, false);
             Driver.Run(1.5f);
             Assert.True(Playing(f, "PistonIdle"));
             EndLevelsScene.ClickAt(rig, -3f);
@@ -191,7 +195,8 @@ namespace Game.Tests
             var rig = EarlyLevelsScene.Level("Level06_Forest");
             var c = EndLevelsScene.Condenser.Build();
             Driver.Run(0.5f);
-            c.Lever.angle = 29f;
+            // The player pulls the lever nearly home about its hinge (it rests at its lower limit, -30).
+            c.Lever.GetComponent<Rigidbody>().MoveRotation(Quaternion.Euler(29f, 0f, 0f));
             Driver.Run(0.1f);
             Assert.True(c.LeverLight.activeSelf);
             Assert.True(c.WarningLights[1].enabled);
@@ -199,7 +204,7 @@ namespace Game.Tests
 
             EndLevelsScene.ClickAt(rig, 2f);
             Assert.False(c.Event.EventCompleted);
-            c.Handle.angle = 30f;
+            c.Handle.GetComponent<Rigidbody>().MoveRotation(Quaternion.Euler(30f, 0f, 0f));
             Driver.Run(0.1f);
             EndLevelsScene.ClickAt(rig, 2f);
             Assert.True(c.Event.EventCompleted);

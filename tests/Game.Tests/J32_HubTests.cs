@@ -41,20 +41,21 @@ namespace Game.Tests
             var door = h.PipeDoor.GetComponent<DoorBehaviour>();
             Assert.False(door.IsLocked);
 
-            // The player swings the pipe door shut, then turns the crank round.
-            h.PipeDoor.angle = -118f;
+            // The player swings the pipe door shut about its hinge, then turns the crank round.
+            h.PipeDoor.GetComponent<Rigidbody>().MoveRotation(Quaternion.Euler(0f, -118f, 0f));
             Driver.Step(2);
             Assert.True(door.IsLocked);
-            Assert.True(h.Crank.GetComponent<RotatableCrank>().IsUsable);
-            h.Crank.velocity = 100f;
+            var crank = h.Crank.GetComponent<RotatableCrank>();
+            Assert.True(crank.IsUsable);
             var crankBody = h.Crank.GetComponent<Rigidbody>();
-            for (int i = 1; i <= 14; i++)
+            float seconds = 0f;
+            for (; crank.IsUsable && seconds < 5f; seconds += 0.05f)
             {
                 crankBody.angularVelocity = new Vector3(0f, 0f, 5f);
-                h.Crank.angle = Mathf.Repeat(30f * i + 180f, 360f) - 180f;
-                Driver.Run(0.03f);
+                Driver.Run(0.05f);
             }
-            Assert.False(h.Crank.GetComponent<RotatableCrank>().IsUsable);
+            // A round at the crank's top speed of 3 radians a second.
+            Assert.InRange(seconds, 2f, 2.5f);
             Assert.True(h.Buttons.playerButton.IsCovered);
             Driver.Run(5f);
             Assert.True(h.Pipes[1].activeSelf);
