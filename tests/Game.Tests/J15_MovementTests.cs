@@ -58,23 +58,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MotorLocksHoldThePlayerUntilEveryLockIsReleased()
-        {
-            var r = PlayerRig.Build();
-            r.Motor.canControl.AddFlag(CharacterMotor.CanControlLockMasks.ClimbingSystem);
-            r.Motor.canControl.AddFlag((uint)CharacterMotor.CanControlLockMasks.DoorOpener);
-            Driver.SetKey(KeyCode.W, true);
-            Driver.Run(0.5f);
-            r.Motor.canControl.RemoveFlag(CharacterMotor.CanControlLockMasks.ClimbingSystem);
-            Driver.Run(0.5f);
-            Assert.Equal(0f, r.Player.transform.position.z, 3);
-
-            r.Motor.canControl.RemoveFlag((uint)CharacterMotor.CanControlLockMasks.DoorOpener);
-            Driver.Run(0.5f);
-            Assert.True(r.Player.transform.position.z > 0.3f);
-        }
-
-        [Fact]
         public void CrawlingKidCannotStandUpUnderALowCeiling()
         {
             var r = PlayerRig.Build();

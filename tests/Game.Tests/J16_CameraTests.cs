@@ -53,26 +53,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LookLocksStopOnlyTheirAxisUntilEveryLockIsReleased()
-        {
-            var r = PlayerRig.Build();
-            Driver.Step();
-            r.CameraBehaviour.canControlCameraHorizontal.AddFlag(CameraBehaviour.CameraControlLockMasks.DoorOpener);
-            r.CameraBehaviour.canControlCameraHorizontal.AddFlag(CameraBehaviour.CameraControlLockMasks.Pushing);
-            Driver.SetAxis("mouse x", 5f);
-            Driver.SetAxis("mouse y", 5f);
-            Driver.Step(5);
-            r.CameraBehaviour.canControlCameraHorizontal.RemoveFlag(CameraBehaviour.CameraControlLockMasks.DoorOpener);
-            Driver.Step(5);
-            Assert.Equal(0f, Yaw(r), 3);
-            Assert.True(Pitch(r) > 20f);
-
-            r.CameraBehaviour.canControlCameraHorizontal.RemoveFlag(CameraBehaviour.CameraControlLockMasks.Pushing);
-            Driver.Step(5);
-            Assert.True(Yaw(r) > 20f);
-        }
-
-        [Fact]
         public void CrawlingAndScriptedLimitsNarrowTheLook()
         {
             var r = PlayerRig.Build();

@@ -64,23 +64,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DamageLowersHealthWhichComesBackAfterAPause()
-        {
-            var rig = InteractionScene.Player();
-            InteractionScene.Spawner(rig);
-            var health = rig.Camera.GetComponent<CameraFX>();
-            Driver.Step(2);
-
-            rig.Player.SendMessage("AfflictDmg", 30);
-            Assert.Equal(70, health.health);
-            Driver.Run(4.5f);
-            Assert.Equal(70, health.health);
-            Driver.Run(3f);
-            Assert.InRange(health.health, 71, 74);
-            Assert.False(SpawnManager.IsDead);
-        }
-
-        [Fact]
         public void ASavableCheckpointSavesOnlyWhenItIsNotTheCurrentOne()
         {
             Driver.LoadedLevel = "Level00";

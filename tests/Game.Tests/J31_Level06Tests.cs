@@ -139,7 +139,7 @@ namespace Game.Tests
             Driver.Run(0.5f);
             Assert.Contains(TextScene.Shown(), t => t.StartsWith("You're safe now."));
             Driver.Run(15f);
-            Assert.Contains("CompletedAmongTheSleep", TrophiesPS4.achievementData);
+            Assert.Contains(((TrophiesPS4.TrophyIndex)0).ToString(), TrophiesPS4.achievementData);
             Assert.Contains(GameLevel.Level06, BootScene.Saved().gameProgress.completedMainLevels);
             Assert.Equal("_Credits", Driver.LoadedLevel);
         }
