@@ -5,20 +5,10 @@ namespace StandIn
 {
     public static class Gamepad
     {
-        public static bool Attached
-        {
-            get { return InputManager.Attached; }
-        }
-
         // The pad then counts in InputManager.Devices and is the active device.
         public static void Attach()
         {
             InputManager.Attach();
-        }
-
-        public static void Detach()
-        {
-            InputManager.Detach();
         }
 
         // Held from the next frame on until released; WasPressed is true in that first frame only.

@@ -42,11 +42,6 @@ namespace InControl
             get { return value; }
         }
 
-        internal bool IsAxis
-        {
-            get { return isAxis; }
-        }
-
         // Takes this frame's value: pressed and released are true only in the frame the state changed.
         internal void Sample(float newValue)
         {

@@ -73,11 +73,6 @@ namespace InControl
             }
         }
 
-        internal void Clear()
-        {
-            System.Array.Clear(raw, 0, raw.Length);
-        }
-
         internal void Sample(bool attached)
         {
             for (int i = 1; i < controls.Length; i++)

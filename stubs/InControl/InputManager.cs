@@ -45,12 +45,6 @@ namespace InControl
             }
         }
 
-        internal static void Detach()
-        {
-            devices.Clear();
-            pad.Clear();
-        }
-
         internal static void ResetStatics()
         {
             devices.Clear();
