@@ -49,7 +49,6 @@ namespace RAIN.Navigation
         [System.Flags]
         public enum GraphType
         {
-            None = 0,
             NavMesh = 1,
             Waypoint = 2,
             Grid = 4,
@@ -72,22 +71,12 @@ namespace RAIN.Navigation
             }
         }
 
-        public IList<RAINNavigationGraph> Graphs
-        {
-            get { return graphs.AsReadOnly(); }
-        }
-
         public void AddNavigationGraph(RAINNavigationGraph graph)
         {
             if (!graphs.Contains(graph))
             {
                 graphs.Add(graph);
             }
-        }
-
-        public void RemoveNavigationGraph(RAINNavigationGraph graph)
-        {
-            graphs.Remove(graph);
         }
 
         /// <summary>
@@ -151,16 +140,10 @@ namespace RAIN.Navigation.Graph
 namespace RAIN.Navigation.Pathfinding
 {
     /// <summary>
-    /// A path the navigator follows: its points, in order.
+    /// A path the navigator follows.
     /// </summary>
     public class RAINPath
     {
-        public RAINPath(params Vector3[] points)
-        {
-            Points = new List<Vector3>(points);
-        }
-
-        public List<Vector3> Points { get; private set; }
     }
 }
 

@@ -1,28 +1,7 @@
-// Stand-in for RAIN's custom action base class (RAIN.Action): what a behaviour-tree node written in code overrides.
-using RAIN.Core;
-
+// Stand-in for RAIN's custom action base class (RAIN.Action), which a behaviour-tree node written in code derives from.
 namespace RAIN.Action
 {
     public abstract class RAINAction
     {
-        public enum ActionResult
-        {
-            SUCCESS,
-            RUNNING,
-            FAILURE
-        }
-
-        public virtual void Start(AI ai)
-        {
-        }
-
-        public virtual ActionResult Execute(AI ai)
-        {
-            return ActionResult.SUCCESS;
-        }
-
-        public virtual void Stop(AI ai)
-        {
-        }
     }
 }

@@ -25,11 +25,6 @@ namespace RAIN.Memory
             return default(T);
         }
 
-        public bool ItemExists(string itemName)
-        {
-            return itemName != null && items.ContainsKey(itemName);
-        }
-
         internal void CopyFrom(RAINMemory other)
         {
             items.Clear();

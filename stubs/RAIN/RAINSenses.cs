@@ -29,11 +29,6 @@ namespace RAIN.Perception
             sensors.Add(sensor);
         }
 
-        public RAINSensor GetSensor(string sensorName)
-        {
-            return sensors.Find(s => s.SensorName == sensorName);
-        }
-
         public void EnableSensor(RAINSensor sensor)
         {
             sensor.IsActive = true;
