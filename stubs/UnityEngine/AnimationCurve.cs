@@ -18,16 +18,6 @@ namespace UnityEngine
             SetKeys(keys);
         }
 
-        public Keyframe[] keys
-        {
-            get { return (Keyframe[])m_Keys.Clone(); }
-            set { SetKeys(value); }
-        }
-
-        public int length { get { return m_Keys.Length; } }
-
-        public Keyframe this[int index] { get { return m_Keys[index]; } }
-
         void SetKeys(Keyframe[] keys)
         {
             m_Keys = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
@@ -43,35 +33,6 @@ namespace UnityEngine
                 }
                 m_Keys[j + 1] = k;
             }
-        }
-
-        // Returns the new key's index, or -1 when a key already sits at that time.
-        public int AddKey(Keyframe key)
-        {
-            for (int i = 0; i < m_Keys.Length; i++)
-            {
-                if (m_Keys[i].time == key.time)
-                {
-                    return -1;
-                }
-            }
-            Keyframe[] grown = new Keyframe[m_Keys.Length + 1];
-            int index = 0;
-            while (index < m_Keys.Length && m_Keys[index].time < key.time)
-            {
-                index++;
-            }
-            Array.Copy(m_Keys, 0, grown, 0, index);
-            grown[index] = key;
-            Array.Copy(m_Keys, index, grown, index + 1, m_Keys.Length - index);
-            m_Keys = grown;
-            return index;
-        }
-
-        // The key gets flat tangents.
-        public int AddKey(float time, float value)
-        {
-            return AddKey(new Keyframe(time, value));
         }
 
         public float Evaluate(float time)
@@ -121,12 +82,6 @@ namespace UnityEngine
         {
             float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        // An S-curve with flat ends.
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
         }
     }
 }

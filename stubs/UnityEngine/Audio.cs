@@ -9,7 +9,6 @@ namespace UnityEngine
 
     public enum AudioRolloffMode
     {
-        Logarithmic = 0,
         Linear = 1
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Color32 (bytes r, g, b, a; converts to and from Color).
+// Stand-in for UnityEngine's Color32 (bytes r, g, b, a; converts from Color).
 using System;
 
 namespace UnityEngine
@@ -22,11 +22,6 @@ namespace UnityEngine
         public static implicit operator Color32(Color c)
         {
             return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
-        }
-
-        public static implicit operator Color(Color32 c)
-        {
-            return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
         }
 
         static byte ToByte(float f)

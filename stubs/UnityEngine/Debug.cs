@@ -42,11 +42,6 @@ namespace UnityEngine
             Write(LogType.Exception, exception);
         }
 
-        public static void LogException(Exception exception, Object context)
-        {
-            Write(LogType.Exception, exception);
-        }
-
         public static void DrawLine(Vector3 start, Vector3 end)
         {
         }

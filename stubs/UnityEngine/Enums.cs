@@ -19,14 +19,7 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags
     {
-        None = 0,
         HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
         HideAndDontSave = 61
     }
 
@@ -34,9 +27,7 @@ namespace UnityEngine
     {
         Sphere = 0,
         Capsule = 1,
-        Cylinder = 2,
         Cube = 3,
-        Plane = 4,
         Quad = 5
     }
 
@@ -46,18 +37,12 @@ namespace UnityEngine
         OSXPlayer = 1,
         WindowsPlayer = 2,
         WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16,
         PS4 = 25,
         XboxOne = 27
     }
 
     public enum DeviceType
     {
-        Unknown = 0,
-        Handheld = 1,
         Console = 2,
         Desktop = 3
     }
@@ -65,7 +50,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error = 0,
-        Assert = 1,
         Warning = 2,
         Log = 3,
         Exception = 4

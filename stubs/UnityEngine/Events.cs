@@ -19,11 +19,6 @@ namespace UnityEngine.Events
             m_Listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            m_Listeners.Remove(call);
-        }
-
         public void Invoke()
         {
             foreach (UnityAction a in m_Listeners.ToArray())

@@ -68,11 +68,6 @@ namespace UnityEngine
             GUIFrame.Record(text);
         }
 
-        public static bool Button(string text, params GUILayoutOption[] options)
-        {
-            return GUI.DoButton(text);
-        }
-
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
         {
             return GUI.DoButton(text);

@@ -12,10 +12,6 @@ namespace UnityEngine
     public class GUITexture : Behaviour
     {
         public Color color { get; set; } = new Color(0.5f, 0.5f, 0.5f, 0.5f);
-
-        public Texture texture { get; set; }
-
-        public Rect pixelInset { get; set; }
     }
 
     [RequireComponent(typeof(MeshRenderer))]

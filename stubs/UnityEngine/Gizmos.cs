@@ -23,10 +23,6 @@ namespace UnityEngine
         {
         }
 
-        public static void DrawWireCube(Vector3 center, Vector3 size)
-        {
-        }
-
         public static void DrawIcon(Vector3 center, string name, bool allowScaling)
         {
         }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's LayerMask (a bit mask of layers, and the fixed table of the project's layer names).
+// Stand-in for UnityEngine's LayerMask (the fixed table of the project's layer names).
 using System;
 using System.Collections.Generic;
 
@@ -7,8 +7,6 @@ namespace UnityEngine
     [Serializable]
     public struct LayerMask
     {
-        int m_Mask;
-
         // Unity's built-in layers, then the ones the game names. The numbers follow the game's own
         // literals: the player is on 8 (WaterSplash), IgnoreAllCollisions on 13 (Level03Event_Puzzle);
         // Collide_Player_Only takes 17, which every player raycast and overlap mask leaves out.
@@ -23,24 +21,6 @@ namespace UnityEngine
             { 13, "IgnoreAllCollisions" },
             { 17, "Collide_Player_Only" },
         };
-
-        public int value
-        {
-            get { return m_Mask; }
-            set { m_Mask = value; }
-        }
-
-        public static implicit operator int(LayerMask mask)
-        {
-            return mask.m_Mask;
-        }
-
-        public static implicit operator LayerMask(int intVal)
-        {
-            LayerMask mask;
-            mask.m_Mask = intVal;
-            return mask;
-        }
 
         // -1 when no layer has that name.
         public static int NameToLayer(string layerName)
@@ -60,20 +40,6 @@ namespace UnityEngine
         {
             string name;
             return s_Names.TryGetValue(layer, out name) ? name : "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string layerName in layerNames)
-            {
-                int layer = NameToLayer(layerName);
-                if (layer != -1)
-                {
-                    mask |= 1 << layer;
-                }
-            }
-            return mask;
         }
     }
 }

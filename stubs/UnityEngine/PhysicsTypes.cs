@@ -103,18 +103,6 @@ namespace UnityEngine
             }
         }
 
-        public Transform transform
-        {
-            get
-            {
-                if (m_Rigidbody != null)
-                {
-                    return m_Rigidbody.transform;
-                }
-                return m_Collider != null ? m_Collider.transform : null;
-            }
-        }
-
         public Vector3 relativeVelocity
         {
             get { return m_RelativeVelocity; }

@@ -15,12 +15,6 @@ namespace UnityEngine
             m_Distance = -Vector3.Dot(m_Normal, inPoint);
         }
 
-        public Plane(Vector3 inNormal, float d)
-        {
-            m_Normal = inNormal.normalized;
-            m_Distance = d;
-        }
-
         // The normal is Cross(b - a, c - a), normalized.
         public Plane(Vector3 a, Vector3 b, Vector3 c)
         {
@@ -29,7 +23,6 @@ namespace UnityEngine
         }
 
         public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-        public float distance { get { return m_Distance; } set { m_Distance = value; } }
 
         public float GetDistanceToPoint(Vector3 point)
         {
@@ -40,20 +33,6 @@ namespace UnityEngine
         public bool GetSide(Vector3 point)
         {
             return Vector3.Dot(m_Normal, point) + m_Distance > 0f;
-        }
-
-        // enter is the distance along the ray to the plane; false when parallel or behind (enter then negative or 0).
-        public bool Raycast(Ray ray, out float enter)
-        {
-            float vdot = Vector3.Dot(ray.direction, m_Normal);
-            float ndot = -Vector3.Dot(ray.origin, m_Normal) - m_Distance;
-            if (Math.Abs(vdot) < 1E-06f)
-            {
-                enter = 0f;
-                return false;
-            }
-            enter = ndot / vdot;
-            return enter > 0f;
         }
 
         public override string ToString()

@@ -1,25 +1,13 @@
-// Stand-in for UnityEngine's Random (one seedable System.Random; the same seed gives the same sequence).
+// Stand-in for UnityEngine's Random (one System.Random from a fixed seed, so runs repeat).
 using System;
 
 namespace UnityEngine
 {
     public static class Random
     {
-        // A fixed start seed, so that runs repeat unless a caller seeds it.
+        // A fixed start seed, so that runs repeat.
         static int s_Seed = 0;
         static System.Random s_Random = new System.Random(s_Seed);
-
-        public static void InitState(int seed)
-        {
-            s_Seed = seed;
-            s_Random = new System.Random(seed);
-        }
-
-        public static int seed
-        {
-            get { return s_Seed; }
-            set { InitState(value); }
-        }
 
         // 0..1, both ends included.
         public static float value
@@ -69,37 +57,6 @@ namespace UnityEngine
                     if (sqr > 1E-04f)
                     {
                         return v / (float)Math.Sqrt(sqr);
-                    }
-                }
-            }
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                while (true)
-                {
-                    Vector2 v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-                    if (v.sqrMagnitude <= 1f)
-                    {
-                        return v;
-                    }
-                }
-            }
-        }
-
-        public static Quaternion rotation
-        {
-            get
-            {
-                while (true)
-                {
-                    Quaternion q = new Quaternion(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-                    float sqr = Quaternion.Dot(q, q);
-                    if (sqr > 1E-04f && sqr <= 1f)
-                    {
-                        return Quaternion.Normalize(q);
                     }
                 }
             }

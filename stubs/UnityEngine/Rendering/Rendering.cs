@@ -9,9 +9,6 @@ namespace UnityEngine.Rendering
 
     public enum GraphicsDeviceType
     {
-        Direct3D11 = 2,
-        Null = 4,
-        OpenGLCore = 17
     }
 
     // A light probe's coefficients; only ambient light is ever added.
