@@ -32,11 +32,6 @@ namespace StandIn
         // Whether Debug.Log* also prints to Console.Out.
         public static bool EchoLog { get; set; }
 
-        public static int Frame
-        {
-            get { return Time.s_FrameCount; }
-        }
-
         // The lines logged with Debug.Log*; warnings, errors and exceptions start with "Warning: ", "Error: ",
         // "Exception: ". A copy, since a worker thread may log meanwhile (Unity's logging is thread-safe).
         public static IReadOnlyList<string> Log
@@ -276,28 +271,10 @@ namespace StandIn
             Input.s_Axes[axisName] = value;
         }
 
-        public static void SetButton(string buttonName, bool held)
-        {
-            if (held)
-            {
-                Input.s_WantedButtons.Add(buttonName);
-            }
-            else
-            {
-                Input.s_WantedButtons.Remove(buttonName);
-            }
-        }
-
         // Characters typed in the next frame (Input.inputString, and the GUI's key events).
         public static void TypeText(string text)
         {
             Input.s_PendingText += text ?? "";
-        }
-
-        public static Vector3 MousePosition
-        {
-            get { return Input.s_MousePosition; }
-            set { Input.s_MousePosition = value; }
         }
 
         public static void SetMouseButton(int button, bool held)

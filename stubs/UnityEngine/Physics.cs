@@ -58,11 +58,6 @@ namespace UnityEngine
             return Cast(ray.origin, ray.direction, 0f, float.PositiveInfinity, DefaultRaycastLayers, out hitInfo);
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Cast(ray.origin, ray.direction, 0f, maxDistance, DefaultRaycastLayers, out hitInfo);
-        }
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             return Cast(ray.origin, ray.direction, 0f, maxDistance, layerMask, out hitInfo);
