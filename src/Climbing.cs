@@ -683,7 +683,7 @@ public class Climbing : MonoBehaviour
         // The clip moves the hip without moving the transform, so after it ends the transform is
         // moved by the hip offset measured in CalculateOffSpotAnimationOffsets. This must happen
         // before the reposition clip starts, or the pose would jump.
-        playerTransform.Translate(deltaHip, Space.World);
+        playerTransform.Translate(deltaHip, Space.Self);
 
         // Reposition animation
         playerAnimation.Play(anim.climbingRepositionState.name);

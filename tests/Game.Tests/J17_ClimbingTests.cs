@@ -55,8 +55,15 @@ namespace Game.Tests
         [Fact]
         public void HoldingJumpAtAClimbableLedgeClimbsThePlayerOntoIt()
         {
-            var r = PlayerRig.Build(AddClimbHeight);
-            Ledge(r, LedgeTop);
+            // Facing +x, with the ledge turned the same way: the climb's hip offset is along the player's facing.
+            var r = PlayerRig.Build(rig =>
+            {
+                AddClimbHeight(rig);
+                rig.Player.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+            });
+            var ledge = Ledge(r, LedgeTop);
+            ledge.transform.position = new Vector3(0.9f, LedgeTop / 2f, 0f);
+            ledge.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
             bool started = false, finished = false;
             r.Climbing.StartedClimb += () => started = true;
             r.Climbing.FinishedClimb += () => finished = true;
@@ -79,7 +86,8 @@ namespace Game.Tests
             Assert.True(r.Motor.canControl.NoneSet());
             Assert.False(r.Body.isKinematic);
             Assert.Equal(LedgeTop, r.Player.transform.position.y, 1);
-            Assert.InRange(r.Player.transform.position.z, 0.5f, 1.2f);
+            Assert.InRange(r.Player.transform.position.x, 0.5f, 1.2f);
+            Assert.Equal(0f, r.Player.transform.position.z, 1);
             Assert.True(r.Motor.IsGrounded);
             Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception"));
         }
