@@ -1453,7 +1453,8 @@ public class MainMenu : VRGUI
 				if(anyKeyPressed)
 				{
 					asyncLoading.allowSceneActivation = true;
-					SelectedProfile.SetStateLoadingFinished();
+					// The profile as saved, which a new story or a chapter has just rewritten, is read back.
+					GameFileSerializer.LoadProfile(_profile.profileName).loadedSerializer.SetStateLoadingFinished();
 				}
 			}
 			yield return null;

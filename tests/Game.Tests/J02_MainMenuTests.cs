@@ -1,6 +1,7 @@
 using System.Linq;
 using StandIn;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -8,6 +9,18 @@ namespace Game.Tests
     public class J02_MainMenuTests : EngineTest
     {
         static readonly string[] Entries = { "New Story", "Chapter Select", "Options", "Quit" };
+
+        // A level's scene holds the inventory that a finished load fills.
+        static void LevelsHoldAnInventory()
+        {
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                var go = new GameObject("Inventory");
+                go.SetActive(false);
+                go.AddComponent<Inventory>().enabled = false;
+                go.SetActive(true);
+            };
+        }
 
         [Fact]
         public void FirstStartShowsTheGammaScreenThenTheEntriesThatTheKeysMoveThroughAndQuitEnds()
@@ -64,6 +77,7 @@ namespace Game.Tests
             Inventory.AddItem(InventoryItem.Level2Owl);
             BootScene.SaveProgressAtLevel02();
             BootScene.Restart(DataRoot);
+            LevelsHoldAnInventory();
             Assert.Equal(new[] { "Continue Story" }, Driver.GuiText.Take(1));
             BootScene.Click("Chapter Select");
             BootScene.Click("Chapter 2");
@@ -75,6 +89,9 @@ namespace Game.Tests
             Assert.Equal(new[] { GameLevel.Level00, GameLevel.Level01 }, saved.gameProgress.completedMainLevels);
             Assert.Empty(saved.inventoryItems);
             Assert.Equal(0.25f, saved.settings.Get("masterVolume"));
+            // The chapter begins holding what its saved state holds, not the old profile's items.
+            Driver.Run(0.1f);
+            Assert.Empty(Inventory.Items);
         }
 
         [Fact]
@@ -82,8 +99,10 @@ namespace Game.Tests
         {
             BootScene.Menu();
             BootScene.Press(KeyCode.Return);
+            Inventory.AddItem(InventoryItem.Level3SquareKey);
             BootScene.SaveProgressAtLevel02();
             BootScene.Restart(DataRoot);
+            LevelsHoldAnInventory();
 
             BootScene.Click("New Story");
             BootScene.Click("Cancel");
@@ -99,6 +118,8 @@ namespace Game.Tests
             Assert.Equal(GameLevel.Level00, saved.currentLevel);
             Assert.Empty(saved.completedMainLevels);
             Assert.Equal(new[] { GameLevel.Level00, GameLevel.Level01 }, saved.persistentCompletedMainLevels);
+            Driver.Run(0.1f);
+            Assert.Empty(Inventory.Items);
         }
     }
 }
