@@ -531,7 +531,7 @@ public class GameManager : Singleton<GameManager>
         // name so StopCoroutine by name can stop them.
         StopCoroutine("ResetVolume");
 
-        // Stored so the later ramp-up can return to this level.
+        // The level when the menu opens; ResetVolume takes the master volume again, as the menu's options may change it.
         masterVolume = AudioListener.volume;
 
         while (AudioListener.volume > 0F)
@@ -555,6 +555,7 @@ public class GameManager : Singleton<GameManager>
     {
         StopCoroutine("LowerVolume");
         AudioListener.pause = false;
+        masterVolume = AudioManager.MasterVolume;
 
         // Overshoots by up to one step, then snaps to the stored level below.
         while (AudioListener.volume <= masterVolume)

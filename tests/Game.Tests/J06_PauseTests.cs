@@ -32,13 +32,27 @@ namespace Game.Tests
             Assert.False(InputHandler.acceptMovementInput);
             Assert.Equal(new[] { "Resume", "Options", "Load Last Checkpoint", "Main Menu" }, Driver.GuiText);
 
+            // The master volume turned down two steps in the menu's Options (Audio; Enter, Enter edits, Left).
+            Driver.PressGuiButton("Options");
+            Driver.Step(2);
+            Driver.PressGuiButton("Audio");
+            Driver.Step(2);
+            foreach (var key in new[] { KeyCode.Return, KeyCode.Return, KeyCode.LeftArrow, KeyCode.LeftArrow, KeyCode.Return })
+            {
+                Driver.PressKey(key);
+                Driver.Step(2);
+            }
+            Driver.PressGuiButton("Back");
+            Driver.Step(2);
+            Assert.Equal(0.95f, Settings.MasterVolume, 2);
+
             Driver.PressKey(KeyCode.Escape);
             Driver.Run(2f);
             Assert.Equal(GameManager.SystemState.Playing, GameManager.State);
             Assert.False(HandsUp(rig));
             Assert.True(mesh.enabled);
             Assert.Equal(1f, Time.timeScale);
-            Assert.Equal(1f, AudioListener.volume);
+            Assert.Equal(Settings.MasterVolume, AudioListener.volume);
             Assert.False(AudioListener.pause);
             Assert.False(rig.Body.isKinematic);
             Assert.True(InputHandler.acceptMovementInput);
