@@ -165,7 +165,7 @@ public class LevelDLCSerialization : LevelLoader
 
     /// <summary>
     /// Replays each saved completion in the same order, then puts the player back at the last
-    /// solved puzzle and restores moods and hints.
+    /// solved puzzle and restores moods, hints and the objects each solved room turns on.
     /// </summary>
     private void LoadLevel()
     {
@@ -222,6 +222,7 @@ public class LevelDLCSerialization : LevelLoader
         // A fade time of 0 snaps each room to its mood with no transition on load.
         SetAllRoomStates();
         UpdateDollEventHints();
+        ActivateObjectsAfterEventComplete();
 
         if (SceneLoaded != null)
         {

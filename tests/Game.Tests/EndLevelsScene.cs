@@ -415,7 +415,8 @@ namespace Game.Tests
 
         /// <summary>
         /// The bonus level as LevelDLCSerialization holds it: the basement doll event (its trigger around the
-        /// player's start, the doll at x = 0, a lamp it lights when solved), the other four doll events standing idle
+        /// player's start, the doll at x = 0, a lamp it lights when solved, a light the level turns on after the
+        /// basement), the other four doll events standing idle
         /// (disabled), the basement's mood switcher (a scary and a cozy light), the area manager and the loader.
         /// </summary>
         public sealed class DollHouse
@@ -424,7 +425,7 @@ namespace Game.Tests
             public LevelDLCSerialization Saver;
             public LevelDLC_Event_Doll_Basement Basement;
             public Rigidbody Doll;
-            public GameObject SolvedLamp;
+            public GameObject SolvedLamp, AfterBasement;
             public Light Scary, Cozy;
 
             public static DollHouse Build()
@@ -439,6 +440,7 @@ namespace Game.Tests
 
                 d.Doll = Button("Basement Doll", 0f);
                 d.SolvedLamp = EarlyLevelsScene.Inactive("Basement Lamp");
+                d.AfterBasement = EarlyLevelsScene.Inactive("Stairs Light");
                 d.Basement = EarlyLevelsScene.Zone<LevelDLC_Event_Doll_Basement>("Event Doll Basement", new Vector3(0f, 1f, -0.5f), 1.5f)
                     .Set("doll", d.Doll).Set("gameobjectsToEnableOnEventComplete", new[] { d.SolvedLamp });
 
@@ -453,10 +455,11 @@ namespace Game.Tests
 
                 var saverGo = EarlyLevelsScene.Inactive("DLC Serialization");
                 d.Saver = saverGo.AddComponent<LevelDLCSerialization>();
-                foreach (var field in new[] { "objectsToEnableAfterAttic", "objectsToEnableAfterKidroom", "objectsToEnableAfterKitchen", "objectsToEnableAfterLivingroom", "objectsToEnableAfterBasement" })
+                foreach (var field in new[] { "objectsToEnableAfterAttic", "objectsToEnableAfterKidroom", "objectsToEnableAfterKitchen", "objectsToEnableAfterLivingroom" })
                 {
                     d.Saver.Set(field, new GameObject[0]);
                 }
+                d.Saver.Set("objectsToEnableAfterBasement", new[] { d.AfterBasement });
                 foreach (var go in new[] { d.Basement.gameObject, moodGo, saverGo })
                 {
                     go.SetActive(true);

@@ -8,7 +8,8 @@ namespace Game.Tests
     public class J33_DlcTests : EngineTest
     {
         // Job: the basement doll clicked solves the room: its mood turns cozy, and five seconds later the level
-        // saves the solved room, its mood and where it was solved; Load Last Checkpoint brings all of it back.
+        // saves the solved room, its mood and where it was solved; Load Last Checkpoint brings all of it back,
+        // with the objects the level turns on after the basement.
         [Fact]
         public void ASolvedDollRoomIsSavedAndRestored()
         {
@@ -19,6 +20,7 @@ namespace Game.Tests
             EarlyLevelsScene.Click();
             Assert.False(d.Doll.gameObject.activeSelf);
             Assert.True(d.SolvedLamp.activeSelf);
+            Assert.True(d.AfterBasement.activeSelf);
             Driver.Run(5.5f);
             Assert.Equal(1f, d.Cozy.intensity, 2);
             Assert.Equal(0f, d.Scary.intensity);
@@ -33,6 +35,7 @@ namespace Game.Tests
             Assert.True(d.Basement.EventCompleted);
             Assert.False(d.Doll.gameObject.activeSelf);
             Assert.True(d.SolvedLamp.activeSelf);
+            Assert.True(d.AfterBasement.activeSelf);
             Assert.Equal(1f, d.Cozy.intensity);
             Assert.Equal(Vector3.zero, d.Rig.Player.transform.position);
             Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception"));
