@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using StandIn;
 using UnityEngine;
@@ -14,7 +15,7 @@ namespace Game.Tests
 
         // Job: on a console the computer check writes ComputerInfo.txt under the data path and reports the
         // system as an error; F11 prints the number of looping sources a second later; the main menu's version
-        // button copies the build's hash.
+        // button copies the checkout's commit hash.
         [Fact]
         public void ComputerInfoIsWrittenSourcesCountedAndTheVersionHashCopied()
         {
@@ -38,8 +39,11 @@ namespace Game.Tests
             BootScene.Menu();
             BootScene.Press(KeyCode.Return);
             BootScene.Click("ATS 3.0.1");
-            Assert.Contains("Copied version hash to clipboard: 0000000", Driver.Log);
-            Assert.Equal("0000000", GUIUtility.systemCopyBuffer);
+            // The build writes the checkout's short commit hash as the version.
+            var git = Process.Start(new ProcessStartInfo("git", "rev-parse --short HEAD") { RedirectStandardOutput = true });
+            string hash = git.StandardOutput.ReadToEnd().Trim();
+            Assert.Contains("Copied version hash to clipboard: " + hash, Driver.Log);
+            Assert.Equal(hash, GUIUtility.systemCopyBuffer);
         }
 
         // A desktop only reports; a file already there is kept as it is.
