@@ -53,6 +53,18 @@ namespace Game.Tests
             get { return Path.Combine(Application.persistentDataPath, "Default", "profile.json"); }
         }
 
+        /// <summary>Every level's scene holds the inventory that a finished load fills.</summary>
+        public static void LevelsHoldAnInventory()
+        {
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                var go = new GameObject("Inventory");
+                go.SetActive(false);
+                go.AddComponent<Inventory>().enabled = false;
+                go.SetActive(true);
+            };
+        }
+
         /// <summary>The profile as saved on disk.</summary>
         public static GameStateSerializer.Data Saved()
         {

@@ -1,7 +1,6 @@
 using System.Linq;
 using StandIn;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -9,18 +8,6 @@ namespace Game.Tests
     public class J02_MainMenuTests : EngineTest
     {
         static readonly string[] Entries = { "New Story", "Chapter Select", "Options", "Quit" };
-
-        // A level's scene holds the inventory that a finished load fills.
-        static void LevelsHoldAnInventory()
-        {
-            SceneManager.sceneLoaded += (scene, mode) =>
-            {
-                var go = new GameObject("Inventory");
-                go.SetActive(false);
-                go.AddComponent<Inventory>().enabled = false;
-                go.SetActive(true);
-            };
-        }
 
         [Fact]
         public void FirstStartShowsTheGammaScreenThenTheEntriesThatTheKeysMoveThroughAndQuitEnds()
@@ -77,7 +64,7 @@ namespace Game.Tests
             Inventory.AddItem(InventoryItem.Level2Owl);
             BootScene.SaveProgressAtLevel02();
             BootScene.Restart(DataRoot);
-            LevelsHoldAnInventory();
+            BootScene.LevelsHoldAnInventory();
             Assert.Equal(new[] { "Continue Story" }, Driver.GuiText.Take(1));
             BootScene.Click("Chapter Select");
             BootScene.Click("Chapter 2");
@@ -102,7 +89,7 @@ namespace Game.Tests
             Inventory.AddItem(InventoryItem.Level3SquareKey);
             BootScene.SaveProgressAtLevel02();
             BootScene.Restart(DataRoot);
-            LevelsHoldAnInventory();
+            BootScene.LevelsHoldAnInventory();
 
             BootScene.Click("New Story");
             BootScene.Click("Cancel");

@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using StandIn;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -42,13 +41,7 @@ namespace Game.Tests
             BootScene.SaveProgressAtLevel02();
 
             BootScene.Restart(DataRoot);
-            SceneManager.sceneLoaded += (scene, mode) =>
-            {
-                var go = new GameObject("Inventory");
-                go.SetActive(false);
-                go.AddComponent<Inventory>().enabled = false;
-                go.SetActive(true);
-            };
+            BootScene.LevelsHoldAnInventory();
             Assert.Equal(new[] { "Continue Story" }, Driver.GuiHighlighted);
             BootScene.Press(KeyCode.Return);
             BootScene.FinishLoading();
