@@ -26,18 +26,6 @@ namespace Game.Tests
             return renderer;
         }
 
-        /// <summary>An Animation holding the named clips, each 1 s long.</summary>
-        public static Animation Animation(string name, params string[] clips)
-        {
-            var animation = Scene.Add<Animation>(name);
-            foreach (var clip in clips)
-            {
-                animation.AddClip(PlayerRig.Clip(clip, 1f), clip);
-            }
-            animation.clip = animation.GetClip(clips[0]);
-            return animation;
-        }
-
         /// <summary>A light (off) on its own object, with the renderer of its bulb as a child.</summary>
         public static GameObject Lamp(string name)
         {
@@ -96,7 +84,7 @@ namespace Game.Tests
                 f.EngineRun = EarlyLevelsScene.Ambience("Engine Run", false);
                 f.FloorReached = EarlyLevelsScene.Sound("Floor Reached");
                 f.Elevator = elevatorGo.AddComponent<Level06Event08_ElevatorActivationButton>();
-                f.Elevator.Set("elevatorAnimation", Animation("Elevator Animation", "Stopped", "Active")).Set("door", door)
+                f.Elevator.Set("elevatorAnimation", EarlyLevelsScene.Clips("Elevator Animation", "Stopped", "Active")).Set("door", door)
                     .Set("lever", f.Lever).Set("leverForcePos", handle.transform).Set("elevatorLight", Scene.Add<Light>("Elevator Light"))
                     .Set("lightBulbMaterial", Bulb("Elevator Bulb")).Set("floors", new[] { top.transform, f.LowerFloor })
                     .Set("isElevatorWorking", false).Set("elevatorSpeed", 0.05f).Set("audioEngineRun", f.EngineRun)
@@ -114,7 +102,7 @@ namespace Game.Tests
                 var machineGo = EarlyLevelsScene.Inactive("Piston Machine");
                 for (int i = 0; i < 2; i++)
                 {
-                    var piston = Animation("Piston" + i, "PistonIdle", "PistonStomp Fast", "PistonStomp");
+                    var piston = EarlyLevelsScene.Clips("Piston" + i, "PistonIdle", "PistonStomp Fast", "PistonStomp");
                     foreach (var clip in new[] { "PistonIdle", "PistonStomp Fast", "PistonStomp" })
                     {
                         piston.GetClip(clip).wrapMode = WrapMode.Loop;
@@ -188,8 +176,8 @@ namespace Game.Tests
                 panel.Set("button", Button("Condenser Button", 2f)).Set("lever", c.Lever.GetComponent<RotationalLever>())
                     .Set("handle", c.Handle.GetComponent<RotationalLever>()).Set("leverLight", c.LeverLight)
                     .Set("handleLights", new List<GameObject> { Scene.Object("Handle Light 1"), Scene.Object("Handle Light 2") });
-                var canisters = Animation("Canisters", "Canisters_Move");
-                c.Event.Set("crane", Animation("Crane", "Crane_Move")).Set("canisters", canisters).Set("preSolvedLights", Scene.Object("Pre-solved Lights"))
+                var canisters = EarlyLevelsScene.Clips("Canisters", "Canisters_Move");
+                c.Event.Set("crane", EarlyLevelsScene.Clips("Crane", "Crane_Move")).Set("canisters", canisters).Set("preSolvedLights", Scene.Object("Pre-solved Lights"))
                     .Set("elevator", c.Factory.Elevator).Set("pistons", new List<Level06_Piston> { piston })
                     .Set("conveyorBelts", new List<ConveyorBeltController> { c.Belt }).Set("gameObjectsToEnableOnComplete", new GameObject[0])
                     .Set("audioBelt", EarlyLevelsScene.Ambience("Belt", false));
@@ -334,7 +322,7 @@ namespace Game.Tests
                 var exitLight = Scene.Add<Light>("Exit Light");
                 exitLight.gameObject.AddComponent<LightShafts>();
                 var exit = EarlyLevelsScene.New(machineGo.AddComponent<LevelHub_InputMachine>(), "exitObjects");
-                exit.Set("doorAnimation", Animation("Exit Door", "Exit_Open")).Set("blocker", h.Blocker).Set("exitLight", exitLight)
+                exit.Set("doorAnimation", EarlyLevelsScene.Clips("Exit Door", "Exit_Open")).Set("blocker", h.Blocker).Set("exitLight", exitLight)
                     .Set("exitParticles", Scene.Add<ParticleSystem>("Exit Particles"));
                 h.Machine = machineGo.GetComponent<LevelHub_InputMachine>();
                 h.Machine.Set("hubLoad", h.Load).Set("inputObjects", inputObjects).Set("_itemStoredEffect", Scene.Object("Stored Effect"))
@@ -486,7 +474,7 @@ namespace Game.Tests
                 sob._bunnySob = EarlyLevelsScene.Sound("Sob");
                 sob._bunnyCold = EarlyLevelsScene.Sound("Cold");
                 sob.gameObject.SetActive(true);
-                var mom = Animation("Mom", "Ending");
+                var mom = EarlyLevelsScene.Clips("Mom", "Ending");
                 mom.GetClip("Ending").length = 4f;
                 mom.gameObject.SetActive(false);
                 var ending = EarlyLevelsScene.Zone<LevelDLC_Event_Ending>("Ending", new Vector3(0f, 1f, 5f), 4f);

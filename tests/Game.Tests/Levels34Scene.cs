@@ -65,14 +65,6 @@ namespace Game.Tests
             return go.GetComponent<Rigidbody>();
         }
 
-        public static Animation Animation(string name, string clip)
-        {
-            var animation = Scene.Add<Animation>(name);
-            animation.clip = PlayerRig.Clip(clip, 1f);
-            animation.AddClip(animation.clip, clip);
-            return animation;
-        }
-
         public static SavableCheckpoint Checkpoint(CheckpointIdentifier id, Vector3 at)
         {
             var checkpoint = EarlyLevelsScene.Zone<SavableCheckpoint>("Checkpoint_Saved " + id, at);
@@ -126,7 +118,7 @@ namespace Game.Tests
                 m.Puzzle.Set("rootsLeft", m.LeftRoots).Set("rootsRight", m.RightRoots).Set("rootsLibrary", Renderer("Roots library", Vector3.zero));
                 foreach (var field in new[] { "lightRootsLeft", "lightRootsRight", "lightRootsCenter" })
                 {
-                    m.Puzzle.Set(field, Animation(field, "Light_Roots"));
+                    m.Puzzle.Set(field, EarlyLevelsScene.Clips(field, "Light_Roots"));
                 }
                 foreach (var field in new[] { "audioRoots", "audioRootsLeft", "audioRootsRight", "audioMother", "audioPuzzle" })
                 {
