@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's Input: keys, mouse buttons, named buttons and axes, all fed by StandIn.Driver.
+// Stand-in for UnityEngine's Input: keys, mouse buttons and axes, all fed by StandIn.Driver. Nothing feeds named
+// buttons or the pointer: GetButton is false and mousePosition stays at the screen's origin.
 using System;
 using System.Collections.Generic;
 
@@ -9,33 +10,23 @@ namespace UnityEngine
         // What the driver asks for; sampled into the frame's state at the start of each frame.
         internal static readonly HashSet<KeyCode> s_WantedKeys = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> s_PressOnce = new HashSet<KeyCode>();
-        internal static readonly HashSet<string> s_WantedButtons = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         internal static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>(StringComparer.OrdinalIgnoreCase);
         internal static string s_PendingText = "";
-        internal static Vector3 s_MousePosition;
 
         static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
         static readonly List<KeyCode> s_Down = new List<KeyCode>();
         static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
-        static readonly HashSet<string> s_ButtonsHeld = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-        static readonly HashSet<string> s_ButtonsDown = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-        static readonly HashSet<string> s_ButtonsUp = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         static string s_InputString = "";
 
         internal static void ResetStatics()
         {
             s_WantedKeys.Clear();
             s_PressOnce.Clear();
-            s_WantedButtons.Clear();
             s_Axes.Clear();
             s_PendingText = "";
-            s_MousePosition = new Vector3(0f, 0f, 0f);
             s_Held.Clear();
             s_Down.Clear();
             s_Up.Clear();
-            s_ButtonsHeld.Clear();
-            s_ButtonsDown.Clear();
-            s_ButtonsUp.Clear();
             s_InputString = "";
         }
 
@@ -64,25 +55,6 @@ namespace UnityEngine
             }
             s_Held.Clear();
             s_Held.UnionWith(now);
-
-            s_ButtonsDown.Clear();
-            s_ButtonsUp.Clear();
-            foreach (string b in s_WantedButtons)
-            {
-                if (!s_ButtonsHeld.Contains(b))
-                {
-                    s_ButtonsDown.Add(b);
-                }
-            }
-            foreach (string b in s_ButtonsHeld)
-            {
-                if (!s_WantedButtons.Contains(b))
-                {
-                    s_ButtonsUp.Add(b);
-                }
-            }
-            s_ButtonsHeld.Clear();
-            s_ButtonsHeld.UnionWith(s_WantedButtons);
 
             s_InputString = s_PendingText;
             s_PendingText = "";
@@ -126,7 +98,7 @@ namespace UnityEngine
 
         public static bool GetButton(string buttonName)
         {
-            return s_ButtonsHeld.Contains(buttonName);
+            return false;
         }
 
         public static float GetAxis(string axisName)
@@ -141,12 +113,12 @@ namespace UnityEngine
 
         public static bool anyKey
         {
-            get { return s_Held.Count > 0 || s_ButtonsHeld.Count > 0; }
+            get { return s_Held.Count > 0; }
         }
 
         public static bool anyKeyDown
         {
-            get { return s_Down.Count > 0 || s_ButtonsDown.Count > 0; }
+            get { return s_Down.Count > 0; }
         }
 
         public static string inputString
@@ -156,7 +128,7 @@ namespace UnityEngine
 
         public static Vector3 mousePosition
         {
-            get { return s_MousePosition; }
+            get { return Vector3.zero; }
         }
 
         public static string[] GetJoystickNames()
