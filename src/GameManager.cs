@@ -531,9 +531,6 @@ public class GameManager : Singleton<GameManager>
         // name so StopCoroutine by name can stop them.
         StopCoroutine("ResetVolume");
 
-        // The level when the menu opens; ResetVolume takes the master volume again, as the menu's options may change it.
-        masterVolume = AudioListener.volume;
-
         while (AudioListener.volume > 0F)
         {
             // Steps of 0.225 reach silence in about five short waits from full volume, clamped so
@@ -555,6 +552,7 @@ public class GameManager : Singleton<GameManager>
     {
         StopCoroutine("LowerVolume");
         AudioListener.pause = false;
+        // The master volume now, which the menu's options may have changed.
         masterVolume = AudioManager.MasterVolume;
 
         // Overshoots by up to one step, then snaps to the stored level below.
