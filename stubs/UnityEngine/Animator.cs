@@ -1,7 +1,14 @@
-// Stand-in for UnityEngine's Animator (Mecanim): parameters round-trip; the current state is the last one played.
-// A state entered by Play or CrossFade ends once its clip has played through: its clip lasts 1 s, normalizedTime grows
-// by deltaTime × speed, and on the animator update after it reaches 1 the layer is in no named state, as a one-shot
-// state's exit leaves it (so code polling the state sees it up to normalizedTime 1).
+// Stand-in for UnityEngine's Animator (Mecanim): parameters round-trip; the current state is the last one entered.
+// A controller (Unity's is an editor asset, so a scene gives its data with StandIn.Driver.AddAnimatorState) holds states,
+// each with its clip's length, and transitions "enter S when bool P is true" or "enter S when int P equals V". On each
+// animator update a transition whose condition holds enters its state unless the layer is in it already (the first
+// such in the order given). Play and CrossFade enter a state directly. A state lasts its clip's length (1 s for a state
+// given no length): normalizedTime grows by deltaTime × speed ÷ length, and on the animator update after it reaches 1
+// the layer is in no named state, as a one-shot state's exit leaves it (so code polling the state sees it up to
+// normalizedTime 1). GetCurrentAnimatorClipInfo gives the state's clip with that length.
+// MatchTarget moves and turns the root (the transform) by the weight mask, from where it stands once the state reaches
+// startNormalizedTime to the target at targetNormalizedTime; a call while a match runs is ignored, and a change of
+// state ends the match.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -84,6 +91,14 @@ namespace UnityEngine
         }
     }
 
+    // A controller's transition: enter state when the bool parameter is true (value null) or the int one equals value.
+    internal class AnimatorTransition
+    {
+        internal int parameter;
+        internal int? value;
+        internal string state;
+    }
+
     public class Animator : Behaviour
     {
         internal Dictionary<int, float> m_Floats = new Dictionary<int, float>();
@@ -93,6 +108,21 @@ namespace UnityEngine
         internal float m_StateTime;
         internal AnimationClip m_StateClip;
         internal Avatar m_Avatar = new Avatar();
+
+        // The controller: states' clip lengths, and transitions.
+        internal Dictionary<string, float> m_Lengths = new Dictionary<string, float>();
+        internal List<AnimatorTransition> m_Transitions = new List<AnimatorTransition>();
+
+        // The running match: target, weights, normalized times and the root's start once the match has begun.
+        string m_MatchState;
+        Vector3 m_MatchPosition;
+        Quaternion m_MatchRotation;
+        MatchTargetWeightMask m_MatchMask;
+        float m_MatchStart;
+        float m_MatchEnd;
+        bool m_MatchBegun;
+        Vector3 m_MatchFromPosition;
+        Quaternion m_MatchFromRotation;
 
         public float speed = 1f;
 
@@ -210,6 +240,7 @@ namespace UnityEngine
                 m_StateClip = new AnimationClip();
             }
             m_StateClip.name = m_State ?? "";
+            m_StateClip.length = StateLength();
             AnimatorClipInfo info = new AnimatorClipInfo();
             info.m_Clip = m_StateClip;
             return new AnimatorClipInfo[] { info };
@@ -221,6 +252,17 @@ namespace UnityEngine
 
         public void MatchTarget(Vector3 matchPosition, Quaternion matchRotation, AvatarTarget targetBodyPart, MatchTargetWeightMask weightMask, float startNormalizedTime, float targetNormalizedTime)
         {
+            if (m_State == null || m_MatchState != null)
+            {
+                return;
+            }
+            m_MatchState = m_State;
+            m_MatchPosition = matchPosition;
+            m_MatchRotation = Quaternion.Normalize(matchRotation);
+            m_MatchMask = weightMask;
+            m_MatchStart = startNormalizedTime;
+            m_MatchEnd = targetNormalizedTime;
+            m_MatchBegun = false;
         }
 
         public void SetIKPositionWeight(AvatarIKGoal goal, float value)
@@ -259,19 +301,82 @@ namespace UnityEngine
         {
             m_State = stateName;
             m_StateTime = 0f;
+            m_MatchState = null;
         }
 
-        // The state's clip lasts 1 s: normalizedTime grows by deltaTime × speed; a state played through ends.
+        float StateLength()
+        {
+            foreach (KeyValuePair<string, float> state in m_Lengths)
+            {
+                if (GetCurrentAnimatorStateInfo(0).IsName(state.Key))
+                {
+                    return state.Value;
+                }
+            }
+            return 1f;
+        }
+
+        bool Holds(AnimatorTransition transition)
+        {
+            if (transition.value == null)
+            {
+                bool on;
+                return m_Bools.TryGetValue(transition.parameter, out on) && on;
+            }
+            int value;
+            return m_Ints.TryGetValue(transition.parameter, out value) && value == transition.value.Value;
+        }
+
         internal override void EngineUpdate(float deltaTime)
         {
             if (m_State != null && m_StateTime >= 1f)
             {
                 m_State = null;
                 m_StateTime = 0f;
+                m_MatchState = null;
             }
             else if (m_State != null)
             {
-                m_StateTime += deltaTime * speed;
+                m_StateTime += deltaTime * speed / StateLength();
+            }
+            foreach (AnimatorTransition transition in m_Transitions)
+            {
+                if (Holds(transition) && m_State != transition.state)
+                {
+                    EnterState(transition.state);
+                    break;
+                }
+            }
+            if (m_MatchState != null && m_StateTime >= m_MatchStart)
+            {
+                Match();
+            }
+        }
+
+        void Match()
+        {
+            Transform root = transform;
+            if (!m_MatchBegun)
+            {
+                m_MatchBegun = true;
+                m_MatchFromPosition = root.position;
+                m_MatchFromRotation = root.rotation;
+            }
+            float t = m_MatchEnd > m_MatchStart ? Mathf.Clamp01((m_StateTime - m_MatchStart) / (m_MatchEnd - m_MatchStart)) : 1f;
+            Vector3 w = m_MatchMask.positionXYZWeight;
+            Vector3 p = root.position;
+            Vector3 from = m_MatchFromPosition;
+            p.x = w.x > 0f ? from.x + (m_MatchPosition.x - from.x) * t * w.x : p.x;
+            p.y = w.y > 0f ? from.y + (m_MatchPosition.y - from.y) * t * w.y : p.y;
+            p.z = w.z > 0f ? from.z + (m_MatchPosition.z - from.z) * t * w.z : p.z;
+            root.position = p;
+            if (m_MatchMask.rotationWeight > 0f)
+            {
+                root.rotation = Quaternion.Slerp(m_MatchFromRotation, m_MatchRotation, t * m_MatchMask.rotationWeight);
+            }
+            if (t >= 1f)
+            {
+                m_MatchState = null;
             }
         }
 
@@ -281,6 +386,8 @@ namespace UnityEngine
             m_Floats = new Dictionary<int, float>(source.m_Floats);
             m_Ints = new Dictionary<int, int>(source.m_Ints);
             m_Bools = new Dictionary<int, bool>(source.m_Bools);
+            m_Lengths = new Dictionary<string, float>(source.m_Lengths);
+            m_Transitions = new List<AnimatorTransition>(source.m_Transitions);
             m_StateClip = null;
         }
     }

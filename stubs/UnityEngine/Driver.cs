@@ -271,6 +271,25 @@ namespace StandIn
             Input.s_Axes[axisName] = value;
         }
 
+        // Held named button ("Action", "Fire1"): Input.GetButton is true from the next frame until it is released.
+        public static void SetButton(string buttonName, bool held)
+        {
+            if (held)
+            {
+                Input.s_WantedButtons.Add(buttonName);
+            }
+            else
+            {
+                Input.s_WantedButtons.Remove(buttonName);
+            }
+        }
+
+        // The pointer's screen position in pixels, origin at the bottom left: Input.mousePosition from the next frame.
+        public static void SetPointer(float x, float y)
+        {
+            Input.s_WantedPointer = new Vector3(x, y, 0f);
+        }
+
         // Characters typed in the next frame (Input.inputString, and the GUI's key events).
         public static void TypeText(string text)
         {
@@ -280,6 +299,26 @@ namespace StandIn
         public static void SetMouseButton(int button, bool held)
         {
             SetKey(KeyCode.Mouse0 + button, held);
+        }
+
+        // ---- scene data ----
+
+        // A state of the animator's controller with its clip's length, entered when the bool parameter is true
+        // (no transition when the parameter is null).
+        public static void AddAnimatorState(Animator animator, string state, float clipLength, string boolParameter)
+        {
+            animator.m_Lengths[state] = clipLength;
+            if (boolParameter != null)
+            {
+                animator.m_Transitions.Add(new AnimatorTransition { parameter = Animator.StringToHash(boolParameter), state = state });
+            }
+        }
+
+        // A state of the animator's controller with its clip's length, entered when the int parameter equals value.
+        public static void AddAnimatorState(Animator animator, string state, float clipLength, string intParameter, int value)
+        {
+            animator.m_Lengths[state] = clipLength;
+            animator.m_Transitions.Add(new AnimatorTransition { parameter = Animator.StringToHash(intParameter), value = value, state = state });
         }
 
         // ---- GUI ----

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's Input: keys, mouse buttons and axes, all fed by StandIn.Driver. Nothing feeds named
-// buttons or the pointer: GetButton is false and mousePosition stays at the screen's origin.
+// Stand-in for UnityEngine's Input: keys, mouse buttons, named buttons, the pointer and axes, all fed by StandIn.Driver.
+// Keys, named buttons and the pointer's screen position (origin at the bottom left) take effect from the next frame.
 using System;
 using System.Collections.Generic;
 
@@ -12,7 +12,11 @@ namespace UnityEngine
         internal static readonly HashSet<KeyCode> s_PressOnce = new HashSet<KeyCode>();
         internal static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>(StringComparer.OrdinalIgnoreCase);
         internal static string s_PendingText = "";
+        internal static readonly HashSet<string> s_WantedButtons = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        internal static Vector3 s_WantedPointer;
 
+        static readonly HashSet<string> s_ButtonsHeld = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        static Vector3 s_Pointer;
         static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
         static readonly List<KeyCode> s_Down = new List<KeyCode>();
         static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
@@ -24,6 +28,10 @@ namespace UnityEngine
             s_PressOnce.Clear();
             s_Axes.Clear();
             s_PendingText = "";
+            s_WantedButtons.Clear();
+            s_WantedPointer = Vector3.zero;
+            s_ButtonsHeld.Clear();
+            s_Pointer = Vector3.zero;
             s_Held.Clear();
             s_Down.Clear();
             s_Up.Clear();
@@ -55,6 +63,9 @@ namespace UnityEngine
             }
             s_Held.Clear();
             s_Held.UnionWith(now);
+            s_ButtonsHeld.Clear();
+            s_ButtonsHeld.UnionWith(s_WantedButtons);
+            s_Pointer = s_WantedPointer;
 
             s_InputString = s_PendingText;
             s_PendingText = "";
@@ -98,7 +109,7 @@ namespace UnityEngine
 
         public static bool GetButton(string buttonName)
         {
-            return false;
+            return s_ButtonsHeld.Contains(buttonName);
         }
 
         public static float GetAxis(string axisName)
@@ -128,7 +139,7 @@ namespace UnityEngine
 
         public static Vector3 mousePosition
         {
-            get { return Vector3.zero; }
+            get { return s_Pointer; }
         }
 
         public static string[] GetJoystickNames()
