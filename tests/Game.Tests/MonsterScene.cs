@@ -1,3 +1,4 @@
+using StandIn;
 using UnityEngine;
 using UnityEngine.AI;
 
@@ -41,7 +42,10 @@ namespace Game.Tests
             return behaviour;
         }
 
-        /// <summary>The hub teddy: a walking body (rigidbody, collider, NavMeshAgent, Animator, AgentLocomotion, AgentMecanimTeddy).</summary>
+        /// <summary>
+        /// The hub teddy: a walking body (rigidbody, collider, NavMeshAgent, Animator, AgentLocomotion, AgentMecanimTeddy);
+        /// its animator's controller turns on the spot on "Turn" and enters the custom states its scripts ask for by CustomID.
+        /// </summary>
         public static AgentMecanimTeddy Teddy(float x, float z, bool active = true)
         {
             var go = new GameObject("Teddy");
@@ -53,7 +57,13 @@ namespace Game.Tests
             capsule.radius = 0.15f;
             capsule.center = new Vector3(0f, 0.25f, 0f);
             go.AddComponent<NavMeshAgent>();
-            go.AddComponent<Animator>();
+            var animator = go.AddComponent<Animator>();
+            Driver.AddAnimatorState(animator, "Movement.TurnOnSpot", 1f, "Turn");
+            Driver.AddAnimatorState(animator, "Climb.Teddy_Climbing", 2f, "CustomID", (int)AgentMecanimTeddy.CustomState.Climb);
+            Driver.AddAnimatorState(animator, "WashingMachineStart.Teddy_CrawlOutOfWasherStart", 1f, "CustomID", (int)AgentMecanimTeddy.CustomState.WashingMachineStart);
+            Driver.AddAnimatorState(animator, "WashingMachine.Teddy_CrawlOutOfWasher", 3f, "CustomID", (int)AgentMecanimTeddy.CustomState.WashingMachine);
+            Driver.AddAnimatorState(animator, "PickUpObject.Teddy_PickUpObject", 4f, "CustomID", (int)AgentMecanimTeddy.CustomState.PickUpObject);
+            Driver.AddAnimatorState(animator, "TalkGenericEager.Teddy_GenericTalkEager", 1.5f, "CustomID", (int)AgentMecanimTeddy.CustomState.TalkGenericEager);
             go.AddComponent<AgentLocomotion>().stoppingDistance = 0.3f;
             var teddy = go.AddComponent<AgentMecanimTeddy>();
             go.SetActive(active);
