@@ -7,6 +7,8 @@ namespace Game.Tests
 {
     public class J26_Level00Tests : EngineTest
     {
+        const string Tag = "<material=1></material>";
+
         PlayerRig rig;
         Rigidbody gift;
         GameObject toppledGift;
@@ -17,8 +19,40 @@ namespace Game.Tests
         GameObject laughTrigger;
         GameObject drawerHint;
         Transform hideStart;
+        Transform hidePlace;
+        Rigidbody hiddenToy;
+        Rigidbody musicBox;
+        Rigidbody book;
+        Transform teddyArm;
+        GameObject bowlingPinTrigger;
+        GameObject trainHint;
+        Level00_ScaryCloset closet;
+        LevelHub_TeddyFollow teddyFollow;
+        Level00_ToyTrain toyTrain;
+        Rigidbody train;
+        GameObject trainParticles;
+        AmbiencePlayer trainAmbience;
 
-        /// <summary>The kid room: the gift's two zones, the locked teddy chest and the teddy in it.</summary>
+        /// <summary>The toy train's button (Level00_ToyTrain) at the position, the train and its particles beside it.</summary>
+        Level00_ToyTrain ToyTrain(Vector3 at)
+        {
+            train = InteractionScene.Prop("Train", at + new Vector3(3f, -0.9f, 2.55f), Vector3.one * 0.3f);
+            train.isKinematic = true;
+            trainParticles = EarlyLevelsScene.Inactive("Train particles");
+            var go = EarlyLevelsScene.Inactive("Train button");
+            go.transform.position = at;
+            go.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            var button = Scene.Object("Button mesh", go.transform).AddComponent<MeshRenderer>();
+            var toy = go.AddComponent<Level00_ToyTrain>();
+            trainAmbience = EarlyLevelsScene.Ambience("Train ambience", true);
+            toy.Set("train", train).Set("trainParticles", trainParticles).Set("buttonMesh", button).Set("buttonInteractableMaterial", new Material((Shader)null));
+            toy.Set("choChoo", EarlyLevelsScene.Sound("ChooChoo")).Set("trainAmb", trainAmbience);
+            go.SetActive(true);
+            return toy;
+        }
+
+        /// <summary>The kid room: the gift's two zones, the locked teddy chest and the teddy in it, and the toys of the teddy's game.</summary>
         void KidRoom()
         {
             rig = EarlyLevelsScene.Level("Level00");
@@ -36,11 +70,11 @@ namespace Game.Tests
             lid = EarlyLevelsScene.Door("Chest lid", new Vector3(-3f, 0.5f, 6f), lockedWithKey: true);
             teddy = MonsterScene.Teddy(-3f, 6f);
             teddy.gameObject.AddComponent<MotherHeadLook>();
-            var follow = Scene.Add<LevelHub_TeddyFollow>("Teddy follow");
-            follow.teddyRB = teddy.GetComponent<Rigidbody>();
-            follow.teddyLocomotion = teddy.GetComponent<AgentLocomotion>();
-            follow.teddyBackMesh = Scene.Object("Teddy back", rig.Player.transform).AddComponent<SkinnedMeshRenderer>();
-            var closet = EarlyLevelsScene.Zone<Level00_ScaryCloset>("Scary closet", new Vector3(10f, 1f, 0f));
+            teddyFollow = Scene.Add<LevelHub_TeddyFollow>("Teddy follow");
+            teddyFollow.teddyRB = teddy.GetComponent<Rigidbody>();
+            teddyFollow.teddyLocomotion = teddy.GetComponent<AgentLocomotion>();
+            teddyFollow.teddyBackMesh = Scene.Object("Teddy back", rig.Player.transform).AddComponent<SkinnedMeshRenderer>();
+            closet = EarlyLevelsScene.Zone<Level00_ScaryCloset>("Scary closet", new Vector3(10f, 1f, 0f));
             closet.gameObject.SetActive(true);
             laughTrigger = Scene.Object("Teddy laugh trigger");
             teddyAmbience = EarlyLevelsScene.Ambience("Teddy ambience", false);
@@ -48,8 +82,8 @@ namespace Game.Tests
             var go = EarlyLevelsScene.Inactive("Teddy chest event");
             chest = go.AddComponent<Level00_TeddyChest>();
             chest.Set("copyTransformTarget", toppledGift.transform).Set("chestLid", lid).Set("scaryClosetEvent", closet);
-            chest.Set("teddyRB", follow.teddyRB).Set("teddymecanim", teddy).Set("teddynav", teddy.GetComponent<NavMeshAgent>());
-            chest.Set("teddyLocomotion", follow.teddyLocomotion).Set("teddyfollow", follow).Set("teddyLaughFromChestTrigger", laughTrigger);
+            chest.Set("teddyRB", teddyFollow.teddyRB).Set("teddymecanim", teddy).Set("teddynav", teddy.GetComponent<NavMeshAgent>());
+            chest.Set("teddyLocomotion", teddyFollow.teddyLocomotion).Set("teddyfollow", teddyFollow).Set("teddyLaughFromChestTrigger", laughTrigger);
             foreach (var sound in new[] { "chestUnlock", "audioHint", "audioMinor", "audioMajor" })
             {
                 chest.Set(sound, EarlyLevelsScene.Sound(sound));
@@ -58,6 +92,27 @@ namespace Game.Tests
             drawerHint = Scene.Object("Drawer hint");
             hideStart = MonsterScene.Point("Hide start", 2f, 2f).transform;
             chest.Set("drawerHintText", drawerHint).Set("hideStartPos", hideStart);
+
+            // The toys: each to click stands at eye height half a metre ahead of where the player stops for it.
+            rig.Player.GetComponent<Animation>().AddClip(PlayerRig.Clip("Kid_PickUpTeddyStand", 1f), "Kid_PickUpTeddyStand");
+            hidePlace = Scene.Object("Hide place").transform;
+            hidePlace.position = new Vector3(-3f, 1.1f, 2.5f);
+            hiddenToy = InteractionScene.Prop("Toy elephant", new Vector3(-6f, 0.2f, 8f), Vector3.one * 0.3f);
+            musicBox = InteractionScene.Prop("Music box", new Vector3(-3f, 1.1f, -1.5f), Vector3.one * 0.3f);
+            musicBox.isKinematic = true;
+            musicBox.gameObject.AddComponent<Animation>().clip = PlayerRig.Clip("MusicBox_Play", 10f);
+            book = InteractionScene.Prop("Teddy's book", new Vector3(-5f, 0.1f, -4f), Vector3.one * 0.2f);
+            book.isKinematic = true;
+            teddyArm = Scene.Object("Teddy arm", teddy.transform).transform;
+            bowlingPinTrigger = EarlyLevelsScene.Inactive("Bowling pin voice trigger");
+            trainHint = EarlyLevelsScene.Inactive("Train hint");
+            toyTrain = ToyTrain(new Vector3(3f, 1.1f, -3.55f));
+            chest.Set("hideObjectPos", hidePlace).Set("hideObjectWaypoint", MonsterScene.Point("Hide waypoint", -1f, 1f).transform).Set("hiddenObject", hiddenToy.gameObject);
+            chest.Set("musicBox", musicBox.gameObject).Set("waypointMusicbox", MonsterScene.Point("Music box waypoint", -2f, -1f).transform);
+            chest.Set("teddysBook", book.gameObject).Set("teddysArm", teddyArm).Set("bowlingPinVoiceTrigger", bowlingPinTrigger);
+            chest.Set("toyTrainEvent", toyTrain).Set("waypointTrain", MonsterScene.Point("Train waypoint", 2.5f, -2.5f).transform);
+            chest.Set("trainLookat", train.gameObject).Set("interactionHint", trainHint);
+            chest.Set("audioHintAmb", EarlyLevelsScene.Sound("audioHintAmb")).Set("audioMusicbox", EarlyLevelsScene.Sound("audioMusicbox"));
             go.SetActive(true);
             Driver.Step(2);
         }
@@ -69,7 +124,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheGiftShakesAndTopplesThenTheChestUnlocksAndOpeningItFindsTheTeddyWhoClimbsOutFollowsAndStartsItsGame()
+        public void TheGiftShakesAndTopplesThenTheChestUnlocksAndOpeningItFindsTheTeddyWhoClimbsOutAndPlaysItsGamesUntilItIsPickedUp()
         {
             KidRoom();
             Assert.False(teddy.gameObject.activeSelf);
@@ -106,6 +161,71 @@ namespace Game.Tests
             Driver.Run(10f);
             Assert.False(drawerHint.activeSelf);
             Assert.True(Vector3.Distance(hideStart.position, teddy.transform.position) < 0.5f, "the teddy walks to where its game starts");
+            Driver.Run(1.5f);
+            Assert.True(Vector3.Angle(teddy.transform.forward, rig.Player.transform.position - teddy.transform.position) < 2f, "the teddy turns to the player");
+
+            // Hide: the player stands at the start and is asked to open the menu; when it is closed again, the toy is hidden.
+            EarlyLevelsScene.WalkTo(rig, hideStart.position + new Vector3(0f, 0f, 0.5f));
+            Driver.Run(2f);
+            Assert.Contains("Press ESC to open the menu" + Tag, TextScene.Shown());
+            MenuScene.OpenPauseMenu();
+            Driver.PressKey(KeyCode.Escape);
+            Driver.Run(2f);
+            Assert.Equal(hidePlace.position, hiddenToy.position);
+            Assert.True(hiddenToy.isKinematic);
+
+            // Seek: once the teddy's line has ended, a step away from the toy is colder, one toward it warmer; clicking the toy finds it.
+            Driver.Run(6f);
+            EarlyLevelsScene.WalkTo(rig, new Vector3(4f, 0f, 2.5f));
+            Assert.Contains("Colder." + Tag, TextScene.Shown());
+            Driver.Run(4f);
+            EarlyLevelsScene.WalkTo(rig, new Vector3(1f, 0f, 2.5f));
+            Assert.Contains("Warmer." + Tag, TextScene.Shown());
+            Driver.Run(4f);
+            EarlyLevelsScene.WalkTo(rig, hidePlace.position + new Vector3(0f, -1.1f, -0.5f));
+            EarlyLevelsScene.Click();
+            Assert.False(hiddenToy.isKinematic);
+            Driver.Run(4.5f);
+            Assert.True(drawerHint.activeSelf);
+
+            // MusicBox: the teddy follows to the music box and waits for it to be clicked, which plays it.
+            EarlyLevelsScene.WalkTo(rig, musicBox.position + new Vector3(0f, -1.1f, -0.5f));
+            Driver.Run(6f);
+            EarlyLevelsScene.Click();
+            Assert.True(musicBox.GetComponent<Animation>().isPlaying);
+            Assert.False(teddyAmbience.IsActive);
+            Driver.Run(7.5f);
+            Assert.True(teddyAmbience.IsActive);
+            Assert.True(bowlingPinTrigger.activeSelf);
+
+            // ExploreRoom, FindBook, ReadBook: the teddy follows to its book and reads it in its arm, then drops it.
+            EarlyLevelsScene.WalkTo(rig, book.position + new Vector3(0f, -0.1f, -0.5f));
+            Driver.Run(7f);
+            Assert.False(bowlingPinTrigger.activeSelf);
+            Assert.Equal(teddyArm, book.transform.parent);
+            Driver.Run(10f);
+            Assert.Null(book.transform.parent);
+            Assert.False(book.isKinematic);
+
+            // PlayWithTrain: by the train the teddy shows the hint and waits until the player starts the train.
+            Assert.True(trainHint.activeSelf);
+            EarlyLevelsScene.WalkTo(rig, toyTrain.transform.position + new Vector3(0f, -1.1f, -0.45f));
+            EarlyLevelsScene.Click();
+            Assert.True(toyTrain.trainRunning);
+
+            // PickUpTeddy: the teddy comes to the player, who looks down at it and clicks it up.
+            Driver.Run(3f);
+            Assert.True(teddyFollow.canPickUpDownTeddy);
+            EarlyLevelsScene.WalkTo(rig, teddy.transform.position + new Vector3(0f, 0f, -0.1f));
+            Driver.SetAxis("mouse y", -5f);
+            Driver.Run(1f);
+            Driver.SetAxis("mouse y", 0f);
+            EarlyLevelsScene.Click();
+            Driver.Run(1.5f);
+            Assert.False(teddy.gameObject.activeSelf);
+            Assert.True(teddyFollow.teddyBackMesh.enabled);
+            Assert.False(teddyFollow.canPickUpDownTeddy);
+            Assert.True(closet.gameObject.activeSelf);
         }
 
         [Fact]
@@ -185,33 +305,21 @@ namespace Game.Tests
         public void ClickingTheToyTrainRunsItForItsTimeThenItStops()
         {
             rig = EarlyLevelsScene.Level("Level00");
-            var train = InteractionScene.Prop("Train", new Vector3(3f, 0.2f, 3f), Vector3.one * 0.3f);
-            train.isKinematic = true;
-            var particles = EarlyLevelsScene.Inactive("Train particles");
-            var go = EarlyLevelsScene.Inactive("Train button");
-            go.transform.position = new Vector3(0f, 1.1f, 0.45f);
-            go.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
-            go.AddComponent<Rigidbody>().isKinematic = true;
-            var button = Scene.Object("Button mesh", go.transform).AddComponent<MeshRenderer>();
-            var toy = go.AddComponent<Level00_ToyTrain>();
-            var ambience = EarlyLevelsScene.Ambience("Train ambience", true);
-            toy.Set("train", train).Set("trainParticles", particles).Set("buttonMesh", button).Set("buttonInteractableMaterial", new Material((Shader)null));
-            toy.Set("choChoo", EarlyLevelsScene.Sound("ChooChoo")).Set("trainAmb", ambience);
-            go.SetActive(true);
+            var toy = ToyTrain(new Vector3(0f, 1.1f, 0.45f));
             Driver.Step(2);
-            Assert.False(ambience.IsActive);
+            Assert.False(trainAmbience.IsActive);
 
             EarlyLevelsScene.Click();
             Assert.True(toy.trainRunning);
-            Assert.True(particles.activeSelf);
-            Assert.True(ambience.IsActive);
+            Assert.True(trainParticles.activeSelf);
+            Assert.True(trainAmbience.IsActive);
             Driver.Run(1f);
             Assert.NotEqual(Quaternion.identity, train.rotation);
 
             Driver.Run(2.5f);
             Assert.False(toy.trainRunning);
-            Assert.False(particles.activeSelf);
-            Assert.False(ambience.IsActive);
+            Assert.False(trainParticles.activeSelf);
+            Assert.False(trainAmbience.IsActive);
         }
 
         [Fact]
