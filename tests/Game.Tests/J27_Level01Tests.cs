@@ -9,6 +9,25 @@ namespace Game.Tests
     {
         static readonly Vector3 BedroomCheckpoint = new Vector3(6f, 1f, 0f);
 
+        /// <summary>The player with the level's SpawnManager and the Level01 master that picks the level's lines.</summary>
+        static PlayerRig Player()
+        {
+            var rig = InteractionScene.Player();
+            InteractionScene.Spawner(rig);
+            Scene.Add<Level01Master>("Level01 Master");
+            return rig;
+        }
+
+        static float FadeAlpha() => GameObject.Find("iTween Camera Fade").GetComponent<GUITexture>().color.a;
+
+        static void PressAction()
+        {
+            Driver.SetButton("Action", true);
+            Driver.Step(2);
+            Driver.SetButton("Action", false);
+            Driver.Step();
+        }
+
         /// <summary>
         /// The house as Level01Loader holds it: the intro in the kid room, the kitchen, hallway and parent bedroom
         /// events with their doors, the bedroom checkpoint, and the loader with its spawn points.
@@ -178,27 +197,43 @@ namespace Game.Tests
         }
 
         // Job: in the laundry room the player takes hold of the washing machine's plug and pulls it out of its
-        // socket: the machine stops and its door unlocks.
+        // socket: the machine stops and its door unlocks. The player drags the door open: the teddy says its line and
+        // crawls out, and once it hangs out of the machine a click on it picks it up: the kid's pick-up animation
+        // plays, the teddy is in the kid's arms and its light can be used.
         [Fact]
-        public void ThePlugPulledOutOfItsSocketStopsTheWashingMachineAndUnlocksItsDoor()
+        public void ThePluggedOutWashingMachineOpensAndTheTeddyCrawlsOutToBePickedUp()
         {
-            var rig = EarlyLevelsScene.Level("Level01");
+            var rig = Player();
             var pickUp = PlayerRig.Clip("Kid_PickUpTeddyWash", 4f);
             rig.Player.GetComponent<Animation>().AddClip(pickUp, pickUp.name);
             var plug = InteractionScene.Prop("Plug", new Vector3(0f, 1.1f, 0.45f), Vector3.one * 0.2f, Tag.GravityGunPickup);
             plug.gameObject.AddComponent<FixedJoint>();
             var door = EarlyLevelsScene.Door("Washing machine door", new Vector3(5f, 0.5f, 5f), lockedWithKey: true);
             var teddy = MonsterScene.Teddy(5f, 6f);
+            var teddyHead = Scene.Object("Teddy head", teddy.transform);
             Scene.Add<SkinnedMeshRenderer>("Teddy mesh", teddy.transform);
+            var hanging = Scene.Add<CapsuleCollider>("Teddy hanging out");
+            hanging.transform.position = new Vector3(5f, 1f, 4.8f);
+            hanging.radius = 0.15f;
+            hanging.height = 0.5f;
+            // Its own body, which TouchAndSendMessage waits to be clicked (the player's clicks reach bodies only).
+            hanging.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+            var onKid = Scene.Add<SkinnedMeshRenderer>("Teddy on kid");
+            var gate = EarlyLevelsScene.Inactive("Stair hallway gate trigger");
+            var pickUpStart = Scene.Object("Pick-up start");
+            pickUpStart.transform.position = new Vector3(5f, 0f, 4.2f);
             var drum = EarlyLevelsScene.Sound("Washing machine");
             var go = EarlyLevelsScene.Inactive("Washing machine event");
             var washing = go.AddComponent<Level01Event04_Washing>();
             washing.Set("plugJoint", plug.gameObject.AddComponent<JointBreakReporter>()).Set("wireEnd", Levels34Scene.Target("Wire end", new Vector3(0f, 0.5f, 2f)))
-                .Set("teddyMecanim", teddy).Set("teddyMeshOnKid", Scene.Add<SkinnedMeshRenderer>("Teddy on kid")).Set("pickUpTeddyAnimation", pickUp)
-                .Set("waterPuddle", Scene.Object("Puddle").transform).Set("teddyHangOutOfWashingMachineCollider", Scene.Add<CapsuleCollider>("Teddy hanging out"))
+                .Set("teddyMecanim", teddy).Set("teddyMeshOnKid", onKid).Set("teddyWet", new Material((Shader)null)).Set("pickUpTeddyAnimation", pickUp)
+                .Set("waterPuddle", Scene.Object("Puddle").transform).Set("teddyHangOutOfWashingMachineCollider", hanging)
                 .Set("washingMachineDoor", door.GetComponent<Rigidbody>()).Set("laundryMachineDoorAnimation", EarlyLevelsScene.Clips("Door rattle", "Rattle"))
-                .Set("washerLoop", EarlyLevelsScene.Ambience("Washer loop", true)).Set("washingMachineSound", drum);
-            foreach (var sound in new[] { "washingMachineOff", "audioPlugOut", "audioTeddy" })
+                .Set("washerLoop", EarlyLevelsScene.Ambience("Washer loop", true)).Set("washingMachineSound", drum)
+                .Set("waterDrips", Scene.Add<ParticleSystem>("Water drips")).Set("waterParticle", Scene.Add<ParticleSystem>("Water from head").gameObject).Set("teddyHead", teddyHead)
+                .Set("teddyVoiceAfterPickup", "VA_01_Teddy_07").Set("pickupAnimationStartPosition", pickUpStart.transform)
+                .Set("stairHallwayGateOpenTrigger", gate.transform);
+            foreach (var sound in new[] { "washingMachineOff", "audioPlugOut", "audioTeddy", "WashingDoorOpen", "WashingDoorLocked", "audioPickup", "audioCloth", "audioWet", "audioTeddyWet" })
             {
                 washing.Set(sound, EarlyLevelsScene.Sound(sound));
             }
@@ -213,6 +248,66 @@ namespace Game.Tests
             Driver.Step(2);
             Assert.False(drum.gameObject.activeSelf);
             Assert.False(door.IsLocked);
+
+            EarlyLevelsScene.WalkTo(rig, new Vector3(5f, 0f, 4.3f));
+            Driver.SetMouseButton(0, true);
+            Driver.Step(2);
+            Driver.SetAxis("mouse y", 1f);
+            Driver.Run(0.5f);
+            Driver.SetAxis("mouse y", 0f);
+            Driver.SetMouseButton(0, false);
+            Driver.Step(2);
+            Assert.Contains(TextScene.Shown(), t => t.StartsWith("Let's keep looking."));
+            Assert.True(teddy.animator.GetCurrentAnimatorStateInfo(0).IsName("WashingMachine.Teddy_CrawlOutOfWasher"));
+            Driver.Run(2f);
+            Assert.False(hanging.enabled, "the teddy is still crawling out");
+            Driver.Run(1f);
+            Assert.True(hanging.enabled);
+
+            EarlyLevelsScene.Click();
+            Driver.Run(1f);
+            Assert.Equal(pickUpStart.transform.position, rig.Player.transform.position);
+            Assert.False(teddy.gameObject.activeSelf);
+            Assert.True(onKid.enabled);
+            Assert.True(rig.Player.GetComponent<Animation>().IsPlaying(pickUp.name));
+            Assert.False(rig.Teddy.canBeUsed);
+
+            Driver.Run(4f);
+            Assert.True(Level01Event04_Washing.isTeddyPickedUp);
+            Assert.True(rig.Teddy.canBeUsed);
+            Assert.True(gate.activeSelf);
+            Assert.True(door.Openable);
+            Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception"));
+        }
+
+        // Job: at the portal the player presses Action inside its button's trigger: the teddy says the portal is open,
+        // the screen fades to black and the hub loads. Pressed outside the trigger, nothing happens.
+        [Fact]
+        public void ActionPressedAtThePortalButtonFadesOutAndLoadsTheHub()
+        {
+            var rig = Player();
+            var portal = Scene.Add<Level01Event06>("Portal event");
+            var button = EarlyLevelsScene.Zone<EventTriggerAction>("Portal button", new Vector3(0f, 1f, 5f));
+            button.masterEvent = portal.gameObject;
+            button.gameObject.SetActive(true);
+            Driver.Run(0.5f);
+
+            PressAction();
+            Driver.Run(1f);
+            Assert.DoesNotContain(TextScene.Shown(), t => t.StartsWith("There, it's open."));
+            Driver.Run(5f);
+            Assert.Equal(0f, FadeAlpha());
+            Assert.NotEqual("Whitebox_LevelHub", Driver.LoadedLevel);
+
+            EarlyLevelsScene.WalkTo(rig, new Vector3(0f, 0f, 5f));
+            PressAction();
+            Driver.Run(1f);
+            Assert.Contains(TextScene.Shown(), t => t.StartsWith("There, it's open."));
+            Driver.Run(3f);
+            Assert.True(FadeAlpha() > 0.9f);
+            Assert.NotEqual("Whitebox_LevelHub", Driver.LoadedLevel);
+            Driver.Run(1.5f);
+            Assert.Equal("Whitebox_LevelHub", Driver.LoadedLevel);
             Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception"));
         }
 
