@@ -137,6 +137,55 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("ShaderWarmup"));
         }
 
+        /// <summary>A click of the left mouse with the pointer at the screen point given in fractions of the screen.</summary>
+        static void ClickAt(float x, float y)
+        {
+            Driver.SetPointer(Screen.width * x, Screen.height * y);
+            BootScene.Press(KeyCode.Mouse0);
+        }
+
+        [Fact]
+        public void TheLogoShowcasePlacesACharacterWhereEachClickMeetsTheFloor()
+        {
+            InteractionScene.Player();
+            var go = Scene.Object("Krill Frame Master");
+            go.SetActive(false);
+            var master = go.AddComponent<KrillFrameMaster>();
+            master.obvariars = new GameObject[2];
+            for (int i = 0; i < 2; i++)
+            {
+                var krill = Scene.Object("Obvariar " + i);
+                krill.AddComponent<Animator>();
+                krill.AddComponent<UnityEngine.AI.NavMeshAgent>();
+                krill.AddComponent<KrillFollow>();
+                krill.SetActive(false);
+                master.obvariars[i] = krill;
+            }
+            master.logo.toggler = InteractionScene.Prop("Toggler", new Vector3(0f, 1f, 30f), Vector3.one).gameObject;
+            go.SetActive(true);
+            Driver.Step(2);
+
+            // Above the horizon the pointer meets nothing.
+            ClickAt(0.5f, 0.9f);
+            Assert.False(master.obvariars[0].activeSelf);
+
+            // Low left, then low right: the floor ahead, either side of the player (a click also sends the
+            // characters already placed walking there, so each is read as it lands).
+            ClickAt(0.3f, 0.2f);
+            Assert.True(master.obvariars[0].activeSelf);
+            Assert.False(master.obvariars[1].activeSelf);
+            var left = master.obvariars[0].transform.position;
+            ClickAt(0.7f, 0.2f);
+            Assert.True(master.obvariars[1].activeSelf);
+            var right = master.obvariars[1].transform.position;
+            Assert.Equal(0f, left.y, 3);
+            Assert.Equal(0f, right.y, 3);
+            Assert.True(left.z > 1f);
+            Assert.Equal(left.z, right.z, 3);
+            Assert.True(left.x < -0.5f);
+            Assert.Equal(-left.x, right.x, 3);
+        }
+
         static Type Nested(string name)
         {
             return typeof(MoviePlayer).GetNestedType(name, BindingFlags.NonPublic);

@@ -10,7 +10,7 @@ namespace Game.Tests
         static readonly string[] Entries = { "New Story", "Chapter Select", "Options", "Quit" };
 
         [Fact]
-        public void FirstStartShowsTheGammaScreenThenTheEntriesThatTheKeysMoveThroughAndQuitEnds()
+        public void FirstStartShowsTheGammaScreenThenTheEntriesThatThePointerAndTheKeysMoveThroughAndQuitEnds()
         {
             BootScene.Menu();
             Assert.Equal(new[] { "OK" }, Driver.GuiText);
@@ -19,7 +19,15 @@ namespace Game.Tests
             Assert.Equal(Entries, Driver.GuiText.Take(4));
             Assert.Equal(new[] { "New Story" }, Driver.GuiHighlighted);
 
-            BootScene.Press(KeyCode.DownArrow);
+            // The entries stand in a column from 0.4 of the screen down, 128 by 30 px and 50 px apart, the first
+            // row kept for Continue: the pointer onto the middle of the fourth, Options, takes the focus there.
+            Driver.SetPointer(Screen.width * 0.3f + 64f, Screen.height - (Screen.height * 0.4f + 3 * 50f + 15f));
+            Driver.Step(2);
+            Assert.Equal(new[] { "Options" }, Driver.GuiHighlighted);
+            // Off the column the focus stays for the keys to move on.
+            Driver.SetPointer(0f, 0f);
+            BootScene.Press(KeyCode.UpArrow);
+            Assert.Equal(new[] { "Chapter Select" }, Driver.GuiHighlighted);
             BootScene.Press(KeyCode.Return);
             Assert.Contains("Chapter 1", Driver.GuiText);
             BootScene.Press(KeyCode.Escape);

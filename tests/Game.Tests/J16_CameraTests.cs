@@ -98,37 +98,43 @@ namespace Game.Tests
         [Fact]
         public void LevelSetupAndFogZonesSetTheCameraFogAndFarClip()
         {
-            Driver.LoadedLevel = "Level02";
-            var r = PlayerRig.Build();
+            PlayerRig r = null;
+            Material shaderMaterial = null;
+            // Level02's scene: the player, the level's camera setup and a fog zone ahead.
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                r = PlayerRig.Build();
+                var levelCamera = Scene.Object("LevelCameraController");
+                levelCamera.SetActive(false);
+                var controller = levelCamera.AddComponent<LevelCameraController>();
+                var setup = (LevelCameraController.CameraSetup)controller.Get("level02");
+                setup.camera.farClipPlane = 80f;
+                setup.fog.useFog = true;
+                setup.fog.fogStartDistance = 2f;
+                setup.fog.fogEndDistance = 20f;
+                levelCamera.AddComponent<FogFarClipSetter>();
+                shaderMaterial = new Material(Shader.Find("Standard"));
+                levelCamera.AddComponent<FogTransferToShader>().materials = new[] { shaderMaterial };
+                levelCamera.SetActive(true);
+
+                var zone = new GameObject("FogZone").AddComponent<BoxCollider>();
+                zone.transform.position = new Vector3(0f, 0.5f, 2.5f);
+                zone.size = new Vector3(4f, 1f, 3f);
+                zone.isTrigger = true;
+                var fade = zone.gameObject.AddComponent<FogFadeMode>();
+                fade.fogDensity = 0.1f;
+                fade.transitionTime = 0.5f;
+                fade.revertToPreviousOnExit = true;
+            };
+            Application.LoadLevel("Level02");
+            Driver.Step();
             var fog = r.Camera.GetComponent<Fog>();
-            var levelCamera = Scene.Object("LevelCameraController");
-            levelCamera.SetActive(false);
-            var controller = levelCamera.AddComponent<LevelCameraController>();
-            var setup = (LevelCameraController.CameraSetup)controller.Get("level02");
-            setup.camera.farClipPlane = 80f;
-            setup.fog.useFog = true;
-            setup.fog.fogStartDistance = 2f;
-            setup.fog.fogEndDistance = 20f;
-            levelCamera.AddComponent<FogFarClipSetter>();
-            var shaderMaterial = new Material(Shader.Find("Standard"));
-            levelCamera.AddComponent<FogTransferToShader>().materials = new[] { shaderMaterial };
-            levelCamera.SetActive(true);
             Assert.True(fog.enabled);
             Assert.Equal(Fog.FogMode.Linear, fog.fogMode);
             Assert.Equal(80f, r.Camera.farClipPlane);
             Driver.Step();
             Assert.Equal(20f, r.Camera.farClipPlane);
 
-            var zone = new GameObject("FogZone").AddComponent<BoxCollider>();
-            zone.transform.position = new Vector3(0f, 0.5f, 2.5f);
-            zone.size = new Vector3(4f, 1f, 3f);
-            zone.isTrigger = true;
-            var fade = zone.gameObject.AddComponent<FogFadeMode>();
-            fade.fogDensity = 0.1f;
-            fade.transitionTime = 0.5f;
-            fade.revertToPreviousOnExit = true;
-            Driver.Step();
-            zone.gameObject.SendMessage("OnLevelWasLoaded", 0);
             Driver.SetKey(KeyCode.W, true);
             Driver.Run(1f);
             Driver.SetKey(KeyCode.W, false);

@@ -8,6 +8,12 @@ namespace Game.Tests
     {
         PlayerRig rig;
 
+        public override void Dispose()
+        {
+            Driver.DeltaTime = 1f / 60f;
+            base.Dispose();
+        }
+
         void Build()
         {
             rig = InteractionScene.Player();
@@ -127,23 +133,38 @@ namespace Game.Tests
             Assert.InRange(wardrobe.position.z, 1.2f, 1.4f);
         }
 
+        /// <summary>
+        /// A crank wheel of type T ahead of the player, turned to face the given way, hinged about its forward
+        /// axis; setup sets its fields before it starts. A tall wheel, so that its centre is within reach of the
+        /// player's feet.
+        /// </summary>
+        static T Crank<T>(Quaternion facing, System.Action<T> setup = null) where T : RotatableCrank
+        {
+            var crank = InteractionScene.Prop("Crank", new Vector3(0f, 0.7f, 0.4f), new Vector3(0.3f, 0.9f, 0.1f));
+            crank.transform.rotation = facing;
+            var axle = Scene.Object("Crank forward");
+            axle.transform.position = crank.position;
+            axle.transform.rotation = facing;
+            crank.gameObject.SetActive(false);
+            crank.gameObject.AddComponent<HingeJoint>().axis = Vector3.forward;
+            crank.gameObject.AddComponent<HingeJointExtendedLimits>().Set("maxAngle", 720f);
+            var handle = crank.gameObject.AddComponent<T>();
+            handle.crank = crank;
+            handle.Set("crankForward", axle.transform).Set("lookAtPoint", crank.transform);
+            setup?.Invoke(handle);
+            crank.gameObject.SetActive(true);
+            Driver.Step(2);
+            return handle;
+        }
+
         [Fact]
         public void ACrankTurnsWhenTheMouseCircles()
         {
             Build();
             Settings.MouseSmoothing = 0f;
-            // A tall wheel, so that its centre is within reach of the player's feet.
-            var crank = InteractionScene.Prop("Crank", new Vector3(0f, 0.7f, 0.4f), new Vector3(0.3f, 0.9f, 0.1f));
-            var axle = Scene.Object("Crank forward");
-            axle.transform.position = crank.position;
-            crank.gameObject.SetActive(false);
-            crank.gameObject.AddComponent<HingeJoint>().axis = Vector3.forward;
-            var limits = crank.gameObject.AddComponent<HingeJointExtendedLimits>().Set("maxAngle", 720f);
-            var handle = crank.gameObject.AddComponent<RotatableCrank>();
-            handle.crank = crank;
-            handle.Set("crankForward", axle.transform).Set("lookAtPoint", crank.transform);
-            crank.gameObject.SetActive(true);
-            Driver.Step(2);
+            var handle = Crank<RotatableCrank>(Quaternion.identity);
+            var crank = handle.crank;
+            var limits = crank.GetComponent<HingeJointExtendedLimits>();
 
             Click(true);
             Assert.True(handle.isCrankBeingRotated);
@@ -159,6 +180,52 @@ namespace Game.Tests
             Assert.InRange(limits.CurrentAngle, -6f, -3f);
             Click(false);
             Assert.False(handle.isCrankBeingRotated);
+        }
+
+        /// <summary>The pointer at the angle (degrees, clockwise from up) on a circle round the screen's centre.</summary>
+        static void PointAt(float degrees)
+        {
+            float a = degrees * Mathf.Deg2Rad;
+            Driver.SetPointer(Screen.width / 2f + 200f * Mathf.Sin(a), Screen.height / 2f + 200f * Mathf.Cos(a));
+        }
+
+        [Fact]
+        public void ADirectInputCrankFollowsThePointerWhileHeldAndStopsOnRelease()
+        {
+            // While turned, the crank reads the button's release only in its physics step (the input handler takes
+            // no input then): at 50 frames a second every frame holds one.
+            Driver.DeltaTime = Time.fixedDeltaTime;
+            Build();
+            // The wheel faces the player, its handle up.
+            var handle = Crank<RotatableCrankDirectInput>(Quaternion.Euler(0f, 180f, 0f), h => h
+                .Set("crankCenterTransform", h.transform).Set("worldRotationAxis", h.transform.forward)
+                .Set("maxDeltaAng", 45f).Set("forceMultiplierDirectInput", 10f));
+            var crank = handle.crank;
+
+            // The player grabs the handle with the pointer on it and waits for the view to settle on the wheel.
+            PointAt(0f);
+            Click(true);
+            Driver.Run(1f);
+            Assert.True(handle.isCrankBeingRotated);
+            Assert.Equal(GameManager.SystemState.CrankDirectInput, GameManager.State);
+
+            // A quarter turn clockwise, round the wheel's centre: the handle comes round to the right.
+            for (int i = 1; i <= 30; i++)
+            {
+                PointAt(i * 3f);
+                Driver.Step();
+            }
+            Driver.Run(1f);
+            Assert.Equal(1f, crank.transform.up.x, 1);
+            Assert.Equal(0f, crank.transform.up.y, 1);
+
+            Click(false);
+            Assert.False(handle.isCrankBeingRotated);
+            Assert.Equal(GameManager.SystemState.Playing, GameManager.State);
+            Assert.Equal(Vector3.zero, crank.angularVelocity);
+            PointAt(180f);
+            Driver.Run(0.5f);
+            Assert.Equal(1f, crank.transform.up.x, 1);
         }
 
         [Fact]
