@@ -65,10 +65,11 @@ namespace StandIn
             }
         }
 
-        // Clears everything: objects (destroyed without messages), coroutines, time, input, level, log; the
+        // Clears everything: objects (destroyed without messages), coroutines, time (frames of 1/60 s again), input, level, log; the
         // persistent and data paths live under dataRoot, and PlayerPrefs are reloaded from there.
         public static void Reset(string dataRoot)
         {
+            DeltaTime = 1f / 60f;
             Engine.ResetStatics();
             Coroutines.ResetStatics();
             Time.ResetStatics();

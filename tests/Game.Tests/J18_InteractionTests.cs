@@ -8,12 +8,6 @@ namespace Game.Tests
     {
         PlayerRig rig;
 
-        public override void Dispose()
-        {
-            Driver.DeltaTime = 1f / 60f;
-            base.Dispose();
-        }
-
         void Build()
         {
             rig = InteractionScene.Player();
