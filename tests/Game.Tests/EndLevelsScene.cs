@@ -265,6 +265,8 @@ namespace Game.Tests
             public HingeJoint PipeDoor, Crank;
             public GameObject Blocker;
             public LevelHub_DoorButtons Buttons;
+            public AgentMecanimTeddy Teddy;
+            public GameObject TeddyHand, Toy, DoorEffects;
 
             public static Hub Build(GameLevel completed)
             {
@@ -351,6 +353,66 @@ namespace Game.Tests
                     go.SetActive(true);
                 }
                 return h;
+            }
+
+            /// <summary>
+            /// Teddy's first visit (LevelHub_Part01) with its trigger, a 2 m box at (0, 1, -6): the teddy
+            /// (MonsterScene.Teddy, with its head look, the hand it holds things in and the follow that lets the kid carry
+            /// it), the marks its path goes by (its spawn at the pipe at (-3, 0, 6), the deposit at x = 0, teddy's button
+            /// at x = 4) and the toy it picks up beside the trigger: a prop and the pose it is held in.
+            /// </summary>
+            public void TeddysFirstVisit()
+            {
+                Teddy = MonsterScene.Teddy(-3f, 6f);
+                Teddy.gameObject.AddComponent<MotherHeadLook>();
+                TeddyHand = Scene.Object("Teddy Hand", Teddy.transform);
+                var follow = Scene.Add<LevelHub_TeddyFollow>("Teddy Follow");
+                follow.teddyRB = Teddy.GetComponent<Rigidbody>();
+                follow.teddyLocomotion = Teddy.GetComponent<AgentLocomotion>();
+                follow.teddyBackMesh = Scene.Object("Teddy Back", Rig.Player.transform).AddComponent<SkinnedMeshRenderer>();
+
+                Toy = MonsterScene.Point("Toy", -0.8f, -6.5f);
+                InteractionScene.Prop("Toy Body", Toy.transform.position + Vector3.up * 0.1f, Vector3.one * 0.2f).transform.parent = Toy.transform;
+                Scene.Object("Toy Held Pose", Toy.transform);
+
+                var paths = Scene.Add<LevelHub_TeddyPaths>("Teddy Paths");
+                paths.spawnAtPipe = MonsterScene.Point("Spawn At Pipe", -3f, 6f);
+                paths.startMoveToPlank = MonsterScene.Point("Plank", -3f, 3f);
+                paths.hexadoorLookatPos = MonsterScene.Point("Hexadoor Lookat", -4f, -2f);
+                paths.depositLookat = Scene.Object("Deposit Lookat");
+                paths.depositLookat.transform.position = new Vector3(0f, 2f, 3f);
+                paths.depositFront = MonsterScene.Point("Deposit Front", -1f, 2f);
+                paths.depositItemPos = MonsterScene.Point("Deposit Item", -1f, -1f);
+                paths.depositItemCenter = Scene.Object("Deposit Center");
+                paths.depositItemCenter.transform.position = new Vector3(0f, 1.1f, 0.45f);
+                paths.teddyLookAtPipe = paths.depositLookat;
+                paths.hexadoorFront = MonsterScene.Point("Hexadoor Front", 3f, 3f);
+                paths.inFrontOfTeddyButton = MonsterScene.Point("In Front Of Teddy Button", 4f, -0.3f);
+                paths.teddyButton = Buttons.teddyButton.gameObject;
+                paths.playerButton = Buttons.playerButton.gameObject;
+
+                DoorEffects = EarlyLevelsScene.Inactive("Door Teddy Effects");
+                var part = EarlyLevelsScene.Zone<LevelHub_Part01>("Hub Part01", new Vector3(0f, 1f, -6f));
+                part.Set("teddyHandPosition", TeddyHand).Set("agentLocomotion", follow.teddyLocomotion).Set("agentMecanim", Teddy)
+                    .Set("headLookTeddy", Teddy.GetComponent<MotherHeadLook>()).Set("mainObjectPosition", Toy.transform).Set("teddypath", paths)
+                    .Set("toyToPickUp", Toy).Set("hexadoorTriggerpoint", paths.hexadoorFront).Set("teddyfollow", follow).Set("hubLoad", Load)
+                    .Set("inputMachine", Machine).Set("teddyBackMesh", follow.teddyBackMesh).Set("doorTeddyEffects", DoorEffects)
+                    .Set("interactableMaterial", new Material(Shader.Find("Standard"))).Set("interactableGameobject", Bulb("Hexadoor Window"))
+                    .Set("audioTeddyStrain", EarlyLevelsScene.Sound("Teddy Strain"));
+                var audio = part.Get("audio");
+                foreach (var field in audio.GetType().GetFields())
+                {
+                    if (field.FieldType == typeof(PlayerAudioSource))
+                    {
+                        field.SetValue(audio, EarlyLevelsScene.Sound(field.Name));
+                    }
+                    else if (field.FieldType == typeof(AmbiencePlayer))
+                    {
+                        field.SetValue(audio, EarlyLevelsScene.Ambience(field.Name, false));
+                    }
+                }
+                audio.Set("audioZone", Scene.Object("Audio Zone"));
+                part.gameObject.SetActive(true);
             }
 
             static HubButton HubButton(string name, float x)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -7,6 +8,37 @@ namespace Game.Tests
 {
     public class J32_HubTests : EngineTest
     {
+        // The player turns the crank as long as it can be turned; returns the seconds it took.
+        static float TurnTheCrank(Hub h)
+        {
+            var crank = h.Crank.GetComponent<RotatableCrank>();
+            var crankBody = h.Crank.GetComponent<Rigidbody>();
+            float seconds = 0f;
+            for (; crank.IsUsable && seconds < 5f; seconds += 0.05f)
+            {
+                crankBody.angularVelocity = new Vector3(0f, 0f, 5f);
+                Driver.Run(0.05f);
+            }
+            return seconds;
+        }
+
+        // Runs the seconds, adding each text that comes on screen to the lines (without its style tag).
+        static void Play(float seconds, List<string> lines)
+        {
+            for (float t = 0f; t < seconds; t += Driver.DeltaTime)
+            {
+                Driver.Step();
+                foreach (var text in TextScene.Shown())
+                {
+                    var line = text.Replace("<material=1></material>", "").Trim();
+                    if (!lines.Contains(line))
+                    {
+                        lines.Add(line);
+                    }
+                }
+            }
+        }
+
         // Job: back from level 02, the hub saves itself as the current level, opens the second entry (its objects
         // shown, its door unlocked), shows the first level's pipe, and hands the player level 02's fragment.
         [Fact]
@@ -45,23 +77,79 @@ namespace Game.Tests
             h.PipeDoor.GetComponent<Rigidbody>().MoveRotation(Quaternion.Euler(0f, -118f, 0f));
             Driver.Step(2);
             Assert.True(door.IsLocked);
-            var crank = h.Crank.GetComponent<RotatableCrank>();
-            Assert.True(crank.IsUsable);
-            var crankBody = h.Crank.GetComponent<Rigidbody>();
-            float seconds = 0f;
-            for (; crank.IsUsable && seconds < 5f; seconds += 0.05f)
-            {
-                crankBody.angularVelocity = new Vector3(0f, 0f, 5f);
-                Driver.Run(0.05f);
-            }
+            Assert.True(h.Crank.GetComponent<RotatableCrank>().IsUsable);
             // A round at the crank's top speed of 3 radians a second.
-            Assert.InRange(seconds, 2f, 2.5f);
+            Assert.InRange(TurnTheCrank(h), 2f, 2.5f);
             Assert.True(h.Buttons.playerButton.IsCovered);
             Driver.Run(5f);
             Assert.True(h.Pipes[1].activeSelf);
             Driver.Run(3.5f);
             Assert.False(h.Buttons.playerButton.IsCovered);
             Assert.False(h.Buttons.teddyButton.IsCovered);
+        }
+
+        // Job: on the first visit teddy comes out of the pipe and follows the kid; at its trigger it picks the toy up and
+        // puts it back and explains the door and the machine; once the fragment is in and the crank turned it goes to
+        // the door buttons, and when the kid presses the button after teddy holds its own the exit opens and teddy has
+        // its last lines.
+        [Fact]
+        public void TeddysFirstVisitGoesFromTheToyToTheOpenExit()
+        {
+            var h = Hub.Build(GameLevel.Level01);
+            h.TeddysFirstVisit();
+            var lines = new List<string>();
+            Driver.Run(6f);
+            Assert.True(h.Teddy.gameObject.activeSelf);
+
+            EarlyLevelsScene.WalkTo(h.Rig, new Vector3(0f, 0f, -6f));
+            var toyBody = h.Toy.transform.GetChild(0).GetComponent<Rigidbody>();
+            Play(4.5f, lines);
+            Assert.Same(h.TeddyHand.transform, h.Toy.transform.parent);
+            Assert.True(toyBody.isKinematic);
+            Assert.False(toyBody.GetComponent<Collider>().enabled);
+            // The hand lets go 3 s after the pick-up starts, though its clip is 4 s.
+            Play(3f, lines);
+            Assert.Null(h.Toy.transform.parent);
+            Assert.False(toyBody.isKinematic);
+            Assert.True(toyBody.GetComponent<Collider>().enabled);
+
+            Play(33f, lines);
+            Assert.Equal(new[]
+            {
+                "Look at that strange door.", "We need to find a way to open it.", "What's that over there?", "I think something goes in here.",
+                "Let's see where this pipe leads.", "Press [Tab] and pick an item to use it", "Bring me what you found.", "We can put it in the machine.",
+            }, lines);
+
+            // The kid puts the fragment in, shuts the pipe door and turns the crank.
+            Levels34Scene.TakeFromInventory();
+            EndLevelsScene.ClickAt(h.Rig, 0f);
+            Driver.Run(5f);
+            Assert.False(Inventory.HasItem(InventoryItem.Level1Fragment));
+            h.PipeDoor.GetComponent<Rigidbody>().MoveRotation(Quaternion.Euler(0f, -118f, 0f));
+            Driver.Step(2);
+            TurnTheCrank(h);
+            lines.Clear();
+            Play(12f, lines);
+            Assert.Equal(new[] { "Over here!", "Come on, follow me.", "Press the button!" }, lines);
+
+            // Pressed alone, the kid's button springs back, but teddy takes it as pressed and goes on well before
+            // its 16 s wait ends, then holds its own button down.
+            EndLevelsScene.ClickAt(h.Rig, 2f);
+            Play(10f, lines);
+            Assert.Equal(new[] { "Well done!", "Are you ready?" }, lines.GetRange(3, lines.Count - 3));
+            Assert.True(h.Buttons.teddyButton.Pressed);
+            Assert.False(h.Buttons.playerButton.Pressed);
+
+            EndLevelsScene.ClickAt(h.Rig, 2f);
+            Driver.Run(1f);
+            Assert.True(h.Buttons.BothButtonsActivated);
+            Assert.True(h.DoorEffects.activeSelf);
+            lines.Clear();
+            Play(16f, lines);
+            Assert.True(h.Blocker.GetComponent<Collider>().isTrigger);
+            Assert.Equal(new[] { "Let's keep going.", "We did it!", "One door is open.", "There are more doors to open.", "Pick me up, please!" }, lines);
+            // The scene has no SpawnManager: the subtitles' look at SpawnManager.IsDead makes an empty one, whose Start fails.
+            Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception") && !l.Contains("at SpawnManager.Start()"));
         }
 
         // The deposit clicked with the fragment still in the inventory, not in hand, takes nothing.
