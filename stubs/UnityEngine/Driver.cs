@@ -74,6 +74,7 @@ namespace StandIn
             Coroutines.ResetStatics();
             Time.ResetStatics();
             Input.ResetStatics();
+            UnityEngine.Random.ResetStatics();
             Application.ResetStatics();
             UnityEngine.SceneManagement.SceneManager.ResetStatics();
             UnityEngine.Resources.ResetStatics();

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's Random (one System.Random from a fixed seed, so runs repeat).
+// Stand-in for UnityEngine's Random (one System.Random from a fixed seed, started again by StandIn.Driver.Reset, so runs
+// repeat whatever ran before).
 using System;
 
 namespace UnityEngine
@@ -8,6 +9,11 @@ namespace UnityEngine
         // A fixed start seed, so that runs repeat.
         static int s_Seed = 0;
         static System.Random s_Random = new System.Random(s_Seed);
+
+        internal static void ResetStatics()
+        {
+            s_Random = new System.Random(s_Seed);
+        }
 
         // 0..1, both ends included.
         public static float value

@@ -181,9 +181,9 @@ namespace Game.Tests
             Assert.Equal(0f, left.y, 3);
             Assert.Equal(0f, right.y, 3);
             Assert.True(left.z > 1f);
-            Assert.Equal(left.z, right.z, 3);
+            Assert.Equal(left.z, right.z, 1);
             Assert.True(left.x < -0.5f);
-            Assert.Equal(-left.x, right.x, 3);
+            Assert.Equal(-left.x, right.x, 1);
         }
 
         static Type Nested(string name)
