@@ -305,15 +305,11 @@ namespace StandIn
 
         // ---- scene data ----
 
-        // A state of the animator's controller with its clip's length, entered when the bool parameter is true
-        // (no transition when the parameter is null).
+        // A state of the animator's controller with its clip's length, entered when the bool parameter is true.
         public static void AddAnimatorState(Animator animator, string state, float clipLength, string boolParameter)
         {
             animator.m_Lengths[state] = clipLength;
-            if (boolParameter != null)
-            {
-                animator.m_Transitions.Add(new AnimatorTransition { parameter = Animator.StringToHash(boolParameter), state = state });
-            }
+            animator.m_Transitions.Add(new AnimatorTransition { parameter = Animator.StringToHash(boolParameter), state = state });
         }
 
         // A state of the animator's controller with its clip's length, entered when the int parameter equals value.

@@ -8,32 +8,6 @@ namespace Game.Tests
 {
     public class J09_SubtitleTests : EngineTest
     {
-        const string Tag = "<material=1></material>";
-
-        // Runs the given seconds and returns the screen texts in the order they appeared, each with the seconds
-        // it stayed on screen.
-        static List<(string text, float seconds)> Watch(float seconds)
-        {
-            var seen = new List<(string text, float seconds)>();
-            for (float t = 0f; t < seconds; t += Driver.DeltaTime)
-            {
-                Driver.Step();
-                foreach (var text in TextScene.Shown())
-                {
-                    int i = seen.FindIndex(s => s.text == text);
-                    if (i < 0)
-                    {
-                        seen.Add((text, Driver.DeltaTime));
-                    }
-                    else
-                    {
-                        seen[i] = (text, seen[i].seconds + Driver.DeltaTime);
-                    }
-                }
-            }
-            return seen;
-        }
-
         [Fact]
         public void TalkTriggerShowsEachLineForItsTimeThenTheQueuedOne()
         {
@@ -50,9 +24,9 @@ namespace Game.Tests
             rig.Player.transform.position = zone.transform.position;
             Driver.Step();
             ScreenTextManager.PostToScreen("VA_00_Teddy_14d");
-            var seen = Watch(10f);
+            var seen = TextScene.Watch(10f);
 
-            Assert.Equal(new[] { "Good night, sweetheart." + Tag, "Sleep tight." + Tag, "Warmer." + Tag }, seen.Select(s => s.text));
+            Assert.Equal(new[] { "Good night, sweetheart." + TextScene.Tag, "Sleep tight." + TextScene.Tag, "Warmer." + TextScene.Tag }, seen.Select(s => s.text));
             // Each line has a wait of 3 s, the last half second of it fading out.
             Assert.All(seen, s => Assert.InRange(s.seconds, 2.4f, 3f));
         }
@@ -67,15 +41,15 @@ namespace Game.Tests
 
             ScreenTextManager.PostToScreen("Tutorial_Sprint", false, 0f, PostToScreenType.Hint);
             Driver.Run(1f);
-            Assert.Contains("Hold [G] to run " + Tag, TextScene.Shown());
+            Assert.Contains("Hold [G] to run " + TextScene.Tag, TextScene.Shown());
 
             ScreenTextManager.PostToScreen("Tutorial_Menu", true, 0f, PostToScreenType.Hint);
             Driver.Run(1f);
-            Assert.Contains("Press ESC to open the menu" + Tag, TextScene.Shown());
+            Assert.Contains("Press ESC to open the menu" + TextScene.Tag, TextScene.Shown());
 
             ScreenTextManager.PostToScreen("ThrowingObjects", true, 0f, PostToScreenType.Hint);
             Driver.Run(1f);
-            Assert.Contains("Press [Right Mouse Button] to throw what you carry " + Tag, TextScene.Shown());
+            Assert.Contains("Press [Right Mouse Button] to throw what you carry " + TextScene.Tag, TextScene.Shown());
         }
 
         [Fact]
@@ -98,7 +72,7 @@ namespace Game.Tests
             ScreenTextManager.PostToScreen("NoSuchLine");
             ScreenTextManager.PostToScreen("NoSuchHint", false, 0f, PostToScreenType.Hint);
             Driver.Run(1f);
-            Assert.Equal(new[] { "Hold [LeftShift] to run " + Tag }, TextScene.Shown());
+            Assert.Equal(new[] { "Hold [LeftShift] to run " + TextScene.Tag }, TextScene.Shown());
             Assert.Contains(Driver.Log, l => l.StartsWith("Error: ") && l.EndsWith(" - CollectionName: NoSuchLine"));
         }
 
@@ -112,13 +86,13 @@ namespace Game.Tests
             ScreenTextManager.PostToScreen("VA_00_Mother_00");
             Driver.Run(1f);
             Assert.False(ScreenTextManager.IsFinished("VA_00_Mother_00"));
-            Assert.Contains("Good night, sweetheart." + Tag, TextScene.Shown());
+            Assert.Contains("Good night, sweetheart." + TextScene.Tag, TextScene.Shown());
             ScreenTextManager.PostToScreen("VA_00_Teddy_14d", true);
             // Two frames: the text's outline copy follows a frame late.
             Driver.Step(2);
             Assert.True(ScreenTextManager.IsFinished("VA_00_Mother_00"));
 
-            Assert.Equal(new[] { "Warmer." + Tag }, Watch(5f).Select(s => s.text));
+            Assert.Equal(new[] { "Warmer." + TextScene.Tag }, TextScene.Watch(5f).Select(s => s.text));
         }
     }
 }

@@ -7,8 +7,6 @@ namespace Game.Tests
 {
     public class J26_Level00Tests : EngineTest
     {
-        const string Tag = "<material=1></material>";
-
         PlayerRig rig;
         Rigidbody gift;
         GameObject toppledGift;
@@ -167,7 +165,7 @@ namespace Game.Tests
             // Hide: the player stands at the start and is asked to open the menu; when it is closed again, the toy is hidden.
             EarlyLevelsScene.WalkTo(rig, hideStart.position + new Vector3(0f, 0f, 0.5f));
             Driver.Run(2f);
-            Assert.Contains("Press ESC to open the menu" + Tag, TextScene.Shown());
+            Assert.Contains("Press ESC to open the menu" + TextScene.Tag, TextScene.Shown());
             MenuScene.OpenPauseMenu();
             Driver.PressKey(KeyCode.Escape);
             Driver.Run(2f);
@@ -177,10 +175,10 @@ namespace Game.Tests
             // Seek: once the teddy's line has ended, a step away from the toy is colder, one toward it warmer; clicking the toy finds it.
             Driver.Run(6f);
             EarlyLevelsScene.WalkTo(rig, new Vector3(4f, 0f, 2.5f));
-            Assert.Contains("Colder." + Tag, TextScene.Shown());
+            Assert.Contains("Colder." + TextScene.Tag, TextScene.Shown());
             Driver.Run(4f);
             EarlyLevelsScene.WalkTo(rig, new Vector3(1f, 0f, 2.5f));
-            Assert.Contains("Warmer." + Tag, TextScene.Shown());
+            Assert.Contains("Warmer." + TextScene.Tag, TextScene.Shown());
             Driver.Run(4f);
             EarlyLevelsScene.WalkTo(rig, hidePlace.position + new Vector3(0f, -1.1f, -0.5f));
             EarlyLevelsScene.Click();

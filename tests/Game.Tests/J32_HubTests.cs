@@ -25,16 +25,12 @@ namespace Game.Tests
         // Runs the seconds, adding each text that comes on screen to the lines (without its style tag).
         static void Play(float seconds, List<string> lines)
         {
-            for (float t = 0f; t < seconds; t += Driver.DeltaTime)
+            foreach (var (text, _) in TextScene.Watch(seconds))
             {
-                Driver.Step();
-                foreach (var text in TextScene.Shown())
+                var line = text.Replace(TextScene.Tag, "").Trim();
+                if (!lines.Contains(line))
                 {
-                    var line = text.Replace("<material=1></material>", "").Trim();
-                    if (!lines.Contains(line))
-                    {
-                        lines.Add(line);
-                    }
+                    lines.Add(line);
                 }
             }
         }

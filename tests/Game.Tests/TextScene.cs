@@ -64,6 +64,33 @@ namespace Game.Tests
             return StandIn.Driver.GuiText.Distinct().ToList();
         }
 
+        // The style tag a shown hint or subtitle ends with.
+        public const string Tag = "<material=1></material>";
+
+        // Runs the given seconds and returns the screen texts in the order they appeared, each with the seconds
+        // it stayed on screen.
+        public static List<(string text, float seconds)> Watch(float seconds)
+        {
+            var seen = new List<(string text, float seconds)>();
+            for (float t = 0f; t < seconds; t += StandIn.Driver.DeltaTime)
+            {
+                StandIn.Driver.Step();
+                foreach (var text in Shown())
+                {
+                    int i = seen.FindIndex(s => s.text == text);
+                    if (i < 0)
+                    {
+                        seen.Add((text, StandIn.Driver.DeltaTime));
+                    }
+                    else
+                    {
+                        seen[i] = (text, seen[i].seconds + StandIn.Driver.DeltaTime);
+                    }
+                }
+            }
+            return seen;
+        }
+
         static Material Blank()
         {
             return new Material((Shader)null);
