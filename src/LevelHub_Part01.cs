@@ -213,6 +213,7 @@ public class LevelHub_Part01 : EventBase
     {
         // The player may not pick up or put down the teddy while it handles the toy.
         teddyfollow.canPickUpDownTeddy = false;
+        teddyfollow.StopFollowPlayer();
         NavMeshAgent navAgent = agentLocomotion.gameObject.GetComponent<NavMeshAgent>();
         navAgent.enabled = true;
         agentLocomotion.enabled = true;

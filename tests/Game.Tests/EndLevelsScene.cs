@@ -359,7 +359,7 @@ namespace Game.Tests
             /// Teddy's first visit (LevelHub_Part01) with its trigger, a 2 m box at (0, 1, -6): the teddy
             /// (MonsterScene.Teddy, with its head look, the hand it holds things in and the follow that lets the kid carry
             /// it), the marks its path goes by (its spawn at the pipe at (-3, 0, 6), the deposit at x = 0, teddy's button
-            /// at x = 4) and the toy it picks up beside the trigger: a prop and the pose it is held in.
+            /// at x = 4) and the toy it picks up 3 m from the trigger: a prop and the pose it is held in.
             /// </summary>
             public void TeddysFirstVisit()
             {
@@ -371,7 +371,7 @@ namespace Game.Tests
                 follow.teddyLocomotion = Teddy.GetComponent<AgentLocomotion>();
                 follow.teddyBackMesh = Scene.Object("Teddy Back", Rig.Player.transform).AddComponent<SkinnedMeshRenderer>();
 
-                Toy = MonsterScene.Point("Toy", -0.8f, -6.5f);
+                Toy = MonsterScene.Point("Toy", -3f, -7f);
                 InteractionScene.Prop("Toy Body", Toy.transform.position + Vector3.up * 0.1f, Vector3.one * 0.2f).transform.parent = Toy.transform;
                 Scene.Object("Toy Held Pose", Toy.transform);
 

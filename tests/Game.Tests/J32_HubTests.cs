@@ -99,8 +99,11 @@ namespace Game.Tests
 
             EarlyLevelsScene.WalkTo(h.Rig, new Vector3(0f, 0f, -6f));
             var toyBody = h.Toy.transform.GetChild(0).GetComponent<Rigidbody>();
+            var toyAt = h.Toy.transform.position;
             Play(4.5f, lines);
             Assert.Same(h.TeddyHand.transform, h.Toy.transform.parent);
+            // Teddy walks to the toy itself, not after the kid.
+            Assert.InRange(Vector3.Distance(h.Teddy.transform.position, toyAt), 0f, 0.35f);
             Assert.True(toyBody.isKinematic);
             Assert.False(toyBody.GetComponent<Collider>().enabled);
             // The hand lets go 3 s after the pick-up starts, though its clip is 4 s.
@@ -135,6 +138,8 @@ namespace Game.Tests
             Assert.Equal(new[] { "Well done!", "Are you ready?" }, lines.GetRange(3, lines.Count - 3));
             Assert.True(h.Buttons.teddyButton.Pressed);
             Assert.False(h.Buttons.playerButton.Pressed);
+            // It stands at its button's front mark.
+            Assert.InRange(Vector3.Distance(h.Teddy.transform.position, new Vector3(4f, 0f, -0.3f)), 0f, 0.35f);
 
             EndLevelsScene.ClickAt(h.Rig, 2f);
             Driver.Run(1f);
