@@ -147,6 +147,13 @@ public class AgentBehaviourHyda : AgentCoreBehaviour {
 
     private void Kill()
     {
+        // Without an animator component there is no kill sequence, so full damage is dealt at once.
+        if (mecanim == null)
+        {
+            playerAction.AfflictDmg(100);
+            return;
+        }
+
         // The "Kill" animator flag stops repeated calls from starting a second kill sequence.
         if (!mecanim.animator.GetBool("Kill"))
         {
