@@ -47,10 +47,11 @@ public class AgentBehaviourShadow : AgentCoreBehaviour
             agent.SetMovementSpeed(normalSpeed);
             nextDamageTime = -1;
 
-        } else if (sqrDist <= harmfulDistance && normalSpeed != agent.GetMovementSpeed())
+        } else if (sqrDist <= harmfulDistance && agent.GetMovementSpeed() != speedWithinHarmfulDistance)
         {
             //Keep track of old speed
-            normalSpeed = agent.GetMovementSpeed();
+            if (agent.GetMovementSpeed() != speedAtIncreaseDistance)
+                normalSpeed = agent.GetMovementSpeed();
 
             agent.SetMovementSpeed(speedWithinHarmfulDistance);
         }

@@ -240,6 +240,8 @@ namespace Game.Tests
             Driver.Run(1.05f);
             Assert.Equal(76, fx.GetHealth());
 
+            // The player steps up to the slowed shadow.
+            r.Player.transform.position = shadow.transform.position + new Vector3(0f, 0f, 1f);
             shadow.fatalDistance = 2f;
             Driver.Step(2);
             Assert.Equal(0, fx.GetHealth());
