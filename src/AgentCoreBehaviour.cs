@@ -87,8 +87,8 @@ public class AgentCoreBehaviour : MonoBehaviour
 	
 	public void Awake()
 	{
-		// Coroutines run on this added component rather than on the agent itself.
-		safeScript = gameObject.AddComponent<MonoBehaviour>();
+		// Coroutines run on the agent itself.
+		safeScript = this;
 
 		// Inspector values are captured as defaults for ResetSpeed and ResetAggroDistance.
 		defaultNormalSpeed = normalSpeed;
@@ -331,7 +331,7 @@ public class AgentCoreBehaviour : MonoBehaviour
 			if (!rb.gameObject.activeInHierarchy)
 				continue;
 
-			if (Vector3Extension.DistanceSquared(gameObject.transform.position, rb.transform.position) >= aggroDistance)
+			if (Vector3Extension.DistanceSquared(gameObject.transform.position, rb.transform.position) >= aggroDistance * aggroDistance)
 				continue;
 
 			if (!CheckIfWithinAggroDistance(aggroDistance, rb.transform.position))
@@ -362,7 +362,7 @@ public class AgentCoreBehaviour : MonoBehaviour
 		// range. The passed value is replaced here.
 		aggroDistance = angle < 90.0f ? aggroDistanceFront : aggroDistanceRear;
 
-		return Vector3Extension.DistanceSquared(gameObject.transform.position, rigidbodyPosition) <= aggroDistance;
+		return Vector3Extension.DistanceSquared(gameObject.transform.position, rigidbodyPosition) <= aggroDistance * aggroDistance;
 	}
 
 	private bool CheckForLineOfSight(Rigidbody rb)
@@ -440,14 +440,18 @@ public class AgentCoreBehaviour : MonoBehaviour
 					agentsLastKnownPosition.ghostObject = (GameObject) Instantiate(ghostObjectSettings.gameObject, agentsLastKnownPosition.gameObject.transform.position, agentsLastKnownPosition.gameObject.transform.rotation);
 					agentsLastKnownPosition.ghostObject.name = "Ghost Object";
 
-					var rb = agentsLastKnownPosition.ghostObject.AddComponent<Rigidbody>();
+					var rb = agentsLastKnownPosition.ghostObject.GetComponent<Rigidbody>();
+					if (rb == null)
+						rb = agentsLastKnownPosition.ghostObject.AddComponent<Rigidbody>();
 					rb.isKinematic = true;
 				}
 				else
 				{
 					agentsLastKnownPosition.ghostObject = new GameObject("Ghost Object");
 					agentsLastKnownPosition.ghostObject.transform.position = agentsLastKnownPosition.gameObject.transform.position;
-					var rb = agentsLastKnownPosition.ghostObject.GetComponent<Rigidbody>() ?? agentsLastKnownPosition.ghostObject.AddComponent<Rigidbody>();
+					var rb = agentsLastKnownPosition.ghostObject.GetComponent<Rigidbody>();
+					if (rb == null)
+						rb = agentsLastKnownPosition.ghostObject.AddComponent<Rigidbody>();
 					rb.isKinematic = true;
 				}
 			}
@@ -483,7 +487,10 @@ public class AgentCoreBehaviour : MonoBehaviour
 			Physics.SphereCast(gameObject.transform.position, 0.3f, gameObject.transform.forward, out hit, 1.0f, mask);
 
 		if (hit.collider == null)
+		{
+			ChangeLayerToDefault();
 			return;
+		}
 
 		// Throws when the hit collider has no attached rigidbody. The exception is logged, and the
 		// layer is still restored afterwards.

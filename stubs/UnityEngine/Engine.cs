@@ -45,6 +45,11 @@ namespace UnityEngine
             {
                 return null;
             }
+            if (type == typeof(MonoBehaviour))
+            {
+                Debug.LogError("AddComponent with MonoBehaviour is not allowed. Create a class that derives from MonoBehaviour and add it instead.");
+                return null;
+            }
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform))
             {
                 Debug.LogError("AddComponent asking for invalid type '" + type + "' on '" + go.name + "'");

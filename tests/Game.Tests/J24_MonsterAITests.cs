@@ -41,7 +41,7 @@ namespace Game.Tests
             var b = MonsterScene.Point("B", 6f, 0f);
             var heap = Heap("Heap", 0f, 0f, h =>
             {
-                h.aggroDistanceFront = 25f;
+                h.aggroDistanceFront = 5f;
                 h.GetComponent<UnityEngine.AI.NavMeshAgent>().speed = 1f;
             }, a, b);
             Driver.Run(1.5f);
@@ -85,12 +85,12 @@ namespace Game.Tests
             // Both see 4 m around; only the tracker keeps a ghost (for 6 s).
             var tracker = Heap("Tracker", -0.5f, 0f, h =>
             {
-                h.aggroDistanceFront = h.aggroDistanceRear = 16f;
+                h.aggroDistanceFront = h.aggroDistanceRear = 4f;
                 h.ghostObjectSettings.timeBeforeIgnoreGhost = 6f;
             }, homeA);
             var forgetful = Heap("Forgetful", 0.5f, 0f, h =>
             {
-                h.aggroDistanceFront = h.aggroDistanceRear = 16f;
+                h.aggroDistanceFront = h.aggroDistanceRear = 4f;
                 h.ghostObjectSettings.timeBeforeIgnoreGhost = 0f;
             }, homeB);
             Driver.Run(0.3f);
