@@ -116,9 +116,9 @@ public class AgentLocomotion : MonoBehaviour
 			return;
 		}
 		
-		// Re-applied every frame because an override may have swapped in its own stopping distance
-		// on the agent.
-		if (stoppingDistance != navMeshAgent.stoppingDistance)
+		// Re-applied every frame while no override is active, because an override swaps in its own
+		// stopping distance on the agent.
+		if (!overridingDestination && stoppingDistance != navMeshAgent.stoppingDistance)
 		{
 			navMeshAgent.stoppingDistance = stoppingDistance;
 		}
@@ -184,7 +184,7 @@ public class AgentLocomotion : MonoBehaviour
 				}
 			}
 		}
-		else if (isPlaying == false && navMeshAgent.destination.DistanceSquared(transform.position) > navMeshAgent.stoppingDistance)
+		else if (isPlaying == false && navMeshAgent.destination.DistanceSquared(transform.position) > navMeshAgent.stoppingDistance * navMeshAgent.stoppingDistance)
 		{
 			isPlaying = true;
 			navMeshAgent.Resume();
@@ -515,7 +515,8 @@ public class AgentLocomotion : MonoBehaviour
 			return;
 		}
 		// Adds a NavMeshAgent when none exists, so the agent property accessors never see null.
-		navMeshAgent = gameObject.GetComponent<NavMeshAgent>() ?? gameObject.AddComponent<NavMeshAgent>();
+		NavMeshAgent agent = gameObject.GetComponent<NavMeshAgent>();
+		navMeshAgent = agent != null ? agent : gameObject.AddComponent<NavMeshAgent>();
 	}
 
 }
