@@ -137,10 +137,11 @@ public class AmbiencePlayer : MonoBehaviour
     {
         switchingAudio = true;
         nextSource = GetRandomSourceID();
-        // If the chosen source is inactive, switchingAudio stays true, so Update and MassUpdate
-        // skip this player from then on.
+        // If the chosen source is inactive, the switch is skipped and tried again on a later
+        // frame.
         if (!sources[nextSource].isActiveAndEnabled)
         {
+            switchingAudio = false;
             return;
         }
         sources[nextSource].NewRandomizedClip();
