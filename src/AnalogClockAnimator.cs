@@ -13,6 +13,10 @@ public class AnalogClockAnimator : MonoBehaviour {
         InvokeRepeating("Tick", 0, 1);
     }
 
+    void OnDisable() {
+        CancelInvoke("Tick");
+    }
+
     void Tick() {
         // Per second the hour hand turns 360/43200 degrees, the minute hand 0.1 and the second
         // hand 6.
@@ -23,10 +27,10 @@ public class AnalogClockAnimator : MonoBehaviour {
 
     void SetTime(int hours, int minutes, int seconds) {
         TimeSpan time = new TimeSpan(hours, minutes, seconds);
-        // Maps 0-11 hours to 0-360 degrees, so 3:30 gives 3.5 hours and about 114.5 degrees.
-        float hoursAngle = MathUtils.ConvertRange(0, 11, 0, 360, (float)time.TotalHours);
-        float minutesAngle = MathUtils.ConvertRange(0, 59, 0, 360, minutes);
-        float secondsAngle = MathUtils.ConvertRange(0, 59, 0, 360, seconds);
+        // Maps 0-12 hours to 0-360 degrees, so 3:30 gives 3.5 hours and 105 degrees.
+        float hoursAngle = MathUtils.ConvertRange(0, 12, 0, 360, (float)time.TotalHours);
+        float minutesAngle = MathUtils.ConvertRange(0, 60, 0, 360, minutes);
+        float secondsAngle = MathUtils.ConvertRange(0, 60, 0, 360, seconds);
 
         // Subtracts 90 so the hands line up with the model's zero direction.
         hoursAngle -= 90;

@@ -276,6 +276,11 @@ namespace UnityEngine
             s_Invokes.RemoveAll(i => ReferenceEquals(i.Owner, owner));
         }
 
+        internal static void CancelInvoke(MonoBehaviour owner, string method)
+        {
+            s_Invokes.RemoveAll(i => ReferenceEquals(i.Owner, owner) && i.Method == method);
+        }
+
         static void RunInvokes()
         {
             if (s_Invokes.Count == 0)

@@ -55,5 +55,10 @@ namespace UnityEngine
         {
             Coroutines.AddInvoke(this, methodName, time, repeatRate);
         }
+
+        public void CancelInvoke(string methodName)
+        {
+            Coroutines.CancelInvoke(this, methodName);
+        }
     }
 }
