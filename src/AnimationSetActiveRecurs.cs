@@ -10,7 +10,7 @@ public class AnimationSetActiveRecurs : MonoBehaviour {
     }
 
     public void setActiveRecursFalse() {
-        if(isOn)
-            gameObject.SetActive(true);
+        if(!isOn)
+            gameObject.SetActive(false);
     }
 }
