@@ -66,6 +66,8 @@ public class AnimationSounds : MonoBehaviour
 
   private AudioSource source;
 
+  private readonly HashSet<AnimationSound> started = new HashSet<AnimationSound>();
+
   private void Start()
   {
     source = GetComponent<AudioSource>();
@@ -79,9 +81,12 @@ public class AnimationSounds : MonoBehaviour
       for (int i = 0; i < sounds.Count; i++)
       {
         AnimationSound animSound = sounds[i];
-        // Comparing clips stops a sound from restarting every frame; if two entries share a clip,
-        // only the first starts it.
-        if (GetComponent<Animation>().IsPlaying(animSound.name) && source.clip != animSound.audioClip)
+        bool playing = GetComponent<Animation>().IsPlaying(animSound.name);
+        if (!playing)
+          started.Remove(animSound);
+        // Remembering started entries stops a sound from restarting every frame; it can start again
+        // once its animation has stopped.
+        if (playing && started.Add(animSound))
         {
           source.clip = animSound.audioClip;
           source.Volume(AudioType.Effect, animSound.volume);
@@ -90,6 +95,10 @@ public class AnimationSounds : MonoBehaviour
           StartCoroutine(CoroutinePlaySoundDelay(animSound));
         }
       }
+    }
+    else
+    {
+      started.Clear();
     }
   }
 
