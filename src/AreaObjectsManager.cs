@@ -369,6 +369,11 @@ public class AreaObjectsManager : Singleton<AreaObjectsManager>
 
             yield return StartCoroutine(ProcessArea(task));
 
+            if (!taskQueue.Contains(task))
+            {
+                yield break;
+            }
+
             // Objects added by a newer task while this one was yielding keep it at the head for
             // another pass.
             if (task.objects.Count == 0)
