@@ -175,9 +175,11 @@ public class AssetManager : MonoBehaviour {
         if (secondaryCamera == null && mainCamera != null) {
             secondaryCamera = mainCamera;
             // Looks for a sibling named "Camera" under the main camera's parent. This can return
-            // the main camera itself, and it throws if the camera has no parent or no such child
-            // exists.
-            GameObject go = mainCamera.transform.parent.Find("Camera").gameObject;
+            // the main camera itself, and it keeps the main camera if the camera has no parent or
+            // no such child exists.
+            Transform parent = mainCamera.transform.parent;
+            Transform child = parent != null ? parent.Find("Camera") : null;
+            GameObject go = child != null ? child.gameObject : null;
             if (go != null) {
                 secondaryCamera = go.GetComponent<Camera>();
             }
