@@ -24,6 +24,13 @@ public class AttachmentPoint : EventBase {
 		gravityGun.ReleasedObject += GravityGunReleasedObject;
 	}
 
+	protected override void OnDisable(){
+		base.OnDisable();
+		if (gravityGun == null) return;
+		gravityGun.PickedUpObject -= GravityGunPickedUpObject;
+		gravityGun.ReleasedObject -= GravityGunReleasedObject;
+	}
+
 	void GravityGunReleasedObject() {
 		if (IsCurrentlyAttached) return;
 		// Attaches the first overlapping collider whose rigidbody is attachable. If none is found,
