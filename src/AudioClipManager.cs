@@ -90,7 +90,7 @@ public class AudioClipManager : MonoBehaviour
 
 		if(currentType == null)
 		{
-			if(string.Equals(type, "Default", StringComparison.CurrentCultureIgnoreCase) || currentMaster.Count > 0)
+			if(currentMaster.Count > 0)
 			{
                 Debug.LogWarning(string.Format("Type {0} does not exist in {1}. Check the AudioClip Manager for information about existing types."
 					, type, list), caller);
@@ -129,7 +129,7 @@ public class AudioClipManager : MonoBehaviour
 
 		if(currentGroup == null)
 		{
-			if(string.Equals(group, "Default", StringComparison.CurrentCultureIgnoreCase))
+			if(string.Equals(group, "Default", StringComparison.CurrentCultureIgnoreCase) && currentType.Count > 0)
 			{
                 currentGroup = currentType.First();
 			}
@@ -181,7 +181,8 @@ public class AudioClipManager : MonoBehaviour
         {
             directories = System.IO.Directory.GetDirectories(dir);
 
-            UnityEngine.Debug.Log(string.Format("Directory {0}", directories[0]));
+            if (directories.Length > 0)
+                UnityEngine.Debug.Log(string.Format("Directory {0}", directories[0]));
 
             foreach (var directory in directories)
             {
