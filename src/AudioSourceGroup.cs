@@ -329,9 +329,13 @@ public class AudioSourceGroup
 	/// </summary>
 	public void Stop()
 	{
-		// Returns early when not playing, so Stop never lowers the shared counter twice.
+		// When not playing, only a paused source is stopped, so Stop never lowers the shared counter twice.
 		if (!IsPlaying)
 		{
+			if (source != null)
+			{
+				source.Stop();
+			}
 			return;
 		}
 
