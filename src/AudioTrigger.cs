@@ -42,13 +42,14 @@ public class AudioTrigger : MonoBehaviour
     private Transform player;
     public Rigidbody playerRB = null;
     private bool updateIsActive;
+    private bool hasEntered;
 
 
     /// <summary>
     /// Entries in the first 6 s of play time are ignored.
     /// </summary>
     private const float timeBeforeDoAnything = 6f;
-    private event Action ChangedZone;
+    private static event Action ChangedZone;
 
     private void OnEnable()
     {
@@ -59,6 +60,11 @@ public class AudioTrigger : MonoBehaviour
     private void OnDisable()
     {
         UpdateOptimizer.UnRegister(this);
+    }
+
+    private void OnDestroy()
+    {
+        ChangedZone -= PriorityChecking;
     }
 
     private static void MassUpdate(IEnumerable<MonoBehaviour> audioTriggers)
@@ -203,6 +209,7 @@ public class AudioTrigger : MonoBehaviour
             return;
         }
 
+        hasEntered = true;
         audioObject.SetPosition(player.transform.position);
         // Stops running fades before the new fade starts.
         source.StopCoroutines();
@@ -234,11 +241,14 @@ public class AudioTrigger : MonoBehaviour
 
     public void AudioTriggerExit(Collider hit)
     {
-        // First exit while no update runs only sets the flag, pairing with the skip in
-        // AudioTriggerEnter.
+        // First exit while no update runs only sets the flag (if an entry was accepted), pairing
+        // with the skip in AudioTriggerEnter.
         if (hit.attachedRigidbody == playerRB && !updateIsActive)
         {
-            updateIsActive = true;
+            if (hasEntered)
+            {
+                updateIsActive = true;
+            }
             return;
         }
         if (hit.attachedRigidbody != playerRB)
@@ -247,6 +257,7 @@ public class AudioTrigger : MonoBehaviour
         }
 
         updateIsActive = false;
+        hasEntered = false;
         //Event Unsubscribe
         ChangedZone -= PriorityChecking;
 

@@ -55,7 +55,7 @@ namespace Game.Tests
 
             InteractionScene.MoveTo(player, new Vector3(9f, 0f, 0f));
             Driver.Run(3.2f);
-            Assert.Equal(Priority.Off, StaticAudio.activeZonePriority);
+            Assert.Equal(Priority.Normal, StaticAudio.activeZonePriority);
             Assert.False(attic.source.Audio().isPlaying);
             Assert.True(wind.source.Audio().isPlaying);
             Assert.Equal(1f, wind.source.Audio().volume, 3);
