@@ -21,6 +21,8 @@ public class AutomaticSlidingDoor : MonoBehaviour
 	[SerializeField]
 	private PlayerAudioSource audioDOOR;
 
+	private bool wasMoving;
+
 
     /// <summary>
     /// Moves toward the open point while any attachment is attached, otherwise toward the closed
@@ -32,9 +34,14 @@ public class AutomaticSlidingDoor : MonoBehaviour
 
         Vector3 newPos = Vector3.MoveTowards(doorRB.position, targetPos, Time.fixedDeltaTime * openSpeed);
 
+        bool isMoving = newPos != doorRB.position;
+        bool startedMoving = isMoving && !wasMoving;
+        wasMoving = isMoving;
+
         this.doorRB.MovePosition(newPos);
 
-		// Schedules a sound one second later on every physics step, whether or not the door moves.
+		// Schedules a sound one second later when the door starts moving.
+		if (startedMoving)
 		DelayedExecution.AddDelayedCallback (1, () => 
 		{
 			AudioManager.CheckAndPlay(audioDOOR);
