@@ -546,7 +546,7 @@ public class BaseGUITextManager
             guiRenderPlane.transform.localPosition = new Vector3(-1 + vector.x * 2, 0.5f - vector.y, num);
             var font = ScreenTextManager.GetInstance.Subtitle.skin.font;
             guiTextMesh.font = font;
-            outline.SetFont(guiTextMesh.font);
+            if (outline) outline.SetFont(guiTextMesh.font);
             guiTextMesh.GetComponent<Renderer>().material = font != null ? font.material : GUI.skin.font.material;
 
             if (LocalizationManager.IsArabic)
