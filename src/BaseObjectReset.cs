@@ -41,7 +41,7 @@ public abstract class BaseObjectReset : BaseEventReset
                 gameObject = gameObject,
                 position = gameObject.transform.position,
                 rotation = gameObject.transform.rotation,
-                activeInHierarchy = gameObject.activeInHierarchy
+                activeInHierarchy = gameObject.activeSelf
             };
             this.originalObjects.Add(item);
         }
