@@ -65,8 +65,8 @@ public class BetterTrigger : MonoBehaviour {
         {
             if (Exited != null)
                 Exited(collider);
-            // Removes every entry for the body, even when only one of its colliders left.
-            overlappingObjects.RemoveAll(x => x == body);
+            // Removes one entry for the body, so it stays listed while other colliders still overlap.
+            overlappingObjects.Remove(body);
         }
     }
 
