@@ -157,8 +157,7 @@ public class BreakObject : MonoBehaviour
                 {
                     StartCoroutine(FadeAndDie(child.transform));
                 }
-
-                if (justDie)
+                else if (justDie)
                 {
                     StartCoroutine(JustDie(child.gameObject));
                 }
