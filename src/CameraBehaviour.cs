@@ -276,8 +276,8 @@ public class CameraBehaviour : MonoBehaviour
     public bool useEXTRA = true;
     public bool autoEXTRA = true;
     /// <summary>
-    /// Scale for the ground angular velocity added to yaw. With autoEXTRA on, it is replaced by 1 /
-    /// angularVelocity.y whenever that is non-zero.
+    /// Scale for the ground angular velocity added to yaw. With autoEXTRA on, it is replaced by the
+    /// radians-per-second to degrees-per-physics-step factor whenever angularVelocity.y is non-zero.
     /// </summary>
     public float EXTRA = 0.9549305f;
 
@@ -820,7 +820,7 @@ public class CameraBehaviour : MonoBehaviour
                 
                 if( angularVelocity.y != 0 && autoEXTRA == true )
                 {
-                    EXTRA = 1f / angularVelocity.y;
+                    EXTRA = Mathf.Rad2Deg * Time.fixedDeltaTime;
                 }
                 if( useEXTRA == false )
                 {
