@@ -85,9 +85,9 @@ public class CheckComputerInfo : MonoBehaviour {
 		if(SystemInfo.deviceType == DeviceType.Desktop)
 			return;
 
-		if(File.Exists(Application.dataPath+"/ComputerInfo.txt"))
+		if(File.Exists(Application.persistentDataPath+"/ComputerInfo.txt"))
 			return;
 
-		File.WriteAllLines (Application.dataPath+"/ComputerInfo.txt", _info.ToArray ());
+		File.WriteAllLines (Application.persistentDataPath+"/ComputerInfo.txt", _info.ToArray ());
 	}
 }

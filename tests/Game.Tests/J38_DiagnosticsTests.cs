@@ -10,12 +10,12 @@ namespace Game.Tests
     {
         static string InfoPath
         {
-            get { return Application.dataPath + "/ComputerInfo.txt"; }
+            get { return Application.persistentDataPath + "/ComputerInfo.txt"; }
         }
 
-        // Job: on a console the computer check writes ComputerInfo.txt under the data path and reports the
-        // system as an error; F11 prints the number of looping sources a second later; the main menu's version
-        // button copies the checkout's commit hash.
+        // Job: on a console the computer check writes ComputerInfo.txt under the persistent data path and reports
+        // the system as an error; F11 prints the number of looping sources a second later; the main menu's
+        // version button copies the checkout's commit hash.
         [Fact]
         public void ComputerInfoIsWrittenSourcesCountedAndTheVersionHashCopied()
         {
