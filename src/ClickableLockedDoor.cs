@@ -87,9 +87,8 @@ public class ClickableLockedDoor : MonoBehaviour
         }
         else
         {
-            // Otherwise clears PlayerHasKey on whatever door is current, which can be a different
-            // door.
-            if (doorOpener.CurrentDoorBehaviour)
+            // Otherwise clears PlayerHasKey, but only when the current door is this one.
+            if (doorOpener.CurrentDoorBehaviour == doorBehaviour)
             {
                 doorOpener.CurrentDoorBehaviour.PlayerHasKey = false;
             }
