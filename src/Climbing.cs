@@ -475,7 +475,7 @@ public class Climbing : MonoBehaviour
             {
                 if (teddyLight.CurrentState == TeddyLight3.State.Enabled)
                 {
-                    disableTeddyLightCorutine = StartCoroutine(teddyLight.DisableLightNoBlock(false));
+                    disableTeddyLightCorutine = teddyLight.StartCoroutine(teddyLight.DisableLightNoBlock(false));
                     if (!AnimationStateMachine.TryEnterActionState(AnimationStateMachine.ActionState.Climb))
                     {
                         continue;
@@ -537,12 +537,9 @@ public class Climbing : MonoBehaviour
         destinationAngle.x = playerAngle.x;
         destinationAngle.z = playerAngle.z;
 
-        // Eulers lie in 0 to 360. When the player faces past 180 and the target is below it, 360
-        // is added so the tween turns the short way instead of almost a full circle.
-        if (playerAngle.y > 180f && destinationAngle.y < 180f)
-        {
-            destinationAngle.y += 360f;
-        }
+        // Eulers lie in 0 to 360. The target yaw is moved to within 180 of the player's yaw so the
+        // tween turns the short way instead of almost a full circle.
+        destinationAngle.y = playerAngle.y + Mathf.DeltaAngle(playerAngle.y, destinationAngle.y);
 
         CustomAnimation.TweenPlayerToPositionAndRotation(absPlayerDestination, destinationAngle, tweenDuration, iTween.EaseType.linear);
     }
