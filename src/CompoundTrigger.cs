@@ -10,14 +10,20 @@ public class CompoundTrigger : MonoBehaviour
     [HideInInspector]
     public bool showActiveOutline = false;
     private bool hasEntered = false;
+    private int enterCount = 0;
 
 
     //Methods
     void OnTriggerEnter(Collider hit)
     {
-        // hasEntered lets only the first enter pass to the master until an exit, so overlapping
+        // hasEntered lets only the first enter pass to the master until the last exit, so overlapping
         // child colliders count as one entry.
-        if (masterTrigger == null || hasEntered || masterTrigger.playerRB != hit.attachedRigidbody)
+        if (masterTrigger == null || masterTrigger.playerRB != hit.attachedRigidbody)
+        {
+            return;
+        }
+        enterCount++;
+        if (hasEntered)
         {
             return;
         }
@@ -31,6 +37,12 @@ public class CompoundTrigger : MonoBehaviour
         {
             return;
         }
+        enterCount--;
+        if (enterCount > 0)
+        {
+            return;
+        }
+        enterCount = 0;
         hasEntered = false;
         masterTrigger.AudioTriggerExit(hit);
     }
