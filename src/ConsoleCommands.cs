@@ -937,7 +937,7 @@ public class ConsoleCommands : MonoBehaviour
 
         var joum = KeybindingsMapper.GetKeyCodeFromAction(KeybindingsMapper.Action.Console);
 
-        if (e.isKey && e.keyCode == KeyCode.UpArrow)
+        if (e.isKey && e.keyCode == KeyCode.UpArrow && e.type == EventType.KeyDown)
         {
             if (this.enteredCommands.Count == 0)
             {
@@ -955,7 +955,7 @@ public class ConsoleCommands : MonoBehaviour
 
             this.MoveCursorToEnd();
         }
-        else if (e.isKey && e.keyCode == KeyCode.DownArrow)
+        else if (e.isKey && e.keyCode == KeyCode.DownArrow && e.type == EventType.KeyDown)
         {
             if (this.enteredCommands.Count == 0)
             {
