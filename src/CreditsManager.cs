@@ -20,6 +20,7 @@ public class CreditsManager : MonoBehaviour
     private DepthOfFieldScatter dofEffect;
     private float animationSpeedTarget = 1f;
     private bool allowInput;
+    private bool isEnding;
     private Texture2D cameraFadeTexture;
 
     private void Awake()
@@ -63,8 +64,9 @@ public class CreditsManager : MonoBehaviour
         // A near-1 threshold rather than equality, since normalizedTime is a float.
         var gameOver = creditsScollState.normalizedTime > 0.999f;
         var skip = Input.GetKeyDown(KeyCode.Escape) || InControl.InputManager.MenuWasPressed;
-        if ((skip && allowInput) || gameOver)
+        if (!isEnding && ((skip && allowInput) || gameOver))
         {
+            isEnding = true;
             FadeCameraTo(Color.black, cameraFadeOutTime, 0f, 1f, iTween.EaseType.linear);
             // The load waits for the fade time so the screen is already black when the level
             // switches.
