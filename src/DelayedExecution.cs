@@ -68,7 +68,7 @@ public class DelayedExecution : Singleton<DelayedExecution>
     {
         // Can't detect OnDestroy, so spawn a child to pass the message back to the singleton
         var child = new GameObject("SceneUnloadingEventForwarder");
-        child.hideFlags = HideFlags.HideAndDontSave;
+        child.hideFlags = HideFlags.HideInHierarchy;
         var eventForwarder = child.AddComponent<SceneUnloadingEventForwarder>();
         eventForwarder.SceneUnloading += OnSceneUnloading;
     }
