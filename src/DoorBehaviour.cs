@@ -256,6 +256,10 @@ public class DoorBehaviour : MonoBehaviour {
 		transform.rotation = originalRotation;
 		isLocked = originalIsLocked;
 		isLockedWithKey = originalIsLockedWithKey;
+		if (myRigidBody != null)
+		{
+			myRigidBody.isKinematic = isLocked;
+		}
 	}
 
 	[SerializeField] private PlayerAudioSource closeDoorAudio;
