@@ -188,9 +188,9 @@ public class DrawerOpener : MonoBehaviour {
             Debug.DrawRay(RayHitPositionOnDrawer, Vector3.up, Color.green);
 
             Vector3 offsetFromWantedPosition = OffsetFromWantedPosition;
-            // Keeps only the offset component along the joint axis; e.g. offset (1,2,3) with axis
-            // (1,0,0) gives (1,0,0).
-            offsetFromWantedPosition = offsetFromWantedPosition.Mul(drawerJoint.axis);
+            // Keeps only the offset component along the joint axis, measured in the drawer's frame;
+            // e.g. local offset (1,2,3) with axis (1,0,0) gives (1,0,0).
+            offsetFromWantedPosition = drawer.rotation * (Quaternion.Inverse(drawer.rotation) * offsetFromWantedPosition).Mul(drawerJoint.axis);
             drawer.AddForce(offsetFromWantedPosition * forceMultiplier);
         } else if (openMode == OpenMode.AmnesiaStyle) {
             Vector2 mouseDelta = InputHandler.CurrentMouseDelta.normalized;
