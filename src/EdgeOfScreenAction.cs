@@ -82,7 +82,7 @@ public class EdgeOfScreenAction : MonoBehaviour {
 
 	private void DoTriggerAnimation ()
 	{
-		if ( (CalculateAngle() >= maxAngle && CalculateAngle() <= minAngle) && !hasTriggered)
+		if ( (CalculateAngle() >= minAngle && CalculateAngle() <= maxAngle) && !hasTriggered)
 		{
 			for (int i = 0; i < animations.Count; i++)
 			{
