@@ -161,7 +161,7 @@ public class EndlessDrawer : MonoBehaviour
             // for a random length of time.
             if (timeDiff > stoppedTimeBeforeRetracting)
             {
-                StartCoroutine(Retract());
+                StartCoroutine("Retract");
             }
         }
 
@@ -195,7 +195,7 @@ public class EndlessDrawer : MonoBehaviour
         if (isCurrentlyRetracting)
         {
             // Any running retract is stopped so its end cannot clear the flag later.
-            StopAllCoroutines();
+            StopCoroutine("Retract");
             isCurrentlyRetracting = false;
         }
         // With no wait and retract times of 1000 s, the drawer stays retracting until it is frozen
