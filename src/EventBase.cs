@@ -128,6 +128,12 @@ public class EventBase : MonoBehaviourBase
 
     private void OnTriggerExit(Collider collider)
     {
+        // Trigger colliders that were ignored on enter are ignored on exit as well.
+        if (collider != null && collider.isTrigger && !overlappingColliders.Contains(collider))
+        {
+            return;
+        }
+
         overlappingColliders.Remove(collider);
 
         // A player collider that was disabled or deactivated can lose its attachedRigidbody, so it
