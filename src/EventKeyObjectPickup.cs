@@ -177,7 +177,9 @@ public class EventKeyObjectPickup : EventBase
 			float ratio = 1 - (timeSpent / fadeDuration);
 			disableWithImaginationShader [0].sharedMaterial.SetFloat ("_EffectMul", ratio);
 			imaginationField.transform.GetComponent<Renderer> ().sharedMaterial.SetFloat ("_EffectMul", ratio);
-			momImaginationMaterial.SetFloat ("_DissolveAmount", 1 - ratio);
+			if (momImaginationMaterial) {
+				momImaginationMaterial.SetFloat ("_DissolveAmount", 1 - ratio);
+			}
 			// Intensity is multiplied by a shrinking ratio every frame, so lights fall much faster
 			// than linearly and reach zero on the last frame.
 			keyObjectLight.intensity *= ratio;
@@ -203,7 +205,9 @@ public class EventKeyObjectPickup : EventBase
 		// are hidden, leaving the asset ready for a revert.
 		imaginationField.transform.GetComponent<Renderer> ().sharedMaterial.SetFloat ("_EffectMul", 1);
 		disableWithImaginationShader [0].sharedMaterial.SetFloat ("_EffectMul", 1);
-		momImaginationMaterial.SetFloat ("_DissolveAmount", 0);
+		if (momImaginationMaterial) {
+			momImaginationMaterial.SetFloat ("_DissolveAmount", 0);
+		}
 	}
 
 	/// <summary>
@@ -217,7 +221,9 @@ public class EventKeyObjectPickup : EventBase
 		imaginationField.GetComponent<Renderer> ().enabled = true;
 		imaginationField.transform.GetComponent<Renderer> ().sharedMaterial.SetFloat ("_EffectMul", 1);
 		disableWithImaginationShader [0].sharedMaterial.SetFloat ("_EffectMul", 1);
-		momImaginationMaterial.SetFloat ("_DissolveAmount", 0);
+		if (momImaginationMaterial) {
+			momImaginationMaterial.SetFloat ("_DissolveAmount", 0);
+		}
 		if (momWithImaginationShader) {
 			momWithImaginationShader.SetActive (true);
 		}
