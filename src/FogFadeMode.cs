@@ -124,6 +124,8 @@ public class FogFadeMode : EventBase
 		ambientColor 	= RenderSettings.ambientLight;
 
 		//Collect values
+		fog 					= AssetManager.MainCamera.GetComponent<Fog>();
+		colorCorrectionEffect 	= AssetManager.MainCamera.transform.GetComponent<ColorCorrectionEffect>();
 		fogMode 		= fog.fogMode;
 		fogColor 		= fog.fogStartColor;
 		fogEndColor		= fog.fogStartColor;
