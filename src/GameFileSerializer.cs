@@ -259,11 +259,22 @@ public static class GameFileSerializer {
 
     public static bool DestroyProfile( string profileName )
     { 
-        // Touches only PlayerPrefs; the JSON file on disk is left in place. Always returns true.
+        // Clears the PlayerPrefs key and the JSON file on disk. Returns false if the file cannot be deleted.
         if( PlayerPrefs.HasKey(profileName) )
         {
             PlayerPrefs.DeleteKey ( profileName );
             PlayerPrefs.Save();
+        }
+        // Save and load always use profile.json, so that file is removed.
+        string filePath = GetProfileFileNamePC( "profile" );
+        try {
+            if ( File.Exists( filePath ) ) {
+                File.Delete( filePath );
+            }
+        }
+        catch ( Exception e ) {
+            Debug.LogError( e.Message );
+            return false;
         }
         return true;
     }
