@@ -543,7 +543,7 @@ public class GameManager : Singleton<GameManager>
             {
                 AudioListener.volume = 0F;
             }
-            yield return new WaitForSeconds(0.001f);
+            yield return null;
         }
         AudioListener.pause = true;
     }
