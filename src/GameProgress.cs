@@ -38,7 +38,11 @@ public class GameProgress
 
 	public static void ResetProgress()
 	{
-		CreateDefaultProgress();
+		// Chapters once finished stay unlocked, as with a new story from the main menu.
+		GameProgress progress = new GameProgress("profile");
+		progress.persistentCompletedMainLevels = currentProgress.persistentCompletedMainLevels;
+		_currentProgress = progress;
+		GameFileSerializer.SaveCurrentGame();
 	}
 
 	private static void CreateDefaultProgress()
