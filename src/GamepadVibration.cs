@@ -146,7 +146,7 @@ public class GamepadVibration : Singleton<GamepadVibration>
         if (delay > 0.01f)
         {
             // Reschedules with zero delay, so the delayed call runs the immediate branch.
-            DelayedExecution.AddDelayedCallback(delay, () => { InternalActivateVibration(leftMotor, rightMotor, duration, 0, initialVibration); });
+            DelayedExecution.AddDelayedCallback(delay, () => { InternalActivateVibration(leftMotor, rightMotor, duration, 0, initialVibration, useStrengthCurve, strengthCurve, playerIndex); });
         }
 		else
 		{
