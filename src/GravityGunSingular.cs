@@ -439,6 +439,13 @@ public class GravityGunSingular : MonoBehaviour
         // Every effect from grabbing is undone here, and ReleasedObject fires last, after state is
         // cleared.
         AssetManager.CameraBehaviour.SetMouseSpeedModifier(1f);
+        foreach (var frozenBody in rigidbodiesMadeKinematic)
+        {
+            if (frozenBody != null)
+            {
+                frozenBody.isKinematic = false;
+            }
+        }
         rigidbodiesMadeKinematic.Clear();
 
         pickupObject = null;
