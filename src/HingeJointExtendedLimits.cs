@@ -22,7 +22,7 @@ public class HingeJointExtendedLimits : MonoBehaviour {
 	void FixedUpdate () {
 		if (rb.IsSleeping()) return;
 		// The sign of the frame delta comes from the hinge velocity, not from the raw difference.
-		var currentFrameAngle = hinge.angle - previousAngle;
+		var currentFrameAngle = Mathf.DeltaAngle(previousAngle, hinge.angle);
 		if( hinge.velocity > 0 )
 			currentFrameAngle = Mathf.Abs (currentFrameAngle);
 		else
