@@ -685,7 +685,7 @@ public class InventoryVisualization : MonoBehaviour
 
 	private Inventory.InventoryItemData CurrentSelection
 	{
-		get { return inventoryItems[selectedItem]; }
+		get { return inventoryItems.GroupBy(item => item.identifier).Select(g => g.First()).ElementAt(selectedItem); }
 	}
 
 	public bool HasItemSelected
