@@ -202,7 +202,7 @@ public static class KeybindingsMapper {
 
     /// <summary>
     /// Builds the defaults and then puts the user's keyboard maps back. The joystick variant below
-    /// does not restore, so it replaces the live bindings.
+    /// builds its defaults in a separate map and leaves the live bindings untouched.
     /// </summary>
     public static Dictionary<KeybindingsMapper.Action, KeyCode> GetSerializableDefaultKeybindings()
     {
@@ -217,8 +217,12 @@ public static class KeybindingsMapper {
 
     public static Dictionary<KeybindingsMapper.Action, InControl.InputControlType> GetSerializableDefaultJoystickBindings()
     {
+        var oldJoystickBindings = joystickKeyBindings;
+        joystickKeyBindings = new Dictionary<KeybindingsMapper.Action, InControl.InputControlType>();
         LoadDefaultJoystickBindings();
-        return joystickKeyBindings;
+        var defaultJoystickBindings = joystickKeyBindings;
+        joystickKeyBindings = oldJoystickBindings;
+        return defaultJoystickBindings;
     }
 
     public static Dictionary<KeybindingsMapper.Action, KeyCode> GetSerializableKeybindings()
