@@ -578,7 +578,7 @@ public class Level00_TeddyChest : EventBase
                     // Distances here are squared. 50 is about 7.1 m and 40 is about 6.3 m. The
                     // far-away lines only replace the normal cold cycle after at least one cold
                     // hint has played in a row (coldIndex > 0).
-                    if (currentDistance > 50 && coldIndex == 3)
+                    if (currentDistance > 50 && coldIndex > 0)
                     {
                         coldIndex = 4;
                     }
@@ -607,9 +607,9 @@ public class Level00_TeddyChest : EventBase
                     }
 
                     warmIndex = 0;
-                    // Cold hints cycle 0, 1, 2, 0, ... Setting -1 before the increment wraps 2
-                    // back to 0. Indices 3 and 4 are only picked by the distance checks above.
-                    if (coldIndex == 2)
+                    // Cold hints cycle 0, 1, 2, 0, ... Setting -1 before the increment wraps 2, 3
+                    // and 4 back to 0. Indices 3 and 4 are only picked by the distance checks above.
+                    if (coldIndex >= 2)
                     {
                         coldIndex = -1;
                     }
