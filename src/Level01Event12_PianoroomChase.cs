@@ -64,9 +64,9 @@ public class Level01Event12_PianoroomChase : MonoBehaviour
     void ResetEventBedroom () {
 		triggerCount = 0;
         triggerActive = false;
-        // doorPos stays Vector3.zero until EnterTrigger has run once, so a reset before then sends
-        // the door to the origin.
-        door.transform.position = doorPos;
+        // doorPos is only valid once EnterTrigger has run, so the door is left alone before then.
+        if (doorPosStored)
+            door.transform.position = doorPos;
 
         piano.GetComponent<Animation>().Stop();
         piano.GetComponent<Animation>()["01_Pianoroom_Piano_Chase"].clip.SampleAnimation(piano, 0.0f);
@@ -86,6 +86,7 @@ public class Level01Event12_PianoroomChase : MonoBehaviour
     }
 
     Vector3 doorPos;
+    bool doorPosStored;
 
     IEnumerator EnterTrigger()
     {
@@ -94,6 +95,7 @@ public class Level01Event12_PianoroomChase : MonoBehaviour
         // The door position is stored before the torque swings it, so ResetEventBedroom can put it
         // back.
         doorPos = door.transform.position;
+        doorPosStored = true;
         door.GetComponent<Rigidbody>().AddTorque(-Vector3.up * 7000);
 		
         yield return new WaitForSeconds(1f);
