@@ -60,6 +60,9 @@ public class Level01MotherHum : EventBase {
     }
 
     private System.Collections.IEnumerator CoroutineMove() {
+        // Let a move that this entry cancelled finish its exit before starting again.
+        while (isTranslating)
+            yield return null;
         if (isTranslating || moveToPoint == null)                                 
             yield break;
  
@@ -77,6 +80,9 @@ public class Level01MotherHum : EventBase {
             objectToMove.transform.position = Vector3.Lerp(startPosition, moveToPoint.position, (Time.time - startTime) / moveDuration); 
             yield return new WaitForEndOfFrame();
         }
+
+        if (!stop)
+            objectToMove.transform.position = moveToPoint.position;
 
         isTranslating = false;
     }
