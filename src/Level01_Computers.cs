@@ -17,6 +17,7 @@ public class Level01_Computers: EventBase {
         // Two instances mean this one survived the reload and a new scene copy has loaded. In that
         // case the computers are shown instead of hidden.
         if (Find.InScene<Level01_Computers>().Length == 2) {
+            computers = transform.GetComponentsInChildren<Transform>().Where(t => t != transform).Select(t => t.gameObject);
             ShowComputers();
             return;
         }
