@@ -215,7 +215,7 @@ public class Level01_LivingroomJumpScare : EventBase {
         while (Time.time < endTime)
         {
             // Moves a fixed distance per frame, so the distance covered depends on frame rate.
-            haraldObject.transform.Translate(haraldObject.transform.forward * haraldMoveSpeed);
+            haraldObject.transform.Translate(haraldObject.transform.forward * haraldMoveSpeed, Space.World);
             yield return null;
         }
 
