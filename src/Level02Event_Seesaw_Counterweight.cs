@@ -27,9 +27,9 @@ public class Level02Event_Seesaw_Counterweight : EventBase {
     }
 
     /// <summary>
-    /// Torque is applied every frame while occupied, so its strength scales with frame rate.
+    /// Torque is applied every physics step while occupied, independent of frame rate.
     /// </summary>
-    void Update() {
+    void FixedUpdate() {
         if (playerIsOn) {
             if (allOwlsInBasket) {
                 seesaw.AddRelativeTorque(rotationDirectionAccepted);
