@@ -88,6 +88,9 @@ public class Level02Event_Statue : EventBase {
     }
     protected override void RevertEvent() {
         base.RevertEvent();
+        hasMoved = false;
+        playerInZone = false;
+        activateObject = objectsToActivate != null;
 
         GameObject.Find("DisabledStatue1").SetActive(false);
         GameObject.Find("DisabledStatue2").SetActive(false);
