@@ -34,6 +34,7 @@ public class Level02Event_Teleport : MonoBehaviour {
 
     void ResetEvent() {
         triggerCount = 0;
+        triggerActive = true;
     }
 
     void MainEvent() {
