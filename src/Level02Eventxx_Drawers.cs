@@ -11,7 +11,6 @@ using System.Linq;
 /// Links drawers of the same color so pulling the master pushes the others the opposite way.
 /// </summary>
 public class Level02Eventxx_Drawers : MonoBehaviour {
-    bool isReset = false;
     /// <summary>
     /// Static, so every instance of this component shares and drives the same three drawer groups.
     /// </summary>
@@ -36,6 +35,8 @@ public class Level02Eventxx_Drawers : MonoBehaviour {
         public Rigidbody master;
         public DrawerColor setup;
         public bool isLocked;
+        [NonSerialized]
+        public bool isReset;
         public List<ColorDrawerListContent> list = new List<ColorDrawerListContent>();
     }
 
@@ -53,8 +54,7 @@ public class Level02Eventxx_Drawers : MonoBehaviour {
     }
 
     /// <summary>
-    /// isReset is one field shared by all three groups, so the last group processed each step
-    /// decides it for the next.
+    /// Each group keeps its own isReset, so one group's state does not decide another's.
     /// </summary>
     void MoveDrawer(ref ColorDrawer colorDrawer, bool moveSameWay = false, Color col = default(Color)) {
         if (colorDrawer.master == null || colorDrawer.list.Count <= 0 || colorDrawer.isLocked) {
@@ -63,7 +63,7 @@ public class Level02Eventxx_Drawers : MonoBehaviour {
 
         // Followers are updated while the master moves, plus one pass after it turns kinematic so
         // they freeze too.
-        if (!colorDrawer.master.isKinematic || !isReset) {
+        if (!colorDrawer.master.isKinematic || !colorDrawer.isReset) {
             Debug.Log("Moving drawer");
             foreach (var item in colorDrawer.list) {
                 if (colorDrawer.master == item.rigidbody) {
@@ -75,13 +75,13 @@ public class Level02Eventxx_Drawers : MonoBehaviour {
                     continue;
                 }
 
-                // Followers get the negated local-space master velocity times 5, applied as a
+                // Followers get the negated world-space master velocity times 5, applied as a
                 // world velocity.
-                item.rigidbody.velocity = -colorDrawer.master.transform.InverseTransformDirection(colorDrawer.master.velocity) * 5;
+                item.rigidbody.velocity = -colorDrawer.master.velocity * 5;
                 item.rigidbody.WakeUp();
             }
         }
 
-        isReset = colorDrawer.master.isKinematic;
+        colorDrawer.isReset = colorDrawer.master.isKinematic;
     }
 }
