@@ -30,7 +30,7 @@ public class Level03Event20_StorageKey : EventBase
 	{	
 		if(playerRaycaster.HasHit)
 		{
-			if(playerRaycaster.ClosestHit.collider.attachedRigidbody == key) 
+			if(!hasKey && playerRaycaster.ClosestHit.collider.attachedRigidbody == key) 
 			{
 				playerRaycaster.FoundInteractableObject();
 				
