@@ -104,6 +104,7 @@ public class Level03Event40_LibraryPainting : EventBase
 				if (raycaster.HasCloseHit && clickInput)
 				{
 					Destroy(keyToSpawn.gameObject);
+					keySpawned = false;
 
 					// Taking the key removes the imagined room pieces listed in
 					// imaginationObjectsToDespawn.
