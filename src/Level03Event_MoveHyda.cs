@@ -14,6 +14,7 @@ public class Level03Event_MoveHyda : EventBase
 	private float moveIntoWaterDuration = 10;
 
 	private Vector3 originalHydaPosition;
+	private Coroutine moveHydaRoutine;
 
 	protected override void OnEnable()
 	{
@@ -23,7 +24,7 @@ public class Level03Event_MoveHyda : EventBase
 
     protected override void PlayerEnteredTriggerOnce()
     {
-        StartCoroutine(MoveHyda());
+        moveHydaRoutine = StartCoroutine(MoveHyda());
     }
 
     /// <summary>
@@ -42,10 +43,15 @@ public class Level03Event_MoveHyda : EventBase
 
 	/// <summary>
 	/// Stops any running tween so it cannot pull the creature back after the reset; the pending
-	/// coroutine is not stopped here.
+	/// coroutine is stopped as well.
 	/// </summary>
 	protected override void RevertEvent()
 	{
+		if (moveHydaRoutine != null)
+		{
+			StopCoroutine(moveHydaRoutine);
+			moveHydaRoutine = null;
+		}
 		iTween.Stop(hyda.gameObject);
 		hyda.position = originalHydaPosition;
 		hyda.gameObject.SetActive(true);

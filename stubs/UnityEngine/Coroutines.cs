@@ -245,6 +245,17 @@ namespace UnityEngine
             }
         }
 
+        internal static void Stop(MonoBehaviour owner, Coroutine co)
+        {
+            lock (s_Running)
+            {
+                if (co != null && ReferenceEquals(co.m_Owner, owner) && s_Running.Contains(co))
+                {
+                    Finish(co);
+                }
+            }
+        }
+
         internal static void StopAll(MonoBehaviour owner)
         {
             lock (s_Running)

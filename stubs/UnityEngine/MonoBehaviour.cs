@@ -41,6 +41,11 @@ namespace UnityEngine
             Coroutines.StopByName(this, methodName);
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            Coroutines.Stop(this, routine);
+        }
+
         public void StopAllCoroutines()
         {
             Coroutines.StopAll(this);
