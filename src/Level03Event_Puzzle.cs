@@ -73,13 +73,22 @@ public class Level03Event_Puzzle : MonoBehaviour
         ReferenceVerifier.VerifyAllReferences(this, ReferenceVerifier.VariableMode.All);
         ErrorCheck();
 
-        // Each enable adds another handler; the right-wing pickup unlocks the airduct as soon as
+        // The handler is removed again in OnDisable; the right-wing pickup unlocks the airduct as soon as
         // it is picked up, before it is placed.
-        Inventory.ItemAdded += (item) =>
-            {
-                if (item == InventoryItem.Level3RightWingPickup)
-                    UnlockAirductHatch();
-            };
+        Inventory.ItemAdded += OnInventoryItemAdded;
+    }
+
+    private void OnDisable()
+    {
+        // On a scene unload the inventory can be gone first.
+        if (Singleton<Inventory>.Instance != null)
+            Inventory.ItemAdded -= OnInventoryItemAdded;
+    }
+
+    private void OnInventoryItemAdded(InventoryItem item)
+    {
+        if (item == InventoryItem.Level3RightWingPickup)
+            UnlockAirductHatch();
     }
 
     private void ErrorCheck()
