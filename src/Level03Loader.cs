@@ -261,9 +261,9 @@ public class Level03Loader : LevelLoader
     /// </summary>
     private void InventoryItemAdded(InventoryItem item)
     {
-        if (item == InventoryItem.Level3RightWingPickup)
+        if (item == InventoryItem.Level3LeftWingPickup)
             leftWingEnd.gameObject.SetActive(true);
-        if (item == InventoryItem.Level3LibraryPickup)
+        if (item == InventoryItem.Level3RightWingPickup)
             rightWingEnd.gameObject.SetActive(true);
     }
 
