@@ -43,6 +43,7 @@ public class Level04_ExitPipeEvent : EventBase {
 	private float cameraSmoothStartTime;
 	private Vector3 cameraSmoothStartPosition;
 	private Quaternion cameraSmoothStartRotation;
+	private Coroutine activateEventRoutine;
 
 	/// <summary>
 	/// Climb handlers are added here and removed in OnDisable, so an enabled event never holds more
@@ -74,10 +75,10 @@ public class Level04_ExitPipeEvent : EventBase {
 	#region Climb events
 
 	public void StartedClimbing() {
-		if (IsPlayerInTrigger) {
-			// Each climb start inside the trigger starts another coroutine; nothing here blocks a
-			// second run.
-			StartCoroutine(ActivateEvent());
+		if (!eventActivated && IsPlayerInTrigger) {
+			// A climb start during the delay restarts the pending run instead of adding a second one.
+			if (activateEventRoutine != null) StopCoroutine(activateEventRoutine);
+			activateEventRoutine = StartCoroutine(ActivateEvent());
 
 		}
 	}
