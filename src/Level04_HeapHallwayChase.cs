@@ -25,6 +25,8 @@ public class Level04_HeapHallwayChase : EventBase {
 	[SerializeField] private float heapAmbDelay = 5f;
 	[SerializeField] private float heapBottleAmbDelay = 3f;
 
+	private int eventRun;
+
 
 	protected override void OnEnable () {
 		base.OnEnable ();
@@ -38,14 +40,15 @@ public class Level04_HeapHallwayChase : EventBase {
 	IEnumerator StartEvent () {
 		// Each sound and ambience callback runs on its own delay, counted from the moment the
 		// player enters.
+		int run = eventRun;
 		DelayedExecution.AddDelayedCallback(hugeCreakDelay, () => {
-			hugeCreak.PlayAll();
+			if (run == eventRun) hugeCreak.PlayAll();
 		});
 		DelayedExecution.AddDelayedCallback(heapAmbDelay, () => {
-			heapAmb.Activate();
+			if (run == eventRun) heapAmb.Activate();
 		});
 		DelayedExecution.AddDelayedCallback(heapBottleAmbDelay, () => {
-			heapBottleAmb.Activate();
+			if (run == eventRun) heapBottleAmb.Activate();
 		});
 		heapBehaviour.gameObject.SetActive (false);
 		doorAnimationTrigger.gameObject.SetActive (true);
@@ -56,8 +59,9 @@ public class Level04_HeapHallwayChase : EventBase {
 	}
 
 	void SpawnHeap () {
+		int run = eventRun;
 		DelayedExecution.AddDelayedCallback(heapScreamDelay, () => {
-			heapScream.PlayAll();
+			if (run == eventRun) heapScream.PlayAll();
 		});
 		if (!heapBehaviour.gameObject.activeInHierarchy || heapBehaviour.gameObject.activeInHierarchy) {
 			heapBehaviour.Spawn (spawnPosition.transform, false);
@@ -72,6 +76,8 @@ public class Level04_HeapHallwayChase : EventBase {
 
 	protected override void RevertEvent () {
 		base.RevertEvent ();
+		eventRun++;
+		StopAllCoroutines ();
 		doorAnimationTrigger.gameObject.SetActive (false);
 	}
 
