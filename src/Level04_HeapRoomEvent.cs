@@ -29,6 +29,7 @@ public class Level04_HeapRoomEvent : EventBase {
 	private bool														isActivated;
 
 	private GameObject													heapMesh;
+	private Coroutine													heapRoutine;
 
 	protected override void OnEnable () {
 		base.OnEnable();
@@ -71,7 +72,7 @@ public class Level04_HeapRoomEvent : EventBase {
 	}
 
 	protected override void PlayerEnteredTriggerOnce () {
-		StartCoroutine(WaitBeforeActivatingHeap());
+		heapRoutine = StartCoroutine(WaitBeforeActivatingHeap());
 	}
 
 	IEnumerator WaitBeforeActivatingHeap () {
@@ -88,7 +89,7 @@ public class Level04_HeapRoomEvent : EventBase {
 			}
 			yield return new WaitForEndOfFrame();
 		}
-		StartCoroutine(SpawnHeap());
+		heapRoutine = StartCoroutine(SpawnHeap());
 	}
 
 	IEnumerator SpawnHeap () {
@@ -179,6 +180,10 @@ public class Level04_HeapRoomEvent : EventBase {
 	protected override void RevertEvent () {
 		reset = false;
 		isActivated = false;
+		if (heapRoutine != null) {
+			StopCoroutine(heapRoutine);
+			heapRoutine = null;
+		}
 
 		heap.ResetBehaviour();
 		heap.gameObject.SetActive(false);
