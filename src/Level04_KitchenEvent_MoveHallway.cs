@@ -25,11 +25,18 @@ public class Level04_KitchenEvent_MoveHallway : EventBase
             postPerspectiveRoomHallway = GameObject.Find("Hallway POST Star Key Pickup").transform;
         }
 
+        Inventory.ItemAdded -= InventoryItemAdded;
         Inventory.ItemAdded += InventoryItemAdded;
     }
 
     private void InventoryItemAdded(InventoryItem item)
     {
+        if (this == null)
+        {
+            Inventory.ItemAdded -= InventoryItemAdded;
+            return;
+        }
+
         if (item == InventoryItem.Level4YellowStarShapedKey)
         {
             TransformHallway();
