@@ -17,11 +17,18 @@ public class Level04_RelpaceHubTriggers : EventBase
     {
         base.OnEnable();
 
+        Inventory.ItemAdded -= InventoryItemAdded;
         Inventory.ItemAdded += InventoryItemAdded;
     }
 
     private void InventoryItemAdded(InventoryItem item)
     {
+        if (this == null)
+        {
+            Inventory.ItemAdded -= InventoryItemAdded;
+            return;
+        }
+
         if (item == InventoryItem.Level4YellowStarShapedKey)
         {
             TransformHallway();
