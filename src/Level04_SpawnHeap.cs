@@ -7,6 +7,8 @@ public class Level04_SpawnHeap : EventBase
     [SerializeField]
     private GameObject heap = null;
 
+    private bool keyPickedUp = false;
+
     /// <summary>
     /// Disabled until the key is picked up, so the trigger does nothing before then.
     /// </summary>
@@ -14,12 +16,18 @@ public class Level04_SpawnHeap : EventBase
     {
         base.OnEnable();
 
-        yellowStarKey.OnItemPickup += YellowStartKeyPickedUp;
-        enabled = false;
+        if (!keyPickedUp)
+        {
+            yellowStarKey.OnItemPickup -= YellowStartKeyPickedUp;
+            yellowStarKey.OnItemPickup += YellowStartKeyPickedUp;
+            enabled = false;
+        }
     }
 
     private void YellowStartKeyPickedUp(ClickableInventoryItem item)
     {
+        keyPickedUp = true;
+        yellowStarKey.OnItemPickup -= YellowStartKeyPickedUp;
         enabled = true;
     }
 
