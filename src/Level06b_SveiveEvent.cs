@@ -46,16 +46,20 @@ public class Level06b_SveiveEvent : MonoBehaviour {
 
         // Calculate how far we have swtiched
         float currentDistanceSquared = startPosition.DistanceSquared(megaPipe.position);
+        // Progress behind the start counts as none toward the end and the creature.
+        float progressSquared = Vector3.Dot(megaPipe.position - startPosition, endPosition.position - startPosition) < 0f
+            ? 0f
+            : currentDistanceSquared;
 
-        if (currentDistanceSquared >= startToEndDistanceSquared) {
+        if (progressSquared >= startToEndDistanceSquared) {
             // The pipe is snapped to the end once it reaches or passes it, so it never overshoots.
             megaPipe.MovePosition(endPosition.position);
         }
         // This fraction is squared, so 0.8 means about 89% of the real distance; for a 10 unit
         // track the creature spawns near 8.9 units.
-        float normalizedRange = MathUtils.ConvertRange(0, startToEndDistanceSquared, 0, 1, currentDistanceSquared);
+        float normalizedRange = MathUtils.ConvertRange(0, startToEndDistanceSquared, 0, 1, progressSquared);
 
-        if (!sveivingStarted && normalizedRange != 0) {
+        if (!sveivingStarted && currentDistanceSquared != 0) {
             sveivingStarted = true;
             sveivingStartedMonsterSound.Play();
         }
