@@ -39,21 +39,22 @@ public class LevelCCArea1_Feedback: MonoBehaviour {
 
             // Pressing Return twice submits: the first Return adds a newline, and the second sees
             // the text ending in one.
-            if (Event.current.keyCode == KeyCode.Return && feedback.EndsWith("\n")) {
+            if (Event.current.type == EventType.KeyDown && Event.current.keyCode == KeyCode.Return && feedback.EndsWith("\n")) {
 
 
                 string name = Find.FirstInScene<LevelCCArea1_Name>().name;
 
-                feedbackActive = false;
-
-                // Turns the computer off for good after one submission and shrinks it away.
-                active = false;
                 string path = string.Format("{0}{1}.txt", pathName, fileName);
                 // Each entry is a header line with version, date and tester name, followed by the
                 // feedback text.
                 string text = string.Format("v: {0} [{1:yyyy-MM-dd}] {2}:\n{3}\n", version, System.DateTime.Now, name, feedback);
 
                 System.IO.File.AppendAllText(path, text);
+
+                feedbackActive = false;
+
+                // Turns the computer off for good after one submission and shrinks it away.
+                active = false;
                 iTween.ScaleTo(gameObject, Vector3.zero, 1);
             }
 

@@ -34,8 +34,8 @@ namespace Game.Tests
             return logger;
         }
 
-        // Job: the tester types a name, clicks the computer, writes feedback and submits it with Return: the
-        // entry (version, date, name, text) is appended to the file in the folder the setting names; the
+        // Job: the tester types a name, clicks the computer, writes feedback and submits it with Return twice:
+        // the entry (version, date, name, text) is appended to the file in the folder the setting names; the
         // player's position log goes to the path its setting names when the level ends.
         [Fact]
         public void FeedbackAndPositionLogAreWrittenToTheFoldersTheSettingsName()
@@ -56,6 +56,8 @@ namespace Game.Tests
             Assert.Contains("How was the level? (press enter twice to submit)", Driver.GuiText);
             Driver.TypeText("The door is stuck");
             Driver.Step();
+            Driver.PressKey(KeyCode.Return);
+            Driver.Step(3);
             Driver.PressKey(KeyCode.Return);
             Driver.Step(3);
 
