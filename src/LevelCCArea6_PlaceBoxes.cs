@@ -13,9 +13,13 @@ public class LevelCCArea6_PlaceBoxes: EventBase {
     private CameraShake.CameraShakeData cameraShake = new CameraShake.CameraShakeData(0f, 0f, 0f);
 
     /// <summary>
-    /// Static, so the count carries over across instances and scene reloads.
+    /// Static, so the count carries over across instances; it is reset when the scene unloads.
     /// </summary>
     static int numBoxesPlacedInThings = 0;
+
+    private void OnDestroy( ) {
+        numBoxesPlacedInThings = 0;
+    }
 
     protected override void PlayerEnteredTriggerOnce( ) {
         // Do nothing
