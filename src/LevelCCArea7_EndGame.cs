@@ -18,6 +18,7 @@ public class LevelCCArea7_EndGame: MonoBehaviour {
     IEnumerator MainEvent( ) {
         // Unparented first, because DontDestroyOnLoad affects only root objects.
         transform.parent = null;
+        DontDestroyOnLoad(gameObject);
         Application.LoadLevel(1);
         yield return new WaitForSeconds(10f);
         Application.LoadLevel(0);
