@@ -259,7 +259,7 @@ public class LevelDLC_Event_Doll_Kitchen : EventBase {
         });
         // Reasserted after the timed sequence. The state may already be WaitingForDollPickup from
         // Update.
-        eventState = EventState.WaitingForDollPickup;
+        if (eventState != EventState.Complete) eventState = EventState.WaitingForDollPickup;
         while (eventState == EventState.WaitingForDollPickup) yield return null;
         // Invoked without a null check, so it throws if nothing has subscribed.
         DollEventCompleted();
