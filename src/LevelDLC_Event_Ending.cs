@@ -92,7 +92,7 @@ public class LevelDLC_Event_Ending : EventBase {
 
     protected override void PlayerExitedTrigger()
     {
-        base.PlayerEnteredTrigger();
+        base.PlayerExitedTrigger();
         // When the player leaves the trigger, the snowy-intro followers are parked 50 units below
         // the world origin.
         objectsFollowingPlayerInSnowyIntro.transform.position = (Vector3.down * 50.0f);
