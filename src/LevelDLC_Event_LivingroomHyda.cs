@@ -34,6 +34,8 @@ public class LevelDLC_Event_LivingroomHyda : EventBase
 
     private bool triggeredHydaLookat;
 
+    private int playerInsideCount;
+
     private void Start()
     {
         // Both triggers share handlers, so the look check is armed on entering either one.
@@ -49,6 +51,8 @@ public class LevelDLC_Event_LivingroomHyda : EventBase
     {
         if (IsPlayer(collider))
         {
+            playerInsideCount++;
+
             // The look check is only armed while inside the room and before the event has fired;
             // the premonition sound is not restarted if it is still playing.
             if (triggeredHydaLookat == false && hydaLookatTrigger.check == false)
@@ -67,8 +71,10 @@ public class LevelDLC_Event_LivingroomHyda : EventBase
     {
         if (IsPlayer(collider))
         {
+            playerInsideCount = Mathf.Max(0, playerInsideCount - 1);
+
             // Leaving the room disarms the look check, so looking from outside does nothing.
-            if (triggeredHydaLookat == false && hydaLookatTrigger.check == true)
+            if (playerInsideCount == 0 && triggeredHydaLookat == false && hydaLookatTrigger.check == true)
             {
                 hydaLookatTrigger.check = false;
             }
