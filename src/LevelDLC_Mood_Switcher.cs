@@ -24,7 +24,7 @@ public class LevelDLC_Mood_Switcher : EventBase
     string areaObjectToMirror;
 
     GameObject areaObjectToMirrorGameObject;
-    bool areaObjectState;
+    bool areaObjectState = true;
 
     #endregion
 
@@ -113,6 +113,11 @@ public class LevelDLC_Mood_Switcher : EventBase
         }
     }
 
+    private void OnDestroy()
+    {
+        LevelDLCSerialization.RoomStateChangedStatic -= RoomStateChanged;
+    }
+
     void InitializeValues()
     {
         // Initialize/reset lists
@@ -168,11 +173,14 @@ public class LevelDLC_Mood_Switcher : EventBase
             }
             else
             {
-                EnableSafeZoneGameobject();
+                if (roomState == cozy)
+                {
+                    EnableSafeZoneGameobject();
+                }
                 SetStateWithFade(fadeTime);
-                ToggleFogTriggers(roomType == thisRoomType);
+                ToggleFogTriggers(roomState == cozy);
 
-                if (lightSwitchesToClickWhenCozy.Count > 0)
+                if (roomState == cozy && lightSwitchesToClickWhenCozy.Count > 0)
                 {
                     for (int i = 0; i < lightSwitchesToClickWhenCozy.Count; i++)
                     {
