@@ -126,14 +126,14 @@ public class LevelHub_DoorButtons : MonoBehaviour
 
 	void OnTeddyButtonPressed()
 	{
-        // This checks the player flag, so whichever startup press completes first clears the
-        // indicators, and the later one falls through.
-        if (_onStartPlayer)
+        // This checks the teddy flag, so teddy's startup press clears the indicators without
+        // affecting the player's startup press.
+        if (_onStartTeddy)
         {
             playerButton.ToggleGameObjects(false);
           teddyButton.ToggleGameObjects(false);
 
-          _onStartPlayer = false;
+          _onStartTeddy = false;
 
           return;
         }
