@@ -64,6 +64,7 @@ public class LevelHub_Load : LevelLoader
         }
     }
 
+    [System.Serializable]
     class EntrySetup
     {
         public GameObject[] postLevelObjects;
