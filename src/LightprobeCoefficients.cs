@@ -24,6 +24,7 @@ public class LightprobeCoefficients : MonoBehaviour
         
         for (int i = 0; i < probeCount; i++)
             lightProbes[i].AddAmbientLight(ambientColor);
+        UnityEngine.LightmapSettings.lightProbes.bakedProbes = lightProbes;
         
     }
 }
