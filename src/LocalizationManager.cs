@@ -347,7 +347,7 @@ public class LocalizationManager : MonoBehaviour
 
 	public static SubtitleDataCollection GetHintData(int id)
 	{
-		return GetInstance.LocalGetLevelData(id);
+		return GetInstance.LocalGetHintData(id);
 	}
 
 	public static SubtitleDataCollection GetHintData(string idName)
