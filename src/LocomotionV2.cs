@@ -119,8 +119,10 @@ public class LocomotionV2 : MonoBehaviour {
     public event System.Action<MovementMode, Foot> FootstepTriggered;
 
     void OnDisable() {
-        motor.CharacterLeftGround -= OnCharacterLeftGround;
+        motor.CharacterIsFlying -= OnCharacterLeftGround;
         motor.CharacterLanded -= OnCharacterLanded;
+        CrawlingController.CrawlingStarted -= OnEnterCrawl;
+        CrawlingController.CrawlingStopped -= OnLeaveCrawl;
     }
 
     void OnEnable() {
@@ -139,8 +141,7 @@ public class LocomotionV2 : MonoBehaviour {
 
         anim.Play(idleState.name);
 
-        // Subscribes to CharacterIsFlying, while OnDisable unsubscribes CharacterLeftGround; the
-        // crawl events subscribed here are static and are not removed in OnDisable.
+        // These handlers, the static crawl events among them, are removed again in OnDisable.
         motor.CharacterIsFlying += OnCharacterLeftGround;
         motor.CharacterLanded += OnCharacterLanded;
         CrawlingController.CrawlingStarted += OnEnterCrawl;
