@@ -868,6 +868,7 @@ public class MainMenu : VRGUI
 				settingsMenu.startGameSound.PlayAll(false);
 				GUIUtility.ExitGUI();
 			}
+			GUI.enabled = true;
 		}
 
 		menuButtonRect.y += 50;
