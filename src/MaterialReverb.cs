@@ -116,9 +116,10 @@ public class MaterialReverb : MonoBehaviour
                 var reverb = go.gameObject.GetComponent<MaterialReverb>();
                 if (reverb)
                 {
-                    // Copies only the id and name. A child's already cached preset stays in use.
+                    // Copies the id and name and sets the child's preset to the one they name.
                     reverb.selectedID = selectedID;
                     reverb.materialName = materialName;
+                    reverb.preset = AudioManager.MaterialReverbManager.GetPreset(AudioManager.MaterialType[selectedID]);
                 }
             }
         }
