@@ -8,6 +8,24 @@ public class MenuManager : MonoBehaviour
 	[SerializeField]
 	public Dictionary<MenuStateID, MenuObject> menuObjects = new Dictionary<MenuStateID, MenuObject>();
 
+	[System.Serializable]
+	private class MenuObjectEntry
+	{
+		public MenuStateID stateID;
+		public MenuObject menuObject;
+	}
+
+	[SerializeField]
+	private List<MenuObjectEntry> menuObjectEntries = new List<MenuObjectEntry>();
+
+	void Awake()
+	{
+		foreach (MenuObjectEntry entry in menuObjectEntries)
+		{
+			menuObjects[entry.stateID] = entry.menuObject;
+		}
+	}
+
 	void Start()
 	{
 	}
