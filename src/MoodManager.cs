@@ -56,13 +56,17 @@ public class MoodManager : MonoBehaviour
 			AudioManager.VolumeManager.Get(AudioType.Effect).SetModifier(this.effectsVolumeModifier);
 
 		// Setup the AudioHighPassFilter
-		this.highpassFilter = AssetManager.AudioListener.gameObject.GetComponent<AudioHighPassFilter>() ?? AssetManager.AudioListener.gameObject.AddComponent<AudioHighPassFilter>();
+		this.highpassFilter = AssetManager.AudioListener.gameObject.GetComponent<AudioHighPassFilter>();
+		if (this.highpassFilter == null)
+			this.highpassFilter = AssetManager.AudioListener.gameObject.AddComponent<AudioHighPassFilter>();
 		this.highpassFilter.cutoffFrequency = highpassCutoffFrequency;
 		this.highpassFilter.highpassResonanceQ = highpassResonanceQ;
 		this.highpassFilter.enabled = this.useGlobalHighPass;
 
 		// Setup the AudioLowPassFilter
-		this.lowpassFilter = AssetManager.AudioListener.gameObject.GetComponent<AudioLowPassFilter>() ?? AssetManager.AudioListener.gameObject.AddComponent<AudioLowPassFilter>();
+		this.lowpassFilter = AssetManager.AudioListener.gameObject.GetComponent<AudioLowPassFilter>();
+		if (this.lowpassFilter == null)
+			this.lowpassFilter = AssetManager.AudioListener.gameObject.AddComponent<AudioLowPassFilter>();
 		this.lowpassFilter.cutoffFrequency = lowpassCutoffFrequency;
 		this.lowpassFilter.lowpassResonanceQ = lowpassResonanceQ;
 		this.lowpassFilter.enabled = this.useGlobalLowPass;
@@ -157,7 +161,9 @@ public class MoodManager : MonoBehaviour
 		// The reverb filter is created lazily on the listener object and reused after that.
 		if (this.filter == null)
 		{
-			this.filter = AssetManager.AudioListener.gameObject.GetComponent<AudioReverbFilter>() ?? AssetManager.AudioListener.gameObject.AddComponent<AudioReverbFilter>();
+			this.filter = AssetManager.AudioListener.gameObject.GetComponent<AudioReverbFilter>();
+			if (this.filter == null)
+				this.filter = AssetManager.AudioListener.gameObject.AddComponent<AudioReverbFilter>();
 		}
 
 		this.filter.reverbPreset = this.globalReverbPreset;
