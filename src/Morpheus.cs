@@ -55,7 +55,16 @@ public partial class Morpheus : MonoBehaviour
     //      
     public static bool UpdateTracker(out Vector3 translation, out Quaternion rotation)
     {
-        return _GetInstance()._UpdateTracker(out translation, out rotation);
+        Morpheus instance = _GetInstance();
+
+        if (instance != null)
+        {
+            return instance._UpdateTracker(out translation, out rotation);
+        }
+
+        translation = Vector3.zero;
+        rotation = Quaternion.identity;
+        return false;
     }
 
     //  Can be called from any MonoBehavior's Start() method to get the initial camera FOV 
