@@ -95,8 +95,6 @@ public class MorpheusCamera : MonoBehaviour {
 		float bottom = m_fovTanBottom * near;
 		float inner  = m_fovTanIn * near;
 		float outer  = m_fovTanOut * near;
-		top    = m_fovTanBottom * near;
-		bottom = m_fovTanTop * near;
  
 		float width = inner + outer;
 		float height = top + bottom;
@@ -210,7 +208,7 @@ public class MorpheusCamera : MonoBehaviour {
 	void OnGUI(){
 		var window = new Rect(200,300,250,200);
 		var info = "!!vr\n";
-		info += string.Format("FoV: {0:N0}\n", Camera.main.fieldOfView);
+		info += string.Format("FoV: {0:N0}\n", GetComponent<Camera>().fieldOfView);
 		info += string.Format("IPD: {0:N1} cm\n", VR.IPD*100.0f);
 		info += string.Format("FPS: {0:N1}\n", 1.0f/Time.smoothDeltaTime);
 		info += string.Format("Device rot: {0}\n", VR.DeviceOrientation.eulerAngles.ToString("N1"));
