@@ -65,8 +65,8 @@ public class MovementDownStairs : MonoBehaviour
             }
         }
         
-        // Checks a fixed clip name rather than animationclipname.
-        if (!GetComponent<Animation>().IsPlaying("Take 001"))
+        // Checks the configured clip name, animationclipname.
+        if (!GetComponent<Animation>().IsPlaying(animationclipname))
         {
             playerPrefab.transform.position = target.transform.position;
             playerPrefab.transform.eulerAngles = new Vector3(0, target.transform.eulerAngles.y, 0);
