@@ -46,10 +46,12 @@ public class NoRunningZone : EventBase
 			walkSpeed *= playerWalkSpeed;
 			crawlSpeed *= playerCrawlSpeed;
 		}
-		// The step per second equals speedFadeDuration, so a longer duration also moves faster and
-		// may not reach the target before the window shuts.
-		controller.walkSpeed = Mathf.MoveTowards(controller.walkSpeed, walkSpeed, Time.deltaTime * speedFadeDuration);
-		controller.crawlSpeed = Mathf.MoveTowards(controller.crawlSpeed, crawlSpeed, Time.deltaTime * speedFadeDuration);
+		// The step per second is the full speed gap divided by speedFadeDuration, so the target is
+		// reached by the time the window shuts.
+		float walkStep = speedFadeDuration > 0 ? Mathf.Abs(originalPlayerWalkSpeed * (1 - playerWalkSpeed)) * Time.deltaTime / speedFadeDuration : float.PositiveInfinity;
+		float crawlStep = speedFadeDuration > 0 ? Mathf.Abs(originalPlayerCrawlSpeed * (1 - playerCrawlSpeed)) * Time.deltaTime / speedFadeDuration : float.PositiveInfinity;
+		controller.walkSpeed = Mathf.MoveTowards(controller.walkSpeed, walkSpeed, walkStep);
+		controller.crawlSpeed = Mathf.MoveTowards(controller.crawlSpeed, crawlSpeed, crawlStep);
 	}
 	
 	protected override void PlayerEnteredTrigger()
