@@ -257,6 +257,18 @@ public class ObjectSounds : MonoBehaviour
     {
         UpdateOptimizer.UnRegister<ObjectSounds>(this);
 
+        if (areSwipePlaying)
+        {
+            if (swipeAudio.source != null)
+            {
+                swipeAudio.source.Pause();
+                swipeAudio.source.time = 0;
+            }
+            swipeAudio.value = 0;
+            numberOfSwipeSoundsPlaying--;
+            areSwipePlaying = false;
+        }
+
         if (CollisionCount() > 0 && sources.Count(s => s.value > Time.time) > 0)
         {
             for (int i = sources.Count - 1; i >= 0; i--)
