@@ -14,7 +14,7 @@ public class ObvariaIntroPS4 : MonoBehaviour {
     AsyncOperation async;
 
     /// <summary>
-    /// Nothing in this class sets this flag, so the scene waits at 0.9 progress until the flag is
+    /// Set once loading reaches 0.9 progress; the scene waits at 0.9 progress until the flag is
     /// set.
     /// </summary>
     bool allowSceneActivate = false;
@@ -34,6 +34,7 @@ public class ObvariaIntroPS4 : MonoBehaviour {
         while ( async.progress < 0.9f ) {
             yield return null;
         }
+        allowSceneActivate = true;
         while ( !allowSceneActivate ) {
             yield return null;
         }
