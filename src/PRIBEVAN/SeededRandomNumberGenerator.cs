@@ -90,7 +90,7 @@ namespace PRIBEVAN
             if (rem < 0)
                 rem += int.MaxValue;
 
-            int val = (rem % (range + 1)) + range_start;
+            int val = (rem % (range + 1)) + Mathf.Min(range_start, range_end);
             _currentSeed = rem;
 
             return val;
