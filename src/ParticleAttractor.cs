@@ -84,10 +84,13 @@ public class ParticleAttractor : MonoBehaviour
             particles = new ParticleSystem.Particle[Mathf.FloorToInt(calculatedRate)];
         }
 
-        emitter.GetParticles(particles);
+        if (particles.Length < emitter.particleCount)
+            particles = new ParticleSystem.Particle[emitter.particleCount];
+
+        int aliveCount = emitter.GetParticles(particles);
 
         // This is such a horrible conditional.
-        for (int i = 0; i < particles.Length; i++)
+        for (int i = 0; i < aliveCount; i++)
         {
             float bordersDistance = (gameObject.transform.position - particles[i].position).sqrMagnitude;
 
@@ -97,7 +100,7 @@ public class ParticleAttractor : MonoBehaviour
                 particles[i].remainingLifetime = 0;
             }
         }
-        // Writes back the whole buffer, including slots GetParticles did not fill.
-        emitter.SetParticles(particles, particles.Length);
+        // Writes back only the slots GetParticles filled.
+        emitter.SetParticles(particles, aliveCount);
     }
 }

@@ -58,6 +58,11 @@ namespace UnityEngine
         }
 
         // No particles are alive.
+        public int particleCount
+        {
+            get { return 0; }
+        }
+
         public int GetParticles(Particle[] particles)
         {
             return 0;
