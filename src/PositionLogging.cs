@@ -114,7 +114,7 @@ public class PositionLogging : MonoBehaviour
 
 
 
-        for (int xCurr = 0; xCurr < (xLength * yLength); xCurr++) {
+        for (int xCurr = 0; xCurr < (Mathf.FloorToInt(xLength) * Mathf.FloorToInt(yLength)); xCurr++) {
             colorList.Add(Color.white);
         }
 
