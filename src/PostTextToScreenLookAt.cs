@@ -36,9 +36,8 @@ public class PostTextToScreenLookAt : EventBase
     {
         this.gameObject.layer = LayerMask.NameToLayer("Collide_Player_Only");
 
-        // Subscribed here and removed in OnDisable. A disable followed by another enable does not
-        // subscribe again, since Awake runs only once.
-        this.gameObject.GetComponent<TriggerWhenLookat>().LookingAt += this.PlayerLookAtTrigger;
+        // Subscribed in OnEnable and removed in OnDisable, so a disable followed by another
+        // enable subscribes again.
 
         // If no position is set, the own transform is used and the text is posted without a
         // position but with the type.
@@ -49,6 +48,12 @@ public class PostTextToScreenLookAt : EventBase
 
         this.playFromPosition = this.gameObject.transform;
         this.isPlayFromPositionEmpty = true;
+    }
+
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+        this.gameObject.GetComponent<TriggerWhenLookat>().LookingAt += this.PlayerLookAtTrigger;
     }
 
     protected override void OnDisable() {
