@@ -72,6 +72,16 @@ public class ProfileSelector : VRGUI
 	private bool profileHasBeenSelected;
 
 	/// <summary>
+	/// The profile whose progress was last loaded by SelectProfile.
+	/// </summary>
+	private Profile loadedProfile;
+
+	/// <summary>
+	/// Frame in which GamepadNavigation last ran, so it runs once per frame.
+	/// </summary>
+	private int lastNavigationFrame = -1;
+
+	/// <summary>
 	/// This is set to 0.5 in the inspector.
 	/// The black overlay that's drawn over the screen when this menu is shown has this as its alpha value.
 	/// </summary>
@@ -149,7 +159,8 @@ public class ProfileSelector : VRGUI
 
 
 	/// <summary>
-	/// Reset to 0 by every FetchProfiles, so after a reload the newest profile is highlighted.
+	/// Reset to 0 by every FetchProfiles, so after a reload the newest profile is highlighted, or
+	/// to NewProfileIndex when there is no profile.
 	/// </summary>
 	private int currentlySelectedProfileIndex = NewProfileIndex;
 
@@ -161,11 +172,10 @@ public class ProfileSelector : VRGUI
 	{ 
 		get 
 		{
-			// A null result means nothing is picked yet or the index is past the end of the list,
-			// for example after a delete.
-			if (!profileHasBeenSelected || currentlySelectedProfileIndex >= profiles.Count)
+			// A null result means nothing is picked yet or the picked profile was deleted.
+			if (!profileHasBeenSelected || loadedProfile == null)
 				return null;
-			return profiles[currentlySelectedProfileIndex].serializedProfile.loadedSerializer;
+			return loadedProfile.serializedProfile.loadedSerializer;
 		}
 	}
 
@@ -263,7 +273,7 @@ public class ProfileSelector : VRGUI
 			})
 				.OrderByDescending(profile => profile.lastSavedLocalTime)
 				.ToList();
-		currentlySelectedProfileIndex = 0;
+		currentlySelectedProfileIndex = profiles.Count > 0 ? 0 : NewProfileIndex;
 	}
 
 
@@ -378,6 +388,10 @@ public class ProfileSelector : VRGUI
 		// frame.
 		if (device == null || Event.current.type == EventType.layout)
 			return;
+
+		if (lastNavigationFrame == Time.frameCount)
+			return;
+		lastNavigationFrame = Time.frameCount;
 
 		if (SettingsMenu.GamepadSelectButtonPressed)
 			if (currentGamepadFocus == GamepadFocus.Profiles)
@@ -523,8 +537,7 @@ public class ProfileSelector : VRGUI
 			GUILayout.BeginHorizontal();
 			var label = LocalizationManager.GetMenuString("Delete");
 			var clicked = GUILayout.Button(label, "CenteredButton") || 
-				Input.GetKey(KeyCode.Return) || 
-				Input.GetKey(KeyCode.KeypadEnter);
+				EnterKeyPressedThisEvent();
 			// Each dialog button is registered right after it is drawn, so focus 1 is the confirm
 			// button and focus 2 is Cancel.
 			clicked |= ButtonGamepadPressed(GUILayoutUtility.GetLastRect());
@@ -555,13 +568,15 @@ public class ProfileSelector : VRGUI
 			// Begin Horizontal Layout.
 			GUILayout.BeginHorizontal();
 			GUI.color = guiRed;
-			var clicked = GUILayout.Button(label, "CenteredButton") || Input.GetKey(KeyCode.Return) || Input.GetKey(KeyCode.KeypadEnter);
+			var clicked = GUILayout.Button(label, "CenteredButton") || EnterKeyPressedThisEvent();
 			clicked |= ButtonGamepadPressed(GUILayoutUtility.GetLastRect());
 			if (clicked)
 			{	
 				settingsMenu.selectSound.PlayAll();
 				
 				// The name is read before FetchProfiles, which resets the selection to index 0.
+				if (loadedProfile != null && loadedProfile.serializedProfile.profileName == CurrentlySelectedProfile.serializedProfile.profileName)
+					loadedProfile = null;
 				GameFileSerializer.DestroyProfile(CurrentlySelectedProfile.serializedProfile.profileName);
 				FetchProfiles();
 				
@@ -586,6 +601,13 @@ public class ProfileSelector : VRGUI
 		}
 		// End Area.
 		GUILayout.EndArea();
+	}
+
+	private static bool EnterKeyPressedThisEvent()
+	{
+		return Event.current.type == EventType.KeyDown &&
+			((Event.current.keyCode == KeyCode.Return && Input.GetKeyDown(KeyCode.Return)) ||
+			 (Event.current.keyCode == KeyCode.KeypadEnter && Input.GetKeyDown(KeyCode.KeypadEnter)));
 	}
 
 	private void BlackScreenOverlay()
@@ -768,6 +790,7 @@ public class ProfileSelector : VRGUI
 		GameProgress.currentProgress = profile.serializedProfile.loadedSerializer.dataToSerialize.gameProgress;
 		profile.serializedProfile.loadedSerializer.LoadSettings();
 
+		this.loadedProfile = profile;
 		this.profileHasBeenSelected = true;
 	}
 
