@@ -110,7 +110,7 @@ public class Pushing : MonoBehaviour
 				// alone moves the object up or down.
 				Vector3 vel = relPos * 10f;
 
-				var rbConstraints = targetRB.constraints;
+				var rbConstraints = originalRBConstraints;
 
 				vel.y = 0;
 				targetRB.velocity = vel;
