@@ -331,6 +331,12 @@ public class RAINBehaviour : MonoBehaviour
 	}
 
 	private bool settingRoute = false;
+
+	// Deactivation stops any waiting SetRoute coroutine, so its guard must be released here.
+	private void OnDisable()
+	{
+		settingRoute = false;
+	}
 	
 	public void SetPatrolRoute( WaypointRig route, bool shouldLoop, bool shouldPatrol = false )
 	{
