@@ -41,9 +41,9 @@ public class RAINBehaviourShadowBeing : RAINBehaviour
 
         rb = GetComponent<Rigidbody>();
 
-        // sharedMaterial is the asset shared by every renderer using it, so the alpha fade written
-        // in Update shows on all of them, not just this creature.
-        shadowBeingMaterial = GetComponentInChildren<SkinnedMeshRenderer>().sharedMaterial;
+        // material is this renderer's own instance, so the alpha fade written in Update shows on
+        // this creature only.
+        shadowBeingMaterial = GetComponentInChildren<SkinnedMeshRenderer>().material;
         if (Debug.isDebugBuild)
         {
             Debug.Log("MATERIAL: " + shadowBeingMaterial);
