@@ -16,9 +16,10 @@ public class RAINBehaviourTeddy : RAINBehaviour
 
     public IEnumerator LeaveChest(Transform rightHand)
     {
-        // The climb animation starts at once; the loop below steers the right hand onto the given
-        // transform while it plays.
+        // The climb animation takes over on the animator's next update, so the loop below starts a
+        // frame later and steers the right hand onto the given transform while it plays.
         animator.Play("Teddy_ClimbOutChestAnim");
+        yield return null;
         bool isClimbing = true;
         AnimatorStateInfo state;
 
