@@ -52,7 +52,8 @@ public class RigidbodySleeper : MonoBehaviour
     private void SetKinematic(bool kinematic)
     {
         foreach(var rb in rigidbodies)
-            rb.isKinematic = kinematic;
+            if(rb != null)
+                rb.isKinematic = kinematic;
     }
 
     private IEnumerator SleepRBs()
@@ -80,7 +81,7 @@ public class RigidbodySleeper : MonoBehaviour
 
         foreach(var rb in rigidbodies)
         {
-            // Entries may be destroyed objects; those are skipped here but not in SetKinematic.
+            // Entries may be destroyed objects; those are skipped here and in SetKinematic.
             if(rb == null)
             continue;
 
