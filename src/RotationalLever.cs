@@ -12,6 +12,8 @@ public class RotationalLever : MonoBehaviour
     private PlayerRaycaster raycaster;
     private Rigidbody rb;
     private HingeJoint hinge;
+    // local rotation of the lever before any limit offset is applied
+    private Quaternion initialLocalRotation;
     // true while the lever is being held
     private bool isCurrentlyHolding;
     // reference to camera transform. Set by RigChanged
@@ -39,11 +41,11 @@ public class RotationalLever : MonoBehaviour
         //set the lever automatically to the edge
         // extend the lever so it gets into the correct angle.
         Vector3 axis = hinge.axis * hinge.limits.min;
-        // Adds the min-limit offset along the hinge axis to the current local Euler angles, so the
+        // Adds the min-limit offset along the hinge axis to the initial local Euler angles, so the
         // lever starts resting at its minimum limit each time it is enabled.
-        axis.x = transform.localRotation.eulerAngles.x + axis.x;
-        axis.y = transform.localRotation.eulerAngles.y + axis.y;
-        axis.z = transform.localRotation.eulerAngles.z + axis.z;
+        axis.x = initialLocalRotation.eulerAngles.x + axis.x;
+        axis.y = initialLocalRotation.eulerAngles.y + axis.y;
+        axis.z = initialLocalRotation.eulerAngles.z + axis.z;
         transform.localRotation = Quaternion.Euler(axis);
 
         ReferenceVerifier.VerifyAllReferences(this, ReferenceVerifier.VariableMode.All);
@@ -51,6 +53,7 @@ public class RotationalLever : MonoBehaviour
 
     private void Awake()
     {
+        initialLocalRotation = transform.localRotation;
         // Subscribed in Awake rather than OnEnable so the handler is added once per instance; the
         // camera reference is refreshed whenever the rig changes.
         Singleton<CameraRigReferences>.Instance.OnRigChanged += RigChanged;
