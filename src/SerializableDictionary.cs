@@ -77,7 +77,7 @@ public abstract class SerializableDictionary<TKey, TValue> where TValue : class 
             return;
 
         keys.Remove(keys[index]);
-        values.Remove(values[index]);
+        values.RemoveAt(index);
     }
 
     public int Count() {
