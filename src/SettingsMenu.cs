@@ -1061,7 +1061,6 @@ public class SettingsMenu
             }
         }
 
-        currentAudioLanguageIndex = 0;
 		audioLanguage = LocalizationManager.LanguageList.Find(l => string.Equals(l, audioLanguageList[currentAudioLanguageIndex].ToString(),StringComparison.OrdinalIgnoreCase));
 
         bool oldState = GUI.enabled;
