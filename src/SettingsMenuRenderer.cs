@@ -104,7 +104,7 @@ public class SettingsMenuRenderer : VRGUI
 			// and changes its type.
 			EventType type = Event.current.type;
 			MainMenuButton mainMenuButton = (MainMenuButton)SelectionGridWithJoystickSupport(rect, (int)this.currentlySelectedButton, SettingsMenuRenderer.mainMenuButtonNames, activeDevice);
-			if (type == EventType.MouseUp)
+			if (type == EventType.MouseUp && Event.current.type == EventType.Used)
 			{
 				flag = true;
 			}
