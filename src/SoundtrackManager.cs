@@ -283,7 +283,7 @@ public class SoundtrackManager : MonoBehaviour
         }
         canvasManager.IsPlaying(true);
         _currentAudioSource.PlayAll(true);
-        _currentAudioSource.LoopAll(false);
+        _currentAudioSource.LoopAll(_loop);
         _state = PlayState.Playing;
         StartWaveform();
         UpdateUI();
@@ -310,7 +310,7 @@ public class SoundtrackManager : MonoBehaviour
     {
         foreach (var group in _currentAudioSource.groups)
         {
-            group.source.time += amount / group.source.clip.length;
+            group.source.time += amount;
         }
     }
 
@@ -573,8 +573,8 @@ public class SoundtrackManager : MonoBehaviour
         {
             _visualizerVideoFrame = GameObject.Find("Waveform Video").GetComponent<RawImage>();
         }
-        _waveformOff = SetupVideoPlayer(_visualizerOff);
-        _waveformOn = SetupVideoPlayer(_visualizerOn);
+        if (_waveformOff == null) _waveformOff = SetupVideoPlayer(_visualizerOff);
+        if (_waveformOn == null) _waveformOn = SetupVideoPlayer(_visualizerOn);
         _visualizerVideoFrame.texture = _waveformOff.texture;
     }
 
