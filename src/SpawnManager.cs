@@ -547,7 +547,7 @@ public class SpawnManager : MonoBehaviour
 
 		// Uses the rendered text bounds so the clickable box width follows the length of the
 		// translated string.
-		Vector3 localSize = renderer.transform.InverseTransformPoint(renderer.bounds.size);
+		Vector3 localSize = renderer.transform.InverseTransformVector(renderer.bounds.size);
 
 		// Update the boxcollider size to match the new text after localization
 		boxCollider.size = new Vector3(localSize.x, boxCollider.size.y, boxCollider.size.z);
@@ -636,9 +636,8 @@ public class SpawnManager : MonoBehaviour
                 player.transform.position = new Vector3(24f, 0.1f, -7f);
             }
 
-            // First throws when no trigger has that name, so the null check below never catches a
-            // missing one.
-            TriggerSetActiveAreas trigger = FindObjectsOfType<TriggerSetActiveAreas>().First(t => t.name == areaTrigger);
+            // FirstOrDefault gives null when no trigger has that name, so the check below skips it.
+            TriggerSetActiveAreas trigger = FindObjectsOfType<TriggerSetActiveAreas>().FirstOrDefault(t => t.name == areaTrigger);
             if (trigger != null)
             {
                 trigger.InvokeArea();
@@ -654,11 +653,11 @@ public class SpawnManager : MonoBehaviour
         cam.SetRotationY(20.0f);
 
         // Do something as collectibles gets back
-        if (Checkpoint.activeCheckpoint.resetComponent != null)
+        if (Checkpoint.activeCheckpoint != null && Checkpoint.activeCheckpoint.resetComponent != null)
         {
             Checkpoint.activeCheckpoint.resetComponent.RunAtRespawn();
         }
-        else
+        else if (Checkpoint.activeCheckpoint != null)
         {
             Debug.Log("resetComponent does not exist / is not set on " + Checkpoint.activeCheckpoint.gameObject.name, Checkpoint.activeCheckpoint.gameObject);
         }

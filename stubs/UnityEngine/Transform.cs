@@ -265,6 +265,12 @@ namespace UnityEngine
             return Quaternion.Inverse(rotation) * d;
         }
 
+        // A vector from world to local space: turned and scaled, not moved.
+        public Vector3 InverseTransformVector(Vector3 v)
+        {
+            return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
+        }
+
         // ---- motion ----
 
         public void Translate(Vector3 translation)
