@@ -207,7 +207,10 @@ public class SprintController
         {
             sprintedDuration = Mathf.Clamp(sprintedDuration, 0, maxSprintDuration);
 
-            motionBlur.enabled = enableMotionBlur;
+            if (motionBlur)
+            {
+                motionBlur.enabled = enableMotionBlur;
+            }
 
             if (enableMotionBlur)
             {
