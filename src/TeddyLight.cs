@@ -127,16 +127,23 @@ public class TeddyLight : MonoBehaviour
             {
                 if ((ignoreFlags & Flags.IgnoreLight) == 0)
                 {
+                    bool allFadedIn = true;
                     foreach (LightData lightData in lights)
                     {
                         lightData.light.intensity += lightData.fadeAmountPerFrame;
-                        if (lightData.light.intensity > lightData.enabledIntensity)
+                        if (lightData.light.intensity >= lightData.enabledIntensity)
                         {
                             lightData.light.intensity = lightData.enabledIntensity;
-                            // The state flips as soon as any one light reaches its target, while
-                            // the others may still be short of theirs.
-                            currentFadeState = Fade.FadedIn;
                         }
+                        else
+                        {
+                            allFadedIn = false;
+                        }
+                    }
+                    // The state flips only once every light has reached its target.
+                    if (allFadedIn)
+                    {
+                        currentFadeState = Fade.FadedIn;
                     }
                 }
                 // Particles and alpha follow only the first light; lights must not be empty.
