@@ -411,13 +411,13 @@ public class TeddyLight3 : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets Disabled and releases the action state at once. Walking speed returns only after the
-    /// wait below.
+    /// Sets Disabled and releases the action state at once. Walking speed returns at once as well.
     /// </summary>
     public IEnumerator DisableLightNoBlock(bool forceStopAnimation = false)
     {
         CurrentState = State.Disabled;
         AnimationStateMachine.LeaveActionState(AnimationStateMachine.ActionState.TeddyLight);
+        controller.moveMultiplier *= 1 / movementSpeedMultiplier;
 
         audioOff.PlayAll();
         lightAudio.Deactivate();
@@ -440,6 +440,7 @@ public class TeddyLight3 : MonoBehaviour
 
         StartCoroutine(FadeOutLight());
         yield return new WaitForSeconds(powersReadyState.length - 0.6f);
+        if (CurrentState != State.Disabled) yield break;
         teddyMesh.sharedMaterial = teddyRegularMaterial;
 
         SetTeddyEnabledVR(false);
@@ -448,8 +449,6 @@ public class TeddyLight3 : MonoBehaviour
         {
             playerAnim.Blend(powersReadyState.name, 0.0f, 0.6f);
         }
-
-        controller.moveMultiplier *= 1 / movementSpeedMultiplier;
     }
 
     IEnumerator FadeOutLight()
