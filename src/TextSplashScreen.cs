@@ -44,9 +44,9 @@ public class TextSplashScreen : MonoBehaviour {
         bool originalWordWrap = GUI.skin.label.wordWrap;
         float originalWidth = GUI.skin.label.fixedWidth;
         GUI.skin.label.wordWrap = true;
-        // Word wrap with a fixed width makes CalcSize return the wrapped height.
+        // CalcSize ignores word wrap, so the wrapped height comes from CalcHeight at the fixed width.
         GUI.skin.label.fixedWidth = textWidth;
-        Vector2 size = GUI.skin.label.CalcSize(text);
+        Vector2 size = new Vector2(textWidth, GUI.skin.label.CalcHeight(text, textWidth));
         Vector2 halfSize = size * 0.5f;
         // This centres the label. For example, on a 1920x1080 screen a 512x100 label starts at
         // (704, 490).

@@ -132,5 +132,18 @@ namespace UnityEngine
             }
             return new Vector2(width, lines * size);
         }
+
+        // The height of the text at the given width, its lines broken there when word wrap is on.
+        public float CalcHeight(GUIContent content, float width)
+        {
+            float size = fontSize > 0 ? fontSize : DefaultFontSize;
+            float lines = 0f;
+            foreach (string line in (content == null || content.text == null ? string.Empty : content.text).Split('\n'))
+            {
+                float lineWidth = line.Length * size * 0.5f;
+                lines += wordWrap && width > 0f && lineWidth > width ? (float)Math.Ceiling(lineWidth / width) : 1f;
+            }
+            return lines * size;
+        }
     }
 }
