@@ -91,8 +91,8 @@ public class TriggerAmbiencePlayer : EventBase
             return;
 
         // A collider without a rigidbody passes this filter, since the Contains check only runs
-        // when a rigidbody is attached. onTriggerEnter is not checked on this path.
-        if ((!repeatTrigger && enteredTrigger) || activationObjects.Count == 0
+        // when a rigidbody is attached. onTriggerEnter is also checked on this path.
+        if (!onTriggerEnter || (!repeatTrigger && enteredTrigger) || activationObjects.Count == 0
             || (other.attachedRigidbody != null && !this.activationObjects.Contains(other.attachedRigidbody)))
             return;
 
@@ -107,8 +107,8 @@ public class TriggerAmbiencePlayer : EventBase
 
 
         // Same filter as entering, tracked with its own flag so enter and exit each fire once in
-        // one-shot mode; onTriggerExit is not checked here.
-        if ((!repeatTrigger && exitedTrigger) || activationObjects.Count == 0
+        // one-shot mode; onTriggerExit is also checked here.
+        if (!onTriggerExit || (!repeatTrigger && exitedTrigger) || activationObjects.Count == 0
             || (other.attachedRigidbody != null && !this.activationObjects.Contains(other.attachedRigidbody)))
             return;
 
