@@ -44,6 +44,7 @@ public class TriggerAndSendMessage : EventBase {
         // Enter and exit share one hasBeenActivated flag. With Both and triggerOnce, whichever of
         // the two happens first is the only one that fires.
         if (trigger.triggerObject == AssetManager.Player.GetComponent<Rigidbody>() ||
+            collider.attachedRigidbody != trigger.triggerObject ||
             (trigger.triggerOnce && hasBeenActivated) ||
             trigger.triggerType == WhenToActivateTrigger.OnTriggerExit)
             return;
@@ -70,6 +71,7 @@ public class TriggerAndSendMessage : EventBase {
         base.OtherExitedTrigger(collider);
 
         if (trigger.triggerObject == AssetManager.Player.GetComponent<Rigidbody>() ||
+            collider.attachedRigidbody != trigger.triggerObject ||
             (trigger.triggerOnce && hasBeenActivated) ||
             trigger.triggerType == WhenToActivateTrigger.OnTriggerEnter)
             return;
