@@ -36,7 +36,8 @@ public class TriggerAudioModifier : EventBase
 
     public void Awake()
     {
-        gameObject.layer = LayerMask.NameToLayer("Collide_Player_Only");
+        if (triggerObjects.Count == 0)
+            gameObject.layer = LayerMask.NameToLayer("Collide_Player_Only");
     }
 
     public void Start()
