@@ -179,6 +179,7 @@ public class TriggerGameObjects : EventBase {
 		}
 
 		enteredTrigger = true;
+		triggerState = TriggerState.Entered;
 		ToggleObjects();
 	}
 	
@@ -189,6 +190,7 @@ public class TriggerGameObjects : EventBase {
 		}
 
 		exitedTrigger = true;
+		triggerState = TriggerState.Exited;
 		ToggleObjects(invertBehaviourOnExit);
 	}
 
@@ -224,8 +226,8 @@ public class TriggerGameObjects : EventBase {
 				}
 				case State.On_Off:
 				{
-					// On_Off and Off_On for GameObjects follow triggerState, which only the player
-					// handlers set; the activation-object path leaves it at its last value.
+					// On_Off and Off_On for GameObjects follow triggerState, which the player and
+					// activation-object handlers set.
 					if (triggerState == TriggerState.Entered)
 					{
 						go.SetActive(true);
@@ -274,13 +276,13 @@ public class TriggerGameObjects : EventBase {
 				}
 				case State.On_Off:
 				{
-					// MonoBehaviours follow the enteredTrigger and exitedTrigger flags instead,
-					// and those are set only by activation objects.
-					if (enteredTrigger)
+					// MonoBehaviours follow the enteredTrigger and exitedTrigger flags together
+					// with triggerState; the flags are set only by activation objects.
+					if (enteredTrigger && triggerState == TriggerState.Entered)
 					{
 						mb.enabled = true;
 					}
-					else if (exitedTrigger)
+					else if (exitedTrigger && triggerState == TriggerState.Exited)
 					{
 						mb.enabled = false;
 					}
@@ -288,11 +290,11 @@ public class TriggerGameObjects : EventBase {
 				}
 				case State.Off_On:
 				{
-					if (enteredTrigger)
+					if (enteredTrigger && triggerState == TriggerState.Entered)
 					{
 						mb.enabled = false;
 					}
-					else if (exitedTrigger)
+					else if (exitedTrigger && triggerState == TriggerState.Exited)
 					{
 						mb.enabled = true;
 					}
