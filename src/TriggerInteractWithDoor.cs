@@ -20,28 +20,28 @@ public class TriggerInteractWithDoor : EventBase
 
 	protected override void PlayerEnteredTrigger()
 	{
-		// Fires on every entry when repeat toggling is allowed, or when enter is enabled.
-		if(toggleOnce == false || onTriggerEnter == true)
+		// Fires on every entry when repeat toggling is allowed and enter is enabled.
+		if(toggleOnce == false && onTriggerEnter == true)
 			ActivateTrigger();
 	}
 
 	protected override void PlayerEnteredTriggerOnce()
 	{		
-		// With toggleOnce set, the first entry always fires, even if onTriggerEnter is off.
-		if(toggleOnce == true || onTriggerEnter == true)
+		// With toggleOnce set, the first entry fires when onTriggerEnter is true.
+		if(toggleOnce == true && onTriggerEnter == true)
 			ActivateTrigger();
 	}
 
 	protected override void PlayerExitedTrigger()
 	{
-		// With toggleOnce off, every exit fires even if onTriggerExit is false.
-		if(toggleOnce == false || onTriggerExit == true)
+		// With toggleOnce off, every exit fires when onTriggerExit is true.
+		if(toggleOnce == false && onTriggerExit == true)
 			ActivateTrigger();
 	}
 
 	protected override void PlayerExitedTriggerOnce()
 	{		
-		if(toggleOnce == true || onTriggerExit == true)
+		if(toggleOnce == true && onTriggerExit == true)
 			ActivateTrigger();
 	}
 	
