@@ -112,7 +112,7 @@ public class TriggerSetActiveAreas : EventBase
 
     void Update()
     {
-        if (singleCheck && !bounds.Contains(AssetManager.Player.transform.position))
+        if (singleCheck && _triggerEnabled && !bounds.Contains(AssetManager.Player.transform.position))
         {
             foreach (var item in allTriggers)
             {
@@ -144,16 +144,21 @@ public class TriggerSetActiveAreas : EventBase
                 if (stringActiveAreas.Contains(Area.name))
                 {
                     Bounds b = new Bounds(Vector3.zero, Vector3.one * .01f);
+                    bool hasBounds = false;
                     Renderer[] rends = Area.GetComponentsInChildren<Renderer>();
                     foreach (var rend in rends)
                     {
                         if (rend.enabled)
                         {
-                            b.Encapsulate(rend.bounds);
+                            if (hasBounds)
+                                b.Encapsulate(rend.bounds);
+                            else
+                                b = rend.bounds;
+                            hasBounds = true;
                         }
                     }
 
-                    if (b.Intersects(GetComponent<Collider>().bounds))
+                    if (hasBounds && b.Intersects(GetComponent<Collider>().bounds))
                     {
                         blongs = Area;
                     }
