@@ -27,7 +27,7 @@ public class UVScroller : MonoBehaviour {
         materials = new MaterialProperties[materialIDs.Length];
         for (int i = 0; i < materialIDs.Length; i++) {
             var matProps = materials[i] = new MaterialProperties();
-            matProps.material = rend.materials[i];
+            matProps.material = rend.materials[materialIDs[i]];
             foreach (string propName in propertyNames) {
                 // Missing properties are left out of the list so Update only offsets properties
                 // that exist.
