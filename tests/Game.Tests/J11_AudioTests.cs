@@ -61,6 +61,27 @@ namespace Game.Tests
             Assert.Equal(1f, wind.source.Audio().volume, 3);
         }
 
+        // A zone the player already stands in when the level starts stays silent; walking out and back in plays it.
+        [Fact]
+        public void Zone_the_player_starts_in_plays_when_walked_into_again()
+        {
+            AudioScene.Manager("Ambience/Default/Wind=Wind01");
+            var player = InteractionScene.PlainPlayer(new Vector3(10f, 0f, 0f));
+            var zone = AudioScene.Zone("WindZone", new Vector3(10f, 0f, 0f), Priority.Normal, "Ambience/Default/Wind");
+            Driver.Run(6f);
+            Assert.False(zone.source.Audio().isPlaying);
+
+            InteractionScene.MoveTo(player, Vector3.zero);
+            Driver.Run(1f);
+            InteractionScene.MoveTo(player, new Vector3(10f, 0f, 0f));
+            Driver.Run(3.2f);
+            Assert.True(zone.source.Audio().isPlaying);
+
+            InteractionScene.MoveTo(player, Vector3.zero);
+            Driver.Run(3.2f);
+            Assert.False(zone.source.Audio().isPlaying);
+        }
+
         // A group fade up must raise the heard volume while it runs, not only jump at its end; the master
         // modifier fade used by the level events likewise.
         [Fact]
