@@ -33,8 +33,10 @@ public class TriggerAmbiencePlayer : EventBase
 
     public void Awake()
     {
-        // Moved to a layer by name; if that layer does not exist NameToLayer returns -1.
-        gameObject.layer = LayerMask.NameToLayer("Collide_Player_Only");
+        // Moved to a layer by name when only the player activates it; if that layer does not exist
+        // NameToLayer returns -1.
+        if (activationObjects.Count == 0)
+            gameObject.layer = LayerMask.NameToLayer("Collide_Player_Only");
     }
 
     public void Start()
