@@ -27,7 +27,9 @@ public class AudioObject : MonoBehaviour
             return;
         }
         // Uses an existing PlayerAudioSource or adds one, and creates a group if it has none.
-        source = GetComponent<PlayerAudioSource>() ?? gameObject.AddComponent<PlayerAudioSource>();
+        source = GetComponent<PlayerAudioSource>();
+        if (source == null)
+            source = gameObject.AddComponent<PlayerAudioSource>();
         if (source != null && source.Count <= 0)
         {
             source.CreateGroup();
