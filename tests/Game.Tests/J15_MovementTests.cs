@@ -152,6 +152,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void NoRunningZoneSlowsWalkingFullyToItsFactorWithinTheFade()
+        {
+            var r = PlayerRig.Build();
+            var zone = Box("NoRunning", new Vector3(0f, 0.5f, 0f), new Vector3(4f, 1f, 4f));
+            zone.isTrigger = true;
+            zone.gameObject.AddComponent<NoRunningZone>().Set("playerWalkSpeed", 0.5f);
+            var walkSpeed = r.Kid.walkSpeed;
+            Driver.Run(1f);
+            Assert.Equal(walkSpeed * 0.5f, r.Kid.walkSpeed, 2);
+        }
+
+        [Fact]
         public void StairsCutsceneScrubsWithArrowsAndHandsTheKidBack()
         {
             var r = PlayerRig.Build();
