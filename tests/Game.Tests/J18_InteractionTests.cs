@@ -127,6 +127,23 @@ namespace Game.Tests
             Assert.InRange(wardrobe.position.z, 1.2f, 1.4f);
         }
 
+        [Fact]
+        public void APushedWardrobeTurnsWithThePlayer()
+        {
+            var wardrobe = InteractionScene.Prop("Wardrobe", new Vector3(0f, 0.7f, 0.8f), new Vector3(0.8f, 1.4f, 0.6f), Tag.Pushable);
+            Build();
+
+            Click(true);
+            Driver.Run(0.5f);
+            Driver.SetAxis("mouse x", 2f);
+            Driver.Step(12);
+            Driver.SetAxis("mouse x", 0f);
+            Driver.Run(0.5f);
+            var yaw = rig.Player.transform.eulerAngles.y;
+            Assert.InRange(yaw, 10f, 40f);
+            Assert.Equal(yaw, wardrobe.rotation.eulerAngles.y, 0);
+        }
+
         /// <summary>
         /// A crank wheel of type T ahead of the player, turned to face the given way, hinged about its forward
         /// axis; setup sets its fields before it starts. A tall wheel, so that its centre is within reach of the
