@@ -88,6 +88,15 @@ public class Level04_PerspectiveEvent : EventBase
         gravityGun.PickedUpObject += GravityGunPickedUpObject;
     }
 
+    protected override void OnDisable()
+    {
+        base.OnDisable();
+        if (gravityGun != null)
+        {
+            gravityGun.PickedUpObject -= GravityGunPickedUpObject;
+        }
+    }
+
     private void GravityGunPickedUpObject(Rigidbody rb)
     {
         if (rb == target && !EventCompleted)
