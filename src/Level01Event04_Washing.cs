@@ -55,6 +55,7 @@ public class Level01Event04_Washing : EventBase {
     private bool canOpen = false;
     private bool hasBeenOpened = false;
     private Quaternion doorStartRotation;
+    private GravityGunSingular gravGun;
 
     override protected void OnEnable()
     {
@@ -76,13 +77,22 @@ public class Level01Event04_Washing : EventBase {
         AnimationState animationState = playerAnimation[pickUpTeddyAnimation.name];
         animationState.layer = 139;
 
-        GravityGunSingular gravGun = AssetManager.CameraBehaviour.GetComponent<GravityGunSingular>();
+        gravGun = AssetManager.CameraBehaviour.GetComponent<GravityGunSingular>();
         gravGun.PickedUpObject += OnGravityGunPickup;
 
         waterPuddle.localScale = Vector3.zero;
 
         teddyHangOutOfWashingMachineCollider.enabled = false;
         doorStartRotation = washingMachineDoor.transform.localRotation;
+    }
+
+    override protected void OnDisable()
+    {
+        base.OnDisable();
+        if (gravGun != null)
+        {
+            gravGun.PickedUpObject -= OnGravityGunPickup;
+        }
     }
 
     void OnGravityGunPickup(Rigidbody target)
