@@ -98,6 +98,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AClickBesideTheEntriesActivatesNoneOfThem()
+        {
+            MenuScene.Level();
+            Gamepad.Attach();
+            Driver.Run(1f);
+            MenuScene.OpenPauseMenu();
+            // The pad's up moves the selection from Resume round to Main Menu; then the mouse is clicked in a corner,
+            // beside every entry.
+            Gamepad.Set(InControl.InputControlType.DPadUp, true);
+            Driver.Step(2);
+            Gamepad.Set(InControl.InputControlType.DPadUp, false);
+            Driver.Step(2);
+            Assert.Equal(new[] { "Main Menu" }, Driver.GuiHighlighted);
+            Driver.SetPointer(0f, 0f);
+            Driver.SetMouseButton(0, true);
+            Driver.Step(2);
+            Driver.SetMouseButton(0, false);
+            Driver.Step(2);
+            Assert.Equal("Level00", Driver.LoadedLevel);
+            Assert.Equal(GameManager.SystemState.IngameMenu, GameManager.State);
+        }
+
+        [Fact]
         public void EscapeInTheMainMenuSceneOpensNoInGameMenu()
         {
             MenuScene.Level("_MainMenu");
