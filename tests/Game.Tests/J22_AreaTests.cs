@@ -158,5 +158,31 @@ namespace Game.Tests
             Assert.True(hall.activeSelf);
             Assert.False(cellar.activeSelf);
         }
+
+        [Fact]
+        public void AnInstantChangeWhileAnAreaStreamsInEndsWithTheAreasItNames()
+        {
+            var hall = Area("Area Hall", true, "Table");
+            var cellar = Area("Area Cellar", false);
+            for (int i = 0; i < 3; i++)
+            {
+                Scene.Object("Book" + i, cellar.transform).AddComponent<SlowToEnable>().milliseconds = 3;
+            }
+            InteractionScene.PlainPlayer(Vector3.zero);
+            Scene.Add<AreaObjectsManager>("AreaObjectsManager");
+            var trigger = AreaTrigger(hall, false, "Area Cellar");
+            Driver.Step(2);
+
+            trigger.InvokeArea();
+            Driver.Step();
+            trigger.stringActiveAreas = new List<string> { "Area Hall" };
+            trigger.Set("instant", true);
+            trigger.Trigger();
+            Driver.Step(5);
+
+            Assert.True(hall.activeSelf);
+            Assert.False(cellar.activeSelf);
+            Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception"));
+        }
     }
 }
