@@ -64,6 +64,39 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnObjectOfAnAreaSwitchedOffAtTheCheckpointIsBackWithItsAreaAfterARespawn()
+        {
+            Checkpoint.activeCheckpoint = null;
+            var rig = InteractionScene.Player();
+            InteractionScene.Spawner(rig);
+            var cellar = Scene.Object("Area Cellar");
+            var shelf = Scene.Object("Shelf", cellar.transform);
+            cellar.SetActive(false);
+            var checkpoint = InteractionScene.Zone<Checkpoint>("Checkpoint", new Vector3(0f, 1f, 0f), ZoneSize);
+            checkpoint.gameObject.AddComponent<BasicReset>()
+                .Set("gameObjects", new[] { shelf })
+                .Set("drawerObjects", new Drawer[0])
+                .Set("doorObjects", new GameObject[0])
+                .Set("generalObjects", new GameObject[0]);
+            checkpoint.gameObject.SetActive(true);
+            var death = InteractionScene.Zone<TriggerDeath>("Pit", new Vector3(8f, 1f, 0f), ZoneSize);
+            death.Set("soundsToStop", new PlayerAudioSource[0]);
+            death.gameObject.SetActive(true);
+            Driver.Run(0.5f);
+
+            InteractionScene.MoveTo(rig.Player.transform, new Vector3(8f, 0f, 0f));
+            Driver.Run(10f);
+            Driver.SetMouseButton(0, true);
+            Driver.Step(2);
+            Driver.SetMouseButton(0, false);
+            Driver.Run(3f);
+            Assert.False(SpawnManager.IsDead);
+
+            cellar.SetActive(true);
+            Assert.True(shelf.activeInHierarchy);
+        }
+
+        [Fact]
         public void ASavableCheckpointSavesOnlyWhenItIsNotTheCurrentOne()
         {
             Driver.LoadedLevel = "Level00";
