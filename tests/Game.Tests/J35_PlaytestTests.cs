@@ -58,6 +58,7 @@ namespace Game.Tests
             Driver.Step();
             Driver.PressKey(KeyCode.Return);
             Driver.Step(3);
+            Assert.False(File.Exists(folder + "Tester.txt"));
             Driver.PressKey(KeyCode.Return);
             Driver.Step(3);
 
