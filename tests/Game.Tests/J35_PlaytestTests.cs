@@ -99,6 +99,23 @@ namespace Game.Tests
             Assert.Empty(Directory.GetFiles(folder));
         }
 
+        // Walking into the end area loads level 1, and ten seconds later the first scene again.
+        [Fact]
+        public void TheEndAreaLoadsLevelOneThenReturnsToTheFirstScene()
+        {
+            var player = InteractionScene.PlainPlayer(Vector3.zero);
+            var end = InteractionScene.Zone<LevelCCArea7_EndGame>("EndGame", new Vector3(4f, 1f, 0f), Vector3.one * 2f);
+            end.transform.parent = Scene.Object("Area7").transform;
+            end.gameObject.SetActive(true);
+            Driver.Step(2);
+
+            InteractionScene.MoveTo(player, new Vector3(4f, 0.5f, 0f));
+            Driver.Step();
+            Assert.Equal("Level1", Driver.LoadedLevel);
+            Driver.Run(10.2f);
+            Assert.Equal("", Driver.LoadedLevel);
+        }
+
         // A player standing still adds no new samples; C writes the heat map beside the position log.
         [Fact]
         public void StandingStillLogsOnceAndTheHeatMapGoesBesideTheLog()
