@@ -146,6 +146,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AListedBodyLeavingAnOnOffZoneSwitchesItsObjectsOffAgain()
+        {
+            var player = InteractionScene.PlainPlayer(Vector3.zero);
+            var crate = Scene.Add<Rigidbody>("Crate");
+            crate.isKinematic = true;
+            crate.gameObject.AddComponent<BoxCollider>();
+            var lamp = Inactive("Lamp");
+            var fan = Scene.Add<MessageTarget>("Fan");
+            fan.enabled = false;
+            var zone = SwitchZone(new Vector3(8f, 1f, 0f), lamp, "On_Off", false, crate);
+            zone.Set("monoBehavioursToAffect", new List<MonoBehaviour> { fan });
+            Driver.Step(2);
+
+            InteractionScene.MoveTo(crate, new Vector3(8f, 1f, 0f));
+            Assert.True(lamp.activeSelf);
+            Assert.True(fan.enabled);
+
+            InteractionScene.MoveTo(crate, new Vector3(8f, 1f, 6f));
+            Assert.False(lamp.activeSelf);
+            Assert.False(fan.enabled);
+        }
+
+        [Fact]
         public void AOnceOnlyZoneActsOnTheFirstEntryUntilItIsReverted()
         {
             var player = InteractionScene.PlainPlayer(Vector3.zero);
