@@ -47,6 +47,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithItsKeyInHandTheAimedMoonDoorKnowsThePlayerHasTheKeyThoughTheStarDoorIsLockedToo()
+        {
+            var l = HeapLevel.Build();
+            Driver.Step(2);
+            EarlyLevelsScene.WalkTo(l.Rig, Vector3.zero);
+            EarlyLevelsScene.Click();
+            Levels34Scene.TakeFromInventory();
+            Driver.Step(2);
+
+            // The crosshair shows the key hand, not the locked one, from this flag.
+            Assert.True(l.MoonDoor.PlayerHasKey);
+        }
+
+        [Fact]
         public void TheChaseTurnsTheLightsOutThenTheHeapRunsFasterTheFartherBehindItIsAndInTheKillZoneItDoesNotKill()
         {
             var rig = EarlyLevelsScene.Level("Level04");
