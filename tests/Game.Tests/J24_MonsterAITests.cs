@@ -239,6 +239,7 @@ namespace Game.Tests
             Assert.True(Distance(shadow, r.Player) < 2.45f);
             Driver.Run(1.05f);
             Assert.Equal(76, fx.GetHealth());
+            Assert.True(Distance(shadow, r.Player) > 1.5f, "the shadow slows down within the harmful distance");
 
             // The player steps up to the slowed shadow.
             r.Player.transform.position = shadow.transform.position + new Vector3(0f, 0f, 1f);
