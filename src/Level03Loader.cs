@@ -250,10 +250,18 @@ public class Level03Loader : LevelLoader
                 rightWingEnd.gameObject.SetActive(false);
         }
 
-        // This handler is added on every enable and never removed in this class.
+        // The handler is removed again in OnDisable.
         Inventory.ItemAdded += InventoryItemAdded;
 
         if (ScenePreloaded != null) ScenePreloaded(CurrentLevel);
+    }
+
+    protected override void OnDisable()
+    {
+        base.OnDisable();
+        // On a scene unload the inventory can be gone first.
+        if (Singleton<Inventory>.Instance != null)
+            Inventory.ItemAdded -= InventoryItemAdded;
     }
 
     /// <summary>
