@@ -63,6 +63,54 @@ namespace Game.Tests
             Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception"));
         }
 
+        // The kitchen doll (its windows shut) clicked as soon as the radio plays, before it has jumped down, still
+        // solves the kitchen: the doll goes to the inventory and the level marks the kitchen done.
+        [Fact]
+        public void TheKitchenDollPickedUpBeforeItJumpsDownStillSolvesTheKitchen()
+        {
+            var d = DollHouse.Build();
+            var kitchen = GameObject.Find("Event Doll Kitchen");
+            kitchen.transform.position = new Vector3(10f, 1f, 0f);
+            var zone = kitchen.AddComponent<BoxCollider>();
+            zone.isTrigger = true;
+            zone.size = Vector3.one * 4f;
+            var ev = kitchen.GetComponent<LevelDLC_Event_Doll_Kitchen>();
+            foreach (var field in typeof(LevelDLC_Event_Doll_Kitchen).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance))
+            {
+                if (field.FieldType.IsArray)
+                {
+                    field.SetValue(ev, System.Array.CreateInstance(field.FieldType.GetElementType(), 0));
+                }
+            }
+            var audios = ev.Get("audios");
+            foreach (var field in audios.GetType().GetFields())
+            {
+                field.SetValue(audios, field.FieldType == typeof(AmbiencePlayer) ? (object)EarlyLevelsScene.Ambience(field.Name, true) : EarlyLevelsScene.Sound(field.Name));
+            }
+            var doll = EndLevelsScene.Button("Cat doll", 11f);
+            doll.gameObject.AddComponent<Animator>();
+            foreach (var snow in new[] { "window1Snow", "window2Snow" })
+            {
+                ev.Set(snow, Scene.Add<MeshCollider>("Snow", Scene.Object(snow).transform).transform.parent.gameObject);
+            }
+            ev.Set("catDoll", doll).Set("radio", EndLevelsScene.Button("Radio", 10f)).Set("interactableRadioMaterial", new Material((Shader)null))
+                .Set("window1", EarlyLevelsScene.Door("Window 1", new Vector3(9f, 1f, 5f))).Set("window2", EarlyLevelsScene.Door("Window 2", new Vector3(11f, 1f, 5f)))
+                .Set("chair", Levels34Scene.Target("Chair", new Vector3(12f, 0.5f, 3f))).Set("window2SnowBlockPushableCollider", Scene.Add<BoxCollider>("Snow block"))
+                .Set("dripParticles", Scene.Add<ParticleSystem>("Drips"));
+            Scene.Object("Event Mom Kitchen Flash");
+            ev.enabled = true;
+
+            EarlyLevelsScene.WalkTo(d.Rig, new Vector3(10f, 0f, 0f));
+            Driver.Run(1.5f);
+            EndLevelsScene.ClickAt(d.Rig, 10f);
+            EndLevelsScene.ClickAt(d.Rig, 11f);
+            Assert.False(doll.gameObject.activeSelf);
+            Driver.Run(6f);
+            Assert.True(ev.EventCompleted);
+            Assert.Contains(InventoryItem.LevelDlcDollKitchen, Inventory.Items);
+            Assert.True(d.Saver.CurrentLevelState.kitchenCompleted);
+        }
+
         // Job: at the end the bunny doll clicked starts the mother's carry: the kid is held still in her arms for her
         // clip, then the screen fades and the credits load.
         [Fact]
