@@ -97,7 +97,7 @@ public class SettingsMenuRenderer : VRGUI
 		rect.x -= rect.width * 0.5f;
 		rect.y -= rect.height * 0.5f;
 		InputDevice activeDevice = InputManager.ActiveDevice;
-		bool flag = false;
+		bool activate = false;
 		if (!this.displayOptions)
 		{
 			// Read the event type before the grid runs, because GUI.Button uses the MouseUp event
@@ -106,17 +106,17 @@ public class SettingsMenuRenderer : VRGUI
 			MainMenuButton mainMenuButton = (MainMenuButton)SelectionGridWithJoystickSupport(rect, (int)this.currentlySelectedButton, SettingsMenuRenderer.mainMenuButtonNames, activeDevice);
 			if (type == EventType.MouseUp && Event.current.type == EventType.Used)
 			{
-				flag = true;
+				activate = true;
 			}
 			this.currentlySelectedButton = mainMenuButton;
 			// The gamepad select button activates the highlighted entry even without a mouse
 			// click.
 			if (SettingsMenu.GamepadSelectButtonPressed)
 			{
-				flag = true;
+				activate = true;
 				this.settingsMenu.selectSound.PlayAll(false);
 			}
-			if (flag)
+			if (activate)
 			{
 				this.ActivateButton(this.currentlySelectedButton);
 			}
@@ -129,59 +129,59 @@ public class SettingsMenuRenderer : VRGUI
 
 	private int SelectionGridWithJoystickSupport(Rect rect, int currentIndex, string[] contents, InputDevice gamepad)
 	{
-		int num = currentIndex;
+		int selectedIndex = currentIndex;
 		// Rows share the rect height evenly, e.g. 200 / 4 buttons = 50 pixels each.
-		float num2 = rect.height / (float)contents.Length;
+		float rowHeight = rect.height / (float)contents.Length;
 		GUIStyle style = GUI.skin.GetStyle("MainMenu");
 		for (int i = 0; i < contents.Length; i++)
 		{
 			GUIContent content = new GUIContent(contents[i]);
-			Rect rect2 = new Rect(rect.x, rect.y, rect.width, num2);
+			Rect buttonRect = new Rect(rect.x, rect.y, rect.width, rowHeight);
 			// Width is fitted to the text so the highlight and click area cover only the label.
-			rect2.width = style.CalcSize(content).x;
-			rect2.y += num2 * (float)i;
-			if (GUI.Button(rect2, content, style))
+			buttonRect.width = style.CalcSize(content).x;
+			buttonRect.y += rowHeight * (float)i;
+			if (GUI.Button(buttonRect, content, style))
 			{
-				num = i;
+				selectedIndex = i;
 			}
 			if (i == currentIndex && InputManager.Devices.Count > 0)
 			{
-				SettingsMenu.HighlightRect(rect2, false);
+				SettingsMenu.HighlightRect(buttonRect, false);
 			}
 		}
 		// Stick and D-pad are handled once per frame in the Layout pass, so one press is not
 		// counted for every IMGUI event.
 		if (Event.current.type == EventType.Layout)
 		{
-			float value = gamepad.LeftStickY.Value;
-			if (gamepad.DPadDown.WasPressed || (this.allowJoystickInput && value < -0.1f))
+			float stickY = gamepad.LeftStickY.Value;
+			if (gamepad.DPadDown.WasPressed || (this.allowJoystickInput && stickY < -0.1f))
 			{
 				this.allowJoystickInput = true;
-				num++;
+				selectedIndex++;
 				this.settingsMenu.hoverSound.PlayAll(false);
 			}
-			else if (gamepad.DPadUp.WasPressed || (this.allowJoystickInput && value > 0.1f))
+			else if (gamepad.DPadUp.WasPressed || (this.allowJoystickInput && stickY > 0.1f))
 			{
 				this.allowJoystickInput = true;
-				num--;
+				selectedIndex--;
 				this.settingsMenu.hoverSound.PlayAll(false);
 			}
 			// The stick must return inside the 0.1 dead zone before it can move the selection
 			// again, so holding it moves one step.
-			this.allowJoystickInput = (Mathf.Abs(value) < 0.1f);
+			this.allowJoystickInput = (Mathf.Abs(stickY) < 0.1f);
 			// Selection wraps: moving down past the last entry goes to 0, moving up from 0 goes to
 			// the last.
-			int num3 = contents.Length - 1;
-			if (num > num3)
+			int lastIndex = contents.Length - 1;
+			if (selectedIndex > lastIndex)
 			{
-				num = 0;
+				selectedIndex = 0;
 			}
-			if (num < 0)
+			if (selectedIndex < 0)
 			{
-				num = num3;
+				selectedIndex = lastIndex;
 			}
 		}
-		return num;
+		return selectedIndex;
 	}
 
 	private void ActivateButton(MainMenuButton button)
@@ -231,16 +231,16 @@ public class SettingsMenuRenderer : VRGUI
 			return;
 		}
 		this.lastKnownLanguage = LocalizationManager.ActiveLanguage.language;
-		string text = LocalizationManager.GetMenuString("Resume", null);
-		string text2 = LocalizationManager.GetMenuString("Options", null);
-		string text3 = LocalizationManager.GetMenuString("LoadFromCheckpoint", null);
-		string text4 = LocalizationManager.GetMenuString("MainMenu", null);
+		string resumeText = LocalizationManager.GetMenuString("Resume", null);
+		string optionsText = LocalizationManager.GetMenuString("Options", null);
+		string loadFromCheckpointText = LocalizationManager.GetMenuString("LoadFromCheckpoint", null);
+		string mainMenuText = LocalizationManager.GetMenuString("MainMenu", null);
 		SettingsMenuRenderer.mainMenuButtonNames = new string[]
 		{
-			text,
-			text2,
-			text3,
-			text4
+			resumeText,
+			optionsText,
+			loadFromCheckpointText,
+			mainMenuText
 		};
 	}
 
