@@ -90,16 +90,16 @@ public class SoundtrackManager : MonoBehaviour
     /// </summary>
     VideoPlayer SetupVideoPlayer(VideoClip clip)
     {
-        VideoPlayer cover = gameObject.AddComponent<VideoPlayer>();
-        cover.playOnAwake = true;
-        cover.source = VideoSource.VideoClip;
-        cover.audioOutputMode = VideoAudioOutputMode.None;
-        cover.isLooping = true;
-        cover.clip = clip;
-        cover.targetTexture = new RenderTexture((int)clip.width, (int)clip.height, 8, RenderTextureFormat.ARGBHalf);
-        cover.Prepare();
-        cover.Play();
-        return cover;
+        VideoPlayer videoPlayer = gameObject.AddComponent<VideoPlayer>();
+        videoPlayer.playOnAwake = true;
+        videoPlayer.source = VideoSource.VideoClip;
+        videoPlayer.audioOutputMode = VideoAudioOutputMode.None;
+        videoPlayer.isLooping = true;
+        videoPlayer.clip = clip;
+        videoPlayer.targetTexture = new RenderTexture((int)clip.width, (int)clip.height, 8, RenderTextureFormat.ARGBHalf);
+        videoPlayer.Prepare();
+        videoPlayer.Play();
+        return videoPlayer;
     }
 
     public void IsInTrigger(bool value)
