@@ -760,9 +760,9 @@ public class SpawnManager : MonoBehaviour
 		}
 
         List<string> animationList = new List<string>();
-		Animation test = AssetManager.Player.gameObject.GetComponent<Animation>();
+		Animation playerAnimation = AssetManager.Player.gameObject.GetComponent<Animation>();
 
-        foreach (AnimationState anim in test)
+        foreach (AnimationState anim in playerAnimation)
         {
             animationList.Add(anim.name);
         }
