@@ -104,8 +104,8 @@ public class TeddyLight : MonoBehaviour
         float sqrMagnitude = distance.sqrMagnitude;
         // The range is max squared minus min squared, but the ratio divides the full squared
         // distance, so the ratio reaches 0 only at distance 0.
-        float dragonDistanceRange = maxIntensityDistance * maxIntensityDistance - minIntensityDistance * minIntensityDistance;
-        float distanceRatio = sqrMagnitude / dragonDistanceRange;
+        float intensityDistanceRange = maxIntensityDistance * maxIntensityDistance - minIntensityDistance * minIntensityDistance;
+        float distanceRatio = sqrMagnitude / intensityDistanceRange;
         // Clamped so anything beyond the range gives 0 rather than a negative value.
         if (distanceRatio > 1)
         {
