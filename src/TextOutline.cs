@@ -25,15 +25,15 @@ public class TextOutline : MonoBehaviour
 		this.outline.transform.localScale = Vector3.one;
 		this.outline.transform.localPosition = localPosition;
 		this.outline.transform.localRotation = Quaternion.identity;
-		MeshRenderer component = this.outline.GetComponent<MeshRenderer>();
+		MeshRenderer outlineRenderer = this.outline.GetComponent<MeshRenderer>();
 		// A material copy, so changing the shader does not change the source text's material.
-		component.material = new Material(this.meshRenderer.material);
-		component.sharedMaterial.shader = (Resources.Load("Font-RenderBehind") as Shader);
-		component.sharedMaterial.color = new Color(component.sharedMaterial.color.r, component.sharedMaterial.color.g, component.sharedMaterial.color.b, 1f);
-		component.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
-		component.receiveShadows = false;
-		component.sortingLayerID = this.meshRenderer.sortingLayerID;
-		component.sortingLayerName = this.meshRenderer.sortingLayerName;
+		outlineRenderer.material = new Material(this.meshRenderer.material);
+		outlineRenderer.sharedMaterial.shader = (Resources.Load("Font-RenderBehind") as Shader);
+		outlineRenderer.sharedMaterial.color = new Color(outlineRenderer.sharedMaterial.color.r, outlineRenderer.sharedMaterial.color.g, outlineRenderer.sharedMaterial.color.b, 1f);
+		outlineRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+		outlineRenderer.receiveShadows = false;
+		outlineRenderer.sortingLayerID = this.meshRenderer.sortingLayerID;
+		outlineRenderer.sortingLayerName = this.meshRenderer.sortingLayerName;
 	}
 
 	private void LateUpdate()
@@ -43,23 +43,23 @@ public class TextOutline : MonoBehaviour
 		// Every child is copied to, so every child must have a TextMesh and MeshRenderer.
 		for (int i = 0; i < base.transform.childCount; i++)
 		{
-			TextMesh component = base.transform.GetChild(i).GetComponent<TextMesh>();
-			component.color = this.outlineColor;
-			component.text = this.textMesh.text;
-			component.alignment = this.textMesh.alignment;
-			component.anchor = this.textMesh.anchor;
-			component.characterSize = this.textMesh.characterSize;
-			component.font = this.textMesh.font;
-			component.fontSize = this.textMesh.fontSize;
-			component.fontStyle = this.textMesh.fontStyle;
-			component.richText = this.textMesh.richText;
-			component.tabSize = this.textMesh.tabSize;
-			component.lineSpacing = this.textMesh.lineSpacing;
-			component.offsetZ = this.textMesh.offsetZ;
-			MeshRenderer component2 = base.transform.GetChild(i).GetComponent<MeshRenderer>();
-			component2.sharedMaterial.mainTexture = this.meshRenderer.sharedMaterial.mainTexture;
-			component2.sortingLayerID = this.meshRenderer.sortingLayerID;
-			component2.sortingLayerName = this.meshRenderer.sortingLayerName;
+			TextMesh childText = base.transform.GetChild(i).GetComponent<TextMesh>();
+			childText.color = this.outlineColor;
+			childText.text = this.textMesh.text;
+			childText.alignment = this.textMesh.alignment;
+			childText.anchor = this.textMesh.anchor;
+			childText.characterSize = this.textMesh.characterSize;
+			childText.font = this.textMesh.font;
+			childText.fontSize = this.textMesh.fontSize;
+			childText.fontStyle = this.textMesh.fontStyle;
+			childText.richText = this.textMesh.richText;
+			childText.tabSize = this.textMesh.tabSize;
+			childText.lineSpacing = this.textMesh.lineSpacing;
+			childText.offsetZ = this.textMesh.offsetZ;
+			MeshRenderer childRenderer = base.transform.GetChild(i).GetComponent<MeshRenderer>();
+			childRenderer.sharedMaterial.mainTexture = this.meshRenderer.sharedMaterial.mainTexture;
+			childRenderer.sortingLayerID = this.meshRenderer.sortingLayerID;
+			childRenderer.sortingLayerName = this.meshRenderer.sortingLayerName;
 		}
 	}
 
