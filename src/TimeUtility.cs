@@ -4,7 +4,7 @@ public static class TimeUtility {
     /// <summary>
     /// This equals 1 at 60 fps. For example, a deltaTime of 0.0333 gives about 2.
     /// </summary>
-    public static float DeltaTimeRatio { get { float value = Time.deltaTime * 60f; return value; } }
+    public static float DeltaTimeRatio { get { return Time.deltaTime * 60f; } }
     /// <summary>
     /// For example, a fixedDeltaTime of 0.02 and a deltaTime of 0.01 give 2. A zero deltaTime
     /// yields 1.
