@@ -39,7 +39,7 @@ public class TrophiesPS4 : PersistentSingleton<TrophiesPS4> {
     public void UnlockDrawingAchievement(int index) {
         // The index must stay within 0 to 4 to land on Drawings01 through DrawingsDLC.
         int baseIndex = (int)TrophyIndex.Drawings01;
-        int unlockableAchievementIndex = (int)baseIndex + index;
+        int unlockableAchievementIndex = baseIndex + index;
 
         UnlockTrophy((TrophyIndex)unlockableAchievementIndex);
     }
