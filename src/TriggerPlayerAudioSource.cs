@@ -192,9 +192,7 @@ public class TriggerPlayerAudioSource : EventBase {
 
 		foreach (PlayerAudioSource source in sources)
 		{
-			PlayerAudioSource pas = source;
-
-			if (pas == null)
+			if (source == null)
 			{
 				Debug.LogError("Tried to play a null PlayerAudioSource in " + gameObject.name);
 				continue;
@@ -219,46 +217,46 @@ public class TriggerPlayerAudioSource : EventBase {
 				if (newState == State.On)
 				{
 					//Play all the sources
-					pas.NewRandomizedClipAndPlay(false);
+					source.NewRandomizedClipAndPlay(false);
 				}
 				else
 				{
-					pas.StopAll(false);
+					source.StopAll(false);
 				}
 			}
 			else
 			{
 				if (newState == State.On)
 				{
-					if (!pas.AreAnyonePlaying())
+					if (!source.AreAnyonePlaying())
 					{
-						pas.FadeUpAll(fadeTime, fadeToVolume);
+						source.FadeUpAll(fadeTime, fadeToVolume);
 					}
-					else if (pas.GetAverageVolume() > fadeToVolume)
+					else if (source.GetAverageVolume() > fadeToVolume)
 					{
 						// A target of zero stops the sources once they have faded down.
-						pas.FadeDownAll(fadeTime, fadeToVolume, fadeToVolume <= 0);
+						source.FadeDownAll(fadeTime, fadeToVolume, fadeToVolume <= 0);
 					}
-					else if (pas.GetAverageVolume() < fadeToVolume)
+					else if (source.GetAverageVolume() < fadeToVolume)
 					{
-						pas.FadeUpAll(fadeTime, fadeToVolume);
+						source.FadeUpAll(fadeTime, fadeToVolume);
 					}
 					else
 					{
-						pas.PlayAll();
+						source.PlayAll();
 					}
 				}
 				else
 				{
 					// Fading to zero on Off stops the sources at the end; a source already silent
 					// is stopped at once.
-					if (pas.GetAverageVolume() > 0)
+					if (source.GetAverageVolume() > 0)
 					{
-						pas.FadeDownAll(fadeTime, 0, true);
+						source.FadeDownAll(fadeTime, 0, true);
 					}
 					else
 					{
-						pas.StopAll();
+						source.StopAll();
 					}
 				}
 			}
