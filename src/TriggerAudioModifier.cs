@@ -155,12 +155,12 @@ public class TriggerAudioModifier : EventBase
     {
         // Fills in a volume entry for every AudioType not yet listed, with modifier 1 and fade 1
         // second; existing entries keep their settings.
-        AudioType[] cast = Enum.GetValues(typeof(AudioType)).Cast<AudioType>().ToArray();
+        AudioType[] allTypes = Enum.GetValues(typeof(AudioType)).Cast<AudioType>().ToArray();
 
         // if no additions to the list has been done then add all instances
         if (volumeTypes.Count <= 0)
         {
-            foreach (AudioType v in cast)
+            foreach (AudioType v in allTypes)
             {
                 volumeTypes.Add(new VolumeType() { type = v });
             }
@@ -168,7 +168,7 @@ public class TriggerAudioModifier : EventBase
         else
         {
             // go through and leave unchanged and add new channels w/ hard coded defaults
-            foreach (AudioType type in cast)
+            foreach (AudioType type in allTypes)
             {
                 bool found = volumeTypes.Any(v => v.type == type);
 
