@@ -166,12 +166,12 @@ public class StepWhileRotating : MonoBehaviour
     {
         if (rotationHistory.Count == 0)
             return 0f;
-        var playerY = 0f;
+        var newestDifference = 0f;
         foreach (var kvp in rotationHistory)
         {
-            playerY = kvp.Value;
+            newestDifference = kvp.Value;
         }
-        return playerY / rotationHistory.Count;
+        return newestDifference / rotationHistory.Count;
     }
 
     private void ChangeAnimationWeights()
