@@ -42,7 +42,7 @@ public class TriggerControllerVibration : EventBase
             return;
         }
 
-        ToggleObjects();
+        ChangeVibration();
     }
 
 
@@ -53,7 +53,7 @@ public class TriggerControllerVibration : EventBase
             return;
         }
 
-        ToggleObjects();
+        ChangeVibration();
     }
 
     protected override void PlayerExitedTrigger()
@@ -63,7 +63,7 @@ public class TriggerControllerVibration : EventBase
             return;
         }
 
-        ToggleObjects();
+        ChangeVibration();
     }
 
     protected override void PlayerExitedTriggerOnce()
@@ -73,7 +73,7 @@ public class TriggerControllerVibration : EventBase
             return;
         }
 
-        ToggleObjects();
+        ChangeVibration();
     }
 
     protected override void OtherEnteredTrigger(Collider collider)
@@ -87,7 +87,7 @@ public class TriggerControllerVibration : EventBase
         }
 
         enteredTrigger = true;
-        ToggleObjects();
+        ChangeVibration();
     }
 
     protected override void OtherExitedTrigger(Collider collider)
@@ -99,10 +99,10 @@ public class TriggerControllerVibration : EventBase
         }
 
         exitedTrigger = true;
-        ToggleObjects();
+        ChangeVibration();
     }
 
-    private void ToggleObjects()
+    private void ChangeVibration()
     {
         switch (newState)
         {
