@@ -59,7 +59,7 @@ public class TriggerScaryFX : EventBase
 			return;
 		}
 
-		ToggleObjects();
+		ApplyScaryFx();
 	}
 	
 	protected override void PlayerEnteredTriggerOnce()
@@ -70,7 +70,7 @@ public class TriggerScaryFX : EventBase
 			return;
 		}
 
-		ToggleObjects();
+		ApplyScaryFx();
 	}
 	
 	protected override void PlayerExitedTrigger()
@@ -80,7 +80,7 @@ public class TriggerScaryFX : EventBase
 			return;
 		}
 
-		ToggleObjects();
+		ApplyScaryFx();
 	}
 	
 	protected override void PlayerExitedTriggerOnce()
@@ -90,7 +90,7 @@ public class TriggerScaryFX : EventBase
 			return;
 		}
 
-		ToggleObjects();
+		ApplyScaryFx();
 	}
 	
 	protected override void OtherEnteredTrigger(Collider collider)
@@ -100,7 +100,7 @@ public class TriggerScaryFX : EventBase
 		}
 
 		enteredTrigger = true;
-		ToggleObjects();
+		ApplyScaryFx();
 	}
 	
 	protected override void OtherExitedTrigger(Collider collider)
@@ -112,10 +112,10 @@ public class TriggerScaryFX : EventBase
 		}
 
 		exitedTrigger = true;
-		ToggleObjects();
+		ApplyScaryFx();
 	}
 	
-	void ToggleObjects()
+	void ApplyScaryFx()
 	{
 		if (audioToPlay != null)
 		{
