@@ -3,10 +3,10 @@ using UnityEngine;
 public class Sticky : MonoBehaviour {
 	private void OnCollisionEnter (Collision col) {
 		// If the other collider has no Rigidbody, the joint attaches to the world.
-		var cj = gameObject.AddComponent<FixedJoint>();
-		cj.connectedBody = col.rigidbody;
+		var joint = gameObject.AddComponent<FixedJoint>();
+		joint.connectedBody = col.rigidbody;
 
-		cj.breakForce = 25;
+		joint.breakForce = 25;
 
 		// Removing this component means only the first collision creates a joint.
 		Destroy(this);
