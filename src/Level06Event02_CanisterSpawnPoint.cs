@@ -52,9 +52,9 @@ public class Level06Event02_CanisterSpawnPoint : MonoBehaviour
                     // canister is active.
                     if ( Level06Event02_Canister.canisters.Count > 0 && Level06Event02_Canister.canisters.Any(c => !c.gameObject.activeInHierarchy ) )
                     {
-                        List<Level06Event02_Canister> collisions = Level06Event02_Canister.canisters.FindAll( c => !c.gameObject.activeInHierarchy );
-                        int index = Random.Range(0, collisions.Count );
-                        canister = collisions[index].gameObject;
+                        List<Level06Event02_Canister> freeCanisters = Level06Event02_Canister.canisters.FindAll( c => !c.gameObject.activeInHierarchy );
+                        int index = Random.Range(0, freeCanisters.Count );
+                        canister = freeCanisters[index].gameObject;
                     }
                     else if ( canisterPrefabs != null && canisterPrefabs.Count > 0 )
                     {
