@@ -197,10 +197,9 @@ public class Level06Event_MomKitchen : EventBase
             audioKnocks.PlayAll(false);
         }, false, DelayedExecution.Mode.Normal);
 
-        var cinKidhipTransform = cinKidhip.transform;
         // Moves the player to the cinematic kid hip on X and Z only, keeping the current height so
         // the body is not placed into the floor.
-        AssetManager.Player.transform.position = new Vector3(cinKidhipTransform.position.x, AssetManager.Player.transform.position.y, cinKidhipTransform.position.z);
+        AssetManager.Player.transform.position = new Vector3(cinKidhip.position.x, AssetManager.Player.transform.position.y, cinKidhip.position.z);
 
 
         playerMesh.enabled = true;
