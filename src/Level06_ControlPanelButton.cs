@@ -50,9 +50,9 @@ public class Level06_ControlPanelButton : MonoBehaviour
         hasMachineryBeenStarted = true;
         GetComponent<Renderer>().material.color = Color.green;
 
-        foreach (var wheel in pistonsToStart)
+        foreach (var piston in pistonsToStart)
         {
-            wheel.Play();
+            piston.Play();
         }
 
         elevator.EnableElevator();
