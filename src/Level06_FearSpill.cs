@@ -20,10 +20,10 @@ public class Level06_FearSpill : EventBase
     /// Holds the tracked rigidbodies currently inside the spill; only the lamp and the broken-wire
     /// end are ever added, each at most once.
     /// </summary>
-    private List<Rigidbody> components = new List<Rigidbody>();
+    private List<Rigidbody> bodiesInSpill = new List<Rigidbody>();
 
-    public bool IsLampCurrentlyInSpill { get { return components.Any(col => col == lamp); } }
-    public bool IsBrokenWireCurrentlyInSpill { get { return components.Any(col => col == endOfBrokenWire); } }
+    public bool IsLampCurrentlyInSpill { get { return bodiesInSpill.Any(body => body == lamp); } }
+    public bool IsBrokenWireCurrentlyInSpill { get { return bodiesInSpill.Any(body => body == endOfBrokenWire); } }
     public bool IsEventFinished { get { return IsLampCurrentlyInSpill && IsBrokenWireCurrentlyInSpill; } }
 
     const float LampRepeatTimer = 1f;
@@ -41,7 +41,7 @@ public class Level06_FearSpill : EventBase
     {
         // Objects with several colliders raise enter events more than once; rigidbodies already
         // tracked are ignored so each is added only once.
-        if (components.Exists(r => r == collider.attachedRigidbody))
+        if (bodiesInSpill.Exists(r => r == collider.attachedRigidbody))
         {
             return;
         }
@@ -51,7 +51,7 @@ public class Level06_FearSpill : EventBase
 
         if (isLamp || isWire)
         {
-            components.Add(collider.attachedRigidbody);
+            bodiesInSpill.Add(collider.attachedRigidbody);
 
             if (isLamp)
             {
@@ -66,7 +66,7 @@ public class Level06_FearSpill : EventBase
     /// </summary>
     protected override void OtherExitedTrigger(Collider collider)
     {
-        if (!components.Exists(r => r == collider.attachedRigidbody))
+        if (!bodiesInSpill.Exists(r => r == collider.attachedRigidbody))
         {
             return;
         }
@@ -76,7 +76,7 @@ public class Level06_FearSpill : EventBase
 
         if (isLamp || isWire)
         {
-            components.Remove(collider.attachedRigidbody);
+            bodiesInSpill.Remove(collider.attachedRigidbody);
         }
     }
 
