@@ -27,8 +27,8 @@ public class Level06b_Light11 : Level06b_LightBase<Level06b_Light12> {
         monsterEventInProgress = true;
 
         Vector3 diff = player.position - transform.position;
-        Vector3 normalized = new Vector3(-diff.x, diff.y, -diff.z);
-        Vector3 newPos = transform.position + normalized;
+        Vector3 mirrored = new Vector3(-diff.x, diff.y, -diff.z);
+        Vector3 newPos = transform.position + mirrored;
 
         hellgeSpawner.spawnPoint.position = newPos;
         hellgeSpawner.target = Level06b_HellgeSpawner.Target.Player;
