@@ -30,8 +30,8 @@ public class Level06b_MonsterEvent1 : MonoBehaviour {
             Vector3 diff = player.position - transform.position;
             // Flipping x and z but keeping y puts the spawn point on the opposite side of this
             // transform, at the player's height offset.
-            Vector3 normalized = new Vector3(-diff.x, diff.y, -diff.z);
-            Vector3 newPos = transform.position + normalized;
+            Vector3 mirrored = new Vector3(-diff.x, diff.y, -diff.z);
+            Vector3 newPos = transform.position + mirrored;
 
             hellgeSpawner.spawnPoint.position = newPos;
             hellgeSpawner.target = Level06b_HellgeSpawner.Target.Player;
@@ -48,7 +48,7 @@ public class Level06b_MonsterEvent1 : MonoBehaviour {
 
             Debug.DrawRay(newPos, Vector3.up, Color.red, 2);
             Debug.DrawRay(transform.position, diff, Color.yellow, 2);
-            Debug.DrawRay(transform.position, normalized, Color.green, 2);
+            Debug.DrawRay(transform.position, mirrored, Color.green, 2);
             eventPlayed = true;
         }
     }
