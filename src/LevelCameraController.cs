@@ -220,8 +220,8 @@ public class LevelCameraController : MonoBehaviour
 			if (scriptType == typeof(Camera))
 				return;
 
-			Component source = (Component)setup.gameObject.GetComponent(scriptType);
-			Component target = (Component)AssetManager.MainCamera.GetComponent(scriptType);
+			Component source = setup.gameObject.GetComponent(scriptType);
+			Component target = AssetManager.MainCamera.GetComponent(scriptType);
 
 			// Private fields declared on base classes are not returned here, so they are not
 			// copied.
