@@ -254,11 +254,11 @@ public class LevelDLCSerialization : LevelLoader
     /// <summary>
     /// Activates objects certain objects when a doll event is completed. Will check if dollEvent is completed and activate all objects in list, otherwise deactivate.
     /// </summary>
-    private void CheckAndActivateObjects(bool dollEventCompleted, GameObject[] hints)
+    private void CheckAndActivateObjects(bool dollEventCompleted, GameObject[] objects)
     {
-        for (int i = 0; i < hints.Length; i++)
+        for (int i = 0; i < objects.Length; i++)
         {
-            hints[i].SetActive(dollEventCompleted);
+            objects[i].SetActive(dollEventCompleted);
         }
     }
 
