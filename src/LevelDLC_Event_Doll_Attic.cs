@@ -137,9 +137,9 @@ public class LevelDLC_Event_Doll_Attic : EventBase {
         audios.dollFalls.FadeDownAll(3f, 0f);
     }
 
-    private void PlayParticleSystems(bool b)
+    private void PlayParticleSystems(bool play)
     {
-        if (b)
+        if (play)
         {
             for (int i = 0; i < particlesToStopWhenWindowClosed.Length; i++)
             {
@@ -315,7 +315,7 @@ public class LevelDLC_Event_Doll_Attic : EventBase {
         EventCompleted = true;
     }
 
-    private void EnableFootprintsOutside(bool e)
+    private void EnableFootprintsOutside(bool enable)
     {
         for (int i = 0; i < renderersToEnableOnEventComplete.Length; i++)
         {
@@ -323,7 +323,7 @@ public class LevelDLC_Event_Doll_Attic : EventBase {
             MeshRenderer[] meshRenderers = go.GetComponentsInChildren<MeshRenderer>();
             foreach (MeshRenderer mr in meshRenderers)
             {
-                mr.enabled = e;
+                mr.enabled = enable;
             }
         }
     }
