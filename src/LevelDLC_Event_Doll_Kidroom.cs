@@ -253,11 +253,11 @@ public class LevelDLC_Event_Doll_Kidroom : EventBase {
         gameObject.SetActive(false);
     }
 
-    private void PickupAndAddToInventory(Rigidbody r, InventoryItem i, PlayerAudioSource audioSource) {
-        Inventory.AddItem(i);
+    private void PickupAndAddToInventory(Rigidbody body, InventoryItem item, PlayerAudioSource audioSource) {
+        Inventory.AddItem(item);
         if (audioSource != null) audioSource.FadeDownAll(0.2f, 0);
         audioPickup.PlayAll();
-        r.gameObject.SetActive(false);
+        body.gameObject.SetActive(false);
     }
 
     public override void Revert() {
