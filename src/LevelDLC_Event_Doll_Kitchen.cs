@@ -289,13 +289,13 @@ public class LevelDLC_Event_Doll_Kitchen : EventBase {
     }
 
     private bool Click(Rigidbody rb) {
-        bool b = raycaster.TryClickObject(rb);
-        if (b) {
+        bool clicked = raycaster.TryClickObject(rb);
+        if (clicked) {
             AudioManager.CheckAndPlay(audios.audioPickup);
             // Shakes the clicked object by 5% of its scale for 0.5 seconds as click feedback.
             iTween.ShakeScale(rb.gameObject, iTween.Hash("amount", Vector3.one * 0.05f, "time", 0.5f, "easetype", iTween.EaseType.easeInOutBack));
         }
-        return b;
+        return clicked;
     }
 
     private void MeltSnow(GameObject snowGameObject, Rigidbody rigidbodyToUnfreeze = null, float timeInSeconds = 5f) {
