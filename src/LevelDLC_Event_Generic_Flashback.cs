@@ -58,7 +58,7 @@ public class LevelDLC_Event_Generic_Flashback : EventBase
 		foreach(FlashStage stage in flashes) {
 			// One material instance per stage, so each stage fades on its own. All renderers in a
 			// stage share it, so fading any one object fades the whole stage.
-			Material stageMaterial = Instantiate(flashbackMaterial) as Material;
+			Material stageMaterial = Instantiate(flashbackMaterial);
 			// The stage index is appended, e.g. "Flash(Clone)2" for the third stage.
 			stageMaterial.name = stageMaterial.name + (flashes.IndexOf(stage));
 			stageMaterial.SetFloat("_Alpha", 0.0f);
