@@ -283,7 +283,7 @@ public class LevelDLC_Event_Intro : EventBase
 
         MovePlayer(playerStartPosSnowIntro);
 
-        coldBreath = (GameObject)Instantiate(coldBreathParticlePrefab.gameObject);
+        coldBreath = Instantiate(coldBreathParticlePrefab.gameObject);
         // Parented to the twist bone so the breath follows head movement; the offset places it
         // just in front of the mouth.
         coldBreath.transform.parent = twistBone;
