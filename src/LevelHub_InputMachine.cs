@@ -175,7 +175,7 @@ public class LevelHub_InputMachine : EventBase
 		machineStaticMaterial = pipeMachineDoor.gameObject.GetComponent<Renderer>().sharedMaterial;
 
 		// Steam particles to indicate item is stored
-		_itemStoredEffect = (GameObject)Instantiate(_itemStoredEffect);
+		_itemStoredEffect = Instantiate(_itemStoredEffect);
 		_itemStoredEffect.transform.position = _itemStoredEffectPosition.position;
 
 		// Initiate machine first
