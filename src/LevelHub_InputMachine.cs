@@ -254,11 +254,11 @@ public class LevelHub_InputMachine : EventBase
 			Vector3 depositPos = new Vector3(depositPosition.transform.position.x, player.transform.position.y, depositPosition.transform.position.z);
 
 			// Calc distance move time based on current distance to position
-			float distance = player.transform.position.DistanceSquared(depositPos);
+			float distanceSquared = player.transform.position.DistanceSquared(depositPos);
 			// Scales the 1.6 s base by squared distance over the interaction range. For example, a
 			// squared distance of 2 with a range of 4 gives 1.6 * 0.5 = 0.8 s. It never drops
 			// below 0.1 s.
-			moveTime *= distance / raycaster.maxDistanceForInteraction;
+			moveTime *= distanceSquared / raycaster.maxDistanceForInteraction;
 			if (moveTime < 0.1f) moveTime = 0.1f;
 
 			iTween.MoveTo(AssetManager.Player, depositPos, moveTime);
@@ -297,9 +297,9 @@ public class LevelHub_InputMachine : EventBase
 
 		yield return new WaitForSeconds(transitionTime);
 
-		foreach(var t in _itemStoredEffect.GetComponentsInChildren<ParticleSystem>())
+		foreach(var particles in _itemStoredEffect.GetComponentsInChildren<ParticleSystem>())
 		{
-			t.Play();
+			particles.Play();
 		}
 
 		yield return new WaitForSeconds(0.8f);
@@ -366,26 +366,26 @@ public class LevelHub_InputMachine : EventBase
 	void InitiateKey(out GameObject key)
 	{
 		key = null;
-		MachineInputObject t;
-		int i = 0;
+		MachineInputObject inputObject;
+		int slot = 0;
 		
 		if (kidHandPosition == null)
 			return;
 
 		if (hubLoad.CurrentKeyObjectInventoryItem == InventoryItem.Level1Fragment)
-			i = 0;
+			slot = 0;
 		if (hubLoad.CurrentKeyObjectInventoryItem == InventoryItem.Level2Fragment)
-			i = 1;
+			slot = 1;
 		if (hubLoad.CurrentKeyObjectInventoryItem == InventoryItem.Level3Fragment)
-			i = 2;
+			slot = 2;
 		// The toy elephant and the level 4 fragment share slot 3.
 		if (hubLoad.CurrentKeyObjectInventoryItem == InventoryItem.Level4ToyElephant || hubLoad.CurrentKeyObjectInventoryItem == InventoryItem.Level4Fragment)
-			i = 3;
+			slot = 3;
 
-		t = inputObjects[i];
+		inputObject = inputObjects[slot];
 		
 		// Store item to machine, not to Inventory
-		key = t.obj;
+		key = inputObject.obj;
 
 		// Removes every copy of the item so none stays in the inventory once it is in the machine.
 		while (Inventory.HasItem(hubLoad.CurrentKeyObjectInventoryItem))
@@ -402,12 +402,12 @@ public class LevelHub_InputMachine : EventBase
 
 		key.transform.parent = kidHandPosition.transform;
 
-		key.transform.localPosition = t.handOffsetPosition;
-		key.transform.localRotation = Quaternion.Euler(t.handOffsetRotation);
+		key.transform.localPosition = inputObject.handOffsetPosition;
+		key.transform.localRotation = Quaternion.Euler(inputObject.handOffsetRotation);
 
 		// Calc final key position once in machine
-		keyFinalPosition = t.objectFinalPosition;
-		keyFinalRotation = t.objectFinalRotation;
+		keyFinalPosition = inputObject.objectFinalPosition;
+		keyFinalRotation = inputObject.objectFinalRotation;
 	}
 
 	IEnumerator RunPipeMachine()
