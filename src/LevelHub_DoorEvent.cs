@@ -153,8 +153,8 @@ public class LevelHub_DoorEvent : MonoBehaviour
                 // This is a squared distance divided by the interaction range, so time grows with
                 // the square of the gap. For example, 2 units away with a 4-unit range gives 1.6 ×
                 // 4 / 4 = 1.6 s, floored at 0.1 s.
-                float distance = player.transform.position.DistanceSquared(throwPos);
-                moveTime *= distance / raycaster.maxDistanceForInteraction;
+                float distanceSquared = player.transform.position.DistanceSquared(throwPos);
+                moveTime *= distanceSquared / raycaster.maxDistanceForInteraction;
                 if (moveTime < 0.1f)
                 {
                     moveTime = 0.1f;
