@@ -105,8 +105,6 @@ public class Level06Event_End : VRGUI {
 		
 		GUI.color = new Color (1,1,1,alpha);
 
-		Rect rect = new Rect (0, 0, Screen.width, Screen.height);
-
 		fadeSettings.fadeoutMaterial.color = GUI.color;
 	}
 	
