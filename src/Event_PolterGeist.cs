@@ -50,40 +50,40 @@ public class Event_PolterGeist : EventBase
 		});
 		if (eventOptions == Options.ForceEvent)
 		{
-			foreach (GameObject gameObject in ObjectsToAffect)
+			foreach (GameObject affectedObject in ObjectsToAffect)
 			{
 				// Objects must have a Rigidbody. They are made non-kinematic first because forces
 				// have no effect on kinematic bodies.
-				gameObject.GetComponent<Rigidbody>().isKinematic = false;
+				affectedObject.GetComponent<Rigidbody>().isKinematic = false;
 				if (forceEventMenu.forceMethod == ForceEventMenu.ForceMethod.PositionForce)
 				{
-					gameObject.GetComponent<Rigidbody>().AddForce(RandomDirectionGenerator() * RandomForceGenerator(), forcemode);
+					affectedObject.GetComponent<Rigidbody>().AddForce(RandomDirectionGenerator() * RandomForceGenerator(), forcemode);
 				}
 				else if (forceEventMenu.forceMethod == ForceEventMenu.ForceMethod.RotationForce)
 				{
-					gameObject.GetComponent<Rigidbody>().AddTorque(RandomDirectionGenerator() * RandomForceGenerator(), forcemode);
+					affectedObject.GetComponent<Rigidbody>().AddTorque(RandomDirectionGenerator() * RandomForceGenerator(), forcemode);
 				}
 				else if (forceEventMenu.forceMethod == ForceEventMenu.ForceMethod.Both)
 				{
-					gameObject.GetComponent<Rigidbody>().AddForce(RandomDirectionGenerator() * RandomForceGenerator(), forcemode);
-					gameObject.GetComponent<Rigidbody>().AddTorque(RandomDirectionGenerator() * RandomForceGenerator(), forcemode);
+					affectedObject.GetComponent<Rigidbody>().AddForce(RandomDirectionGenerator() * RandomForceGenerator(), forcemode);
+					affectedObject.GetComponent<Rigidbody>().AddTorque(RandomDirectionGenerator() * RandomForceGenerator(), forcemode);
 				}
 			}
 			PlayAudio();
 		}
 		if (eventOptions == Options.ActivateObjectEvent && ObjectsToAffect.Length > 0)
 		{
-			foreach (GameObject gameObject2 in ObjectsToAffect)
+			foreach (GameObject affectedObject in ObjectsToAffect)
 			{
-				gameObject2.SetActive(value: true);
+				affectedObject.SetActive(value: true);
 			}
 			PlayAudio();
 		}
 		if (eventOptions == Options.DeactivateObjectEvent && ObjectsToAffect.Length > 0)
 		{
-			foreach (GameObject gameObject3 in ObjectsToAffect)
+			foreach (GameObject affectedObject in ObjectsToAffect)
 			{
-				gameObject3.SetActive(value: false);
+				affectedObject.SetActive(value: false);
 			}
 			PlayAudio();
 		}
@@ -103,8 +103,7 @@ public class Event_PolterGeist : EventBase
 	{
 		// Picks between force and force times the scaler; with a scaler of 1 the value is always
 		// exactly force.
-		float num = Random.Range(forceEventMenu.force, forceEventMenu.force * forceEventMenu.forceRandomScaler);
-		return num;
+		return Random.Range(forceEventMenu.force, forceEventMenu.force * forceEventMenu.forceRandomScaler);
 	}
 
 	private Vector3 RandomDirectionGenerator()
@@ -113,7 +112,6 @@ public class Event_PolterGeist : EventBase
 		float x = Random.Range(forceEventMenu.forceDirection.x, forceEventMenu.forceDirection.x * forceEventMenu.dirRandomScaler);
 		float y = Random.Range(forceEventMenu.forceDirection.y, forceEventMenu.forceDirection.y * forceEventMenu.dirRandomScaler);
 		float z = Random.Range(forceEventMenu.forceDirection.z, forceEventMenu.forceDirection.z * forceEventMenu.dirRandomScaler);
-		Vector3 result = new Vector3(x, y, z);
-		return result;
+		return new Vector3(x, y, z);
 	}
 }
