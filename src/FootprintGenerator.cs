@@ -44,14 +44,14 @@ public class FootprintGenerator: MonoBehaviour {
                 Vector3 rotation = leftFoot.transform.rotation.eulerAngles;
                 // Keeps the prefab's tilt and roll but takes its heading from this object.
                 rotation.y = transform.rotation.eulerAngles.y;
-                GameObject foot = (GameObject)Instantiate(leftFoot, position, Quaternion.Euler(rotation));
+                GameObject foot = Instantiate(leftFoot, position, Quaternion.Euler(rotation));
                 footprints.Add(foot);
                 leftFootNext = false;
             }
             else {
                 Vector3 rotation = rightFoot.transform.rotation.eulerAngles;
                 rotation.y = transform.rotation.eulerAngles.y;
-                GameObject foot = (GameObject)Instantiate(rightFoot, position, Quaternion.Euler(rotation));
+                GameObject foot = Instantiate(rightFoot, position, Quaternion.Euler(rotation));
                 footprints.Add(foot);
                 leftFootNext = true;
             }
