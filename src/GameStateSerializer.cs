@@ -64,9 +64,7 @@ public class GameStateSerializer
 
 	private string ConvertObjectToJson(object obj)
 	{
-		var json1 = JsonConvert.SerializeObject(obj, JsonFormatting, settings);
-
-		return json1;
+		return JsonConvert.SerializeObject(obj, JsonFormatting, settings);
 	}
 
 	private T ConvertJsonToObject<T>(string json)
