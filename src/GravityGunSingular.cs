@@ -292,12 +292,12 @@ public class GravityGunSingular : MonoBehaviour
             {
             // Flag 4 blocks camera control while the action key is held, so the mouse turns the
             // object instead; release removes it.
-            cameraBehaviour.canControlCameraHorizontal.AddFlag(4u);
-            cameraBehaviour.canControlCameraVertical.AddFlag(4u);
+            cameraBehaviour.canControlCameraHorizontal.AddFlag(CameraBehaviour.CameraControlLockMasks.GravityGunSingular);
+            cameraBehaviour.canControlCameraVertical.AddFlag(CameraBehaviour.CameraControlLockMasks.GravityGunSingular);
             }else if(InputHandler.IsActionReleased(KeybindingsMapper.Action.ActionKey))
             {
-                cameraBehaviour.canControlCameraVertical.RemoveFlag(4u);
-                cameraBehaviour.canControlCameraHorizontal.RemoveFlag(4u);
+                cameraBehaviour.canControlCameraVertical.RemoveFlag(CameraBehaviour.CameraControlLockMasks.GravityGunSingular);
+                cameraBehaviour.canControlCameraHorizontal.RemoveFlag(CameraBehaviour.CameraControlLockMasks.GravityGunSingular);
             }
         }
     }
@@ -450,8 +450,8 @@ public class GravityGunSingular : MonoBehaviour
 
         pickupObject = null;
         isActive = false;
-        cameraBehaviour.canControlCameraVertical.RemoveFlag(4u);
-        cameraBehaviour.canControlCameraHorizontal.RemoveFlag(4u);
+        cameraBehaviour.canControlCameraVertical.RemoveFlag(CameraBehaviour.CameraControlLockMasks.GravityGunSingular);
+        cameraBehaviour.canControlCameraHorizontal.RemoveFlag(CameraBehaviour.CameraControlLockMasks.GravityGunSingular);
         AnimationStateMachine.LeaveActionState(AnimationStateMachine.ActionState.GravityGun);
         AssetManager.CameraBehaviour.ResetDoF(0.1f);
 
