@@ -420,8 +420,8 @@ public class GameManager : Singleton<GameManager>
         {
             // Without the hand animation the camera lock flags added on entry are cleared here at
             // once.
-            cameraBehaviour.canControlCameraVertical.RemoveFlag(1u);
-            cameraBehaviour.canControlCameraHorizontal.RemoveFlag(1u);
+            cameraBehaviour.canControlCameraVertical.RemoveFlag(CameraBehaviour.CameraControlLockMasks.SystemScript);
+            cameraBehaviour.canControlCameraHorizontal.RemoveFlag(CameraBehaviour.CameraControlLockMasks.SystemScript);
         }
         menuRenderer.enabled = false;
         LocalizationManager.SetLevel(lastLevelName);
@@ -438,15 +438,15 @@ public class GameManager : Singleton<GameManager>
         cameraBehaviour.FadeCameraTo(Color.black, exitMenuFadeFromBlackDuration, 0F, 0f, exitMenuFadeFromBlackEaseType);
         yield return new WaitForSeconds(exitMenuFadeFromBlackDuration);
         characterAnimations.DisableMenuHandsAnimation();
-        cameraBehaviour.canControlCameraVertical.RemoveFlag(1u);
-        cameraBehaviour.canControlCameraHorizontal.RemoveFlag(1u);
+        cameraBehaviour.canControlCameraVertical.RemoveFlag(CameraBehaviour.CameraControlLockMasks.SystemScript);
+        cameraBehaviour.canControlCameraHorizontal.RemoveFlag(CameraBehaviour.CameraControlLockMasks.SystemScript);
     }
 
     private IEnumerator ShowMenuInternal()
     {
         // Flag 1 locks camera control for the menu; the exit paths remove the same flag.
-        cameraBehaviour.canControlCameraVertical.AddFlag(1u);
-        cameraBehaviour.canControlCameraHorizontal.AddFlag(1u);
+        cameraBehaviour.canControlCameraVertical.AddFlag(CameraBehaviour.CameraControlLockMasks.SystemScript);
+        cameraBehaviour.canControlCameraHorizontal.AddFlag(CameraBehaviour.CameraControlLockMasks.SystemScript);
         InputHandler.acceptMovementInput             = false;
         InputHandler.acceptRotationInput             = false;
         player.GetComponent<Rigidbody>().isKinematic = true;
