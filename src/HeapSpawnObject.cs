@@ -31,8 +31,7 @@ public class HeapSpawnObject : MonoBehaviour
     private void OnEnable()
     {
         //Subscribe the Level04_HeapSpawn to the OnColission event.
-        Level04_HeapSpawn[] heapSpawns = null;
-        heapSpawns = FindObjectsOfType<Level04_HeapSpawn>();
+        Level04_HeapSpawn[] heapSpawns = FindObjectsOfType<Level04_HeapSpawn>();
         foreach (Level04_HeapSpawn heapSpawnManager in heapSpawns)
         {
             if (this.spawnEventID == heapSpawnManager.spawnEventID)
@@ -45,8 +44,7 @@ public class HeapSpawnObject : MonoBehaviour
     private void OnDisable()
     {
         //Unsucribe the Level04_HeapSpawn to trigger the despawn.
-        Level04_HeapSpawn[] heapSpawns = null;
-        heapSpawns = FindObjectsOfType<Level04_HeapSpawn>();
+        Level04_HeapSpawn[] heapSpawns = FindObjectsOfType<Level04_HeapSpawn>();
         foreach (Level04_HeapSpawn heapSpawnManager in heapSpawns)
         {
             if (this.spawnEventID == heapSpawnManager.spawnEventID)
