@@ -312,7 +312,6 @@ public class InputHandler : MonoBehaviour {
         {
             InControl.InputDevice inputDevice = InControl.InputManager.ActiveDevice;
             CurrentMovementJoystick = inputDevice.LeftStick.Vector;
-            CurrentMovementJoystick = CurrentMovementJoystick;
         }
         CurrentMouseDelta = mouseDelta;
         mouseHistory.Enqueue(new MouseDelta() { mouseDelta = mouseDelta, time = DateTime.Now });
@@ -488,12 +487,10 @@ public class InputHandler : MonoBehaviour {
     {
         foreach (CallbackAndPrio prioAndCallback in allCallbacks[(int)action])
         {
-            KeyValuePair<int, InputHandler.Callback> kvp = new KeyValuePair<int, InputHandler.Callback>(prioAndCallback.priority, prioAndCallback.callback);
-
-            bool shouldInvoke = (kvp.Value.keyStateToListenFor & keyState) != 0;
+            bool shouldInvoke = (prioAndCallback.callback.keyStateToListenFor & keyState) != 0;
             if (shouldInvoke)
             {
-                InputHandler.ActionCallback actionCallback = kvp.Value.callbackFunction;
+                InputHandler.ActionCallback actionCallback = prioAndCallback.callback.callbackFunction;
                 bool stopPropagation = actionCallback();
                 if (stopPropagation)
                 {
