@@ -403,12 +403,12 @@ public class InventoryVisualization : MonoBehaviour
 						break;
 				}
 
-				model = (Instantiate(prefab) as GameObject).transform;
+				model = Instantiate(prefab).transform;
 			}
 			else
 			{
 				// Unique item, spawn prefab stored in asset
-				model = (Instantiate(itemData.modelPrefab) as GameObject).transform;
+				model = Instantiate(itemData.modelPrefab).transform;
 			}
 
 			spawnedModels.Add(model);
