@@ -260,8 +260,8 @@ public static class KeybindingsMapper {
         if (reverseKeyBindings[(int)Action.VRResetOrientation] == 0)
         {
             // Only bind 'KeyCode.T' if no other action already uses it
-            bool anyOtherKeyMappedToInventoryMenu = reverseKeyBindings.Any(p => p.Value == (int)KeyCode.T);
-            if (!anyOtherKeyMappedToInventoryMenu)
+            bool anyOtherActionMappedToT = reverseKeyBindings.Any(p => p.Value == (int)KeyCode.T);
+            if (!anyOtherActionMappedToT)
             {
                 reverseKeyBindings[(int)Action.VRResetOrientation] = (int)KeyCode.T;
             }
