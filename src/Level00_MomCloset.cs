@@ -29,22 +29,21 @@ public class Level00_MomCloset : EventBase
 	{
 		if (EventCompleted == false)
 		{
-			bool bothDoorsOpened = false;
+			bool anyDoorOpened = false;
 			for (int i = 0; i < doorsNeededToBeOpened.Length; i++)
 			{
 				if (doorsNeededToBeOpened[i].IsOpen == true)
 				{
-					// Any single open door counts, despite the variable name; with an empty array
-					// the ending never starts.
-					bothDoorsOpened = true;
+					// Any single open door counts; with an empty array the ending never starts.
+					anyDoorOpened = true;
 				}
 			}
 			if (IsPlayerInTrigger == false)
 			{
-				bothDoorsOpened = false;
+				anyDoorOpened = false;
 			}
 
-			if (bothDoorsOpened == true)
+			if (anyDoorOpened == true)
 			{
 				// Set before starting the coroutine so FixedUpdate cannot start it twice.
 				EventCompleted = true;
