@@ -832,11 +832,11 @@ public class Level00_TeddyChest : EventBase
         }
     }
 
-    private IEnumerator PostToScreen(string name, Transform pos, bool overridebool)
+    private IEnumerator PostToScreen(string name, Transform pos, bool overrideAll)
     {
         // Posts a subtitle and completes when it has finished. Callers that start this without
         // yielding let the teddy animate while the line plays.
-        ScreenTextManager.PostToScreen(name, pos, overridebool);
+        ScreenTextManager.PostToScreen(name, pos, overrideAll);
         yield return StartCoroutine(ScreenTextManager.WaitForScreenTextToFinish(name, PostToScreenType.Subtitle));
     }
 }
