@@ -113,10 +113,10 @@ public class Level01Event04_Washing : EventBase {
 
     private void TeddyDrowning()
     {
-        SkinnedMeshRenderer foo = teddyMecanim.GetComponentInChildren<SkinnedMeshRenderer>();
-        if (foo != null)
+        SkinnedMeshRenderer teddyRenderer = teddyMecanim.GetComponentInChildren<SkinnedMeshRenderer>();
+        if (teddyRenderer != null)
         {
-            foo.enabled = false;
+            teddyRenderer.enabled = false;
         }
     }
 
