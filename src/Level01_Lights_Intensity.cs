@@ -29,7 +29,7 @@ public class Level01_Lights_Intensity : MonoBehaviour {
 	/// Only the fake bounce light is changed here.
 	/// </summary>
 	public void lightIntensity(float fakeBounce) {
-		GameObjectUtils.FindChild(this.gameObject, "RT_T_fakeBounce").GetComponent<Light>().intensity = (float)fakeBounce;
+		GameObjectUtils.FindChild(this.gameObject, "RT_T_fakeBounce").GetComponent<Light>().intensity = fakeBounce;
 	}
 	
 	// Update is called once per frame
