@@ -121,20 +121,19 @@ public class Level01_LivingroomJumpScare : EventBase {
         }
     }
 
-    IEnumerator FadeParticlesTo(float toValue, float particlesFadeInTime)
+    IEnumerator FadeParticlesTo(float toValue, float fadeDuration)
     {
         float startValue = particleMaterial.GetFloat(ID_Opacity);
         float t = 0; 
 
-        var time = Time.time;
-        var endTime = time + particlesFadeInTime;
+        var endTime = Time.time + fadeDuration;
 
         // The lerp factor can slightly exceed 1 in the last frame, so the target is set exactly
         // afterwards.
         while (endTime > Time.time)
         {
             t += Time.deltaTime;
-            var rt = t / particlesFadeInTime;
+            var rt = t / fadeDuration;
             var opacity = Mathf.Lerp(startValue, toValue, rt);
             SetParticleOpacity(opacity);
             yield return null;
