@@ -142,7 +142,7 @@ public class Level02Event_Seesaw : EventBase {
     void Update() {
         // Try to place an item into the basket
         if (Inventory.IsItemCurrentlySelected(OwlItem) && raycaster.TryClickObjects(seesawBasket)) {
-            var itemCounter = Inventory.Items.Count(item => item == InventoryItem.Level2Owl);
+            var itemCounter = Inventory.Items.Count(item => item == OwlItem);
             GameAnalyticsEvent.SendEvent("PutInBasket " + itemCounter + " Items");
             Inventory.RemoveAllItemsOfType(OwlItem);
             foreach (Owl owl in owls.allOwls) {
@@ -177,8 +177,8 @@ public class Level02Event_Seesaw : EventBase {
         // Shifts the center of mass by one 24th of the gap per owl. With an initial x of 3 and a
         // target x of 1.5 each owl moves it 0.0625 toward the target. This runs after the
         // full-basket reset, so the last owl also shifts the tripled value.
-        float newIndicator = (initialCenterOfMass.localCenterOfMass.x - centerOfMassTarget.x) / 24f;
-        seesawRB.centerOfMass -= new Vector3(newIndicator, 0, 0);
+        float shiftPerOwl = (initialCenterOfMass.localCenterOfMass.x - centerOfMassTarget.x) / 24f;
+        seesawRB.centerOfMass -= new Vector3(shiftPerOwl, 0, 0);
 
         AudioManager.CheckAndPlay(placeOwl);
     }
