@@ -185,11 +185,11 @@ public class Level02Event_Slide : EventBase {
         }
 
         Vector3 slide0 = slidePath.Sample(currentRatio);
-        float i = currentRatio + Time.fixedDeltaTime * slideSpeed * easeStart;
-        Vector3 slide1 = slidePath.Sample(i);
+        float nextRatio = currentRatio + Time.fixedDeltaTime * slideSpeed * easeStart;
+        Vector3 slide1 = slidePath.Sample(nextRatio);
         // The look-ahead sample uses the step size fixedDeltaTime as a ratio offset, so the
         // heading depends on physics rate.
-        Vector3 slide2 = slidePath.Sample(i + Time.fixedDeltaTime);
+        Vector3 slide2 = slidePath.Sample(nextRatio + Time.fixedDeltaTime);
         Vector3 normal = (slide2 - slide1).normalized;
         float slopiness = Mathf.Abs(normal.y);
         Debug.DrawLine(slide1, slide2, Color.Lerp(Color.green, Color.red, slopiness), 10);
