@@ -29,7 +29,7 @@ public class Level03Event03_PaintingRoomWaterSplash : EventBase
 			knifeRemovedFromTreeTrunk = true;
 			ShufflePaintings();
 			
-			StartCoroutine(yolo());
+			StartCoroutine(PlaySplashAfterDelay());
 		};
 		
 		// save position and rotation
@@ -52,7 +52,7 @@ public class Level03Event03_PaintingRoomWaterSplash : EventBase
 		}
 	}
 	
-	IEnumerator yolo()
+	IEnumerator PlaySplashAfterDelay()
 	{
 		yield return new WaitForSeconds(3.0f);
 		
