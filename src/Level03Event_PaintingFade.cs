@@ -119,14 +119,14 @@ public class Level03Event_PaintingFade : EventBase
     /// </summary>
     private void SetValue(float value)
     {
-        var value2 = material.GetVector(propertyName);
+        var currentFrame = material.GetVector(propertyName);
         for (var i = 0; i < 4; ++i)
         {
             if (i == (int) axis)
-                value2[i] = Mathf.Max(value2[i], value);
+                currentFrame[i] = Mathf.Max(currentFrame[i], value);
             else
-                value2[i] = Mathf.Min(value2[i], 1f - value);
+                currentFrame[i] = Mathf.Min(currentFrame[i], 1f - value);
         }
-        material.SetVector(propertyName, value2);
+        material.SetVector(propertyName, currentFrame);
     }
 }
