@@ -127,11 +127,11 @@ public class Level04_HeapChase : EventBase {
 
 	void AdjustHeapSpeed () {
 		// Squared distance skips a square root, so the range bounds below are squared to match.
-		float distance = playerTransform.position.DistanceSquared(heapTransform.position);
+		float distanceSquared = playerTransform.position.DistanceSquared(heapTransform.position);
 		// With defaults, 2 m or closer gives 3.5 and 10 m or more gives 10 after clamping;
 		// between, speed is linear in squared distance, so 6 m (36 in 4..100) gives 3.5 + 6.5 *
 		// 0.5 = 6.75.
-		float speed = MathUtils.ConvertRange(minSpeedDistance * minSpeedDistance, maxSpeedDistance * maxSpeedDistance, minHeapSpeed, maxHeapSpeed, distance);
+		float speed = MathUtils.ConvertRange(minSpeedDistance * minSpeedDistance, maxSpeedDistance * maxSpeedDistance, minHeapSpeed, maxHeapSpeed, distanceSquared);
 		speed = Mathf.Clamp(speed, minHeapSpeed, maxHeapSpeed);
 		heapBehaviour.SetAggroSpeed(speed, false);
 	}
