@@ -43,7 +43,7 @@ public class Level04_HeapRoomEvent : EventBase {
 		// itemSpawnsOnDoorNumber.
 		drawerOpener.StartedOpeningDrawer += OnStartedOpeningDoor;
 
-		foreach (EventDoor dare in doors) {
+		foreach (EventDoor eventDoor in doors) {
 		}
 
 		ReferenceVerifier.VerifyAllReferences(this, ReferenceVerifier.VariableMode.ShownInInspector);
@@ -197,10 +197,10 @@ public class Level04_HeapRoomEvent : EventBase {
 		}
 		numDoorsOpened = 0;
 
-		foreach (EventDoor dare in doors) {
-			dare.isOpened = false;
+		foreach (EventDoor eventDoor in doors) {
+			eventDoor.isOpened = false;
 			// Each door's parent must hold a Drawer component to be reset.
-			dare.door.transform.parent.GetComponent<Drawer>().Revert();
+			eventDoor.door.transform.parent.GetComponent<Drawer>().Revert();
 		}
 	}
 
