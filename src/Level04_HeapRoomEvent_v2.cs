@@ -131,14 +131,14 @@ public class Level04_HeapRoomEvent_v2 : EventBase
             {
                 // Only a room not yet activated counts, so entering the same room again does not
                 // add to the count.
-                var normalFuseBoxes = rooms.Where(r => !r.activated && r.roomName == roomValue).ToArray();
-                var normalFuseBox = normalFuseBoxes.Any() ? normalFuseBoxes[0] : null;
-                if (normalFuseBox != null)
+                var unvisitedRooms = rooms.Where(r => !r.activated && r.roomName == roomValue).ToArray();
+                var room = unvisitedRooms.Any() ? unvisitedRooms[0] : null;
+                if (room != null)
                 {
                     Debug.Log("Entered room " + roomValue.ToString());
-                    normalFuseBox.activated = true;
+                    room.activated = true;
                     ++numberOfRoomsEntered;
-                    CheckIfKeyShouldSpawn(normalFuseBox);
+                    CheckIfKeyShouldSpawn(room);
                 }
 
                 break;
@@ -154,18 +154,18 @@ public class Level04_HeapRoomEvent_v2 : EventBase
     {
         Debug.Log("Check if can open door. " + door.name);
 
-        var normalFuseBoxes = rooms.Where(r => !r.activated && r.doors.Contains(door)).ToArray();
-        var normalFuseBox = normalFuseBoxes.Any() ? normalFuseBoxes[0] : null;
+        var unvisitedRooms = rooms.Where(r => !r.activated && r.doors.Contains(door)).ToArray();
+        var room = unvisitedRooms.Any() ? unvisitedRooms[0] : null;
 
-        if (normalFuseBox == null)
+        if (room == null)
         {
             return;
         }
 
         Debug.Log("Opening door!");
         ++numberOfRoomsEntered;
-        normalFuseBox.activated = true;
-        CheckIfKeyShouldSpawn(normalFuseBox);
+        room.activated = true;
+        CheckIfKeyShouldSpawn(room);
     }
 
     /// <summary>
