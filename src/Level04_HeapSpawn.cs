@@ -24,7 +24,7 @@ public class Level04_HeapSpawn : EventBase {
 	/// <summary>
 	/// Seconds accumulated since the last position sample.
 	/// </summary>
-	private float _Time;
+	private float _timeSinceCheck;
 	private int _strikes;
 	private Vector3 _stayPosition = new Vector3();
 
@@ -40,9 +40,9 @@ public class Level04_HeapSpawn : EventBase {
 		// The stuck check is paused while the heap is attacking.
 		if(heap.isActiveAndEnabled && !heap.IsAttackingPlayer()) 
 		{
-			_Time+= Time.deltaTime;
+			_timeSinceCheck+= Time.deltaTime;
 
-			if(_Time > _positionCheckInterval)
+			if(_timeSinceCheck > _positionCheckInterval)
 			{
 				// Each one-second sample moving under 0.3 units is a strike; six in a row (about 6
 				// s) forces a reset.
@@ -53,7 +53,7 @@ public class Level04_HeapSpawn : EventBase {
 					_strikes = 0;
 				}
 				_stayPosition = heap.transform.position;
-				_Time = 0;
+				_timeSinceCheck = 0;
 			}
 			
 			if(_strikes > 5) 
@@ -80,7 +80,7 @@ public class Level04_HeapSpawn : EventBase {
 		}
 
 		_strikes = 0;
-		_Time = 0;
+		_timeSinceCheck = 0;
 		heapIsSpawned = true;
 		foreach(GameObject g in objectsToDisable)
 		{
