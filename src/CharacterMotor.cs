@@ -236,12 +236,12 @@ public class CharacterMotor : MonoBehaviour
 		if (this.Ground != null
 			&& this.Ground.attachedRigidbody != null)
 		{
-			Rigidbody rb2 = this.Ground.attachedRigidbody;
+			Rigidbody groundRigidbody = this.Ground.attachedRigidbody;
 			
 			// Inspecting a kinematic rigidbody (e.g. a violinist) causes issues.
-			if (!rb2.isKinematic)
+			if (!groundRigidbody.isKinematic)
 			{
-				MultiTag tag = rb2.GetComponent<MultiTag>();
+				MultiTag tag = groundRigidbody.GetComponent<MultiTag>();
 				
 				// All props should have tags... but still doesn't hurt to check.
 				if (tag != null
@@ -250,8 +250,8 @@ public class CharacterMotor : MonoBehaviour
 				{
 					// Dynamic props stood on become kinematic so they don't tip. OnCollisionExit
 					// makes them non-kinematic again when contact ends.
-					this.rigidbodiesMadeKinematic.Add(rb2);
-					rb2.isKinematic = true;
+					this.rigidbodiesMadeKinematic.Add(groundRigidbody);
+					groundRigidbody.isKinematic = true;
 				}
 			}
 		}
@@ -280,13 +280,13 @@ public class CharacterMotor : MonoBehaviour
 		{
 			// This is the change in velocity since the last step, not the distance covered, so the
 			// counters measure change in speed.
-			var disp = this.VelocityLastFrame - this.rb.velocity;
-			disp.y = 0;
-			var dx = disp.magnitude;
+			var velocityChange = this.VelocityLastFrame - this.rb.velocity;
+			velocityChange.y = 0;
+			var speedChange = velocityChange.magnitude;
             
 			if (CrawlingController.IsCrawling)
 			{
-				this.metersCrawled += dx;
+				this.metersCrawled += speedChange;
 				
 				if (this.metersCrawled > 10)
 				{
@@ -296,7 +296,7 @@ public class CharacterMotor : MonoBehaviour
 			}
 			else
 			{
-				this.metersWalked += dx;
+				this.metersWalked += speedChange;
 				
 				if (this.metersWalked > 10)
 				{
@@ -354,8 +354,7 @@ public class CharacterMotor : MonoBehaviour
 		currentVelocity -= groundVelocity;
 		currentVelocity.y = 0;
 
-		Vector3 clampedVelocity = Vector3.ClampMagnitude(currentVelocity, MaxVerticalSpeed);
-		Vector3 finalClampedVelocity = clampedVelocity;
+		Vector3 finalClampedVelocity = Vector3.ClampMagnitude(currentVelocity, MaxVerticalSpeed);
 
 		finalClampedVelocity += groundVelocity;
 		finalClampedVelocity.y = rb.velocity.y;
@@ -376,13 +375,13 @@ public class CharacterMotor : MonoBehaviour
 			Vector3 rbPos = rb.position;
 			Vector3 high = rbPos + new Vector3(0, maxTripHeight, 0);
 			Vector3 low = rbPos + new Vector3(0, 0.02f, 0);
-			Vector3 rn = transform.forward;
+			Vector3 forward = transform.forward;
 			RaycastHit lowInfo, highInfo;
 
 			// Tripping needs a hit within 0.2 m ahead at 2 cm above the body position and no hit
 			// at maxTripHeight. A hit at both heights counts as a wall.
-			bool lowRaycast = collision.collider.Raycast(new Ray(low, rn), out lowInfo, 0.2f);
-			bool highRaycast = collision.collider.Raycast(new Ray(high, rn), out highInfo, 0.2f);
+			bool lowRaycast = collision.collider.Raycast(new Ray(low, forward), out lowInfo, 0.2f);
+			bool highRaycast = collision.collider.Raycast(new Ray(high, forward), out highInfo, 0.2f);
 
 			if (lowRaycast && !highRaycast)
 			{
@@ -561,8 +560,8 @@ public class CharacterMotor : MonoBehaviour
 	{
 		float dot = Vector3.Dot(Vector3.up, surfaceNormal);
 		dot = Mathf.Clamp(dot, -1f, 1f);
-		// 57.29578 converts radians to degrees. A normal straight up gives 0°.
-		float angle = Mathf.Acos(dot) * 57.29578f;
+		// Rad2Deg converts radians to degrees. A normal straight up gives 0°.
+		float angle = Mathf.Acos(dot) * Mathf.Rad2Deg;
 
 		return angle;
 	}
