@@ -213,10 +213,10 @@ public class Climbing : MonoBehaviour
 
         // Box center in local space: half the segment height above startHeight, and half the depth
         // beyond depthStart in front.
-        Vector3 localDepositionPosition = Vector3.up * (height.startHeight + height.height * 0.5f);
-        localDepositionPosition.z += depthStart + depth * 0.5f;
+        Vector3 localCenter = Vector3.up * (height.startHeight + height.height * 0.5f);
+        localCenter.z += depthStart + depth * 0.5f;
 
-        Vector3 center = transform.TransformPoint(localDepositionPosition);
+        Vector3 center = transform.TransformPoint(localCenter);
 
         Collider[] colliders = GeometryUtils.InaccurateOverlapBox(center, size, obstacleCheckIgnoreLayers);
         bool hasHit = colliders.Length != 0;
@@ -505,9 +505,9 @@ public class Climbing : MonoBehaviour
         // The line from the right hit to the left hit runs along the ledge edge, and its cross
         // with up points back toward the player, so the character stands
         // distanceFromPointsToPlayer back from the middle of the ledge.
-        Vector3 forward = Vector3.Normalize(height.hitPointLeft - height.hitPointRight);
-        Vector3 newDir = Vector3.Cross(forward, Vector3.up).normalized;
-        Vector3 absPlayerDestination = middlePoint + newDir * distanceFromPointsToPlayer;
+        Vector3 alongLedge = Vector3.Normalize(height.hitPointLeft - height.hitPointRight);
+        Vector3 towardPlayer = Vector3.Cross(alongLedge, Vector3.up).normalized;
+        Vector3 absPlayerDestination = middlePoint + towardPlayer * distanceFromPointsToPlayer;
 
         // Height stays at the player's feet level; only the height correction below may change it.
         absPlayerDestination.y = playerTransform.position.y;
@@ -524,11 +524,11 @@ public class Climbing : MonoBehaviour
             absPlayerDestination.y += heightHit.point.y - heightAdjustedDestination.y;
         }
 
-        Debug.DrawRay(middlePoint, newDir * distanceFromPointsToPlayer, Color.yellow, 2f);
+        Debug.DrawRay(middlePoint, towardPlayer * distanceFromPointsToPlayer, Color.yellow, 2f);
         Debug.DrawRay(absPlayerDestination, Vector3.up, Color.cyan, 2f);
 
 
-        Vector3 lookAtHitPoints = newDir * -1;
+        Vector3 lookAtHitPoints = towardPlayer * -1;
         lookAtHitPoints.y = playerTransform.position.y;
 
         Vector3 destinationAngle = Quaternion.LookRotation(lookAtHitPoints).eulerAngles;
