@@ -577,9 +577,9 @@ public class Climbing : MonoBehaviour
         anim.speed = -1f;
         // Plays the clip in reverse from where it stopped and fades its weight to zero over the
         // same span, so the character slides back down as the pose blends out. If the clip is less
-        // than MaxHeightCorrection in, the span is negative.
-        playerAnimation.Blend(anim.name, 0f, anim.time - MaxHeightCorrection);
-        yield return new WaitForSeconds(anim.time - MaxHeightCorrection);
+        // than 0.2 s in, the span is negative.
+        playerAnimation.Blend(anim.name, 0f, anim.time - 0.2f);
+        yield return new WaitForSeconds(anim.time - 0.2f);
 
         anim.Reset();
         yield break;
@@ -649,7 +649,7 @@ public class Climbing : MonoBehaviour
                 {
                     if (StoppedClimb != null)
                         StoppedClimb();
-                    anim.sound.FadeDownAll(MaxHeightCorrection, 0f, true, false);
+                    anim.sound.FadeDownAll(0.2f, 0f, true, false);
                     yield return StartCoroutine(ClimbBackwards(anim.climbingState));
                     AnimationStateMachine.LeaveActionState(AnimationStateMachine.ActionState.Climb);
                     PostClimb();
