@@ -246,7 +246,7 @@ public class ClimbingSystem : MonoBehaviour
         // each, then resets it.
         for (int i = 0; i < 10; ++i)
         {
-            float weight = 1.0f - ((float)i) * 0.1f;
+            float weight = 1.0f - i * 0.1f;
             climbReposition.weight = weight;
             yield return new WaitForSeconds(0.01f);
         }
@@ -384,12 +384,12 @@ public class ClimbingSystem : MonoBehaviour
     {
         // The hand casts are offset sideways by ±handLeftRightOffset at forwardSphereCastHeight,
         // in the player's local space.
-        Vector3 downOrigin = transform.rotation * new Vector3(isLeftSphere ? -handLeftRightOffset : handLeftRightOffset, info.forwardSphereCastHeight, 0.0f);
+        Vector3 originOffset = transform.rotation * new Vector3(isLeftSphere ? -handLeftRightOffset : handLeftRightOffset, info.forwardSphereCastHeight, 0.0f);
 
         //since RAIN's analyze cast doesn't take into account the properties of a capsule, we move it back a bit.
-        downOrigin += transform.rotation * new Vector3(0f, 0f, -0.05f);
+        originOffset += transform.rotation * new Vector3(0f, 0f, -0.05f);
 
-        Ray ray = new Ray(transform.position + downOrigin, transform.forward);
+        Ray ray = new Ray(transform.position + originOffset, transform.forward);
 
         bool hitSomething = Physics.SphereCast(ray, info.sphereRadius, out rch, info.forwardCastDistance, noPlayerRagdollMask);
 
@@ -439,8 +439,8 @@ public class ClimbingSystem : MonoBehaviour
         if (result.leftSphereHit)
         {
             Vector3 sphereHitPoint = rch.point;
-            result.leftRayHit = TryCastDownwardsRay(true, rch.point, out rch, out Vector3 ray, info);
-            result.leftRayStart = ray;
+            result.leftRayHit = TryCastDownwardsRay(true, rch.point, out rch, out Vector3 rayStart, info);
+            result.leftRayStart = rayStart;
             result.leftRayEnd = rch.point;
 
             // A hand is valid only if the downward ray lands within 0.05 of the forward hit point,
@@ -453,12 +453,12 @@ public class ClimbingSystem : MonoBehaviour
 
         if (result.rightSphereHit)
         {
-            var o = rch2.point;
-            result.rightRayHit = TryCastDownwardsRay(false, rch2.point, out rch2, out Vector3 ray, info);
-            result.rightRayStart = ray;
+            Vector3 sphereHitPoint = rch2.point;
+            result.rightRayHit = TryCastDownwardsRay(false, rch2.point, out rch2, out Vector3 rayStart, info);
+            result.rightRayStart = rayStart;
             result.rightRayEnd = rch2.point;
 
-            if (result.rightRayHit && MathUtils.ApproximatelyEqual(rch2.point, o, 0.05f))
+            if (result.rightRayHit && MathUtils.ApproximatelyEqual(rch2.point, sphereHitPoint, 0.05f))
             {
                 result.rightOK = true;
             }
@@ -495,7 +495,7 @@ public class ClimbingSystem : MonoBehaviour
         if (TryCastSphere(true, out RaycastHit rch, out Ray rayOut, info))
         {
             Vector3 sphereHitPoint = rch.point;
-            if (TryCastDownwardsRay(true, rch.point, out rch, out Vector3 ray, info))
+            if (TryCastDownwardsRay(true, rch.point, out rch, out Vector3 rayStart, info))
             {
                 var climbableObject = TransformUtils.FindComponentInParentsAndSelf<MultiTag>(rch.transform);
                 if (climbableObject != null && climbableObject.HasTag(Tag.Climbable))
@@ -518,13 +518,13 @@ public class ClimbingSystem : MonoBehaviour
 
         if (TryCastSphere(false, out rch, out rayOut, info))
         {
-            var o = rch.point;
-            if (TryCastDownwardsRay(false, rch.point, out rch, out Vector3 ray, info))
+            Vector3 sphereHitPoint = rch.point;
+            if (TryCastDownwardsRay(false, rch.point, out rch, out Vector3 rayStart, info))
             {
                 var climbableObject = TransformUtils.FindComponentInParentsAndSelf<MultiTag>(rch.transform);
                 if (climbableObject != null && climbableObject.HasTag(Tag.Climbable))
                 {
-                    if (MathUtils.ApproximatelyEqual(rch.point, o, 0.05f))
+                    if (MathUtils.ApproximatelyEqual(rch.point, sphereHitPoint, 0.05f))
                     {
                         rightHitValidObject = true;
                         climbPointRight = rch.point;
