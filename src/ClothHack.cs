@@ -8,16 +8,16 @@ public class ClothHack : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        StartCoroutine(FastEnable());
+        StartCoroutine(RandomizeAcceleration());
 	}
-	IEnumerator FastEnable() {
+	IEnumerator RandomizeAcceleration() {
         Vector3 rndForce = new Vector3(Random.Range(0f, 0.5f), Random.Range(0f, 0.5f), Random.Range(0f, 0.5f));
         foreach (GameObject cloth_ in cloth) {
             cloth_.GetComponent<Cloth>().randomAcceleration = rndForce;
         }
         yield return new WaitForSeconds( 0.1f );
         // Starts a fresh coroutine each cycle, so this never ends while the object is active.
-        StartCoroutine(FastEnable());
+        StartCoroutine(RandomizeAcceleration());
 	}
 	// Update is called once per frame
 	void Update () {
