@@ -715,14 +715,13 @@ public class ConsoleCommands : MonoBehaviour
 
         AddCommand("campos", args =>
          {
-             var v1 = AssetManager.MainCamera.transform.position.ToString("F4");
-             var v2 = AssetManager.MainCamera.transform.rotation.eulerAngles.ToString("F4");
-             var combined = string.Format("pos{0} rot{1}", v1, v2);
+             var positionText = AssetManager.MainCamera.transform.position.ToString("F4");
+             var rotationText = AssetManager.MainCamera.transform.rotation.eulerAngles.ToString("F4");
+             var combined = string.Format("pos{0} rot{1}", positionText, rotationText);
 
-             var te = new TextEditor();
-             TextEditor txteditor = te;
-             GUIContent geex = new GUIContent(combined);
-             txteditor.content = geex;
+             TextEditor txteditor = new TextEditor();
+             GUIContent clipboardContent = new GUIContent(combined);
+             txteditor.content = clipboardContent;
              txteditor.SelectAll();
              Debug.Log("Copied to clipboard:\n" + combined);
              txteditor.Copy();
@@ -757,13 +756,13 @@ public class ConsoleCommands : MonoBehaviour
         if (effects.Length == 0) { return; }
         // The first found effect decides the direction: if it was enabled, all are disabled,
         // otherwise all are enabled; with no effect on any camera nothing happens.
-        bool newState = effects[0].enabled;
+        bool wasEnabled = effects[0].enabled;
 
-        Debug.Log(string.Format("{0} {1}", newState ? "Disabling" : "Enabling", typeof(T).Name));
+        Debug.Log(string.Format("{0} {1}", wasEnabled ? "Disabling" : "Enabling", typeof(T).Name));
 
         foreach (T effect in effects)
         {
-            effect.enabled = !newState;
+            effect.enabled = !wasEnabled;
         }
     }
 
@@ -868,9 +867,7 @@ public class ConsoleCommands : MonoBehaviour
             {
                 float fps = accum / frames;
 
-                string format = System.String.Format("{0:F2} FPS", fps);
-
-                fpstext = format;
+                fpstext = System.String.Format("{0:F2} FPS", fps);
 
                 // Below 10 FPS shows red, 10 up to 30 yellow, 30 and above green.
                 if (fps < 10)
@@ -935,7 +932,7 @@ public class ConsoleCommands : MonoBehaviour
 
         var e = UnityEngine.Event.current;
 
-        var joum = KeybindingsMapper.GetKeyCodeFromAction(KeybindingsMapper.Action.Console);
+        var consoleKey = KeybindingsMapper.GetKeyCodeFromAction(KeybindingsMapper.Action.Console);
 
         if (e.isKey && e.keyCode == KeyCode.UpArrow && e.type == EventType.KeyDown)
         {
@@ -973,7 +970,7 @@ public class ConsoleCommands : MonoBehaviour
 
             this.MoveCursorToEnd();
         }
-        else if (e.isKey && e.keyCode != KeyCode.None && e.keyCode == joum && e.type == EventType.KeyUp && this.lastVisibilityChangedFrame < Time.frameCount - 10)
+        else if (e.isKey && e.keyCode != KeyCode.None && e.keyCode == consoleKey && e.type == EventType.KeyUp && this.lastVisibilityChangedFrame < Time.frameCount - 10)
         {
             this.lastVisibilityChangedFrame = Time.frameCount;
             this.isVisible = !this.isVisible;
@@ -1356,7 +1353,7 @@ public class ConsoleCommands : MonoBehaviour
             if (go != null)
             {
                 var lastCameraTransform = GameObjectUtils.FindChild(AssetManager.Player, "CameraCatParent").transform;
-                var velocity = Vector3.Scale(lastCameraTransform.localPosition, lastCameraTransform.lossyScale);
+                var cameraOffset = Vector3.Scale(lastCameraTransform.localPosition, lastCameraTransform.lossyScale);
 				var camPos = go.transform.position;
                 Vector3 cameraRotation = Camera.main.transform.eulerAngles;
                 cameraRotation = go.transform.eulerAngles;
@@ -1374,8 +1371,8 @@ public class ConsoleCommands : MonoBehaviour
                 InputHandler.acceptRotationInput = true;
                 // The offset between the restored rig and the player is subtracted so the player's
                 // camera ends up where the free camera was.
-                velocity = cameraTransform.position - player.position;
-                player.position = camPos - velocity;
+                cameraOffset = cameraTransform.position - player.position;
+                player.position = camPos - cameraOffset;
                 player.localRotation = playerRot;
                 // Velocity is cleared so the teleported body does not keep momentum from before.
                 player.GetComponent<Rigidbody>().velocity = Vector3.zero;
@@ -1525,35 +1522,35 @@ public class ConsoleCommands : MonoBehaviour
     private static void CreateLights(string arguments)
     {
 
-        Light lightBebf = new GameObject("Directional Light (GC)", typeof(Light)).GetComponent<Light>();
+        Light firstLight = new GameObject("Directional Light (GC)", typeof(Light)).GetComponent<Light>();
 
-        lightBebf.type = LightType.Directional;
-        lightBebf.color = Color.white;
-        lightBebf.intensity = 0.2f;
-        lightBebf.shadows = LightShadows.None;
+        firstLight.type = LightType.Directional;
+        firstLight.color = Color.white;
+        firstLight.intensity = 0.2f;
+        firstLight.shadows = LightShadows.None;
 
-        lightBebf.transform.eulerAngles = new Vector3(45, 45, 45);
-
-
-        Light lightBanf = new GameObject("Directional Light (GC)", typeof(Light)).GetComponent<Light>();
-
-        lightBanf.type = LightType.Directional;
-        lightBanf.color = Color.white;
-        lightBanf.intensity = 0.2f;
-        lightBanf.shadows = LightShadows.None;
-
-        lightBanf.transform.eulerAngles = new Vector3(45, 180-15, 45);
+        firstLight.transform.eulerAngles = new Vector3(45, 45, 45);
 
 
+        Light secondLight = new GameObject("Directional Light (GC)", typeof(Light)).GetComponent<Light>();
 
-        Light lightBbianf = new GameObject("Directional Light (GC)", typeof(Light)).GetComponent<Light>();
+        secondLight.type = LightType.Directional;
+        secondLight.color = Color.white;
+        secondLight.intensity = 0.2f;
+        secondLight.shadows = LightShadows.None;
 
-        lightBbianf.type = LightType.Directional;
-        lightBbianf.color = Color.white;
-        lightBbianf.intensity = 0.2f;
-        lightBbianf.shadows = LightShadows.None;
+        secondLight.transform.eulerAngles = new Vector3(45, 180-15, 45);
 
-        lightBbianf.transform.eulerAngles = new Vector3(45, 360-75, 45);
+
+
+        Light thirdLight = new GameObject("Directional Light (GC)", typeof(Light)).GetComponent<Light>();
+
+        thirdLight.type = LightType.Directional;
+        thirdLight.color = Color.white;
+        thirdLight.intensity = 0.2f;
+        thirdLight.shadows = LightShadows.None;
+
+        thirdLight.transform.eulerAngles = new Vector3(45, 360-75, 45);
 
         
 
