@@ -1208,7 +1208,7 @@ public class ConsoleCommands : MonoBehaviour
     {
         // Polls the file for at most 50 times 0.1 seconds, about 5 seconds, then calls the
         // callback whether or not the file exists.
-        for (var i = 0; i < logMessageCount; i++)
+        for (var i = 0; i < 50; i++)
         {
             if (File.Exists(fullScreenshotPath))
                 break;
