@@ -7,8 +7,8 @@ public class CustomAnimation : MonoBehaviour {
     /// Each lock uses its own bit so other systems' locks on the same controls stay separate.
     /// </summary>
     private const uint CameraLockFlag = 1024;
-    private const uint CharacterMotorLockFlag = (1 << 6);
-    private const uint CharacterCrawlingLockFlag = (1 << 7);
+    private const uint CharacterMotorLockFlag = (uint)CharacterMotor.CanControlLockMasks.CustomAnimation;
+    private const uint CharacterCrawlingLockFlag = (uint)CharacterMotor.CanControlLockMasks.CrawlingSystem;
 
     /// <summary>
     /// Read on each access, so it follows whatever AssetManager currently holds as the player.
@@ -95,41 +95,41 @@ public class CustomAnimation : MonoBehaviour {
     public static void TweenPlayerToPositionAndRotation(Vector3 position, Vector3 rotationEulerAngles, float time, iTween.EaseType easeType = iTween.EaseType.linear) {
         // A hidden helper receives iTween's update callbacks; Destroy after time + 1 gives the
         // tween a second of slack before removal.
-        var go1 = new GameObject("CustomAnimation iTween helper", new[] { typeof(CustomAnimation) });
-        go1.hideFlags = HideFlags.HideInHierarchy;
-        Destroy(go1, time + 1);
+        var helper = new GameObject("CustomAnimation iTween helper", new[] { typeof(CustomAnimation) });
+        helper.hideFlags = HideFlags.HideInHierarchy;
+        Destroy(helper, time + 1);
 
         // The tween is attached to the player but updates the player through the helper's
         // callbacks.
-        iTween.ValueTo(Player.gameObject, iTween.Hash("from", Player.position, "to", position, "time", time, "easetype", easeType, "onupdate", "UpdatePlayerPosition", "onupdatetarget", go1));
+        iTween.ValueTo(Player.gameObject, iTween.Hash("from", Player.position, "to", position, "time", time, "easetype", easeType, "onupdate", "UpdatePlayerPosition", "onupdatetarget", helper));
         //make sure we move by rotating left / right, not by rotating further or rotating multiple circles;
         rotationEulerAngles = MathUtils.ClosestRotation(rotationEulerAngles, Player.eulerAngles);
 
-        iTween.ValueTo(Player.gameObject, iTween.Hash("from", Player.eulerAngles, "to", rotationEulerAngles, "time", time, "easetype", easeType, "onupdate", "UpdatePlayerRotation", "onupdatetarget", go1));
+        iTween.ValueTo(Player.gameObject, iTween.Hash("from", Player.eulerAngles, "to", rotationEulerAngles, "time", time, "easetype", easeType, "onupdate", "UpdatePlayerRotation", "onupdatetarget", helper));
     }
 
     public static void TweenTwistBoneToPositionAndRotation(Vector3 position, Vector3 rotationEulerAngles, float time, iTween.EaseType easeType = iTween.EaseType.linear) {
-        var go1 = new GameObject("CustomAnimation iTween helper", new[] { typeof(CustomAnimation) });
-        go1.hideFlags = HideFlags.HideInHierarchy;
-        Destroy(go1, time + 1);
-        iTween.ValueTo(TwistBone.gameObject, iTween.Hash("from", TwistBone.position, "to", position, "time", time, "easetype", easeType, "onupdate", "UpdateTwistBonePosition", "onupdatetarget", go1));
+        var helper = new GameObject("CustomAnimation iTween helper", new[] { typeof(CustomAnimation) });
+        helper.hideFlags = HideFlags.HideInHierarchy;
+        Destroy(helper, time + 1);
+        iTween.ValueTo(TwistBone.gameObject, iTween.Hash("from", TwistBone.position, "to", position, "time", time, "easetype", easeType, "onupdate", "UpdateTwistBonePosition", "onupdatetarget", helper));
 
         //make sure we move by rotating left / right, not by rotating further or rotating multiple circles;
         rotationEulerAngles = MathUtils.ClosestRotation(rotationEulerAngles, TwistBone.eulerAngles);
         // No ease type is passed here, so rotation uses iTween's default while position uses
         // easeType.
-        iTween.ValueTo(TwistBone.gameObject, iTween.Hash("from", TwistBone.eulerAngles, "to", rotationEulerAngles, "time", time, "onupdate", "UpdateTwistBoneRotation", "onupdatetarget", go1));
+        iTween.ValueTo(TwistBone.gameObject, iTween.Hash("from", TwistBone.eulerAngles, "to", rotationEulerAngles, "time", time, "onupdate", "UpdateTwistBoneRotation", "onupdatetarget", helper));
     }
 
     public static void TweenTwistBoneRotation(Vector3 rotationEulerAngles, float time, iTween.EaseType easeType = iTween.EaseType.linear) {
-        var go1 = new GameObject("CustomAnimation iTween helper", new[] { typeof(CustomAnimation) });
-        go1.hideFlags = HideFlags.HideInHierarchy;
-        Destroy(go1, time + 1);
+        var helper = new GameObject("CustomAnimation iTween helper", new[] { typeof(CustomAnimation) });
+        helper.hideFlags = HideFlags.HideInHierarchy;
+        Destroy(helper, time + 1);
 
         //make sure we move by rotating left / right, not by rotating further or rotating multiple circles;
         rotationEulerAngles = MathUtils.ClosestRotation(rotationEulerAngles, TwistBone.eulerAngles);
         // As above, the ease type argument is not passed on.
-        iTween.ValueTo(TwistBone.gameObject, iTween.Hash("from", TwistBone.eulerAngles, "to", rotationEulerAngles, "time", time, "onupdate", "UpdateTwistBoneRotation", "onupdatetarget", go1));
+        iTween.ValueTo(TwistBone.gameObject, iTween.Hash("from", TwistBone.eulerAngles, "to", rotationEulerAngles, "time", time, "onupdate", "UpdateTwistBoneRotation", "onupdatetarget", helper));
     }
 
     //These are called via iTween's onupdatetarget property.
