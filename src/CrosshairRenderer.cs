@@ -151,8 +151,7 @@ public class CrosshairRenderer : Singleton<CrosshairRenderer>
 		}
 
 		Vector3 middlePoint = Vector3.Lerp( mainCameraTransform.position, secondaryCameraTransform.position, 0.5f );
-		Vector3 normal = Vector3.Lerp(mainCameraTransform.forward, secondaryCameraTransform.forward, 0.5f).normalized;
-		normal = Vector3.Normalize((mainCameraTransform.forward + secondaryCameraTransform.forward) /2);
+		Vector3 normal = Vector3.Normalize((mainCameraTransform.forward + secondaryCameraTransform.forward) /2);
 		Plane plane = new Plane(normal, middlePoint);
 		float planeDistanceToCrosshair = plane.GetDistanceToPoint(crosshair.position);
 
