@@ -106,10 +106,10 @@ public class DelayedExecution : Singleton<DelayedExecution>
             {
                 var creationTime = callback.creationTime;
                 var delay = callback.delaySeconds;
-                var elapsedTime = (callback.mode == Mode.Normal ? Time.time : Time.realtimeSinceStartup);
+                var currentTime = (callback.mode == Mode.Normal ? Time.time : Time.realtimeSinceStartup);
                 // E.g. created at 10 with a delay of 2: fires on the first frame where the clock
                 // reads 12 or more.
-                if (creationTime + delay <= elapsedTime)
+                if (creationTime + delay <= currentTime)
                 {
                     if (callback.callbackFunction == null)
                     {
