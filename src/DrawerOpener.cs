@@ -45,8 +45,8 @@ public class DrawerOpener : MonoBehaviour {
         get {
             // The grab point in world space, expressed relative to the player so it moves and
             // turns with them.
-            Vector3 localLiftOutPoint = transform.position + transform.rotation * wantedPoint;
-            return localLiftOutPoint - RayHitPositionOnDrawer;
+            Vector3 wantedWorldPoint = transform.position + transform.rotation * wantedPoint;
+            return wantedWorldPoint - RayHitPositionOnDrawer;
         }
     }
 
@@ -206,8 +206,8 @@ public class DrawerOpener : MonoBehaviour {
             // Only the camera's yaw is kept, so looking up or down doesn't tilt the push into the
             // floor.
             mainCamEulerAngles.x = mainCamEulerAngles.z = 0;
-            Quaternion mainCamLocalRotation = Quaternion.Euler(mainCamEulerAngles);
-            mouseDirection = mainCamLocalRotation * mouseDirection;
+            Quaternion mainCamYawRotation = Quaternion.Euler(mainCamEulerAngles);
+            mouseDirection = mainCamYawRotation * mouseDirection;
             drawer.AddForce(mouseDirection * forceMultiplier);
         }
 
