@@ -131,10 +131,10 @@ public class EdgeOfScreenAction : MonoBehaviour {
 	/// </summary>
 	public float CalculateAngle ()
 	{
-		Transform t1 = transform;
-		Transform t2 = AssetManager.MainCamera.transform;
+		Transform objectTransform = transform;
+		Transform cameraTransform = AssetManager.MainCamera.transform;
 		
-		_angle = Vector3.Angle(t2.forward , (t1.position - t2.position).normalized);
+		_angle = Vector3.Angle(cameraTransform.forward , (objectTransform.position - cameraTransform.position).normalized);
 		return _angle;	
 	}
 
