@@ -245,8 +245,7 @@ public class EndlessDrawerAnimated : EventBase
         {
             case DrawerState.Blocker1:
                 {
-                    ParticleSystem[] array = firstBlockerParticleSystems;
-                    foreach (ParticleSystem particleSystem in array)
+                    foreach (ParticleSystem particleSystem in firstBlockerParticleSystems)
                     {
                         particleSystem.Play();
                     }
@@ -261,10 +260,9 @@ public class EndlessDrawerAnimated : EventBase
                 }
             case DrawerState.Blocker2:
                 {
-                    ParticleSystem[] array = secondBlockerParticleSystems;
-                    foreach (ParticleSystem particleSystem2 in array)
+                    foreach (ParticleSystem particleSystem in secondBlockerParticleSystems)
                     {
-                        particleSystem2.Play();
+                        particleSystem.Play();
                     }
                     if (IsPlayerInTrigger)
                     {
