@@ -138,20 +138,20 @@ public class EventBase : MonoBehaviourBase
 
         // A player collider that was disabled or deactivated can lose its attachedRigidbody, so it
         // is matched against the player's transform hierarchy instead.
-        var triggerEquals = (collider.attachedRigidbody == player);
+        var isPlayerCollider = (collider.attachedRigidbody == player);
 
-        if (!triggerEquals)
+        if (!isPlayerCollider)
         {
             if (IsInactiveOrNull(collider))
             {
                 if (this.player.transform == collider.transform || TransformUtils.IsParentOf(this.player.transform, collider.transform))
                 {
-                    triggerEquals = true;
+                    isPlayerCollider = true;
                 }
             }
         }
 
-        if (triggerEquals)
+        if (isPlayerCollider)
         {
             if (playerCollidersInTrigger.Contains(collider))
             {
