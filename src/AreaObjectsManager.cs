@@ -176,7 +176,7 @@ public class AreaObjectsManager : Singleton<AreaObjectsManager>
         if (!CheckIfTaskReduntant(task))
         {
             taskQueue.Add(task);
-            AreaTask pendingTherefore = null;
+            AreaTask pendingTask = null;
             //search the queue ahead of this task for the latest pending task with the same area
             for (int i = 0; i < taskQueue.Count; i++)
             {
@@ -186,7 +186,7 @@ public class AreaObjectsManager : Singleton<AreaObjectsManager>
                 }
                 if (taskQueue[i].area == task.area)
                 {
-                    pendingTherefore = taskQueue[i];
+                    pendingTask = taskQueue[i];
 
                 }
             }
@@ -194,11 +194,11 @@ public class AreaObjectsManager : Singleton<AreaObjectsManager>
             // A newer task for an area already queued takes over its remaining and already
             // processed objects so the opposite toggle covers everything touched so far; the lists
             // are shared, not copied.
-            if (pendingTherefore != null)
+            if (pendingTask != null)
             {
-                task.rigidbodies = pendingTherefore.rigidbodies;
-                task.objects = pendingTherefore.objects;
-                task.objects.AddRange(pendingTherefore.processedObjects);
+                task.rigidbodies = pendingTask.rigidbodies;
+                task.objects = pendingTask.objects;
+                task.objects.AddRange(pendingTask.processedObjects);
             }
             else
             {
