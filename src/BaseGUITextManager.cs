@@ -582,7 +582,6 @@ public class BaseGUITextManager
     /// </summary>
     public static void DrawShadow(Rect rect, string content, GUIStyle style, Color txtColor, Color shadowColor, Vector2 direction)
     {
-        GUIStyle guiStyle = style;
         style.normal.textColor = shadowColor;
         rect.x += direction.x;
         rect.y += direction.y;
@@ -591,7 +590,6 @@ public class BaseGUITextManager
         rect.x -= direction.x;
         rect.y -= direction.y;
         GUI.Label(rect, content, style);
-        style = guiStyle;
     }
 
     private void InitiateGUI(float fadeInTime, float fadeOutTime, int maxCharactersPerLine)
