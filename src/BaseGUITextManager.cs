@@ -480,9 +480,9 @@ public class BaseGUITextManager
     {
         if (Event.current.type == EventType.Repaint)
         {
-            Vector4 vector = AlignmentSwitch(guiAlignment);
-            float num = (float)Screen.width * vector.x - textDimensions.x * vector.z;
-            float num2 = (float)Screen.height * vector.y - textDimensions.y * vector.w;
+            Vector4 anchor = AlignmentSwitch(guiAlignment);
+            float x = Screen.width * anchor.x - textDimensions.x * anchor.z;
+            float y = Screen.height * anchor.y - textDimensions.y * anchor.w;
             
             guiTextMesh.text = wrappedText;
         }
@@ -536,14 +536,14 @@ public class BaseGUITextManager
             return;
         }
 
-        Vector4 vector = AlignmentSwitch(guiAlignment);
-        float num = 1f;
+        Vector4 anchor = AlignmentSwitch(guiAlignment);
+        float distance = 1f;
 
         if (guiTextMesh.text != wrappedText)
         {
             // Maps alignment to plane-local coordinates one unit in front of the camera. Center x
             // 0.5 gives 0; bottom y 1.2 gives -0.7.
-            guiRenderPlane.transform.localPosition = new Vector3(-1 + vector.x * 2, 0.5f - vector.y, num);
+            guiRenderPlane.transform.localPosition = new Vector3(-1 + anchor.x * 2, 0.5f - anchor.y, distance);
             var font = ScreenTextManager.GetInstance.Subtitle.skin.font;
             guiTextMesh.font = font;
             if (outline) outline.SetFont(guiTextMesh.font);
@@ -938,10 +938,10 @@ public class BaseGUITextManager
             }
         }
 
-        Vector4 vector = AlignmentSwitch(guiAlignment);
-        float num = (float)Screen.width * vector.x - textDimensions.x * vector.z;
-        float num2 = (float)Screen.height * vector.y - textDimensions.y * vector.w;
-        GUI.Label(new Rect(num, num2, textDimensions.x, textDimensions.y), wrappedText, GUI.skin.GetStyle(styleType));
+        Vector4 anchor = AlignmentSwitch(guiAlignment);
+        float x = Screen.width * anchor.x - textDimensions.x * anchor.z;
+        float y = Screen.height * anchor.y - textDimensions.y * anchor.w;
+        GUI.Label(new Rect(x, y, textDimensions.x, textDimensions.y), wrappedText, GUI.skin.GetStyle(styleType));
         GUI.color = Color.white;
     }
 
