@@ -611,7 +611,7 @@ public class BaseGUITextManager
 
         CheckForLanguageChange();
         // Font size follows screen width. Example: 1920 * 0.02 gives 38.
-        GUI.skin.label.fontSize = (int)((float)Screen.width * fontSizeModifier);
+        GUI.skin.label.fontSize = (int)(Screen.width * fontSizeModifier);
         fontSize = GUI.skin.GetStyle(styleType).fontSize;
         DatasetID datasetID = activeDatasetIDList[currentDatasetID];
 
@@ -639,17 +639,17 @@ public class BaseGUITextManager
             
             if (LocalizationManager.IsArabic)
             {
-                string[] array = wrappedText.Split('\n');
-                List<string> list = new List<string>();
+                string[] lines = wrappedText.Split('\n');
+                List<string> fixedLines = new List<string>();
 
-                for (int i = 0; i < array.Length; i++)
+                for (int i = 0; i < lines.Length; i++)
                 {
-                    string text2 = array[i];
-                    LocalizationManager.FixArabic(ref text2, false);
-                    list.Add(text2);
+                    string line = lines[i];
+                    LocalizationManager.FixArabic(ref line, false);
+                    fixedLines.Add(line);
                 }
 
-                wrappedText = string.Join("\n", list.ToArray());
+                wrappedText = string.Join("\n", fixedLines.ToArray());
             }
 
             // Appends an empty tag that uses material slot 1, the icon atlas that the quad tags
@@ -670,11 +670,11 @@ public class BaseGUITextManager
     {
         if (!Settings.UseJoystick)
         {
-            foreach (KeyValuePair<string, string> replaceKeywordsPC1 in replaceKeywordsPC)
+            foreach (KeyValuePair<string, string> keyword in replaceKeywordsPC)
             {
-                text = text.Replace(replaceKeywordsPC1.Key, replaceKeywordsPC1.Value);
+                text = text.Replace(keyword.Key, keyword.Value);
 
-                if (LocalizationManager.IsArabic && replaceKeywordsPC1.Value == "[Mouse]")
+                if (LocalizationManager.IsArabic && keyword.Value == "[Mouse]")
                 {
                     text = text.Replace("[Mouse]", string.Format("[{0}]", LocalizedArabicKeyCodes.Get("Mouse")));
                 }
