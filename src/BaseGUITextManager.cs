@@ -722,9 +722,9 @@ public class BaseGUITextManager
 
     private string CheckForKeywords(string text)
     {
-        bool flag = text.Contains("{");
+        bool hasKeywords = text.Contains("{");
 
-        if (!flag)
+        if (!hasKeywords)
         {
             return text;
         }
@@ -744,55 +744,54 @@ public class BaseGUITextManager
         // The text is rebuilt word by word with a trailing space after each word. A keyword word
         // is fully replaced by "[name] ", so characters after its closing brace in the same word
         // are not kept.
-        string[] array = text.Split(new char[]
+        string[] words = text.Split(new char[]
         {
             ' '
         });
 
         StringBuilder stringBuilder = new StringBuilder();
 
-        foreach (string text2 in array)
+        foreach (string word in words)
         {
-            string text3 = text2;
-            bool flag2 = false;
-            bool flag3 = false;
+            bool isKeyword = false;
+            bool isBracketed = false;
 
-            if (text3.StartsWith("{"))
+            if (word.StartsWith("{"))
             {
-                flag2 = true;
+                isKeyword = true;
             }
-            else if (text3.StartsWith("[{"))
+            else if (word.StartsWith("[{"))
             {
-                flag2 = true;
-                flag3 = true;
+                isKeyword = true;
+                isBracketed = true;
             }
 
-            if (!flag2)
+            if (!isKeyword)
             {
-                stringBuilder.AppendFormat("{0}{1}", text3, " ");
+                stringBuilder.AppendFormat("{0}{1}", word, " ");
                 continue;
             }
 
-            int length = text3.IndexOf("}");
+            int length = word.IndexOf("}");
             // "[{Jump}]" starts at 1 and takes 6 characters, giving "{Jump}". "{Jump}" starts at 0
             // and takes 5, giving "{Jump"; leftover braces are removed by the lookup methods.
-            string keyword = text3.Substring((!flag3) ? 0 : 1, length);
-            string text4;
+            string keyword = word.Substring((!isBracketed) ? 0 : 1, length);
+            string keyName;
 
             if (Settings.UseJoystick)
             {
-                text4 = GetKeywordGamepad(keyword);
+                keyName = GetKeywordGamepad(keyword);
             }
             else
             {
-                text4 = GetKeyword(keyword);
-                text4 = LocalizedArabicKeyCodes.Get(text4);
+                keyName = GetKeyword(keyword);
+                keyName = LocalizedArabicKeyCodes.Get(keyName);
             }
 
             stringBuilder.AppendFormat("{0}{1}{2}{3}", new object[]
             {
                 "[",
-                text4,
+                keyName,
                 "]",
                 " "
             });
