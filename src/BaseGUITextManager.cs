@@ -857,9 +857,9 @@ public class BaseGUITextManager
             return "None";
         }
 
-        bool flag = !KeybindingsMapper.HasJoystickBindingForAction(action);
+        bool notBound = !KeybindingsMapper.HasJoystickBindingForAction(action);
 
-        if (flag)
+        if (notBound)
         {
             return "Not bound";
         }
@@ -875,8 +875,6 @@ public class BaseGUITextManager
 
     protected virtual void CheckForLanguageChange()
     {
-        int num;
-
         if (activeLanguage == LocalizationManager.ActiveLanguage.language &&
             activeAudioLanguage == LocalizationManager.ActiveAudioLanguage.language)
         {
@@ -885,18 +883,16 @@ public class BaseGUITextManager
 
         // Each queued collection is reloaded in the new language. If the collection last marked
         // finished changes ID, previousCollectionID follows it, so IsFinished stays correct.
-        for (int i = 0; i < collection.Count; i = num + 1)
+        for (int i = 0; i < collection.Count; i++)
         {
-            bool flag = collection[i].collectionID == previousCollectionID;
+            bool wasPreviousCollection = collection[i].collectionID == previousCollectionID;
             collection[i] = GetSubtitleCollection(collection[i].collectionName);
             activeDatasetIDList[i].id = collection[i].collectionID;
 
-            if (flag)
+            if (wasPreviousCollection)
             {
                 previousCollectionID = collection[i].collectionID;
             }
-
-            num = i;
         }
 
         activeLanguage = LocalizationManager.ActiveLanguage.language;
@@ -998,10 +994,10 @@ public class BaseGUITextManager
         CheckForLanguageChange();
         // The bounds are checked against Count with "<", so currentDatasetID equal to Count passes
         // this test.
-        bool flag = collection == null || collection.Count < currentDatasetID || activeDatasetIDList.Count < currentDatasetID ||
-                    currentDatasetID < 0;
+        bool outOfRange = collection == null || collection.Count < currentDatasetID || activeDatasetIDList.Count < currentDatasetID ||
+                          currentDatasetID < 0;
 
-        if (flag)
+        if (outOfRange)
         {
             ResetValues();
             return;
