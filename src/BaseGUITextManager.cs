@@ -1234,29 +1234,29 @@ public class BaseGUITextManager
             textString = textString.Replace("？", "？ ");
         }
 
-        string[] array = textString.Split(new char[]
+        string[] words = textString.Split(new char[]
         {
             ' '
         });
 
         string text = string.Empty;
-        int num = 0;
+        int lineLength = 0;
         
-        foreach (string text2 in array)
+        foreach (string word in words)
         {
             // Each word is added with a leading space, which is stripped at the end. Example with
-            // maxLineWidth 10 and "ab cd efghijk": " ab" (num 3), " ab cd" (num 6), then 6 + 7 + 1
+            // maxLineWidth 10 and "ab cd efghijk": " ab" (lineLength 3), " ab cd" (lineLength 6), then 6 + 7 + 1
             // = 14 > 10, so "efghijk" starts a new line, giving "ab cd\nefghijk". A word longer
             // than the limit is never split; it gets a line of its own.
-            if (num + text2.Length + 1 <= maxLineWidth)
+            if (lineLength + word.Length + 1 <= maxLineWidth)
             {
-                text = text + " " + text2;
-                num += text2.Length + 1;
+                text = text + " " + word;
+                lineLength += word.Length + 1;
             }
             else
             {
-                text = text + "\n" + text2;
-                num = text2.Length;
+                text = text + "\n" + word;
+                lineLength = word.Length;
             }
         }
 
