@@ -1321,50 +1321,50 @@ public class BaseGUITextManager
     /// </summary>
     protected Vector4 AlignmentSwitch(GUIAlignment alignment)
     {
-        float num = 0.05f;
-        float num2 = 0.5f;
-        float num3 = 0.95f;
-        float num4 = -0.1f;
-        float num5 = 0.5f;
-        float num6 = 1.2f;
-        float num7 = 0f;
-        float num8 = 0.5f;
-        float num9 = 1f;
-        float num10 = 0f;
-        float num11 = 0.5f;
-        float num12 = 1f;
+        float leftScreenX = 0.05f;
+        float centerScreenX = 0.5f;
+        float rightScreenX = 0.95f;
+        float topScreenY = -0.1f;
+        float middleScreenY = 0.5f;
+        float bottomScreenY = 1.2f;
+        float leftTextX = 0f;
+        float centerTextX = 0.5f;
+        float rightTextX = 1f;
+        float topTextY = 0f;
+        float middleTextY = 0.5f;
+        float bottomTextY = 1f;
 
         switch (alignment)
         {
             case GUIAlignment.TopRight:
-                return new Vector4(num3, num4, num9, num10);
+                return new Vector4(rightScreenX, topScreenY, rightTextX, topTextY);
 
             case GUIAlignment.TopCenter:
-                return new Vector4(num2, num4, num8, num10);
+                return new Vector4(centerScreenX, topScreenY, centerTextX, topTextY);
 
             case GUIAlignment.TopLeft:
-                return new Vector4(num, num4, num7, num10);
+                return new Vector4(leftScreenX, topScreenY, leftTextX, topTextY);
 
             case GUIAlignment.MiddleRight:
-                return new Vector4(num3, num5, num9, num11);
+                return new Vector4(rightScreenX, middleScreenY, rightTextX, middleTextY);
 
             case GUIAlignment.MiddleCenter:
-                return new Vector4(num2, num5, num8, num11);
+                return new Vector4(centerScreenX, middleScreenY, centerTextX, middleTextY);
 
             case GUIAlignment.MiddleLeft:
-                return new Vector4(num, num5, num7, num11);
+                return new Vector4(leftScreenX, middleScreenY, leftTextX, middleTextY);
 
             case GUIAlignment.BottomRight:
-                return new Vector4(num3, num6, num9, num12);
+                return new Vector4(rightScreenX, bottomScreenY, rightTextX, bottomTextY);
 
             case GUIAlignment.BottomCenter:
-                return new Vector4(num2, num6, num8, num12);
+                return new Vector4(centerScreenX, bottomScreenY, centerTextX, bottomTextY);
 
             case GUIAlignment.BottomLeft:
-                return new Vector4(num, num6, num7, num12);
+                return new Vector4(leftScreenX, bottomScreenY, leftTextX, bottomTextY);
 
             default:
-                return new Vector4(num2, num5, num8, num11);
+                return new Vector4(centerScreenX, middleScreenY, centerTextX, middleTextY);
         }
     }
 
