@@ -942,19 +942,17 @@ public class CameraBehaviour : MonoBehaviour
 
         // Caps the per-frame step. At 360 deg/s and 0.02 s, the step is at most 7.2 degrees.
         float maxRotation = maxHorizontalRotationDegreesPerSecond * Time.deltaTime;
-        float minRotation = mouseXDelta;
-        minRotation = Mathf.Clamp(minRotation, -maxRotation, maxRotation);
+        float rotation = Mathf.Clamp(mouseXDelta, -maxRotation, maxRotation);
 
-        return minRotation;
+        return rotation;
     }
 
     float GetVerticalRotation(float mouseYDelta)
     {
         float maxRotation = maxVerticalRotationDegreesPerSecond * Time.deltaTime;
-        float minRotation = mouseYDelta;
-        minRotation = Mathf.Clamp(minRotation, -maxRotation, maxRotation);
+        float rotation = Mathf.Clamp(mouseYDelta, -maxRotation, maxRotation);
 
-        return minRotation;
+        return rotation;
     }
 
     public void SetAngleLimitsOverTime(float time, float minX = -180, float maxX = 180, float minY = -80, float maxY = 80)
