@@ -424,14 +424,14 @@ public class AgentCoreBehaviour : MonoBehaviour
 		if (ghostObjectSettings.timeBeforeIgnoreGhost <= 0.0f)
 			return;
 		
-		float distanceFromSpawnPosition = 0;
+		float distanceFromLastKnownPosition = 0;
 		if (returnTarget == null && agentsLastKnownPosition.gameObject != null)
-			distanceFromSpawnPosition = Vector3Extension.DistanceSquared(gameObject.transform.position, agentsLastKnownPosition.position);
+			distanceFromLastKnownPosition = Vector3Extension.DistanceSquared(gameObject.transform.position, agentsLastKnownPosition.position);
 
 		// The agent chases the ghost only while it is farther than half the stopping distance from
 		// the last known spot and within timeBeforeIgnoreGhost seconds of last sight. A distance
 		// of zero means no ghost is being tracked this tick.
-		if (!MathUtils.ApproximatelyEqual(distanceFromSpawnPosition, 0, 0.00001f) && distanceFromSpawnPosition > agent.stoppingDistance * 0.5f && Time.time < agentsLastKnownPosition.time + ghostObjectSettings.timeBeforeIgnoreGhost)
+		if (!MathUtils.ApproximatelyEqual(distanceFromLastKnownPosition, 0, 0.00001f) && distanceFromLastKnownPosition > agent.stoppingDistance * 0.5f && Time.time < agentsLastKnownPosition.time + ghostObjectSettings.timeBeforeIgnoreGhost)
 		{
 			if (agentsLastKnownPosition.ghostObject == null)
 			{
@@ -460,11 +460,11 @@ public class AgentCoreBehaviour : MonoBehaviour
 			// last known spot the same way it chases a live target.
 			returnTarget = agentsLastKnownPosition.ghostObject.GetComponent<Rigidbody>();
 		}
-		else if (!MathUtils.ApproximatelyEqual(distanceFromSpawnPosition, 0, 0.00001f))
+		else if (!MathUtils.ApproximatelyEqual(distanceFromLastKnownPosition, 0, 0.00001f))
 		{
 			// Once the agent reaches the spot or the ghost times out, the last known position is
 			// cleared and the ghost is destroyed.
-			if (distanceFromSpawnPosition < agent.stoppingDistance * 0.5f || Time.time > agentsLastKnownPosition.time + ghostObjectSettings.timeBeforeIgnoreGhost)
+			if (distanceFromLastKnownPosition < agent.stoppingDistance * 0.5f || Time.time > agentsLastKnownPosition.time + ghostObjectSettings.timeBeforeIgnoreGhost)
 			{
 				Debug.Log(Time.time + ": Reset position: " + agentsLastKnownPosition.position);
 				agentsLastKnownPosition.Reset();
