@@ -346,7 +346,7 @@ public class AudioManager : MonoBehaviour {
     /// </summary>
     public static IEnumerator FadeMasterVolume(AudioType type, AudioCoroutine fadeDirection, float time, float toValue) {
         var currentValue = VolumeManager.Get(type).modifier;
-        var audioType = VolumeManager.Get(type);
+        var volume = VolumeManager.Get(type);
         switch (fadeDirection) {
             case AudioCoroutine.FadeUp: {
                     float valueChange = toValue - currentValue;
@@ -355,8 +355,8 @@ public class AudioManager : MonoBehaviour {
                     }
                     // Rate is change over time: 0.2 to 1.0 in 2 seconds is 0.4 per second.
                     float rate = valueChange / time;
-                    while (audioType.modifier < toValue) {
-                        audioType.SetModifier(audioType.modifier + (rate * Time.deltaTime));
+                    while (volume.modifier < toValue) {
+                        volume.SetModifier(volume.modifier + (rate * Time.deltaTime));
                         yield return null;
                     }
                     break;
@@ -367,15 +367,15 @@ public class AudioManager : MonoBehaviour {
                         yield break;
                     }
                     float rate = valueChange / time;
-                    while (audioType.modifier > toValue) {
-                        audioType.SetModifier(audioType.modifier - (rate * Time.deltaTime));
+                    while (volume.modifier > toValue) {
+                        volume.SetModifier(volume.modifier - (rate * Time.deltaTime));
                         yield return null;
                     }
                     break;
                 }
 
         }
-        audioType.SetModifier(toValue);
+        volume.SetModifier(toValue);
     }
 
     public static IEnumerator ModifierFade(AudioType type, float fadeDuration, float desiredModifier) {
