@@ -451,9 +451,9 @@ public class AudioGroupType
 		return groups[0];
 	}
 
-	public AudioClipGroup Find(string typeName)
+	public AudioClipGroup Find(string groupName)
 	{
-		var result = groups.Find(t => string.Equals(t.name, typeName, StringComparison.CurrentCultureIgnoreCase));
+		var result = groups.Find(t => string.Equals(t.name, groupName, StringComparison.CurrentCultureIgnoreCase));
 		return result;
 	}
 
