@@ -40,7 +40,7 @@ public class LevelHub_Part04 : EventBase
     private LevelHub_DoorButtons buttons;
 
     private bool waitForButtonClickWithTeddyArm;
-    private int hasStart;
+    private int teddyButtonPresses;
     #endregion
 
     private bool hasPickedUpArm = true;
@@ -169,9 +169,9 @@ public class LevelHub_Part04 : EventBase
     private void OnTeddyButtonPressed()
     {
         
-        if(hasStart < 2)
+        if(teddyButtonPresses < 2)
         { 
-        hasStart++;
+        teddyButtonPresses++;
             return;      
                 
         }
