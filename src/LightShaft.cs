@@ -50,12 +50,12 @@ public class LightShaft : MonoBehaviour {
 		if(lookAtDistance <= 2)
 			col.a = 0;
 		else
-			col.a = FaceFace(150);
+			col.a = ByteToAlpha(150);
 		
 		GetComponent<Renderer>().material.color = col;
 	}
 	
-	private float FaceFace(float input)
+	private float ByteToAlpha(float input)
 	{
 		// A value of 150 on a 0 to 255 scale gives a fixed alpha of about 0.59.
 		return MathUtils.ConvertRange(0, 255, 0, 1, input);
