@@ -54,8 +54,8 @@ public class LightOcclusionManager : MonoBehaviour {
 
 		// the width of the box is determined by the range of the light and the angle
 
-		float newStartingAngle =  Mathf.Sin( angle * Mathf.PI / 180);
-		float boxWidth = boxLength * newStartingAngle;
+		float angleSine =  Mathf.Sin( angle * Mathf.PI / 180);
+		float boxWidth = boxLength * angleSine;
 		// set scale
 		box.transform.localScale = new Vector3(boxWidth, boxWidth, boxLength);
 
