@@ -756,8 +756,8 @@ public class MainMenu : VRGUI
 		get
 		{
 			// A press on any InControl control counts, as well as any keyboard or mouse key.
-			bool allControlsPressed = InputManager.ActiveDevice.Controls.Any(control => control != null && control.WasPressed);
-			return Input.anyKeyDown || allControlsPressed ;
+			bool anyControlPressed = InputManager.ActiveDevice.Controls.Any(control => control != null && control.WasPressed);
+			return Input.anyKeyDown || anyControlPressed ;
 		}
 	}
 
