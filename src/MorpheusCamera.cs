@@ -145,9 +145,9 @@ public class MorpheusCamera : MonoBehaviour {
 	/// </summary>
 	void LateUpdate()
 	{
-		var cameraLeft = GetComponent<Camera>();
+		var parentCamera = GetComponent<Camera>();
 		
-		bool originalCameraEnabled = cameraLeft.enabled;
+		bool originalCameraEnabled = parentCamera.enabled;
 		if (originalCameraEnabled)
 		{
 		    // Without head tracking, the eyes hang directly off this object and any existing
@@ -180,7 +180,7 @@ public class MorpheusCamera : MonoBehaviour {
 		    m_cameraLeft.enabled = originalCameraEnabled;
 		    m_cameraRight.enabled = originalCameraEnabled;
 		    // Turning this camera off leaves only the two eye cameras drawing.
-		    cameraLeft.enabled = false;
+		    parentCamera.enabled = false;
 
 		    m_cameraLeft.clearFlags = CameraClearFlags.SolidColor;
 		    m_cameraRight.clearFlags = CameraClearFlags.SolidColor;
