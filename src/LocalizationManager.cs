@@ -302,20 +302,20 @@ public class LocalizationManager : MonoBehaviour
 	public static AudioClip GetCommentaryAudioClip(string commentaryId)
 	{
 		GetInstance.LoadLevelDataCollection(commentaryLevel.level, ref commentaryData, 0, true);
-		int num = -1;
+		int collectionIndex = -1;
 		for (int i = 0; i < commentaryData.Length; i++)
 		{
 			if (commentaryData[i].collectionName == commentaryId)
 			{
-				num = i;
+				collectionIndex = i;
 			}
 		}
-		if (num == -1)
+		if (collectionIndex == -1)
 		{
 			Debug.LogError("Could not find a collection for commentary id: " + commentaryId);
 			return null;
 		}
-		AudioClip result = Resources.Load(commentaryData[num].collection[0].audio) as AudioClip;
+		AudioClip result = Resources.Load(commentaryData[collectionIndex].collection[0].audio) as AudioClip;
 		return result;
 	}
 
@@ -366,9 +366,9 @@ public class LocalizationManager : MonoBehaviour
 		{
 			return GetInstance.LocalGetMenuData(idName);
 		}
-		catch (Exception arg)
+		catch (Exception ex)
 		{
-			Debug.LogError("Could not find any collection with the name: " + idName + "\n" + arg);
+			Debug.LogError("Could not find any collection with the name: " + idName + "\n" + ex);
 			return null;
 		}
 	}
