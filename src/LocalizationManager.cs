@@ -662,12 +662,12 @@ public class LocalizationManager : MonoBehaviour
 		}
 		// languageList is built from languageInformationList in the same order, so the index and
 		// the name match the same entry.
-		Language language2 = languageInformationList.Find((Language lang) => lang.language == languageList[language]);
-		if (language2 != null)
+		Language newLanguage = languageInformationList.Find((Language lang) => lang.language == languageList[language]);
+		if (newLanguage != null)
 		{
-			language2.selectedID = language;
-			activeLanguage = language2;
-			CheckAndChangeFont(language2);
+			newLanguage.selectedID = language;
+			activeLanguage = newLanguage;
+			CheckAndChangeFont(newLanguage);
 			SpawnManager.UpdateLocalization();
 			if (!initiate)
 			{
@@ -707,12 +707,12 @@ public class LocalizationManager : MonoBehaviour
 			Debug.LogError(string.Format("Could not set audio language as the languages haven't been loaded in."));
 			return false;
 		}
-		bool flag = !string.IsNullOrEmpty(language);
-		Language language2 = (!flag) ? languageInformationList[0] : languageInformationList.Find((Language lang) => lang.language == language);
-		if (language2 != null)
+		bool hasLanguageName = !string.IsNullOrEmpty(language);
+		Language newLanguage = (!hasLanguageName) ? languageInformationList[0] : languageInformationList.Find((Language lang) => lang.language == language);
+		if (newLanguage != null)
 		{
-			language2.selectedID = (flag ? languageList.FindIndex((string lang) => lang == language2.language) : 0);
-			activeAudioLanguage = language2;
+			newLanguage.selectedID = (hasLanguageName ? languageList.FindIndex((string lang) => lang == newLanguage.language) : 0);
+			activeAudioLanguage = newLanguage;
 			if (!initiate)
 			{
 				CheckForChanges();
@@ -733,11 +733,11 @@ public class LocalizationManager : MonoBehaviour
 		{
 			LoadLevelInformation();
 		}
-		Level level2 = levelInformationList.Find((Level lev) => lev.level == levelList[level]);
-		if (level2 != null)
+		Level newLevel = levelInformationList.Find((Level lev) => lev.level == levelList[level]);
+		if (newLevel != null)
 		{
-			level2.selectedID = level;
-			activeLevel = level2;
+			newLevel.selectedID = level;
+			activeLevel = newLevel;
 			if (!initiate)
 			{
 				CheckForChanges();
