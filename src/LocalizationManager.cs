@@ -848,11 +848,10 @@ public class LocalizationManager : MonoBehaviour
 	/// </summary>
 	private void LocalLoadLanguageInformation()
 	{
-		string empty = string.Empty;
 		languageInformationList.Clear();
 		languageList.Clear();
-		empty = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + "Language_Settings";
-		TextAsset textAsset = (TextAsset)Resources.Load(empty);
+		string resourcePath = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + "Language_Settings";
+		TextAsset textAsset = (TextAsset)Resources.Load(resourcePath);
 		if (textAsset != null && textAsset.text != "[]")
 		{
 			couldFindLanguage = true;
@@ -876,11 +875,10 @@ public class LocalizationManager : MonoBehaviour
 
 	private void LocalLoadLevelInformation()
 	{
-		string empty = string.Empty;
 		levelInformationList.Clear();
 		levelList.Clear();
-		empty = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + "Level_Settings";
-		TextAsset textAsset = (TextAsset)Resources.Load(empty);
+		string resourcePath = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + "Level_Settings";
+		TextAsset textAsset = (TextAsset)Resources.Load(resourcePath);
 		if (textAsset != null && textAsset.text != "[]")
 		{
 			couldFindLevels = true;
