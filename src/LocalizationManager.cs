@@ -969,44 +969,44 @@ public class LocalizationManager : MonoBehaviour
 	/// </summary>
 	private void LoadLevelDataCollection(string level, ref SubtitleDataCollection[] activeData, int errorID, bool isAudioLanguage = false)
 	{
-		string text;
+		string resourcePath;
 		Language language = (!isAudioLanguage) ? activeLanguage : activeAudioLanguage;
 		if (language != null && level != null)
 		{
-			text = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + language.language + "/Language_" + level + "_" + language.postfix;
+			resourcePath = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + language.language + "/Language_" + level + "_" + language.postfix;
 		}
 		else if (language != null)
 		{
-			text = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + language.language + "/Language_" + levelInformationList[0].level + "_" + language.postfix;
+			resourcePath = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + language.language + "/Language_" + levelInformationList[0].level + "_" + language.postfix;
 		}
 		else if (level != null)
 		{
-			text = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + languageInformationList[0].language + "/Language_" + level + "_" + languageInformationList[0].postfix;
+			resourcePath = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + languageInformationList[0].language + "/Language_" + level + "_" + languageInformationList[0].postfix;
 		}
 		else
 		{
-			text = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + languageInformationList[0].language + "/Language_" + levelInformationList[0].level + "_" + languageInformationList[0].postfix;
+			resourcePath = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + languageInformationList[0].language + "/Language_" + levelInformationList[0].level + "_" + languageInformationList[0].postfix;
 		}
-		if (string.IsNullOrEmpty(text))
+		if (string.IsNullOrEmpty(resourcePath))
 		{
 			return;
 		}
 		// The cache lives on a persistent singleton, so collections parsed once are reused by
 		// every later load and survive this component.
-		if (PersistentSingleton<LocalizationDataPersistent>.Instance.dataCollections.ContainsKey(text))
+		if (PersistentSingleton<LocalizationDataPersistent>.Instance.dataCollections.ContainsKey(resourcePath))
 		{
-			activeData = PersistentSingleton<LocalizationDataPersistent>.Instance.dataCollections[text];
+			activeData = PersistentSingleton<LocalizationDataPersistent>.Instance.dataCollections[resourcePath];
 			return;
 		}
 		try
 		{
 			// A missing resource makes textAsset null and ToString throw. A JSON error also
 			// throws. Both cases end in the catch below.
-			TextAsset textAsset = (TextAsset)Resources.Load(text);
+			TextAsset textAsset = (TextAsset)Resources.Load(resourcePath);
 			activeData = global::Newtonsoft.Json.JsonConvert.DeserializeObject<SubtitleDataCollection[]>(textAsset.ToString());
 			// The cache stores only collections that parsed successfully, so a failed path is
 			// tried again on the next load.
-			PersistentSingleton<LocalizationDataPersistent>.Instance.dataCollections[text] = activeData;
+			PersistentSingleton<LocalizationDataPersistent>.Instance.dataCollections[resourcePath] = activeData;
 		}
 		catch (Exception)
 		{
@@ -1018,19 +1018,19 @@ public class LocalizationManager : MonoBehaviour
 			{
 				if (!isAudioLanguage)
 				{
-					Debug.LogWarning("Language path was not found(" + text + "), trying " + languageInformationList[0].language);
+					Debug.LogWarning("Language path was not found(" + resourcePath + "), trying " + languageInformationList[0].language);
 					activeLanguage = languageInformationList[0];
 				}
 				else
 				{
-					Debug.LogWarning("Audio-Language path was not found(" + text + "), trying " + languageInformationList[0].language);
+					Debug.LogWarning("Audio-Language path was not found(" + resourcePath + "), trying " + languageInformationList[0].language);
 					activeAudioLanguage = languageInformationList[0];
 				}
 				LoadText(1);
 			}
 			else
 			{
-				Debug.LogError("Language file at path: " + text + " was not found.", base.gameObject);
+				Debug.LogError("Language file at path: " + resourcePath + " was not found.", base.gameObject);
 			}
 		}
 	}
@@ -1042,38 +1042,38 @@ public class LocalizationManager : MonoBehaviour
 	/// </summary>
 	public static SubtitleDataCollection[] ExternalLoadLevelDataCollection(string level, ref SubtitleDataCollection[] activeData, int errorID, bool isAudioLanguage = false)
 	{
-		string text;
+		string resourcePath;
 		Language language = (!isAudioLanguage) ? GetInstance.activeLanguage : GetInstance.activeAudioLanguage;
 		if (language != null && level != null)
 		{
-			text = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + language.language + "/Language_" + level + "_" + language.postfix;
+			resourcePath = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + language.language + "/Language_" + level + "_" + language.postfix;
 		}
 		else if (language != null)
 		{
-			text = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + language.language + "/Language_" + GetInstance.levelInformationList[0].level + "_" + language.postfix;
+			resourcePath = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + language.language + "/Language_" + GetInstance.levelInformationList[0].level + "_" + language.postfix;
 		}
 		else if (level != null)
 		{
-			text = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + GetInstance.languageInformationList[0].language + "/Language_" + level + "_" + GetInstance.languageInformationList[0].postfix;
+			resourcePath = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + GetInstance.languageInformationList[0].language + "/Language_" + level + "_" + GetInstance.languageInformationList[0].postfix;
 		}
 		else
 		{
-			text = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + GetInstance.languageInformationList[0].language + "/Language_" + GetInstance.levelInformationList[0].level + "_" + GetInstance.languageInformationList[0].postfix;
+			resourcePath = ((!string.IsNullOrEmpty(ResourceFolder)) ? "Language Scripts/" : string.Empty) + GetInstance.languageInformationList[0].language + "/Language_" + GetInstance.levelInformationList[0].level + "_" + GetInstance.languageInformationList[0].postfix;
 		}
-		if (string.IsNullOrEmpty(text))
+		if (string.IsNullOrEmpty(resourcePath))
 		{
 			return null;
 		}
-		if (PersistentSingleton<LocalizationDataPersistent>.Instance.dataCollections.ContainsKey(text))
+		if (PersistentSingleton<LocalizationDataPersistent>.Instance.dataCollections.ContainsKey(resourcePath))
 		{
-			activeData = PersistentSingleton<LocalizationDataPersistent>.Instance.dataCollections[text];
+			activeData = PersistentSingleton<LocalizationDataPersistent>.Instance.dataCollections[resourcePath];
 			return null;
 		}
 		try
 		{
-			TextAsset textAsset = (TextAsset)Resources.Load(text);
+			TextAsset textAsset = (TextAsset)Resources.Load(resourcePath);
 			activeData = global::Newtonsoft.Json.JsonConvert.DeserializeObject<SubtitleDataCollection[]>(textAsset.ToString());
-			PersistentSingleton<LocalizationDataPersistent>.Instance.dataCollections[text] = activeData;
+			PersistentSingleton<LocalizationDataPersistent>.Instance.dataCollections[resourcePath] = activeData;
 		}
 		catch (Exception)
 		{
@@ -1081,19 +1081,19 @@ public class LocalizationManager : MonoBehaviour
 			{
 				if (!isAudioLanguage)
 				{
-					Debug.LogWarning("Language path was not found(" + text + "), trying " + GetInstance.languageInformationList[0].language);
+					Debug.LogWarning("Language path was not found(" + resourcePath + "), trying " + GetInstance.languageInformationList[0].language);
 					GetInstance.activeLanguage = GetInstance.languageInformationList[0];
 				}
 				else
 				{
-					Debug.LogWarning("Audio-Language path was not found(" + text + "), trying " + GetInstance.languageInformationList[0].language);
+					Debug.LogWarning("Audio-Language path was not found(" + resourcePath + "), trying " + GetInstance.languageInformationList[0].language);
 					GetInstance.activeAudioLanguage = GetInstance.languageInformationList[0];
 				}
 				GetInstance.LoadText(1);
 			}
 			else
 			{
-				Debug.LogError("Language file at path: " + text + " was not found.", GetInstance.gameObject);
+				Debug.LogError("Language file at path: " + resourcePath + " was not found.", GetInstance.gameObject);
 			}
 		}
 		return null;
