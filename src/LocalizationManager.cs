@@ -1278,54 +1278,54 @@ public class LocalizationManager : MonoBehaviour
 		{
 			// Records positions as open, close, open, close. Only the first two complete pairs
 			// count, and any later tags stay inside the last segment.
-			List<int> list = new List<int>();
+			List<int> tagPositions = new List<int>();
 			for (int i = 0; i < s.Length; i++)
 			{
-				if (s[i] == '<' && list.Count == 0)
+				if (s[i] == '<' && tagPositions.Count == 0)
 				{
-					list.Add(i);
+					tagPositions.Add(i);
 				}
-				else if (s[i] == '>' && list.Count == 1)
+				else if (s[i] == '>' && tagPositions.Count == 1)
 				{
-					list.Add(i);
+					tagPositions.Add(i);
 				}
-				else if (s[i] == '<' && list.Count == 2)
+				else if (s[i] == '<' && tagPositions.Count == 2)
 				{
-					list.Add(i);
+					tagPositions.Add(i);
 				}
-				else if (s[i] == '>' && list.Count == 3)
+				else if (s[i] == '>' && tagPositions.Count == 3)
 				{
-					list.Add(i);
+					tagPositions.Add(i);
 				}
 			}
 			// With exactly one pair the string splits into before, tag and after. A count of 1 or
 			// 3 (an unclosed tag) matches neither branch, so the string is left as it was.
-			if (list.Count == 2)
+			if (tagPositions.Count == 2)
 			{
-				string s2 = s.Substring(0, list[0]).Trim();
-				string arg = s.Substring(list[0], list[1] - list[0] + 1).Trim();
-				string s3 = s.Substring(list[1] + 1, s.Length - list[1] - 1).Trim();
+				string before = s.Substring(0, tagPositions[0]).Trim();
+				string tag = s.Substring(tagPositions[0], tagPositions[1] - tagPositions[0] + 1).Trim();
+				string after = s.Substring(tagPositions[1] + 1, s.Length - tagPositions[1] - 1).Trim();
 				// The recursive calls shape each segment separately. This works because a segment
 				// holds no tag from the pair that was split out.
-				FixArabic(ref s2);
-				FixArabic(ref s3);
+				FixArabic(ref before);
+				FixArabic(ref after);
 				// The after-segment comes first so it is drawn on the right, and single spaces
 				// replace the whitespace that Trim removed.
-				s = $"{s3} {arg} {s2}";
+				s = $"{after} {tag} {before}";
 			}
-			if (list.Count == 4)
+			if (tagPositions.Count == 4)
 			{
-				string s4 = s.Substring(0, list[0]).Trim();
-				string arg2 = s.Substring(list[0], list[1] - list[0] + 1).Trim();
-				string s5 = s.Substring(list[1] + 1, list[2] - list[1] - 1).Trim();
-				string arg3 = s.Substring(list[2], list[3] - list[2] + 1).Trim();
-				string s6 = s.Substring(list[3] + 1, s.Length - list[3] - 1).Trim();
-				FixArabic(ref s4);
-				FixArabic(ref s5);
-				FixArabic(ref s6);
+				string first = s.Substring(0, tagPositions[0]).Trim();
+				string firstTag = s.Substring(tagPositions[0], tagPositions[1] - tagPositions[0] + 1).Trim();
+				string middle = s.Substring(tagPositions[1] + 1, tagPositions[2] - tagPositions[1] - 1).Trim();
+				string secondTag = s.Substring(tagPositions[2], tagPositions[3] - tagPositions[2] + 1).Trim();
+				string last = s.Substring(tagPositions[3] + 1, s.Length - tagPositions[3] - 1).Trim();
+				FixArabic(ref first);
+				FixArabic(ref middle);
+				FixArabic(ref last);
 				// With two pairs the five pieces are mirrored: last segment, second tag, middle,
 				// first tag, first segment.
-				s = $"{s6} {arg3} {s5} {arg2} {s4}";
+				s = $"{last} {secondTag} {middle} {firstTag} {first}";
 			}
 		}
 		else
@@ -1335,48 +1335,48 @@ public class LocalizationManager : MonoBehaviour
 				return;
 			}
 			// Same scan as above, but for square-bracket markers.
-			List<int> list2 = new List<int>();
+			List<int> markerPositions = new List<int>();
 			for (int j = 0; j < s.Length; j++)
 			{
-				if (s[j] == '[' && list2.Count == 0)
+				if (s[j] == '[' && markerPositions.Count == 0)
 				{
-					list2.Add(j);
+					markerPositions.Add(j);
 				}
-				else if (s[j] == ']' && list2.Count == 1)
+				else if (s[j] == ']' && markerPositions.Count == 1)
 				{
-					list2.Add(j);
+					markerPositions.Add(j);
 				}
-				else if (s[j] == '[' && list2.Count == 2)
+				else if (s[j] == '[' && markerPositions.Count == 2)
 				{
-					list2.Add(j);
+					markerPositions.Add(j);
 				}
-				else if (s[j] == ']' && list2.Count == 3)
+				else if (s[j] == ']' && markerPositions.Count == 3)
 				{
-					list2.Add(j);
+					markerPositions.Add(j);
 				}
 			}
-			if (list2.Count == 2)
+			if (markerPositions.Count == 2)
 			{
-				string s7 = s.Substring(0, list2[0]).Trim();
-				string arg4 = s.Substring(list2[0], list2[1] - list2[0] + 1).Trim();
-				string s8 = s.Substring(list2[1] + 1, s.Length - list2[1] - 1).Trim();
-				FixArabic(ref s7);
-				FixArabic(ref s8);
+				string before = s.Substring(0, markerPositions[0]).Trim();
+				string marker = s.Substring(markerPositions[0], markerPositions[1] - markerPositions[0] + 1).Trim();
+				string after = s.Substring(markerPositions[1] + 1, s.Length - markerPositions[1] - 1).Trim();
+				FixArabic(ref before);
+				FixArabic(ref after);
 				// The after-segment is placed first so the right-to-left reading order keeps the
 				// marker between the same two segments.
-				s = $"{s8} {arg4} {s7}";
+				s = $"{after} {marker} {before}";
 			}
-			if (list2.Count == 4)
+			if (markerPositions.Count == 4)
 			{
-				string s9 = s.Substring(0, list2[0]).Trim();
-				string arg5 = s.Substring(list2[0], list2[1] - list2[0] + 1).Trim();
-				string s10 = s.Substring(list2[1] + 1, list2[2] - list2[1] - 1).Trim();
-				string arg6 = s.Substring(list2[2], list2[3] - list2[2] + 1).Trim();
-				string s11 = s.Substring(list2[3] + 1, s.Length - list2[3] - 1).Trim();
-				FixArabic(ref s9);
-				FixArabic(ref s10);
-				FixArabic(ref s11);
-				s = $"{s11} {arg6} {s10} {arg5} {s9}";
+				string first = s.Substring(0, markerPositions[0]).Trim();
+				string firstMarker = s.Substring(markerPositions[0], markerPositions[1] - markerPositions[0] + 1).Trim();
+				string middle = s.Substring(markerPositions[1] + 1, markerPositions[2] - markerPositions[1] - 1).Trim();
+				string secondMarker = s.Substring(markerPositions[2], markerPositions[3] - markerPositions[2] + 1).Trim();
+				string last = s.Substring(markerPositions[3] + 1, s.Length - markerPositions[3] - 1).Trim();
+				FixArabic(ref first);
+				FixArabic(ref middle);
+				FixArabic(ref last);
+				s = $"{last} {secondMarker} {middle} {firstMarker} {first}";
 			}
 		}
 	}
