@@ -97,8 +97,7 @@ public class NewbZoneManager : MonoBehaviour
     {
         float endTime = Time.time + duration;
         float currentVolume = GetTypeValue(type);
-        float desiredVolumeModified = desiredVolumePercent;
-        float diff = Mathf.Abs(currentVolume - desiredVolumeModified);
+        float diff = Mathf.Abs(currentVolume - desiredVolumePercent);
         // A zero duration divides by zero here; the loop is then skipped and the target is set
         // directly.
         float sec = diff / duration;
@@ -109,14 +108,14 @@ public class NewbZoneManager : MonoBehaviour
 
             // Stops early once the target is reached or passed, so a start value already beyond
             // the target does not keep drifting.
-            if (fadeUp ? desiredVolumeModified <= GetTypeValue(type) : desiredVolumeModified >= GetTypeValue(type))
+            if (fadeUp ? desiredVolumePercent <= GetTypeValue(type) : desiredVolumePercent >= GetTypeValue(type))
                 break;
 
             yield return new WaitForFixedUpdate();
         }
 
         // Snaps to the exact target to remove rounding left by the per-frame steps.
-        SetTypeValue(type, desiredVolumeModified);
+        SetTypeValue(type, desiredVolumePercent);
     }
 
     float GetTypeValue(AudioType type)
