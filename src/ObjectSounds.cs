@@ -486,15 +486,15 @@ public class ObjectSounds : MonoBehaviour
         {
             // Ends as the largest squared point velocity. A swipe needs some contact point moving
             // faster than 0.3 m/s.
-            float min = 0;
+            float maxSqrPointSpeed = 0;
 
             for (int i = 0; i < currentContactPoints.Count; i++)
             {
                 float sqrMag = body.GetPointVelocity(currentContactPoints[i]).sqrMagnitude;
-                min = Mathf.Max(sqrMag, min);
+                maxSqrPointSpeed = Mathf.Max(sqrMag, maxSqrPointSpeed);
             }
 
-            if (min > 0.3f * 0.3f && velocity > 0.05f)
+            if (maxSqrPointSpeed > 0.3f * 0.3f && velocity > 0.05f)
             {
                 PlaySwipe(swipeSound, velocity);
             }
