@@ -75,7 +75,7 @@ public class ParticleAttractor : MonoBehaviour
 
             // With the defaults, a squared distance of 3 gives 5 + (5 - 3) * (5 / 4) = 7.5 per
             // second.
-            float calculatedRate    = minParticleRate + (minRateAtDistance - (float)dist) * ratioRanges;
+            float calculatedRate    = minParticleRate + (minRateAtDistance - dist) * ratioRanges;
 
             // Because we use calculated rate to determine the amount of particles to grab, we clamp it before we set it for the emitter.
             emitter.emissionRate = calculatedRate < maxParticleRate ? calculatedRate : maxParticleRate;
