@@ -40,7 +40,7 @@ public class PictureViewerManager : ArtbookManager
 		return interactionDistance;
 	}
 
-	#region second pass into reengineering -- making the class inherit the new artbookmanager
+	#region making the class inherit the new artbookmanager
 
 	protected override void Awake()
 	{
@@ -66,7 +66,7 @@ public class PictureViewerManager : ArtbookManager
 	/// </summary>
 	protected override void OnEnable() { }
 
-	#endregion second pass into reengineering -- making the class inherit the new artbookmanager
+	#endregion making the class inherit the new artbookmanager
 
 	#region Shows "Artbook", but for the picture viewer.
 	/// <summary>
@@ -118,7 +118,7 @@ public class PictureViewerManager : ArtbookManager
 		CloseArtbook();
     }
 
-	#region second pass into reengineering -- making the class inherit the new artbookmanager
+	#region making the class inherit the new artbookmanager
 	public override void CloseArtbook()
 	{
 		// Closing before any picture was opened does nothing.
@@ -153,7 +153,7 @@ public class PictureViewerManager : ArtbookManager
 		}, false);
 		
 	}
-	#endregion second pass into reengineering -- making the class inherit the new artbookmanager
+	#endregion making the class inherit the new artbookmanager
 	#endregion
 
 }
