@@ -69,8 +69,8 @@ public class PictureViewerTexture : MonoBehaviour
 
 		Vector2 offset = new Vector2(1.0f / _uvAnimationTileX,1.0f / _uvAnimationTileY);
 
-		int u = index % (int)_uvAnimationTileX;
-		int v = index / (int)_uvAnimationTileX;
+		int u = index % _uvAnimationTileX;
+		int v = index / _uvAnimationTileX;
 
 		// Rows count down from the top, since UV v = 0 is the bottom edge.
 		Vector2 textureOffset = new Vector2(u * offset.x, 1.0f - offset.y - (v * offset.y));
