@@ -54,7 +54,6 @@ public class PreloadShaders : Singleton<PreloadShaders>
 				// here.
 				if(r != null && r.sharedMaterial != null && r.sharedMaterial.mainTexture != null) {
 					allShaders.Add(r.sharedMaterial.shader);
-					int w = r.sharedMaterial.mainTexture.width;
 					count++;
 				}
 			}
