@@ -702,9 +702,7 @@ public class ProfileSelector : VRGUI
 		GUI.color = prevColor;
 
 		// This triggers on mouse down, and only while GUI is enabled.
-		var mouseUpInBox = Event.current.type == EventType.MouseDown && rect.Contains(Event.current.mousePosition) && GUI.enabled;
-
-		var clickedOnBox = mouseUpInBox;
+		var clickedOnBox = Event.current.type == EventType.MouseDown && rect.Contains(Event.current.mousePosition) && GUI.enabled;
 
 
 		if (clickedOnBox)
@@ -756,9 +754,7 @@ public class ProfileSelector : VRGUI
 
 		GUI.color = prevColor;
 		
-		var mouseUpInBox = Event.current.type == EventType.MouseDown && rect.Contains(Event.current.mousePosition) && GUI.enabled;
-		
-		var clickedOnBox = mouseUpInBox;
+		var clickedOnBox = Event.current.type == EventType.MouseDown && rect.Contains(Event.current.mousePosition) && GUI.enabled;
 		
 		if (clickedOnBox)
 		{	// Play a menu button select sound.
