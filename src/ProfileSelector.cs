@@ -410,7 +410,7 @@ public class ProfileSelector : VRGUI
 
 		// Up and down move the highlighted row only while no delete dialog stage is open.
 		// Otherwise they move button focus.
-		bool showed_delete_confirm_Noshow = (!showDeleteProfileDialog && !showDeleteProfileDialogConfirmation);
+		bool noDeleteDialogShown = (!showDeleteProfileDialog && !showDeleteProfileDialogConfirmation);
 
 		// The stick moves one step per push. dPadMovementInMenu blocks repeats until the stick
 		// returns inside the 0.09 dead zone.
@@ -419,7 +419,7 @@ public class ProfileSelector : VRGUI
 		{
 			dPadMovementInMenu = true;
 
-			if (currentGamepadFocus == GamepadFocus.Profiles && showed_delete_confirm_Noshow)
+			if (currentGamepadFocus == GamepadFocus.Profiles && noDeleteDialogShown)
 			{
 				currentlySelectedProfileIndex++;
 				ChangedProfileSelection();
@@ -433,7 +433,7 @@ public class ProfileSelector : VRGUI
 		{
 			dPadMovementInMenu = true;
 
-			if (currentGamepadFocus == GamepadFocus.Profiles && showed_delete_confirm_Noshow)
+			if (currentGamepadFocus == GamepadFocus.Profiles && noDeleteDialogShown)
 			{
 				currentlySelectedProfileIndex--;
 				ChangedProfileSelection();
@@ -672,7 +672,7 @@ public class ProfileSelector : VRGUI
 		// texture is read without a check.
 		var currentLevel = profile.serializedProfile.loadedSerializer.dataToSerialize.gameProgress.currentLevel;
 
-		var levelIcon = levelIcons.Find(shit => shit.level == currentLevel);
+		var levelIcon = levelIcons.Find(icon => icon.level == currentLevel);
 
 		bool currentSelected = index == currentlySelectedProfileIndex;
 		// Draw Level Icon.
@@ -759,7 +759,7 @@ public class ProfileSelector : VRGUI
 		if (clickedOnBox)
 		{	// Play a menu button select sound.
 			settingsMenu.selectSound.PlayAll();
-			currentlySelectedProfileIndex = -1;
+			currentlySelectedProfileIndex = NewProfileIndex;
 		}
 		
 		var doubleClickedOnBox = clickedOnBox && Event.current.clickCount == 2;
