@@ -95,24 +95,24 @@ public class ProfileSelectorPS4 : MonoBehaviour
 		currentlyDrawingControl = 0;
 
 		// A 200x200 box centred on the screen. Each following button is placed 30 px lower.
-		var buttonRowMid = new Rect(Screen.width * 0.5f, Screen.height * 0.5f, 200, 200);
-		buttonRowMid.x -= buttonRowMid.width * 0.5f;
-		buttonRowMid.y -= buttonRowMid.height * 0.5f;
+		var buttonRect = new Rect(Screen.width * 0.5f, Screen.height * 0.5f, 200, 200);
+		buttonRect.x -= buttonRect.width * 0.5f;
+		buttonRect.y -= buttonRect.height * 0.5f;
 
 		GUI.skin = Find.FirstInScene<MainMenu>().skin;
 
 		var style = GUI.skin.GetStyle("buttonAlignLeft");
 
-		if (MenuButton(buttonRowMid, "Load Game", style, false))
+		if (MenuButton(buttonRect, "Load Game", style, false))
 			SelectProfile();
 
 
-		buttonRowMid.y += 30;
-		if (MenuButton(buttonRowMid, "New Save", style, false))
+		buttonRect.y += 30;
+		if (MenuButton(buttonRect, "New Save", style, false))
 			MakeNewProfile();
 
-		buttonRowMid.y += 30;
-		if (MenuButton(buttonRowMid, "Delete Save", style, false))
+		buttonRect.y += 30;
+		if (MenuButton(buttonRect, "Delete Save", style, false))
 		{
 		}
 	}
@@ -139,14 +139,14 @@ public class ProfileSelectorPS4 : MonoBehaviour
 		// The labels here are passed with localizeLabel false, so they are shown as written.
 		var content = new GUIContent(localizeLabel ? LocalizationManager.GetMenuString(labelID) : labelID);
 
-		var rect2 = rect;
+		var labelRect = rect;
 		var size = style.CalcSize(content);
 		// The hit area is shrunk to the label's own size, not the full row width.
-		rect2.width = size.x;
-		rect2.height = size.y;
+		labelRect.width = size.x;
+		labelRect.height = size.y;
 
-		var pressed = GUI.Button(rect2, content, style);
-		return pressed || CheckForGamepadButtonActivation(rect2);
+		var pressed = GUI.Button(labelRect, content, style);
+		return pressed || CheckForGamepadButtonActivation(labelRect);
 	}
 
 	private void GamepadNavigation()
