@@ -110,8 +110,6 @@ public class Pushing : MonoBehaviour
 				// alone moves the object up or down.
 				Vector3 vel = relPos * 10f;
 
-				var rbConstraints = originalRBConstraints;
-
 				vel.y = 0;
 				targetRB.velocity = vel;
 				targetRB.angularVelocity = Vector3.zero;
@@ -121,11 +119,11 @@ public class Pushing : MonoBehaviour
 				Vector3 euler = rot.eulerAngles;
 				// Rotation axes frozen on the rigidbody keep their current angles instead of
 				// following the anchor.
-				if ((rbConstraints & RigidbodyConstraints.FreezeRotationX) != 0)
+				if ((originalRBConstraints & RigidbodyConstraints.FreezeRotationX) != 0)
 					euler.x = targetGO.transform.rotation.eulerAngles.x;
-				if ((rbConstraints & RigidbodyConstraints.FreezeRotationY) != 0)
+				if ((originalRBConstraints & RigidbodyConstraints.FreezeRotationY) != 0)
 					euler.y = targetGO.transform.rotation.eulerAngles.y;
-				if ((rbConstraints & RigidbodyConstraints.FreezeRotationZ) != 0)
+				if ((originalRBConstraints & RigidbodyConstraints.FreezeRotationZ) != 0)
 					euler.z = targetGO.transform.rotation.eulerAngles.z;
 
 				targetRB.MoveRotation(Quaternion.Euler(euler));
