@@ -149,16 +149,16 @@ public static class RainNavigatorExtension
     }
 
 
-    static bool SetLineStepsAndCheckPosition(this BasicNavigator navigator, Transform targetTransform, int stepLength, ref Vector3 tempPosition, bool findGraph = false)
+    static bool SetLineStepsAndCheckPosition(this BasicNavigator navigator, Transform targetTransform, int directionCount, ref Vector3 tempPosition, bool findGraph = false)
     {
         var isPointOnGraph = false;
-        // For example, stepLength 8 gives rays 45 degrees apart.
-        var degreeStep = 360f / stepLength;
+        // For example, directionCount 8 gives rays 45 degrees apart.
+        var degreeStep = 360f / directionCount;
         // Each pass grows the radius by 1/SearchSteps of each ray's length; with 10 steps that is
         // 10%, 20% and so on up to 100%.
         var radiusStep = 1 / SearchSteps;
-        var checkPositionDirections = new CheckPositionDirection[stepLength];
-        for (int i = 0; i < stepLength; i++)
+        var checkPositionDirections = new CheckPositionDirection[directionCount];
+        for (int i = 0; i < directionCount; i++)
         {
             // The mask skips layers 2 and 20 so they do not shorten the rays.
             checkPositionDirections[i] = new CheckPositionDirection(targetTransform.position, degreeStep * i, ~((1 << 20) | (1 << 2)));
@@ -202,25 +202,25 @@ public static class RainNavigatorExtension
         public CheckPositionDirection(Vector3 targetPosition, float degree, int ignoredLayers)
         {
             var direction = Quaternion.AngleAxis(degree, Vector3.up) * Vector3.forward;
-            RaycastHit checkSearchRadius;
-            bool hits = Physics.Raycast(targetPosition, direction, out checkSearchRadius, SearchRadius, ignoredLayers);
+            RaycastHit wallHit;
+            bool hits = Physics.Raycast(targetPosition, direction, out wallHit, SearchRadius, ignoredLayers);
             // Each ray stops at the first wall it hits, so probes never reach past geometry.
-            var end = targetPosition + (direction * (hits ? checkSearchRadius.distance : SearchRadius));
+            var end = targetPosition + (direction * (hits ? wallHit.distance : SearchRadius));
             startEndDifference = end - targetPosition;
         }
     }
 
 
-    static bool OriginalSetLineStepsAndCheckPosition(this BasicNavigator ai, Transform targetTransform, float stepLength, ref Vector3 tempPosition)
+    static bool OriginalSetLineStepsAndCheckPosition(this BasicNavigator ai, Transform targetTransform, float directionCount, ref Vector3 tempPosition)
     {
         var isPointOnGraph = false;
-        var degreeStep = 360 / stepLength;
-        for (int i = 0; i < stepLength; i++)
+        var degreeStep = 360 / directionCount;
+        for (int i = 0; i < directionCount; i++)
         {
             var direction = Quaternion.AngleAxis(degreeStep * i, Vector3.up) * Vector3.forward;
-            RaycastHit checkSearchRadius;
-            bool hits = Physics.Raycast(targetTransform.position, direction, out checkSearchRadius, SearchRadius, ~((1 << 20) | (1 << 2)));
-            var end = targetTransform.position + (direction * (hits ? checkSearchRadius.distance : SearchRadius));
+            RaycastHit wallHit;
+            bool hits = Physics.Raycast(targetTransform.position, direction, out wallHit, SearchRadius, ~((1 << 20) | (1 << 2)));
+            var end = targetTransform.position + (direction * (hits ? wallHit.distance : SearchRadius));
             isPointOnGraph = CheckLinePositions(ai, targetTransform.position, end, ref tempPosition);
             Debug.DrawLine(targetTransform.position, tempPosition, isPointOnGraph ? Color.green : Color.red, 2.0f);
             if (isPointOnGraph)
