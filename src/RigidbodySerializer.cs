@@ -89,8 +89,7 @@ public class RigidbodySerializer
   {
     CacheActiveRigidbodyData();
 
-    var data = RigidBodiesInScene.Values.ToArray();
-    return data;
+    return RigidBodiesInScene.Values.ToArray();
   }
 
   public static IEnumerator RestoreSerializedRigidbodyData(RigidbodyData[] savedData)
