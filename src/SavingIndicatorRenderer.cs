@@ -76,8 +76,8 @@ public class SavingIndicatorRenderer : VRGUI
 	private void Update()
 	{
 		// Alpha moves 1/fadeDuration per second, so a full fade takes fadeDuration seconds.
-		float num = (this.fadeDuration >= 0f) ? (1f / this.fadeDuration) : 0f;
-		this.currentAlpha = Mathf.MoveTowards(this.currentAlpha, this.targetAlpha, Time.deltaTime * num);
+		float alphaPerSecond = (this.fadeDuration >= 0f) ? (1f / this.fadeDuration) : 0f;
+		this.currentAlpha = Mathf.MoveTowards(this.currentAlpha, this.targetAlpha, Time.deltaTime * alphaPerSecond);
 	}
 
 	private void OnEnable()
@@ -113,7 +113,7 @@ public class SavingIndicatorRenderer : VRGUI
 		this.SetSkin();
 		// The sine is mapped into 0..1, so the flash runs between invisible and currentAlpha.
 		GUI.color = new Color(1f, 1f, 1f, this.currentAlpha * ((Mathf.Sin(Time.time * this.iconFlashingSpeed) + 1f) * 0.5f));
-		Rect rect = new Rect((float)Screen.width, (float)Screen.height, this.textureSize.x, this.textureSize.y);
+		Rect rect = new Rect(Screen.width, Screen.height, this.textureSize.x, this.textureSize.y);
 		// Inset from the bottom-right corner by a quarter icon size beyond the icon itself.
 		rect.x -= this.textureSize.x * 1.25f;
 		rect.y -= this.textureSize.y * 1.25f;
@@ -129,13 +129,13 @@ public class SavingIndicatorRenderer : VRGUI
 		{
 			content = new GUIContent(string.Format("{0}...", menuString));
 		}
-		Vector2 vector = GUI.skin.label.CalcSize(content);
+		Vector2 labelSize = GUI.skin.label.CalcSize(content);
 		Rect position = rect;
 		// The label sits to the left of the icon, with its top at the icon's vertical middle.
-		position.x -= vector.x;
+		position.x -= labelSize.x;
 		position.y += this.textureSize.y * 0.5f;
-		position.width = vector.x;
-		position.height = vector.y;
+		position.width = labelSize.x;
+		position.height = labelSize.y;
 		GUI.Label(position, content);
 	}
 
