@@ -34,7 +34,7 @@ public class SecretBackerBlockSpawner : MonoBehaviour {
     void SpawnBlockMaybe() {
         // No spawn while a block is inside; the check repeats each frame until the box is empty.
         if (GetComponent<BetterTrigger>().overlappingObjects.Count == 0) {
-            GameObject block = (GameObject)Instantiate(blocks[Random.Range(0, blocks.Length)]);
+            GameObject block = Instantiate(blocks[Random.Range(0, blocks.Length)]);
             block.transform.position = transform.position;
             spawnCounter = 0;
             spawned = true;
