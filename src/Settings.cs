@@ -203,8 +203,7 @@ public class Settings {
 
 	public static int GraphicsQualityLevel {
 		get {
-			int actual = Instance.graphicsQualityLevel;
-			return actual;
+			return Instance.graphicsQualityLevel;
 		}
 		set { Instance.graphicsQualityLevel = value; }
 	}
