@@ -274,7 +274,7 @@ public class SettingsMenu
         else if (gammaImageRenderer == null) {
             // The preview camera renders into its own target texture. AdjustGamma draws that
             // texture inside the gamma dialog.
-            gammaImageRenderer = (GameObject) Object.Instantiate(gammaImageRendererPrefab);
+            gammaImageRenderer = Object.Instantiate(gammaImageRendererPrefab);
             secondaryGammaEffect = gammaImageRenderer.GetComponent<GammaCorrectionEffect>();
             gammaImageRenderer.SetActive(false);
             gammaImageRenderTexture = gammaImageRenderer.GetComponent<Camera>().targetTexture;
@@ -2061,9 +2061,7 @@ public class SettingsMenu
         // Each label advances the focus counter. The control drawn next to it shares this index.
         currentlyDrawingControl++; 
 
-        string translation = text;
-        
-        GUIContent textLabel = new GUIContent(translation);
+        GUIContent textLabel = new GUIContent(text);
 
         if (tabsFocused) {
             GUILayout.Button(textLabel, LabelGroup, options);
@@ -2088,9 +2086,7 @@ public class SettingsMenu
     private void LocalizationLabel(string text, params GUILayoutOption[] options) {
         currentlyDrawingControl++; 
 
-        string translation = text;
-
-        translation = LocalizationManager.GetMenuString(text);
+        string translation = LocalizationManager.GetMenuString(text);
         // Every lookup is stored in cachedStrings, but the string is still fetched fresh on each
         // draw.
         cachedStrings[text] = translation;
