@@ -1151,7 +1151,7 @@ public class SettingsMenu
         Settings.PajamasType = Mathf.Clamp(Settings.PajamasType, 0, PersistentSingleton<Pajamas>.Instance.ActivePajamas.Count - 1);
         string labelName = PersistentSingleton<Pajamas>.Instance.ActivePajamas[Settings.PajamasType].name;
 
-        int result = Settings.PajamasType;
+        int previousPajamasType = Settings.PajamasType;
         Settings.PajamasType = LabeledSelector(Settings.PajamasType, 0, count, labelName);
 
         // The selector's raw result wraps, so stepping right from the last entry gives 0, and
@@ -1166,20 +1166,20 @@ public class SettingsMenu
         }
 
         // ChangePajamas is only called when the selection actually changed this pass.
-        if (result != Settings.PajamasType)
+        if (previousPajamasType != Settings.PajamasType)
         {
             PersistentSingleton<Pajamas>.Instance.ChangePajamas();
         }
         // The 64x64 thumbnail is drawn under the selector. GUILayout.Space reserves its height so
         // the next row doesn't overlap it.
-        Rect serializedPropertyRect = GUILayoutUtility.GetLastRect();
-        serializedPropertyRect.y += serializedPropertyRect.height;
-        serializedPropertyRect.width = 64;
-        serializedPropertyRect.height = 64;
+        Rect thumbnailRect = GUILayoutUtility.GetLastRect();
+        thumbnailRect.y += thumbnailRect.height;
+        thumbnailRect.width = 64;
+        thumbnailRect.height = 64;
 
-        GUI.DrawTexture(serializedPropertyRect, PersistentSingleton<Pajamas>.Instance.ActivePajamas[Settings.PajamasType].thumbnail);
+        GUI.DrawTexture(thumbnailRect, PersistentSingleton<Pajamas>.Instance.ActivePajamas[Settings.PajamasType].thumbnail);
 
-        GUILayout.Space(serializedPropertyRect.height);
+        GUILayout.Space(thumbnailRect.height);
 
         GUI.enabled = oldState;
     }
