@@ -1208,9 +1208,9 @@ public class SettingsMenu
         try {
             // The displayed name comes from the localization key "QualityLevel" plus the quality
             // name. An index outside qualitySettingsNames throws, and the catch below logs it.
-            bool shouldDecrement = LabeledButton("QualityLevel", "QualityLevel"+qualitySettingsNames[Settings.GraphicsQualityLevel], false, true, true, false);
+            bool qualityButtonClicked = LabeledButton("QualityLevel", "QualityLevel"+qualitySettingsNames[Settings.GraphicsQualityLevel], false, true, true, false);
 
-            if (shouldDecrement) {
+            if (qualityButtonClicked) {
                 toggleSound.PlayAll();
                 // Left click raises the level and right click lowers it. With 6 levels, raising
                 // from 5 wraps to 0 and lowering from 0 wraps to 5.
