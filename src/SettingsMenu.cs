@@ -2126,17 +2126,17 @@ public class SettingsMenu
 
     #region Scroll and Tabs
     public static Vector2 ScrollWithJoystickSupport(Vector2 scroll, bool allowShowHorizontal = false, bool alawysShowVertical = false) {
-        Vector2 temp = GUILayout.BeginScrollView(scroll, allowShowHorizontal, alawysShowVertical);
+        Vector2 newScroll = GUILayout.BeginScrollView(scroll, allowShowHorizontal, alawysShowVertical);
 
         var gamepad = InputManager.ActiveDevice;
         // The right stick only scrolls when the mouse didn't move the view this pass. Full
         // deflection scrolls 200 pixels per second, with stick-up moving the view up.
-        if (temp == scroll) {
+        if (newScroll == scroll) {
             float rightJoystickYAxis = gamepad.RightStickY.Value;
-            temp.y -= rightJoystickYAxis * TimeUtility.UnscaledDeltaTime * 200f;
+            newScroll.y -= rightJoystickYAxis * TimeUtility.UnscaledDeltaTime * 200f;
         }
 
-        return temp;
+        return newScroll;
     }
 
     private static Texture2D highlightTexture;
@@ -2154,13 +2154,13 @@ public class SettingsMenu
 	}
 
     private int SelectionGridWithJoystickSupport(Rect rect, int currentIndex, string[] contents) {
-        int temp = GUI.SelectionGrid(rect, currentIndex, contents, contents.Length, "OptionsMenuTabs");
+        int selectedIndex = GUI.SelectionGrid(rect, currentIndex, contents, contents.Length, "OptionsMenuTabs");
 
         var newSelectionRect = rect;
         // Each tab gets an equal share of the strip. At 500 pixels and 4 tabs that is 125 pixels
         // each, so tab 2 starts 250 pixels from the left.
         newSelectionRect.width = newSelectionRect.width / contents.Length;
-        newSelectionRect.x += newSelectionRect.width * temp;
+        newSelectionRect.x += newSelectionRect.width * selectedIndex;
         
         if (currentGamepadFocus == GamepadFocus.Tabs) {
             HighlightRect(newSelectionRect);
@@ -2169,22 +2169,22 @@ public class SettingsMenu
         if (currentGamepadFocus == GamepadFocus.Tabs && UnityEngine.Event.current.type == EventType.Layout) {
             // Gamepad or keys only move the tab when no mouse click changed it this pass. Movement
             // wraps at both ends.
-            if (temp == currentIndex) {
+            if (selectedIndex == currentIndex) {
                 if (NavigationRight()) {
-                    temp++;
+                    selectedIndex++;
                     dPadMovementInMenu = true;
                 }
                 else if (NavigationLeft()) {
-                    temp--;
+                    selectedIndex--;
                     dPadMovementInMenu = true;
                 }
 
                 int maxIndex = contents.Length - 1;
-                if (temp > maxIndex) {
-                    temp = 0;
+                if (selectedIndex > maxIndex) {
+                    selectedIndex = 0;
                 }
-                if(temp < 0) {
-                    temp = maxIndex;
+                if(selectedIndex < 0) {
+                    selectedIndex = maxIndex;
                 }
             }
 
@@ -2193,7 +2193,7 @@ public class SettingsMenu
             }
         }
 
-        return temp;
+        return selectedIndex;
     }
     #endregion Scroll and Tabs
     #endregion
