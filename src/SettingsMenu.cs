@@ -1799,7 +1799,7 @@ public class SettingsMenu
 		// Only the gamepad select below returns true.
 		if (useIcon && Settings.ConnectedController != Settings.ControllerType.NONE) {
             // This cell is used when the label has no entry in iconCoordinates.
-            Rect uvRect = new Rect(0.5f, iconStepY * 3, 0.125f, 0.25f);
+            Rect uvRect = new Rect(0.5f, iconStepY * 3, iconStepX, iconStepY);
 
             if (iconCoordinates.ContainsKey(buttonLabel)) {
                 Vector2 coordinates = iconCoordinates[buttonLabel];
