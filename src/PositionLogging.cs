@@ -78,11 +78,11 @@ public class PositionLogging : MonoBehaviour
         int resizeValue = 100;
         List<Color> colorList = new List<Color>();
 
-        var array = Find.AllGameObjectsInScene();
+        var sceneObjects = Find.AllGameObjectsInScene();
 
         // The map bounds cover every object in the scene on the X and Z axes, Z becoming the
         // image's vertical axis.
-        foreach (var item in array){
+        foreach (var item in sceneObjects){
             if (item.transform.position.x < lowestXValue) {
                 lowestXValue = item.transform.position.x;
             }
