@@ -282,14 +282,10 @@ namespace UnityEngine
             s_Invokes.Add(inv);
         }
 
-        internal static void CancelInvokes(MonoBehaviour owner)
+        // All the owner's Invoke timers, or only those of one method.
+        internal static void CancelInvokes(MonoBehaviour owner, string method = null)
         {
-            s_Invokes.RemoveAll(i => ReferenceEquals(i.Owner, owner));
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            s_Invokes.RemoveAll(i => ReferenceEquals(i.Owner, owner) && i.Method == method);
+            s_Invokes.RemoveAll(i => ReferenceEquals(i.Owner, owner) && (method == null || i.Method == method));
         }
 
         static void RunInvokes()

@@ -119,18 +119,15 @@ namespace UnityEngine
             float size = fontSize > 0 ? fontSize : DefaultFontSize;
             float charWidth = size * 0.5f;
             float width = 0f;
-            float lines = 0f;
             foreach (string line in (text ?? string.Empty).Split('\n'))
             {
-                float lineWidth = line.Length * charWidth;
-                width = Math.Max(width, lineWidth);
-                lines += wordWrap && fixedWidth > 0f && lineWidth > fixedWidth ? (float)Math.Ceiling(lineWidth / fixedWidth) : 1f;
+                width = Math.Max(width, line.Length * charWidth);
             }
             if (fixedWidth > 0f)
             {
                 width = fixedWidth;
             }
-            return new Vector2(width, lines * size);
+            return new Vector2(width, CalcHeight(content, fixedWidth));
         }
 
         // The height of the text at the given width, its lines broken there when word wrap is on.

@@ -63,7 +63,7 @@ namespace UnityEngine
 
         public void CancelInvoke(string methodName)
         {
-            Coroutines.CancelInvoke(this, methodName);
+            Coroutines.CancelInvokes(this, methodName);
         }
     }
 }
