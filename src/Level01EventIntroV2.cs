@@ -97,6 +97,10 @@ public class Level01EventIntroV2 : EventBase {
             GameObject.Find("Eyelid_Top").SetActive(false);
 		}
 
+        // Effect volume stays muted for the whole intro, and ResetPlayer restores it to 1.
+        AudioManager.VolumeManager.Get(AudioType.Effect).SetVolume(0);
+        haveStarted = true;
+
 		if (startWithoutIntro)
 			SkipIntro ();
 		else
@@ -104,10 +108,6 @@ public class Level01EventIntroV2 : EventBase {
 
         // Check References
         ReferenceVerifier.VerifyAllReferences(this, ReferenceVerifier.VariableMode.ShownInInspector);
-
-        // Effect volume stays muted for the whole intro, and ResetPlayer restores it to 1.
-        AudioManager.VolumeManager.Get(AudioType.Effect).SetVolume(0);
-        haveStarted = true;
     }
 
     private bool haveStarted = false;

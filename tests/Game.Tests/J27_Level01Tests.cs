@@ -44,7 +44,7 @@ namespace Game.Tests
             public DoorBehaviour KidRoomDoor, KitchenDoor, CupboardDoor, BedroomDoor;
             public GameObject FruitBowl, Thunder, Hallway, BedroomTrigger, StairsDoor, Harald;
 
-            public static House Build()
+            public static House Build(bool startWithoutIntro = false)
             {
                 var h = new House();
                 h.Rig = EarlyLevelsScene.Level("Level01");
@@ -68,6 +68,7 @@ namespace Game.Tests
                 h.Intro.door = h.KidRoomDoor;
                 h.Intro.audioBeginning = EarlyLevelsScene.Sound("Intro");
                 h.Intro.Set("cribWeakOmniLightDisabledAfterIntro", Scene.Object("Crib light"));
+                h.Intro.startWithoutIntro = startWithoutIntro;
                 go.SetActive(true);
 
                 h.FruitBowl = EarlyLevelsScene.Inactive("Fruit bowl");
@@ -194,6 +195,15 @@ namespace Game.Tests
             Assert.True(h.Rig.Teddy.canBeUsed);
             Assert.True(h.Loader.CurrentLevelState.hasCompletedMotherBedroomEvent);
             Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception"));
+        }
+
+        [Fact]
+        public void ALevelStartedWithoutItsIntroKeepsItsSoundEffectsAudible()
+        {
+            var h = House.Build(startWithoutIntro: true);
+            Driver.Run(1f);
+            Assert.False(h.KidRoomDoor.IsLocked);
+            Assert.Equal(1f, AudioManager.GetVolume(AudioType.Effect).volume);
         }
 
         // Job: in the laundry room the player takes hold of the washing machine's plug and pulls it out of its
