@@ -31,9 +31,7 @@ public class LevelDLC_Event_Generic_Flashback : EventBase
 
 	private void Awake() {
 		this.gameObject.layer = LayerMask.NameToLayer("Collide_Player_Only");
-	}
-
-	void Start () {
+		// Awake, not Start, so the stages are prepared before OnEnable can run the event.
 		Init();
 	}
 

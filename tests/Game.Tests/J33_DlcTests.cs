@@ -66,6 +66,31 @@ namespace Game.Tests
         // The kitchen doll (its windows shut) clicked as soon as the radio plays, before it has jumped down, still
         // solves the kitchen: the doll goes to the inventory and the level marks the kitchen done.
         [Fact]
+        public void AFlashbackThatRunsOnEnableAtLoadIsSeenOnce()
+        {
+            InteractionScene.Player();
+            var stage = Scene.Add<MeshRenderer>("Flash stage");
+            stage.sharedMaterials = new[] { new Material((Shader)null) };
+            var before = Scene.Object("Attic before");
+            var go = EarlyLevelsScene.Inactive("Flashback");
+            var flashback = go.AddComponent<LevelDLC_Event_Generic_Flashback>();
+            flashback.flashbackMaterial = new Material((Shader)null);
+            flashback.flashes.Add(new LevelDLC_Event_Generic_Flashback.FlashStage { objects = { stage.gameObject } });
+            flashback.Set("firstStageObjects", new[] { before }).Set("finalStageObjects", new GameObject[0]);
+            flashback.Set("triggerType", System.Enum.Parse(flashback.Get("triggerType").GetType(), "OnEnable"));
+            go.SetActive(true);
+            Driver.Run(0.5f);
+            Assert.True(stage.enabled);
+            Driver.Run(2.5f);
+            Assert.False(before.activeSelf);
+            Assert.False(stage.enabled);
+            go.SetActive(false);
+            go.SetActive(true);
+            Driver.Run(0.5f);
+            Assert.False(stage.enabled);
+        }
+
+        [Fact]
         public void TheKitchenDollPickedUpBeforeItJumpsDownStillSolvesTheKitchen()
         {
             var d = DollHouse.Build();
