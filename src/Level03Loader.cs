@@ -108,7 +108,7 @@ public class Level03Loader : LevelLoader
 
         leftWingPainting = GameObject.Find("03_LeftWing_Painting_Canvas").GetComponent<MeshRenderer>();
         rightWingPainting = GameObject.Find("03_RightWing_Painting_Canvas").GetComponent<MeshRenderer>();
-        libraryWingPainting = GameObject.Find("03_LeftWing_Painting_Canvas").GetComponent<MeshRenderer>();
+        libraryWingPainting = GameObject.Find("03_Library_Painting_Canvas").GetComponent<MeshRenderer>();
 
         leftWingEnd = GameObject.Find("Checkpoint_Saved Leftwing End").GetComponent<SavableCheckpoint>();
         rightWingEnd = GameObject.Find("Checkpoint_Saved RightWing End").GetComponent<SavableCheckpoint>();
