@@ -424,14 +424,14 @@ public class AgentLocomotion : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// A null array leaves the path empty. With a non-empty array the first waypoint becomes the
-	/// destination; an empty array throws on path[0].
+	/// A null or empty array leaves the path empty. Otherwise the first waypoint becomes the
+	/// destination.
 	/// </summary>
 	public void SetPath(params GameObject[] newPath)
 	{
 		path.Clear();
 		
-		if (newPath == null)
+		if (newPath == null || newPath.Length == 0)
 		{
 			return;
 		}

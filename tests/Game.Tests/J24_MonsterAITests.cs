@@ -172,6 +172,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARouteWithNoWaypointsLeavesTheAgentWaitingAtItsStart()
+        {
+            var r = PlayerRig.Build();
+            r.Player.transform.position = new Vector3(10f, 0f, -5f);
+            var agent = MonsterScene.Agent<AgentCoreBehaviour>("Agent", 20f, 20f, null).agent;
+            var start = MonsterScene.Point("Start", 0f, 0f);
+            var zone = InteractionScene.Zone<AIPath>("Route trigger", new Vector3(10f, 1f, 0f), new Vector3(2f, 2f, 2f));
+            zone.startPosition = start;
+            zone.path = new List<GameObject>();
+            zone.gameObject.AddComponent<TriggerAIPath>().Set("entity", agent);
+            zone.gameObject.SetActive(true);
+            Driver.Step(2);
+
+            InteractionScene.MoveTo(r.Body, new Vector3(10f, 0f, 0f));
+            Driver.Run(2f);
+            Assert.True(agent.gameObject.activeSelf);
+            Assert.True(Distance(agent, start) < 0.5f);
+            Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception"));
+        }
+
+        [Fact]
         public void TheRoomEventSwitchesTheHeapToItsRoomStateWhichRoamsUntilReverted()
         {
             var r = PlayerRig.Build();
