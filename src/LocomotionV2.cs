@@ -391,6 +391,8 @@ public class LocomotionV2 : MonoBehaviour {
         if (tempMotorVelocity.sqrMagnitude < 0.2f * 0.2f) {
             tempMotorVelocity = Vector3.zero;
         }
+        // As a share of the current max speed, so the directional targets are weights like the fixed ones.
+        tempMotorVelocity /= motor.MaxVerticalSpeed;
 
         var forward = trans.forward;
         var backwards = -forward;
@@ -515,13 +517,11 @@ public class LocomotionV2 : MonoBehaviour {
     }
 
     /// <summary>
-    /// Moves a weight a fraction of the way toward target/MaxVerticalSpeed each frame (exponential
-    /// smoothing). With target 3, MaxVerticalSpeed 6, current 0, deltaTime 0.02 and speed 1: 0 +
-    /// 0.5·0.02 = 0.01.
+    /// Moves a weight a fraction of the way toward the target weight each frame (exponential
+    /// smoothing). With target 0.5, current 0, deltaTime 0.02 and speed 1: 0 + 0.5·0.02 = 0.01.
     /// </summary>
     float ChangeWeightTowards(float currentWeight, float targetWeight) {
-        var targetWeightNormalized = targetWeight / motor.MaxVerticalSpeed;
-        var diff = targetWeightNormalized - currentWeight;
+        var diff = targetWeight - currentWeight;
         var progress = diff * Time.deltaTime * weightChangeSpeed;
         return currentWeight + progress;
     }

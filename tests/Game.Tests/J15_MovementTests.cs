@@ -132,6 +132,14 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void StandingStillBlendsTheIdleClipInFully()
+        {
+            var r = PlayerRig.Build(AddLocomotion);
+            Driver.Run(8f);
+            Assert.Equal(1f, r.Player.GetComponent<Animation>()["Kid_idle"].weight, 2);
+        }
+
+        [Fact]
         public void NoRunningZoneBlocksSprintingAndSlowsWalkingInside()
         {
             var r = PlayerRig.Build();
