@@ -63,8 +63,6 @@ namespace Game.Tests
             Assert.DoesNotContain(Driver.Log, l => l.StartsWith("Exception"));
         }
 
-        // The kitchen doll (its windows shut) clicked as soon as the radio plays, before it has jumped down, still
-        // solves the kitchen: the doll goes to the inventory and the level marks the kitchen done.
         [Fact]
         public void AFlashbackThatRunsOnEnableAtLoadIsSeenOnce()
         {
@@ -90,6 +88,8 @@ namespace Game.Tests
             Assert.False(stage.enabled);
         }
 
+        // The kitchen doll (its windows shut) clicked as soon as the radio plays, before it has jumped down, still
+        // solves the kitchen: the doll goes to the inventory and the level marks the kitchen done.
         [Fact]
         public void TheKitchenDollPickedUpBeforeItJumpsDownStillSolvesTheKitchen()
         {
